@@ -8,7 +8,6 @@ using System.Threading;
 
 using DravoVanSoftware.SportTracks.Data.Settings;
 using DravoVanSoftware.SportTracks.Util;
-using DravoVanSoftware.SportTracks.UI.Dialogs;
 using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.Common.Data;
 using DravoVanSoftware.SportTracks.Properties;

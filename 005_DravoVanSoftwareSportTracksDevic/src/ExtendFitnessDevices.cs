@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using DravoVanSoftware.SportTracks.Device.GarminGPS;
 
 namespace DravoVanSoftware.SportTracks.Device.GarminAPI
 {

@@ -4,6 +4,7 @@ using System;
 using System.Diagnostics;
 using System.Collections.Generic;
 using DravoVanSoftware.SportTracks.Device.Garmin.Common;
+using DeviceEvents = DravoVanSoftware.SportTracks.Device.Garmin.Common.DeviceEvents;
 using DravoVanSoftware.Common.Visuals;
     namespace DravoVanSoftware.SportTracks.Device.Garmin
 {

@@ -4,8 +4,6 @@ using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.Common.Data.GPS;
 using DravoVanSoftware.Common.Data.Measurement;
 using DravoVanSoftware.Common.Visuals.Fitness;
-using DravoVanSoftware.SportTracks.Device.Garmin.Fit;
-using DravoVanSoftware.SportTracks.Device.Garmin.Tcd;
 using System.Xml.Serialization;
 using DravoVanSoftware.Common.Data.Algorithm;
 

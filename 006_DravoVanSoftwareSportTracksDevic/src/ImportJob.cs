@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Xml;
 using System.Collections;
 using DravoVanSoftware.SportTracks.Device.Garmin.Common;
+using DeviceEvents = DravoVanSoftware.SportTracks.Device.Garmin.Common.DeviceEvents;
 using DravoVanSoftware.SportTracks.Device.Garmin.Common.DeviceEvents;
 using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.Common.Visuals;

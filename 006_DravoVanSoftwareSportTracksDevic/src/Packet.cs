@@ -4,7 +4,7 @@ using DravoVanSoftware.SportTracks.Device.Garmin.Common;
 
 namespace DravoVanSoftware.SportTracks.Device.Garmin
 {
-  class Packet
+  partial class Packet
   {
     /// <summary>
     /// Device times count seconds from this epoch; one second is 10,000,000 ticks.

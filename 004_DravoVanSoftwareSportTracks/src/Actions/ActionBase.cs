@@ -56,6 +56,14 @@ namespace DravoVanSoftware.SportTracks.Actions
         private bool bEnabled = true;
 
         /// <summary>
+        /// Actions are shown unless a subclass hides them.
+        /// </summary>
+        public virtual bool Visible
+        {
+            get { return true; }
+        }
+
+        /// <summary>
         /// Set HasMenuArrow to true to support sub-menus for an action.
         /// </summary>
         public bool HasMenuArrow

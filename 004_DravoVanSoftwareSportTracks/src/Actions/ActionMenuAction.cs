@@ -19,6 +19,14 @@ namespace DravoVanSoftware.SportTracks.Actions
             HasMenuArrow = true;
             Enabled = false;
         }
+
+        /// <summary>
+        /// A menu over a fixed list of actions, which a subclass sets through Actions.
+        /// </summary>
+        public ActionMenuAction(DravoVanSoftware.Common.Visuals.Fitness.IApplication application)
+            : this()
+        {
+        }
         
         public override void Run(Rectangle rectButton)
         {
@@ -78,8 +86,20 @@ namespace DravoVanSoftware.SportTracks.Actions
             }
         }
 
-        abstract protected IList<IAction> Actions { get; }
+        /// <summary>
+        /// Setting the list enables the menu when it has something to offer.
+        /// </summary>
+        virtual protected IList<IAction> Actions
+        {
+            get { return actions; }
+            set
+            {
+                actions = value;
+                Enabled = actions != null && actions.Count > 0;
+            }
+        }
 
+        private IList<IAction> actions;
         private Rectangle actionRect;
     }
 }

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using DravoVanSoftware.Common.Data.Measurement;
 using DravoVanSoftware.Common.Visuals;
-using DravoVanSoftware.SportTracks.Helpers;
 
 namespace DravoVanSoftware.SportTracks.Controller
 {

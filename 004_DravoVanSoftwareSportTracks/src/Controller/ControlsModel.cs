@@ -3,7 +3,6 @@ using DravoVanSoftware.SportTracks.Data;
 using DravoVanSoftware.SportTracks.Events;
 using DravoVanSoftware.Common.Visuals.Fitness;
 using DravoVanSoftware.Common.Data.Fitness;
-using DravoVanSoftware.SportTracks.Reporting;
 
 namespace DravoVanSoftware.SportTracks.Controller
 {

@@ -827,7 +827,7 @@ namespace DravoVanSoftware.SportTracks.Data
                 public const string timeOfDay = "timeOfDay";
             }
 
-            public Measurement.Time.TimeOfDay TimeOfDay = Measurement.Time.TimeOfDay.Any;
+            public DravoVanSoftware.Common.Data.Measurement.Time.TimeOfDay TimeOfDay = DravoVanSoftware.Common.Data.Measurement.Time.TimeOfDay.Any;
 
             #region ICloneable Members
 
@@ -841,13 +841,13 @@ namespace DravoVanSoftware.SportTracks.Data
 
             public bool MatchesFilter(Dom.IActivity item)
             {
-                if (TimeOfDay == Measurement.Time.TimeOfDay.Any)
+                if (TimeOfDay == DravoVanSoftware.Common.Data.Measurement.Time.TimeOfDay.Any)
                     return true;
 
                 // Activities with no start time never match once a specific time of day is chosen.
                 if (item.HasStartTime)
                 {
-                    return Measurement.Time.FromDateTime(item.StartTime.ToLocalTime()) == TimeOfDay;
+                    return DravoVanSoftware.Common.Data.Measurement.Time.FromDateTime(item.StartTime.ToLocalTime()) == TimeOfDay;
                 }
 
                 return false;
@@ -856,7 +856,7 @@ namespace DravoVanSoftware.SportTracks.Data
 
             public void ReadXml(XmlNamespaceManager nsmgr, XmlElement node)
             {
-                TimeOfDay = XmlUtils.ReadEnumAttrib<Measurement.Time.TimeOfDay>(node, xmlTags.timeOfDay, TimeOfDay);
+                TimeOfDay = XmlUtils.ReadEnumAttrib<DravoVanSoftware.Common.Data.Measurement.Time.TimeOfDay>(node, xmlTags.timeOfDay, TimeOfDay);
             }
 
             public void WriteXml(XmlDocument xmlDoc, XmlElement node)

@@ -17,6 +17,7 @@ namespace DravoVanSoftware.SportTracks.Data
         protected string name = "";
         protected float low = float.NegativeInfinity;
         protected float high = float.PositiveInfinity;
+        protected System.Drawing.Color color = System.Drawing.Color.Empty;
 
         #endregion
 
@@ -36,6 +37,12 @@ namespace DravoVanSoftware.SportTracks.Data
             this.high = high;
         }
 
+        public NamedLowHighZone(string name, System.Drawing.Color color, float low, float high)
+            : this(name, low, high)
+        {
+            this.color = color;
+        }
+
         #endregion
 
         #region INamedLowHighZone Members
@@ -50,6 +57,12 @@ namespace DravoVanSoftware.SportTracks.Data
         {
             get { return low; }
             set { low = value; }
+        }
+
+        public System.Drawing.Color Color
+        {
+            get { return color; }
+            set { color = value; }
         }
 
         public virtual string Name

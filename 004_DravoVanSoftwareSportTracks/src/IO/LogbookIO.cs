@@ -6,7 +6,6 @@ using DravoVanSoftware.Common.Data;
 using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.SportTracks;
 using DravoVanSoftware.SportTracks.Data;
-using DravoVanSoftware.SportTracks.Device;
 using DravoVanSoftware.SportTracks.IO;
 using DravoVanSoftware.SportTracks.Jobs;
 using DravoVanSoftware.Common.Visuals;

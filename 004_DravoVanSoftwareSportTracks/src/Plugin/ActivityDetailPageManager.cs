@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 
+using DravoVanSoftware.Common.Data;
 using DravoVanSoftware.SportTracks.Util;
 using DravoVanSoftware.Common.Visuals.Fitness;
 using System.Reflection;

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 
 using DravoVanSoftware.Common.Data;
 
-using DravoVanSoftware.Common.Data.Gpx;
 
 using DravoVanSoftware.Common.Data.Fitness;
 

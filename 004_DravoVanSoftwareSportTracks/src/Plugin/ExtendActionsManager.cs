@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using DravoVanSoftware.SportTracks.Util;
 using DravoVanSoftware.Common.Visuals.Fitness;
-using DravoVanSoftware.Common.Visuals.Fitness.ExtendViewActions;
+using static DravoVanSoftware.Common.Visuals.Fitness.ExtendViewActions;
 using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.SportTracks.UI.Comparer;
 using DravoVanSoftware.Common.Data;

@@ -59,7 +59,7 @@ namespace DravoVanSoftware.SportTracks.Plugin
                     }
                     catch (Exception ex)
                     {
-                        Util.Logger.GetLogger(this.GetType()).Error(
+                        DravoVanSoftware.Common.Data.Logger.GetLogger(this.GetType()).Error(
                             "An exception occurred retrieving map providers from plugin.", ex);
                     }
                 }
@@ -87,7 +87,7 @@ namespace DravoVanSoftware.SportTracks.Plugin
                 }
                 catch (Exception ex)
                 {
-                    Util.Logger.GetLogger(this.GetType()).Error(
+                    DravoVanSoftware.Common.Data.Logger.GetLogger(this.GetType()).Error(
                         "An exception occurred retrieving map control layers from plugin.", ex);
                 }
             }

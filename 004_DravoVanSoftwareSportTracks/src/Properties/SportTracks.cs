@@ -472,6 +472,13 @@ namespace DravoVanSoftware.SportTracks.Properties {
                 return ResourceManager.GetString("Visuals_MapControl_PointerMode_Select_Text", resourceCulture);
             }
         }
+        /// <summary>Icon of the Training Center (.tcx, .hst) file importers.</summary>
+        internal static System.Drawing.Bitmap Image_24_FileGarmin {
+            get {
+                object obj = ResourceManager.GetObject("Image_24_FileGarmin", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
     }
 }
 

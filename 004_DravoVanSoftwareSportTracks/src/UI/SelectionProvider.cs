@@ -9,10 +9,8 @@ using DravoVanSoftware.Common.Data;
 using DravoVanSoftware.Common.Data.Measurement;
 using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.Common.Data.Fitness.CustomData;
-using DravoVanSoftware.Common.Data.Planning;
 using DravoVanSoftware.SportTracks.Util;
 using DravoVanSoftware.SportTracks.Data;
-using DravoVanSoftware.SportTracks.Data.Fitness.CustomData;
 using DravoVanSoftware.Common.Visuals.Fitness;
 using DravoVanSoftware.SportTracks.Data.Preferences;
 

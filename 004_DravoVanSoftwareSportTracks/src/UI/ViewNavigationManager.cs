@@ -38,7 +38,7 @@ namespace DravoVanSoftware.SportTracks.UI
 
         public event PropertyChangedEventHandler ViewPropertyChanged;
             
-        public Panel ViewContentPanel { set { viewContentPanel = value; } }
+        public System.Windows.Forms.Panel ViewContentPanel { set { viewContentPanel = value; } }
         public IView CurrentView { get { return currentPosition >= 0 && currentPosition < historyViews.Count ? historyViews[currentPosition] : null; } }
         public bool CanGoBack { get { return currentPosition > 0 && historyViews.Count > 0; } }
         public bool CanGoForward { get { return currentPosition < historyViews.Count - 1 && historyViews.Count > 0; } }
@@ -289,7 +289,7 @@ namespace DravoVanSoftware.SportTracks.UI
         }
         
         private IView currentVisibleView;
-		private Panel viewContentPanel;
+		private System.Windows.Forms.Panel viewContentPanel;
 		private ITheme theme;
 		private CultureInfo uiCulture;
         private PropertyChangedEventHandler viewPropertyChangedHandler;

@@ -5,8 +5,6 @@ using DravoVanSoftware.Common.Data.GPS;
 using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.Common.Visuals.Fitness;
 using DravoVanSoftware.SportTracks.Data;
-using DravoVanSoftware.SportTracks.Data.Fitness.CustomData;
-using DravoVanSoftware.SportTracks.Device.GarminProtocol;
 using DravoVanSoftware.SportTracks.Util;
 
 namespace DravoVanSoftware.SportTracks.UI

@@ -63,7 +63,7 @@ namespace DravoVanSoftware.SportTracks.Actions.Activity
 			IActivity activity = CollectionUtils.GetSingleItemOfType<IActivity>(selectionProvider.SelectedItems);
 			// The selection is read again here because it may have changed since Visible was
 			// evaluated. Without a logbook or an activity, nothing happens.
-			if (Plugin.Application.Instance.Logbook == null || activity == null)
+			if (Application.Instance.Logbook == null || activity == null)
 			{
 				return;
 			}

@@ -10,7 +10,6 @@ using DravoVanSoftware.SportTracks.Data;
 using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.Common.Visuals.Fitness;
-using DravoVanSoftware.SportTracks.UI.Views.ActivitiesList;
 using DravoVanSoftware.SportTracks.Util;
 using DravoVanSoftware.SportTracks.Xml.DravoVanSoftware;
 using DravoVanSoftware.SportTracks.Xml.DravoVanSoftware.FitnessLogbook.v3;

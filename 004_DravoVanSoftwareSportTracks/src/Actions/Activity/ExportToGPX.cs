@@ -11,10 +11,9 @@ using System.Xml.Serialization;
 using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.Common.Visuals.Fitness;
 using DravoVanSoftware.Common.Data.Fitness;
-using DravoVanSoftware.SportTracks.UI.Views.ActivitiesList;
 using DravoVanSoftware.SportTracks.Util;
 using DravoVanSoftware.SportTracks.Xml.Topografix;
-using DravoVanSoftware.SportTracks.Xml.Topografix.Gpx11;
+using GarminGPS.Xml.Topografix.Gpx11;
 using DravoVanSoftware.SportTracks.Data;
 
 namespace DravoVanSoftware.SportTracks.Actions.Activity

@@ -84,22 +84,22 @@ namespace DravoVanSoftware.SportTracks.Actions.Activity
 				return;
 			}
 			// AddJoined can return null; in that case no view is opened.
-			IActivity activity = Data.Activity.AddJoined(Plugin.Application.Instance.Logbook, selectedActivities);
+			IActivity activity = Data.Activity.AddJoined(Application.Instance.Logbook, selectedActivities);
 			if (activity != null)
 			{
 				// Reports has a different sequence rule to get a new activity - we want to use specific id rather
 				// than rely on the folder 'live' selection there
-				if (Plugin.Application.Instance.ActiveView.Id == StandardViewIds.Reports)
+				if (Application.Instance.ActiveView.Id == StandardViewIds.Reports)
 				{
 					// Both branches pass the same "id=<ReferenceId>&mode=add" arguments; only the
 					// target view differs.
 					String args = "id=" + activity.ReferenceId + "&mode=add";
-					Plugin.Application.Instance.ShowView(StandardViewIds.Reports, args);
+					Application.Instance.ShowView(StandardViewIds.Reports, args);
 				}
 				else
 				{
 					String args = "id=" + activity.ReferenceId + "&mode=add";
-					Plugin.Application.Instance.ShowView(StandardViewIds.DailyActivity, args);
+					Application.Instance.ShowView(StandardViewIds.DailyActivity, args);
 				}
 			}
 		}

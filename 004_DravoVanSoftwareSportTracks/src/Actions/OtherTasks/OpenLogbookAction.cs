@@ -8,7 +8,6 @@ using DravoVanSoftware.Common.Data;
 using DravoVanSoftware.Common.Data.GPS;
 using DravoVanSoftware.SportTracks.UI;
 using DravoVanSoftware.SportTracks.UI.Controls;
-using DravoVanSoftware.SportTracks.UI.RightMouseClickMenus;
 using DravoVanSoftware.SportTracks.UI.Views.Settings;
 using DravoVanSoftware.SportTracks.Util;
 

@@ -9,7 +9,6 @@ using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.Common.Data.Fitness.CustomData;
 using DravoVanSoftware.Common.Data.GPS;
 using DravoVanSoftware.Common.Data.Measurement;
-using DravoVanSoftware.Common.Data.Shared;
 using DravoVanSoftware.SportTracks.Util;
 
 namespace DravoVanSoftware.SportTracks.Data.Preferences
@@ -96,7 +95,7 @@ namespace DravoVanSoftware.SportTracks.Data.Preferences
             protected override string ValueText(double value, bool forEditor)
             {
                 TimeSpan timeValue = TimeSpan.FromSeconds(value);
-                return Data.Measurement.Time.ToString(timeValue);
+                return DravoVanSoftware.Common.Data.Measurement.Time.ToString(timeValue);
             }
 
             private ElapsedTimeFilter(ElapsedTimeFilter filter)
@@ -698,9 +697,9 @@ namespace DravoVanSoftware.SportTracks.Data.Preferences
                 // value holds the distance covered in one second, so it is shown as a speed over
                 // one second in the user's unit.
                 Length oneDisplayUnit = new Length(1, value.ValueUnits);
-                return Data.Measurement.Speed.ToSpeedString(Length.Convert(value.Value, value.ValueUnits, Length.Units.Meter),
+                return DravoVanSoftware.Common.Data.Measurement.Speed.ToSpeedString(Length.Convert(value.Value, value.ValueUnits, Length.Units.Meter),
                     TimeSpan.FromSeconds(1), oneDisplayUnit, "") + " " +
-                        Data.Measurement.Speed.Label(Data.Measurement.Speed.Units.Speed, oneDisplayUnit);
+                        DravoVanSoftware.Common.Data.Measurement.Speed.Label(DravoVanSoftware.Common.Data.Measurement.Speed.Units.Speed, oneDisplayUnit);
             }
 
             protected SpeedFilter(SpeedFilter filter)

@@ -13,7 +13,6 @@ using DravoVanSoftware.Common.Visuals.Fitness;
 using DravoVanSoftware.Common.Visuals.Util;
 using DravoVanSoftware.Common.Data.Fitness.CustomData;
 using DravoVanSoftware.SportTracks.Util;
-using DravoVanSoftware.SportTracks.Data.Fitness;
 
 namespace DravoVanSoftware.SportTracks.Data.Preferences
 {

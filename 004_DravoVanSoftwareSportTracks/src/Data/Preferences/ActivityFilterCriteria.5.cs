@@ -4,10 +4,6 @@ using System.Text.RegularExpressions;
 using DravoVanSoftware.Common.Data;
 using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.Common.Data.Measurement;
-using DravoVanSoftware.Common.Data.Productivity;
-using DravoVanSoftware.Common.Data.Routes;
-using DravoVanSoftware.Common.Data.Shared;
-using DravoVanSoftware.Common.Data.Weather;
 
 namespace DravoVanSoftware.SportTracks.Data.Preferences
 {

@@ -92,6 +92,9 @@ namespace DravoVanSoftware.SportTracks.Data.Preferences
       #endregion
 
       #region Public interface
+      private string id;
+      private int width;
+
       /// <summary>
       /// Columns created without a width are 100 wide.
       /// </summary>

@@ -395,7 +395,7 @@ namespace DravoVanSoftware.SportTracks.Data.Settings
             }
             catch (Exception exc)
             {
-                Logger.GetLogger(GetType()).Error("Could not read Preferences.System.xml file, a new one will be created.", exc);
+                Logger.GetLogger(typeof(SystemPreferences)).Error("Could not read Preferences.System.xml file, a new one will be created.", exc);
             }
 
             return false;

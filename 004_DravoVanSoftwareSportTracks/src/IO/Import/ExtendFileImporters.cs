@@ -20,7 +20,9 @@ namespace DravoVanSoftware.SportTracks.IO.Import
                     new FileImporter_FITLOG(),
                     new FileImporter_PWX(),
                     new FileImporter_BDX(),
-                    new FileImporter_CSV_Motoactiv(),
+                    new FileImporter_TCX(),
+                    new FileImporter_HST(),
+                    new FileImporter_XML_Suunto(),
                     new FileImporter_SML()
                 };
                 return importers;

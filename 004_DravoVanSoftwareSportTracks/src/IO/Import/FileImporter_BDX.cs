@@ -4,6 +4,7 @@ using System.Xml;
 using System.Xml.Serialization;
 using System.Runtime.InteropServices;
 
+using DravoVanSoftware.Common.Data;
 using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.Common.Data.GPS;
 using DravoVanSoftware.Common.Visuals;
@@ -85,7 +86,7 @@ namespace DravoVanSoftware.SportTracks.IO.Import {
 			//Set default activity category
 			if (activity != null) {
 				ILogbook logbook = Application.Instance != null ? Application.Instance.Logbook : null;
-				IEnumerable<IActivityCategory> categories = logbook != null ? logbook.ActivityCategories : new List<IActivityCategory>();
+				IEnumerable<IActivityCategory> categories = logbook != null ? (IEnumerable<IActivityCategory>)logbook.ActivityCategories : new List<IActivityCategory>();
 				SetActivityCategory(categories, activity, bikeCategoryNames);
 
 				// Clearing an empty route to null only happens after the category is set, and it

@@ -6,7 +6,6 @@ using System.Xml;
 using System.Xml.Serialization;
 
 using DravoVanSoftware.Common.Data;
-using DravoVanSoftware.Common.Resources;
 using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.Common.Visuals.Util;

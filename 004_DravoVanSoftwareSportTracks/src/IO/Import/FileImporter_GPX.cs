@@ -117,14 +117,14 @@ namespace DravoVanSoftware.SportTracks.IO.Import
 		#endregion
 		private IList<IActivity> ImportGpx11File(string path)
 		{
-			Xml.Topografix.Gpx11.gpxType gpx = null;
+			GarminGPS.Xml.Topografix.Gpx11.gpxType gpx = null;
 			using (XmlTextReader reader = new XmlTextReader(path))
 			{
 				// A null resolver stops the reader from fetching external DTDs or entities
 				// referenced by the file.
 				reader.XmlResolver = null;
-				XmlSerializer xmlSerializer = new XmlSerializer(typeof(Xml.Topografix.Gpx11.gpxType));
-				gpx = (Xml.Topografix.Gpx11.gpxType)xmlSerializer.Deserialize(reader);
+				XmlSerializer xmlSerializer = new XmlSerializer(typeof(GarminGPS.Xml.Topografix.Gpx11.gpxType));
+				gpx = (GarminGPS.Xml.Topografix.Gpx11.gpxType)xmlSerializer.Deserialize(reader);
 			}
 
 			List<IActivity> activities = new List<IActivity>();
@@ -162,7 +162,7 @@ namespace DravoVanSoftware.SportTracks.IO.Import
 			return activities;
 		}
 
-		private void ReadExtensionInfo(IList<IActivity> activities, Xml.Topografix.Gpx11.extensionsType extensions)
+		private void ReadExtensionInfo(IList<IActivity> activities, GarminGPS.Xml.Topografix.Gpx11.extensionsType extensions)
 		{
 			foreach (XmlElement element in extensions.Any)
 			{

@@ -6,8 +6,6 @@ using System.Xml.Serialization;
 using DravoVanSoftware.Common.Data;
 using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.Common.Data.GPS;
-using DravoVanSoftware.SportTracks.Db;
-using DravoVanSoftware.SportTracks.IO.Export;
 using DravoVanSoftware.SportTracks.Properties;
 using DravoVanSoftware.SportTracks.Xml.Garmin.v1;
 using DravoVanSoftware.Common.Visuals;

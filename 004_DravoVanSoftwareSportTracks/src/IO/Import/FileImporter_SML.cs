@@ -17,8 +17,6 @@ using DravoVanSoftware.Common.Data.GPS;
 
 using DravoVanSoftware.Common.Data;
 
-using DravoVanSoftware.SportTracks.Device;
-using DravoVanSoftware.SportTracks.Device.Suunto;
 
 using DravoVanSoftware.SportTracks.Data;
 using DravoVanSoftware.SportTracks.Properties;

@@ -7,6 +7,8 @@ using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.Common.Data.GPS;
 using System.Xml.Serialization;
 using DravoVanSoftware.SportTracks.Xml.DravoVanSoftware.FitnessLogbook.v1;
+using Activity = DravoVanSoftware.SportTracks.Xml.DravoVanSoftware.FitnessLogbook.v1.Activity;
+using EquipmentItem = DravoVanSoftware.SportTracks.Xml.DravoVanSoftware.FitnessLogbook.v1.EquipmentItem;
 using DravoVanSoftware.SportTracks.Data;
 
 
@@ -210,7 +212,7 @@ namespace DravoVanSoftware.SportTracks.IO.Import
                 {
                     // Point times are offsets in seconds from the track start. For example, tm 90
                     // on a track starting at 10:00:00 gives 10:01:30.
-                    DateTime time = trackStartTime.AddSeconds(pt.tm);
+                    DateTime time = trackStartTime.AddSeconds((double)pt.tm);
 
                     // When a point has a position, its elevation goes into the GPS point, and NaN
                     // is used if it has none. Elevation is stored in the separate elevation track

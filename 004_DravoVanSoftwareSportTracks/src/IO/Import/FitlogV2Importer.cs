@@ -10,6 +10,7 @@ using DravoVanSoftware.Common.Visuals.Fitness;
 using DravoVanSoftware.SportTracks.Data;
 using DravoVanSoftware.SportTracks.Xml.DravoVanSoftware.FitnessLogbook.v2;
 using EquipmentItem = DravoVanSoftware.SportTracks.Xml.DravoVanSoftware.FitnessLogbook.v2.EquipmentItem;
+using Activity = DravoVanSoftware.SportTracks.Xml.DravoVanSoftware.FitnessLogbook.v2.Activity;
 
 namespace DravoVanSoftware.SportTracks.IO.Import
 {

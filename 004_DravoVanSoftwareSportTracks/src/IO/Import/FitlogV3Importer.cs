@@ -5,6 +5,8 @@ using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.Common.Data.GPS;
 using DravoVanSoftware.SportTracks.Data;
 using DravoVanSoftware.SportTracks.Xml.DravoVanSoftware.FitnessLogbook.v3;
+using Activity = DravoVanSoftware.SportTracks.Xml.DravoVanSoftware.FitnessLogbook.v3.Activity;
+using EquipmentItem = DravoVanSoftware.SportTracks.Xml.DravoVanSoftware.FitnessLogbook.v3.EquipmentItem;
 
 namespace DravoVanSoftware.SportTracks.IO.Import
 {
@@ -75,7 +77,7 @@ namespace DravoVanSoftware.SportTracks.IO.Import
          // Read entered totals, if any
          if (inActivity.Duration != null && inActivity.Duration.TotalSecondsSpecified)
          {
-            activity.TotalTimeEntered = TimeSpan.FromSeconds(inActivity.Duration.TotalSeconds);
+            activity.TotalTimeEntered = TimeSpan.FromSeconds((double)inActivity.Duration.TotalSeconds);
          }
          if (inActivity.Distance != null && inActivity.Distance.TotalMetersSpecified)
          {
@@ -146,7 +148,7 @@ namespace DravoVanSoftware.SportTracks.IO.Import
             {
                // Each lap is added with its start time and a duration in seconds; the rest of its
                // fields are filled in afterwards.
-               ILapInfo lapInfo = activity.Laps.Add(lap.StartTime, TimeSpan.FromSeconds(lap.DurationSeconds));
+               ILapInfo lapInfo = activity.Laps.Add(lap.StartTime, TimeSpan.FromSeconds((double)lap.DurationSeconds));
                ReadLapInfo(lap, lapInfo);
             }
          }
@@ -249,7 +251,7 @@ namespace DravoVanSoftware.SportTracks.IO.Import
             {
                // Each point's time is its offset in seconds from the track start, so tm = 90 on a
                // 10:00:00 start gives 10:01:30.
-               DateTime curUtcTime = curTime.AddSeconds(pt.tm);
+               DateTime curUtcTime = curTime.AddSeconds((double)pt.tm);
 
                // Latitude and longitude are both needed for a route point. Elevation then goes
                // into the point, NaN when absent, and stays out of the separate elevation track.
@@ -450,7 +452,7 @@ namespace DravoVanSoftware.SportTracks.IO.Import
             {
                // Each swim length is added with its start time and duration before its distance,
                // strokes and stroke type are filled in.
-               IPoolLengthInfo lenInfo = lapInfo.PoolLengths.Add(len.StartTime, TimeSpan.FromSeconds(len.DurationSeconds));
+               IPoolLengthInfo lenInfo = lapInfo.PoolLengths.Add(len.StartTime, TimeSpan.FromSeconds((double)len.DurationSeconds));
 
                if (len.DistanceMetersSpecified)
                {

@@ -4,7 +4,8 @@ using DravoVanSoftware.SportTracks.UI.Controls;
 using DravoVanSoftware.SportTracks.UI.Views.Activities;
 using DravoVanSoftware.SportTracks.Util;
 
-namespace DravoVanSoftware.SportTracks.Plugin.Activities;
+namespace DravoVanSoftware.SportTracks.Plugin.Activities
+{
 
 using System;
 using System.Collections.Generic;
@@ -156,4 +157,5 @@ internal class ActivityCadencePageOptions : ListOptionsBase
 
         node.AppendChild(chartNode);
     }
+}
 }

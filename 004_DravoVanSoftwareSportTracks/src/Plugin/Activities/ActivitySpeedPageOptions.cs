@@ -4,8 +4,7 @@ using System.Xml;
 using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.SportTracks.Data;
 using DravoVanSoftware.SportTracks.UI;
-using DravoVanSoftware.SportTracks.UI.Controls.ActivityChartBase;
-using DravoVanSoftware.SportTracks.UI.Controls.ActivityDetailChart;
+using static DravoVanSoftware.SportTracks.UI.Controls.ActivityDetailChart;
 using DravoVanSoftware.SportTracks.Util;
 
 namespace DravoVanSoftware.SportTracks.Plugin.Activities

@@ -17,7 +17,6 @@ using DravoVanSoftware.SportTracks.UI.Controls;
 using DravoVanSoftware.SportTracks.UI.Views;
 using DravoVanSoftware.SportTracks.UI.Views.Activities;
 using DravoVanSoftware.SportTracks.Util;
-using DravoVanSoftware.SportTracks.Forms;
 
 namespace DravoVanSoftware.SportTracks.Plugin.Activities
 {

@@ -1,5 +1,5 @@
 using System.Xml;
-using DravoVanSoftware.SportTracks.Data.GroupedActivities;
+using static DravoVanSoftware.SportTracks.Data.GroupedActivities;
 using DravoVanSoftware.SportTracks.Util;
 using DravoVanSoftware.SportTracks.Data;
 

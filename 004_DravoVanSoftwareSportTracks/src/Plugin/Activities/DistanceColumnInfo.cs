@@ -6,11 +6,8 @@ using DravoVanSoftware.SportTracks.Data;
 using DravoVanSoftware.SportTracks.UI;
 using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.Common.Visuals.Fitness;
-using DravoVanSoftware.SportTracks.Data.Fitness;
-using DravoVanSoftware.SportTracks.UI.Fitness;
 using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.Common.Data.Measurement;
-using DravoVanSoftware.Common.Data.Aggregation;
 
 namespace DravoVanSoftware.SportTracks.Plugin.Activities
 {

@@ -6,9 +6,7 @@ using DravoVanSoftware.Common.Data.Measurement;
 using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.Common.Visuals.Fitness;
 using DravoVanSoftware.SportTracks;
-using DravoVanSoftware.SportTracks.Configuration;
 using DravoVanSoftware.SportTracks.Data;
-using DravoVanSoftware.SportTracks.Device;
 using DravoVanSoftware.SportTracks.Util;
 using DravoVanSoftware.Common.Data.Fitness.CustomData;
 

@@ -12,7 +12,7 @@ using DravoVanSoftware.SportTracks.Plugin.Activities;
 using DravoVanSoftware.SportTracks.Properties;
 using DravoVanSoftware.SportTracks.Util;
 using DravoVanSoftware.Common.Visuals;
-using DravoVanSoftware.Common.Visuals.TreeList;
+using static DravoVanSoftware.Common.Visuals.TreeList;
 
 namespace DravoVanSoftware.SportTracks.UI.Content
 {

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
-using DravoVanSoftware.Common.Visuals.TreeList;
+using DravoVanSoftware.Common.Visuals;
+using static DravoVanSoftware.Common.Visuals.TreeList;
 using DravoVanSoftware.Common.Data.Fitness;
 using System.Collections;
 

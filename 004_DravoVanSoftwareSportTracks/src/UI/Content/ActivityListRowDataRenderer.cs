@@ -1,5 +1,6 @@
 using System.Drawing;
-using DravoVanSoftware.Common.Visuals.TreeList;
+using DravoVanSoftware.Common.Visuals;
+using static DravoVanSoftware.Common.Visuals.TreeList;
 using DravoVanSoftware.SportTracks.Properties;
 using DravoVanSoftware.Common.Data.Fitness;
 

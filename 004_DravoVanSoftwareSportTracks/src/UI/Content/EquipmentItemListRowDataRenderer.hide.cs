@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using DravoVanSoftware.Common.Data.Fitness;
 using System.Drawing;
 using DravoVanSoftware.SportTracks.Data;
-using DravoVanSoftware.Common.Visuals.TreeList;
+using static DravoVanSoftware.Common.Visuals.TreeList;
 using DravoVanSoftware.Common.Visuals;
 using System.Windows.Forms;
 
@@ -15,7 +15,7 @@ namespace DravoVanSoftware.SportTracks.UI.Content
     {
         private ImageThumbnailSize imageSize;
 
-        public EquipmentItemListRowDataRenderer(DravoVanSoftware.Common.Visuals.TreeList.TreeList tree,
+        public EquipmentItemListRowDataRenderer(DravoVanSoftware.Common.Visuals.TreeList tree,
             ImageThumbnailSize imageSize) : base(tree)
         {
             this.imageSize = imageSize;

@@ -1,7 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using DravoVanSoftware.Common.Visuals.TreeList;
+using DravoVanSoftware.Common.Visuals;
+using static DravoVanSoftware.Common.Visuals.TreeList;
 using DravoVanSoftware.SportTracks.Data;
 
 namespace DravoVanSoftware.SportTracks.UI.Content

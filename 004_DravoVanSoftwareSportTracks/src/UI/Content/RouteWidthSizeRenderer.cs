@@ -1,7 +1,8 @@
 using System.Drawing;
 using System.Windows.Forms;
 using DravoVanSoftware.Common.Visuals;
-using DravoVanSoftware.Common.Visuals.TreeList;
+using static DravoVanSoftware.Common.Visuals.TreeList;
+using DrawItemState = DravoVanSoftware.Common.Visuals.TreeList.DrawItemState;
 
 namespace DravoVanSoftware.SportTracks.UI.Content
 {

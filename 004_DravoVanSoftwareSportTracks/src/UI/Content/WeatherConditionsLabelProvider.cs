@@ -2,7 +2,7 @@ using System.Drawing;
 
 using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.Common.Visuals;
-using DravoVanSoftware.Common.Visuals.TreeList;
+using static DravoVanSoftware.Common.Visuals.TreeList;
 using DravoVanSoftware.SportTracks.Properties;
 
 namespace DravoVanSoftware.SportTracks.UI.Content

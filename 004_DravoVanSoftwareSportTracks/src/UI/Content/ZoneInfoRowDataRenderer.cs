@@ -1,6 +1,7 @@
 using System.Drawing;
 using System.Collections;
-using DravoVanSoftware.Common.Visuals.TreeList;
+using DravoVanSoftware.Common.Visuals;
+using static DravoVanSoftware.Common.Visuals.TreeList;
 using DravoVanSoftware.Common.Data.Fitness;
 
 namespace DravoVanSoftware.SportTracks.UI.Content

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.Globalization;
 
-using DravoVanSoftware.SportTracks.Data.Options;
 using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.Common.Data;
 using DravoVanSoftware.Common.Visuals;

@@ -573,8 +573,8 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
                 for (int i = 0; i < selectedZones.Zones.Count; i++)
                 {
                   INamedLowHighZone zone = selectedZones.Zones[i];
-                  float low = Data.HeartRatePercent.ToPercent(zone.Low, LogbookAthlete, HeartRatePercentType);
-                  float high = Data.HeartRatePercent.ToPercent(zone.High, LogbookAthlete, HeartRatePercentType);
+                  float low = Data.HeartRatePercent.ToPercent(zone.Low, LogbookAthlete, (Data.HeartRatePercent.PercentTypes)HeartRatePercentType);
+                  float high = Data.HeartRatePercent.ToPercent(zone.High, LogbookAthlete, (Data.HeartRatePercent.PercentTypes)HeartRatePercentType);
                   // A zone that cannot be converted to a percentage for the current athlete gets
                   // no stripe, and the other zones are still drawn.
                   if (!float.IsNaN(low) && !float.IsNaN(high))
@@ -747,7 +747,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
           valueAxisLabel = CommonResources.Text.LabelMaxHR + " (" + CommonResources.Text.LabelBPM + ")";
           break;
         case ActivityChartBase.ChartType.ZoneAverageHeartRatePercent:
-          Data.HeartRatePercent.PercentTypes heartRatePercentType = HeartRatePercentType;
+          Data.HeartRatePercent.PercentTypes heartRatePercentType = (Data.HeartRatePercent.PercentTypes)HeartRatePercentType;
           if (heartRatePercentType == Data.HeartRatePercent.PercentTypes.PercentOfReserve)
             valueAxisLabel = CommonResources.Text.LabelAvgHR + " (" + CommonResources.Text.LabelPercentOfReserve + ")";
           else
@@ -755,7 +755,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
           valueAxisFormatter = new Percent();
           break;
         case ActivityChartBase.ChartType.ZoneMaximumHeartRatePercent:
-          Data.HeartRatePercent.PercentTypes heartRatePercentType2 = HeartRatePercentType;
+          Data.HeartRatePercent.PercentTypes heartRatePercentType2 = (Data.HeartRatePercent.PercentTypes)HeartRatePercentType;
           if (heartRatePercentType2 == Data.HeartRatePercent.PercentTypes.PercentOfReserve)
             valueAxisLabel = CommonResources.Text.LabelMaxHR + " (" + CommonResources.Text.LabelPercentOfReserve + ")";
           else
@@ -891,10 +891,10 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
               dataPointY = lap.MaximumHeartRatePerMinute;
               break;
             case ActivityChartBase.ChartType.ZoneAverageHeartRatePercent:
-              dataPointY = Data.HeartRatePercent.ToPercent(lap.AverageHeartRatePerMinute, LogbookAthlete, HeartRatePercentType);
+              dataPointY = Data.HeartRatePercent.ToPercent(lap.AverageHeartRatePerMinute, LogbookAthlete, (Data.HeartRatePercent.PercentTypes)HeartRatePercentType);
               break;
             case ActivityChartBase.ChartType.ZoneMaximumHeartRatePercent:
-              dataPointY = Data.HeartRatePercent.ToPercent(lap.MaximumHeartRatePerMinute, LogbookAthlete, HeartRatePercentType);
+              dataPointY = Data.HeartRatePercent.ToPercent(lap.MaximumHeartRatePerMinute, LogbookAthlete, (Data.HeartRatePercent.PercentTypes)HeartRatePercentType);
               break;
             case ActivityChartBase.ChartType.ZoneAverageCadence:
               dataPointY = lap.AverageCadencePerMinute;

@@ -6,8 +6,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.Common.Visuals;
-using DravoVanSoftware.SportTracks.Language;
-using DravoVanSoftware.SportTracks.Device.Form;
 using DravoVanSoftware.Common.Visuals.Fitness;
 
 namespace DravoVanSoftware.SportTracks.UI.Controls

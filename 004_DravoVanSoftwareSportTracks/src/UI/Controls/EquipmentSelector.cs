@@ -8,7 +8,6 @@ using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.SportTracks.UI.Content;
 using DravoVanSoftware.SportTracks.UI.Comparer;
 using DravoVanSoftware.Common.Data.Measurement;
-using DravoVanSoftware.SportTracks.UI.Forms.Wizard;
 using System.Globalization;
 using DravoVanSoftware.Common.Visuals.Fitness;
 using PublicUIResources = DravoVanSoftware.Common.Visuals.CommonResources;

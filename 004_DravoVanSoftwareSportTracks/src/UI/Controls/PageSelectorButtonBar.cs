@@ -150,7 +150,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
         /// how big to size itself. This control will keep the panel's mincontent size set to the same
         /// min size as the control you're showing.
         /// </summary>
-        public Panel PageContentPanel
+        public System.Windows.Forms.Panel PageContentPanel
         {
             // This must be set before the first page is shown, because ShowCurrentPage adds page
             // controls to this panel and sets its AutoScrollMinSize.
@@ -424,7 +424,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
 
         private System.ComponentModel.IContainer components;
         private TableLayoutPanel tableLayoutPanel;
-        private Panel pageContentPanel;
+        private System.Windows.Forms.Panel pageContentPanel;
         private ITheme theme;
         private CultureInfo uiCulture;
 

@@ -21,7 +21,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
 	  private IDialogPage currentVisiblePage;
 	  private IDictionary<IDialogPage, Control> pageControls = new Dictionary<IDialogPage, Control>();
 	  private IDictionary<IDialogPage, ActionToolStripItem> itemsByPage = new Dictionary<IDialogPage, ActionToolStripItem>();
-	  private Panel pageContentPanel;
+	  private System.Windows.Forms.Panel pageContentPanel;
 	  private EventHandler currentPageChanged;
 	  private SelectOtherPageToolStripItem otherItem;
 	  private ITheme theme;
@@ -36,7 +36,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
 		 pagePropertyChangedHandler = new PropertyChangedEventHandler(OnPagePropertyChanged);
 	  }
 
-	  public Panel PageContentPanel
+	  public System.Windows.Forms.Panel PageContentPanel
 	  {
 		 set
 		 {

@@ -18,7 +18,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
         private event EventHandler calendarSelectedChanged;
         private IContainer components;
         private Calendar calendar;
-        private Panel calendarPanel;
+        private System.Windows.Forms.Panel calendarPanel;
         private SideBarCommandPanels commandsPanel;
         private TableLayoutPanel tableLayoutPanel;
         private SideBarBuyNowButton upgradeButton;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.SportTracks.Properties;
-using Application = DravoVanSoftware.SportTracks.UI.Forms.Application;
+using Application = DravoVanSoftware.SportTracks.Application;
 using Button = DravoVanSoftware.Common.Visuals.Button;
 
 namespace DravoVanSoftware.SportTracks.UI.Controls

@@ -6,7 +6,7 @@ using System.Windows.Forms;
 using System.Globalization;
 
 using DravoVanSoftware.Common.Visuals;
-using DravoVanSoftware.Common.Visuals.TreeList;
+using static DravoVanSoftware.Common.Visuals.TreeList;
 using DravoVanSoftware.Common.Visuals.Util;
 using DravoVanSoftware.SportTracks.Util;
 using DravoVanSoftware.SportTracks.UI.Controls;

@@ -11,7 +11,7 @@ using DravoVanSoftware.Common.Data.GPS;
 using DravoVanSoftware.SportTracks;
 using DravoVanSoftware.SportTracks.Data;
 using DravoVanSoftware.SportTracks.Plugin.Activities;
-using DravoVanSoftware.SportTracks.Xml.Topografix.Gpx11;
+using GarminGPS.Xml.Topografix.Gpx11;
 using DravoVanSoftware.SportTracks.Util;
 using Gpx10Xml = DravoVanSoftware.SportTracks.Xml.Topografix.Gpx10;
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Xml;
 using System.ComponentModel;
 using DravoVanSoftware.SportTracks.Data;
-using DravoVanSoftware.SportTracks.Device;
 using DravoVanSoftware.SportTracks.Data.Preferences;
 using DravoVanSoftware.Common.Data;
 using DravoVanSoftware.Common.Visuals;

@@ -9,8 +9,6 @@ using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.SportTracks;
 using DravoVanSoftware.SportTracks.Data;
 using DravoVanSoftware.SportTracks.Data.Preferences;
-using DravoVanSoftware.SportTracks.Device;
-using DravoVanSoftware.SportTracks.Performance;
 using DravoVanSoftware.SportTracks.Plugin.Activities;
 using DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView;
 using DravoVanSoftware.SportTracks.UI.Controls.Chart;

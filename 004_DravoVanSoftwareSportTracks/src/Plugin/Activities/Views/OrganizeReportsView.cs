@@ -297,7 +297,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities.Views
 		private ActivityReportPreferences SelectedItem
 		{
 			// A null result counts as "no selection" everywhere in this view.
-			get { return CollectionUtils.GetSingleItemOfType<ActivityReportPreferences>(reportsTreeList.SelectedItems); }
+			get { return Common.Visuals.Util.CollectionUtils.GetSingleItemOfType<ActivityReportPreferences>(reportsTreeList.SelectedItems); }
 		}
 
 		#region Refreshing Controls

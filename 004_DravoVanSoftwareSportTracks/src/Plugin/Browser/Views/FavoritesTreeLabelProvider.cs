@@ -4,7 +4,7 @@ using System.Windows.Forms;
 using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.Common.Visuals.Chart;
 using DravoVanSoftware.Common.Visuals.Fitness;
-using DravoVanSoftware.Common.Visuals.TreeList;
+using static DravoVanSoftware.Common.Visuals.TreeList;
 using DravoVanSoftware.SportTracks.Plugin.Browser.Chart;
 using DravoVanSoftware.SportTracks.Plugin.Browser.Preferences;
 using DravoVanSoftware.SportTracks.Plugin.Browser.Reports;

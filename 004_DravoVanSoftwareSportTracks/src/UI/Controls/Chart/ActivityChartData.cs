@@ -67,7 +67,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
         /// </summary>
         /// <param name="activity">The activity</param>
         /// <param name="axis">The axis to configure</param>
-        void ConfigureValueAxis(Common.Data.Fitness.IActivity activity, Common.Visuals.Chart.Axis axis);
+        void ConfigureValueAxis(Common.Data.Fitness.IActivity activity, ZedGraph.Axis axis);
 
         /// <summary>
         /// Indicates if the data series value should always be shown with a min of zero
@@ -80,7 +80,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
         /// </summary>
         /// <param name="activity">The activity</param>
         /// <param name="curveItem">The curve to add the calc span handler to</param>
-        void AddCalculateSpanHandler(Common.Data.Fitness.IActivity activity, Common.Visuals.Chart.CurveItem curveItem);
+        void AddCalculateSpanHandler(Common.Data.Fitness.IActivity activity, ZedGraph.CurveItem curveItem);
 
         /// <summary>
         /// Add a calc span handler to a curve that determines how how the value of the bg
@@ -89,7 +89,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
         /// <param name="activity">The activity</param>
         /// <param name="curveItem">The curve to add the calc span handler to</param>
         /// <param name="zoneCategory">The zones to get the data for</param>
-        void AddZoneCalculateSpanHandler(Common.Data.Fitness.IActivity activity, Common.Visuals.Chart.CurveItem curveItem, Common.Data.Fitness.ZoneCategoryInfo zoneCategory);
+        void AddZoneCalculateSpanHandler(Common.Data.Fitness.IActivity activity, ZedGraph.CurveItem curveItem, Common.Data.Fitness.ZoneCategoryInfo zoneCategory);
 
         /// <summary>
         /// Get a copy of the same time of data provider but with a different typee of x axis
@@ -154,14 +154,14 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
         /// Configure how the value axis behaves.
         /// </summary>
         /// <param name="axis">The axis to configure</param>
-        void ConfigureValueAxis(Common.Visuals.Chart.Axis axis);
+        void ConfigureValueAxis(ZedGraph.Axis axis);
 
         /// <summary>
         /// Add a calc span handler to a curve that determines how how the value of the bg
         /// should be displayed on the graph when you hover over it
         /// </summary>
         /// <param name="curveItem">The curve to add the calc span handler to</param>
-        void AddCalculateSpanHandler(Common.Visuals.Chart.CurveItem curveItem);
+        void AddCalculateSpanHandler(ZedGraph.CurveItem curveItem);
 
         /// <summary>
         /// Get the bar chart data to go in the chart

@@ -7,14 +7,13 @@ using System.Diagnostics;
 
 using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.Common.Visuals.Chart;
+using ZedGraph;
 using DravoVanSoftware.Common.Visuals.Util;
 using DravoVanSoftware.Common.Data;
 using DravoVanSoftware.Common.Data.Measurement;
 using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.SportTracks.Data;
-using DravoVanSoftware.SportTracks.Device;
 using DravoVanSoftware.SportTracks.Util;
-using DravoVanSoftware.SportTracks.Graph;
 using DravoVanSoftware.SportTracks.UI;
 using DravoVanSoftware.SportTracks.UI.Comparer;
 
@@ -108,7 +107,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
             return null;
         }
 
-        protected override bool AddDataSeries(DravoVanSoftware.Common.Visuals.Chart.ZedGraphControl chart, DravoVanSoftware.Common.Visuals.Chart.Axis yAxis, IActivityReportChartDataProvider chartDataProvider)
+        protected override bool AddDataSeries(ZedGraph.ZedGraphControl chart, ZedGraph.Axis yAxis, IActivityReportChartDataProvider chartDataProvider)
         {
             // Determine if we processing named zones, i.e. heart rate names
             int zoneGroupByCategoryNum = 0;

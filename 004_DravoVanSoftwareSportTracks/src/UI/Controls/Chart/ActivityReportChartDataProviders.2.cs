@@ -2,14 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Globalization;
-using DravoVanSoftware.Common.Config;
 using DravoVanSoftware.Common.Data;
 using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.Common.Data.Measurement;
 using DravoVanSoftware.Common.Visuals.Chart;
+using ZedGraph;
 using DravoVanSoftware.Common.Visuals.Fitness;
 using DravoVanSoftware.SportTracks.Data;
-using DravoVanSoftware.SportTracks.Device;
 using CommonResources = DravoVanSoftware.Common.Visuals.CommonResources;
 
 namespace DravoVanSoftware.SportTracks.UI.Controls.Chart

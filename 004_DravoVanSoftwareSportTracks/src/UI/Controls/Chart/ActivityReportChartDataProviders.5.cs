@@ -7,8 +7,8 @@ using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.Common.Data.Measurement;
 using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.Common.Visuals.Chart;
+using ZedGraph;
 using DravoVanSoftware.SportTracks.Data;
-using DravoVanSoftware.SportTracks.Device;
 using DravoVanSoftware.SportTracks.Util;
 using DravoVanSoftware.SportTracks.Properties;
 

@@ -2,12 +2,11 @@ using System;
 using System.Collections.Generic;
 using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.Common.Visuals.Chart;
+using ZedGraph;
 using DravoVanSoftware.SportTracks.Data;
 using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.Common.Data.Measurement;
 using System.Drawing;
-using DravoVanSoftware.SportTracks.Forms.Reports;
-using DravoVanSoftware.SportTracks.Device;
 
 namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
 {

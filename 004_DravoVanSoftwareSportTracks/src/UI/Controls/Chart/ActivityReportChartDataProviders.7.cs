@@ -6,6 +6,7 @@ using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.Common.Data.Measurement;
 using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.Common.Visuals.Chart;
+using ZedGraph;
 using DravoVanSoftware.SportTracks.Data;
 
 namespace DravoVanSoftware.SportTracks.UI.Controls.Chart

@@ -10,10 +10,9 @@ using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.Common.Data.Fitness.CustomData;
 
 using DravoVanSoftware.SportTracks.UI.Controls;
-using DravoVanSoftware.SportTracks.Data.CustomData.UICustomDataHandler;
 using DravoVanSoftware.SportTracks.Properties;
 using DravoVanSoftware.Common.Visuals.Chart;
-using DravoVanSoftware.SportTracks.Data.CustomData.ChartValueHandler;
+using ZedGraph;
 using DravoVanSoftware.SportTracks.UI.Controls.CustomData;
 
 namespace DravoVanSoftware.SportTracks.UI.Controls.Chart

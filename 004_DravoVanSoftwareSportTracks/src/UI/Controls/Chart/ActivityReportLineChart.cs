@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using DravoVanSoftware.Common.Data;
 using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.Common.Visuals.Chart;
+using ZedGraph;
 using DravoVanSoftware.SportTracks.Data;
 
 namespace DravoVanSoftware.SportTracks.UI.Controls.Chart

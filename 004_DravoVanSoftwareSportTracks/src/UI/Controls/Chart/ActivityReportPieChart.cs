@@ -9,6 +9,7 @@ using DravoVanSoftware.Common.Data;
 using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.Common.Visuals.Chart;
+using ZedGraph;
 using DravoVanSoftware.SportTracks.Data;
 using DravoVanSoftware.SportTracks.UI.Comparer;
 

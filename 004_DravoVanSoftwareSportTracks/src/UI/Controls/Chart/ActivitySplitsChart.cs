@@ -8,8 +8,8 @@ using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.Common.Data.Measurement;
 using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.Common.Visuals.Chart;
+using ZedGraph;
 using DravoVanSoftware.SportTracks.Util;
-using DravoVanSoftware.SportTracks.Device;
 using DravoVanSoftware.SportTracks.Plugin.Activities;
 
 namespace DravoVanSoftware.SportTracks.UI.Controls.Chart

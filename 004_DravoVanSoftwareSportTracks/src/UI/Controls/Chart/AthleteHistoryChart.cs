@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using DravoVanSoftware.Common.Data;
 using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.Common.Visuals.Chart;
+using ZedGraph;
 using DravoVanSoftware.Common.Visuals.Fitness;
 using DravoVanSoftware.SportTracks.Plugin.Athlete;
 
@@ -32,7 +33,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
                         RefreshData(true);
                 };
             }
-            SelectData += new DravoVanSoftware.Common.Visuals.Chart.ZedGraphControl.SelectDataHandler(AthleteHistoryChart_SelectData);
+            SelectData += new ZedGraph.ZedGraphControl.SelectDataHandler(AthleteHistoryChart_SelectData);
         }
 
         #region Public Properties
@@ -261,7 +262,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
             return bHaveData;
         }
 
-        void AthleteHistoryChart_SelectData(object sender, DravoVanSoftware.Common.Visuals.Chart.ZedGraphControl.SelectDataEventArgs e)
+        void AthleteHistoryChart_SelectData(object sender, ZedGraph.ZedGraphControl.SelectDataEventArgs e)
         {
             // Any new selection from the chart replaces the earlier list; if the event has no
             // curve or ranges, the selection ends up empty.

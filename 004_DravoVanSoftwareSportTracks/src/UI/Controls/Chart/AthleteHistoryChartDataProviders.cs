@@ -10,6 +10,7 @@ using DravoVanSoftware.Common.Data.Measurement;
 
 using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.Common.Visuals.Chart;
+using ZedGraph;
 
 using DravoVanSoftware.SportTracks.Data;
 

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using DravoVanSoftware.Common.Visuals.Chart;
+using ZedGraph;
 
 namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
 {

@@ -9,7 +9,6 @@ using DravoVanSoftware.Common.Data.Measurement;
 using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.Common.Visuals.Fitness;
 using DravoVanSoftware.SportTracks.Controller;
-using DravoVanSoftware.SportTracks.Device;
 using DravoVanSoftware.SportTracks.UI.Views.LogbookProperties.DataTypePages;
 using DravoVanSoftware.SportTracks.Util;
 

@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Forms;
 using DravoVanSoftware.Common.Visuals;
-using DravoVanSoftware.Common.Visuals.TreeList;
+using static DravoVanSoftware.Common.Visuals.TreeList;
 using DravoVanSoftware.SportTracks.Data;
 using DravoVanSoftware.SportTracks.Data.ActivityFilter;
 using DravoVanSoftware.SportTracks.Plugin.Activities;

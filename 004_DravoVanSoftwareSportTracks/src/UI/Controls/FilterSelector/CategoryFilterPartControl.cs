@@ -3,11 +3,12 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using DravoVanSoftware.Common.Data.Fitness;
-using DravoVanSoftware.Common.Visuals.TreeList;
+using DravoVanSoftware.Common.Visuals;
+using static DravoVanSoftware.Common.Visuals.TreeList;
 using DravoVanSoftware.SportTracks.Controller;
 using DravoVanSoftware.SportTracks.Data;
 using DravoVanSoftware.SportTracks.Data.Preferences;
-using DravoVanSoftware.SportTracks.Data.Preferences.ActivityFilterCriteria;
+using static DravoVanSoftware.SportTracks.Data.Preferences.ActivityFilterCriteria;
 using DravoVanSoftware.SportTracks.Properties;
 
 #endregion

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.SportTracks.Data;
-using DravoVanSoftware.SportTracks.Data.Preferences.ActivityFilterCriteria;
+using static DravoVanSoftware.SportTracks.Data.Preferences.ActivityFilterCriteria;
 using Dayfilter = DravoVanSoftware.SportTracks.Data.Preferences.ActivityFilterCriteria.DayOfWeekFilter;
 using System.Globalization;
 

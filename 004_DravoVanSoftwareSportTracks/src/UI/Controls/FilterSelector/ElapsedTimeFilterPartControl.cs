@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.Common.Data.Measurement;
 using DravoVanSoftware.Common.Visuals;
-using DravoVanSoftware.SportTracks.Data.Preferences.ActivityFilterCriteria;
+using static DravoVanSoftware.SportTracks.Data.Preferences.ActivityFilterCriteria;
 
 namespace DravoVanSoftware.SportTracks.UI.Controls.FilterSelector
 {

@@ -7,7 +7,7 @@ using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.Common.Visuals.Util;
 
 using DravoVanSoftware.SportTracks.Data;
-using DravoVanSoftware.SportTracks.Data.Preferences.ActivityFilterCriteria;
+using static DravoVanSoftware.SportTracks.Data.Preferences.ActivityFilterCriteria;
 using DravoVanSoftware.SportTracks.UI;
 
 namespace DravoVanSoftware.SportTracks.UI.Controls.FilterSelector

@@ -1,9 +1,10 @@
 using System.Collections.Generic;
 using System.Windows.Forms;
 using DravoVanSoftware.Common.Data.Fitness;
-using DravoVanSoftware.Common.Visuals.TreeList;
+using DravoVanSoftware.Common.Visuals;
+using static DravoVanSoftware.Common.Visuals.TreeList;
 using DravoVanSoftware.SportTracks.Data;
-using DravoVanSoftware.SportTracks.Data.Preferences.ActivityFilterCriteria;
+using static DravoVanSoftware.SportTracks.Data.Preferences.ActivityFilterCriteria;
 
 namespace DravoVanSoftware.SportTracks.UI.Controls.FilterSelector
 {

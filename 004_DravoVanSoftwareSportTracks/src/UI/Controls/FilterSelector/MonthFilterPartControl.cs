@@ -5,7 +5,7 @@ using System.Resources;
 using System.Globalization;
 
 using DravoVanSoftware.Common.Visuals;
-using DravoVanSoftware.SportTracks.Data.Preferences.ActivityFilterCriteria;
+using static DravoVanSoftware.SportTracks.Data.Preferences.ActivityFilterCriteria;
 
 namespace DravoVanSoftware.SportTracks.UI.Controls.FilterSelector
 {

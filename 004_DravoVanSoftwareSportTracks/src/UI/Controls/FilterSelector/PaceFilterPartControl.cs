@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using DravoVanSoftware.SportTracks.Data.Preferences.ActivityFilterCriteria;
+using static DravoVanSoftware.SportTracks.Data.Preferences.ActivityFilterCriteria;
 
 namespace DravoVanSoftware.SportTracks.UI.Controls.FilterSelector
 {

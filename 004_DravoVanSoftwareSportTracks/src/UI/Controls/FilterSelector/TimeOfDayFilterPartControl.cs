@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Windows.Forms;
-using DravoVanSoftware.Common.Visuals.TreeList;
-using DravoVanSoftware.SportTracks.Data.Preferences.ActivityFilterCriteria;
+using static DravoVanSoftware.Common.Visuals.TreeList;
+using static DravoVanSoftware.SportTracks.Data.Preferences.ActivityFilterCriteria;
 using DravoVanSoftware.Common.Data.Measurement;
 using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.Common.Data;

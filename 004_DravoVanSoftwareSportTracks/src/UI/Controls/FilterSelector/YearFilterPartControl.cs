@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using DravoVanSoftware.Common.Data.Fitness;
-using DravoVanSoftware.SportTracks.Data.Preferences.ActivityFilterCriteria;
+using static DravoVanSoftware.SportTracks.Data.Preferences.ActivityFilterCriteria;
 
 namespace DravoVanSoftware.SportTracks.UI.Controls.FilterSelector
 {
@@ -130,7 +130,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.FilterSelector
             if (allItems.Count == 0)
                 allItems.Add(thisyear, thisyear);
 
-            SelectFromCheckboxList(Theme, TextBox, allItems.Values, checkedItems,
+            TextBoxFilterPartControl.SelectFromCheckboxList(Theme, TextBox, allItems.Values, checkedItems,
                 delegate(IList<int> selectedChecked)
                 {
                     ReplaceFilterPart(BuildFilterPart(selectedChecked));

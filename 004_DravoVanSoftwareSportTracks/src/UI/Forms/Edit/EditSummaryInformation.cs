@@ -15,6 +15,7 @@ using DravoVanSoftware.SportTracks.UI.Controls;
 
 namespace DravoVanSoftware.SportTracks.UI.Forms.Edit
 {
+    using Application = global::DravoVanSoftware.SportTracks.Application;
     /// <summary>
     /// Dialog box for editing summary information: category, location, name, equipment, notes
     /// </summary>

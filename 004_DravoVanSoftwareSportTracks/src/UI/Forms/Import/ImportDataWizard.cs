@@ -17,6 +17,7 @@ using Settings = DravoVanSoftware.SportTracks.Properties.Settings;
 
 namespace DravoVanSoftware.SportTracks.UI.Forms.Import
 {
+	using Application = global::DravoVanSoftware.SportTracks.Application;
 	/// <summary>
 	/// Wizard form for importing data from fitness devices and files.
 	/// </summary>

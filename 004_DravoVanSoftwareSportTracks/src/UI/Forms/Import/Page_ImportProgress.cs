@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using System.Windows.Forms;
 using DravoVanSoftware.Common.Visuals;
-using DravoVanSoftware.SportTracks.Import;
 
 namespace DravoVanSoftware.SportTracks.UI.Forms.Import
 {

@@ -16,6 +16,7 @@ using DravoVanSoftware.SportTracks.Util;
 
 namespace DravoVanSoftware.SportTracks.UI.Forms.Import
 {
+    using Application = global::DravoVanSoftware.SportTracks.Application;
     partial class Page_ReviewItemDetails : UserControl, IWizardPage, INotifyPropertyChanged
     {
         #region Private Members

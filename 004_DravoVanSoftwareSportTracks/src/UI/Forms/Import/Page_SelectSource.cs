@@ -10,6 +10,7 @@ namespace DravoVanSoftware.SportTracks.UI.Forms.Import {
 	using DravoVanSoftware.SportTracks.Data.Settings;
 	using DravoVanSoftware.SportTracks.Properties;
 	using Button = DravoVanSoftware.Common.Visuals.Button;
+	using Panel = System.Windows.Forms.Panel;
 
 	/// <summary>
 	/// Hosts the device and file sub-pages. Apart from the name and title, the wizard page members

@@ -22,6 +22,7 @@ using Page_SelectSource = DravoVanSoftware.SportTracks.UI.Forms.Import.Page_Sele
 
 namespace DravoVanSoftware.SportTracks.UI.Forms.Import
 {
+  using Application = global::DravoVanSoftware.SportTracks.Application;
   /// <summary>
   /// Wizard page that lists fitness devices and turns the selected one into the wizard's import
   /// task. Rows are either saved IConfiguredDevice entries or bare IFitnessDevice types, and most

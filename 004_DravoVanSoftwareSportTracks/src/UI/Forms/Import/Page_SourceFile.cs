@@ -14,6 +14,7 @@ using System.Globalization;
 
 namespace DravoVanSoftware.SportTracks.UI.Forms.Import
 {
+   using Application = global::DravoVanSoftware.SportTracks.Application;
    internal class Page_SourceFile : System.Windows.Forms.UserControl, Page_SelectSource.IImportSourcePage
    {
       #region Private Data

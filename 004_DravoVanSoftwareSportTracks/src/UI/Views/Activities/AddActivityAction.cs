@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Collections;
@@ -5,26 +6,29 @@ using DravoVanSoftware.Common.Visuals.Fitness;
 using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.SportTracks.Actions;
 using DravoVanSoftware.Common.Visuals.Mapping;
-using DravoVanSoftware.SportTracks.Helper;
 using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.SportTracks.Data;
 using DravoVanSoftware.SportTracks.Plugin.Activities;
 using DravoVanSoftware.SportTracks.Plugin;
 using DravoVanSoftware.Common.Data.GPS;
 using DravoVanSoftware.SportTracks.Data.Settings;
-using DravoVanSoftware.SportTracks.Data.Fitness;
 
-namespace DravoVanSoftware.SportTracks.UI.Views.Activities
+namespace DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView.Actions
 {
    /// <summary>
    /// Toolbar action that adds one activity to the logbook on the calendar's selected day, using
    /// the current category filter and, when a weather provider is set, that day's weather.
    /// </summary>
-   class AddActivityAction : ActionBase
+   class AddActivityAction : SportTracks.Actions.ActionBase
    {
       private IApplication application;
       private ISelectionProvider selectionProvider;
       private ActivitiesPlugin plugin = ActivitiesPlugin.Instance;
+
+      /// <summary>
+      /// Occurs after the new activity is added to the logbook.
+      /// </summary>
+      public event EventHandler ItemAdded;
 
       public AddActivityAction(IApplication application, ISelectionProvider selectionProvider)
       {
@@ -61,7 +65,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
           newActivity.Category = ActivitiesPlugin.Instance.Application.DisplayOptions.SelectedCategoryFilter;
           
           //Set weather
-          IWeatherProvider weatherProvider = WeatherProviderManager.Instance.CurrentProvider;
+          WeatherProviderManager weatherProvider = WeatherProviderManager.Instance.IsWeatherProviderSelected ? WeatherProviderManager.Instance : null;
           // Weather is filled only when a provider is configured; without one the activity keeps
           // its default weather.
           if (weatherProvider != null)
@@ -79,6 +83,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
          	
          	//Add to logbook
             logbook.Activities.Add(newActivity);
+            if (ItemAdded != null) ItemAdded(this, EventArgs.Empty);
          }
       }
 

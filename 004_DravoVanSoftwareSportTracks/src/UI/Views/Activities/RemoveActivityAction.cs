@@ -12,9 +12,9 @@ using DravoVanSoftware.SportTracks.Data;
 using DravoVanSoftware.SportTracks.Properties;
 using System.Drawing;
  
-namespace DravoVanSoftware.SportTracks.UI.Views.Activities
+namespace DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView.Actions
 {
-    internal class RemoveActivityAction : ActionBase
+    internal class RemoveActivityAction : SportTracks.Actions.ActionBase
     {
         private IApplication application;
         private ISelectionProvider selectionProvider;
@@ -32,7 +32,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
 
         override public String Title
         {
-            get { return Resources.UI_Views_Activities_RemoveActivityAction_Text; }
+            get { return CommonResources.Text.ActionRemove; }
         }
 
         override public Image Image
@@ -65,7 +65,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
                 removeConfirmation = string.Format(Resources.UI_Views_Activities_RemoveActivityAction_Multiple_RemoveConfirmationPrompt_Text, selectedActivities.Count);
             }
 
-            if (MessageDialog.Show(removeConfirmation, Resources.UI_Views_Activities_RemoveActivityAction_RemoveConfirmationPrompt_Title, MessageBoxButtons.YesNo, MessageBoxIcon.Warning) == DialogResult.Yes)
+            if (MessageDialog.Show(removeConfirmation, CommonResources.Text.ActionRemove, MessageBoxButtons.YesNo, MessageBoxIcon.Warning) == DialogResult.Yes)
             {
                 // Events are queued during the loop so listeners see the removals as a batch, and
                 // the previous setting is restored in finally even if a removal throws, keeping an

@@ -10,7 +10,6 @@ using DravoVanSoftware.Common.Data;
 using DravoVanSoftware.Common.Data.Measurement;
 using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.Common.Data.Fitness;
-using DravoVanSoftware.Common.Data.Fitness.Summary;
 
 using DravoVanSoftware.SportTracks.Actions;
 using DravoVanSoftware.SportTracks.Data;

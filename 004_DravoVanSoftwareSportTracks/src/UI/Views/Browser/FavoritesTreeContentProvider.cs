@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Collections;
-using DravoVanSoftware.Common.Visuals.TreeList;
+using DravoVanSoftware.Common.Visuals;
+using static DravoVanSoftware.Common.Visuals.TreeList;
 
 namespace DravoVanSoftware.SportTracks.UI.Views.Browser
 {

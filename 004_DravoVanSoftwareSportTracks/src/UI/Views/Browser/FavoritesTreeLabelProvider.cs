@@ -2,7 +2,7 @@
 
 using System.Drawing;
 using DravoVanSoftware.Common.Visuals;
-using DravoVanSoftware.Common.Visuals.TreeList;
+using static DravoVanSoftware.Common.Visuals.TreeList;
 using DravoVanSoftware.SportTracks.Plugin.Browser;
 
 #endregion

@@ -7,7 +7,7 @@ using System.Collections;
 using System.Globalization;
 
 using DravoVanSoftware.Common.Visuals;
-using DravoVanSoftware.Common.Visuals.TreeList;
+using static DravoVanSoftware.Common.Visuals.TreeList;
 using DravoVanSoftware.Common.Data.Measurement;
 using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.SportTracks.UI.Comparer;

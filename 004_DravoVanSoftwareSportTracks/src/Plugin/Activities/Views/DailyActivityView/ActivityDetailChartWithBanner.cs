@@ -8,7 +8,7 @@ using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.Common.Data;
 using System.Globalization;
 using DravoVanSoftware.SportTracks.UI.Controls;
-using DravoVanSoftware.SportTracks.UI.Controls.Chart.ActivityCharts;
+using static DravoVanSoftware.SportTracks.UI.Controls.Chart.ActivityCharts;
 
 namespace DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView
 	{

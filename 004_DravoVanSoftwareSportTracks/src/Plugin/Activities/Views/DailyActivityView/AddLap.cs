@@ -12,7 +12,6 @@ using DravoVanSoftware.Common.Data.Measurement;
 using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.Common.Visuals.Fitness;
 using DravoVanSoftware.SportTracks.UI.Forms;
-using DravoVanSoftware.SportTracks.LiveTracking;
 using DravoVanSoftware.SportTracks.Data;
 
 #endregion

@@ -11,7 +11,7 @@ using DravoVanSoftware.SportTracks.Util;
 using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.Common.Data.Measurement;
 using DravoVanSoftware.Common.Visuals;
-using DravoVanSoftware.Common.Visuals.TreeList;
+using static DravoVanSoftware.Common.Visuals.TreeList;
 using DravoVanSoftware.Common.Visuals.Util;
 
 namespace DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView
@@ -324,7 +324,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView
                     entryTop = TopRow;
                     // Only the first selected lap is carried over, because the restored selection
                     // is always a single row.
-                    LapDetailInfo priorSelect = CollectionUtils.GetFirstItemOfType<LapDetailInfo>(SelectedItems);
+                    LapDetailInfo priorSelect = Common.Visuals.Util.CollectionUtils.GetFirstItemOfType<LapDetailInfo>(SelectedItems);
                     // The old selection is matched by reference against the previous RowData, so a
                     // row index is found only if that exact LapDetailInfo instance was shown
                     // before.

@@ -9,7 +9,7 @@ using System.Globalization;
 using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.Common.Visuals.Fitness;
 using DravoVanSoftware.Common.Visuals.Mapping;
-using DravoVanSoftware.Common.Visuals.TreeList;
+using static DravoVanSoftware.Common.Visuals.TreeList;
 using DravoVanSoftware.Common.Visuals.Util;
 using DravoVanSoftware.Common.Data;
 using DravoVanSoftware.Common.Data.Fitness;
@@ -17,13 +17,12 @@ using DravoVanSoftware.Common.Data.Measurement;
 using DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView.Actions;
 using DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView.Pages;
 using DravoVanSoftware.SportTracks.Plugin.Activities.Preferences;
-using DravoVanSoftware.SportTracks.Preferences;
 using DravoVanSoftware.SportTracks.UI;
 using DravoVanSoftware.SportTracks.UI.Controls;
 using DravoVanSoftware.SportTracks.UI.Views;
 using DravoVanSoftware.SportTracks.Data;
 using DravoVanSoftware.SportTracks.Controller;
-using DravoVanSoftware.SportTracks.UI.ViewPanel;
+using static DravoVanSoftware.SportTracks.UI.ViewPanel;
 using DravoVanSoftware.SportTracks.UI.Content;
 
 namespace DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView

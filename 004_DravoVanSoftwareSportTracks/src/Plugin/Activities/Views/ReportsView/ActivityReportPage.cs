@@ -9,7 +9,6 @@ using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.Common.Visuals.Fitness;
 using DravoVanSoftware.Common.Visuals.Util;
 using DravoVanSoftware.SportTracks.UI;
-using DateTimePicker = DravoVanSoftware.SportTracks.UI.Controls.DateTimePicker;
 
 namespace DravoVanSoftware.SportTracks.Plugin.Activities.Views.ReportsView
 {

@@ -9,7 +9,7 @@ using DravoVanSoftware.Common.Data;
 using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.Common.Visuals.Fitness;
-using DravoVanSoftware.Common.Visuals.TreeList;
+using static DravoVanSoftware.Common.Visuals.TreeList;
 using DravoVanSoftware.Common.Visuals.Util;
 using DravoVanSoftware.SportTracks.Data;
 using DravoVanSoftware.SportTracks.Controller;

@@ -1,6 +1,7 @@
 using System;
 
-using DravoVanSoftware.Common.Visuals.TreeList;
+using DravoVanSoftware.Common.Visuals;
+using static DravoVanSoftware.Common.Visuals.TreeList;
 using DravoVanSoftware.SportTracks.Plugin.Browser.Preferences;
 
 namespace DravoVanSoftware.SportTracks.Plugin.Browser.Views.BrowserView

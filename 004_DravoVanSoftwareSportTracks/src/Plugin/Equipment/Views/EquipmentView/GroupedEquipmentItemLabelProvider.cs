@@ -2,7 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using DravoVanSoftware.Common.Data.Fitness;
-using DravoVanSoftware.Common.Visuals.TreeList;
+using DravoVanSoftware.Common.Visuals;
+using static DravoVanSoftware.Common.Visuals.TreeList;
 using DravoVanSoftware.SportTracks.Data;
 using DravoVanSoftware.SportTracks.UI;
 using DravoVanSoftware.SportTracks.UI.Content;
@@ -36,7 +37,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Equipment.Views.EquipmentView
     /// </summary>
     private IDictionary<IEquipmentItem, EquipmentInfo> cache = new Dictionary<IEquipmentItem, EquipmentInfo>();
 
-    public GroupedEquipmentItemLabelProvider(Common.Visuals.TreeList.TreeList tree, UI.ImageThumbnailSize imageSize) : base(new EquipmentItemListLabelProviderBase(tree, imageSize), GroupedEquipmentItems.GroupBy.None) { }
+    public GroupedEquipmentItemLabelProvider(Common.Visuals.TreeList tree, UI.ImageThumbnailSize imageSize) : base(new EquipmentItemListLabelProviderBase(tree, imageSize), GroupedEquipmentItems.GroupBy.None) { }
 
     public ILogbook Logbook { get { return logbook; } set { logbook = value; } }
     public Length.Units DistanceUnits { get { return distanceUnits; } set { distanceUnits = value; } }

@@ -17,7 +17,7 @@ using DravoVanSoftware.Common.Data.GPS;
 using DravoVanSoftware.Common.Data.Measurement;
 using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.Common.Visuals.Fitness.CustomData;
-using DravoVanSoftware.Common.Visuals.TreeList;
+using static DravoVanSoftware.Common.Visuals.TreeList;
 using DravoVanSoftware.Common.Visuals.Util;
 using ILogbook = DravoVanSoftware.Common.Data.Fitness.ILogbook;
 using ITreeListLabelProvider = DravoVanSoftware.Common.Visuals.TreeList.ILabelProvider;

@@ -8,7 +8,6 @@ using DravoVanSoftware.Common.Data.Measurement;
 using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.SportTracks.Data;
-using DravoVanSoftware.SportTracks.Device;
 
 namespace DravoVanSoftware.SportTracks.UI.Forms.Edit.DataTracks
 {

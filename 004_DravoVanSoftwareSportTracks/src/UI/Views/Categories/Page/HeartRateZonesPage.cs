@@ -3,7 +3,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.Common.Visuals;
-using DravoVanSoftware.Common.Visuals.TreeList;
+using static DravoVanSoftware.Common.Visuals.TreeList;
 using DravoVanSoftware.SportTracks.Data;
 using DravoVanSoftware.SportTracks.UI.Views.Categories.Page;
 

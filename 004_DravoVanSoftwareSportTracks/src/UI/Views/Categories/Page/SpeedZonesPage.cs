@@ -8,7 +8,6 @@ using DravoVanSoftware.Common.Data;
 using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.Common.Data.Measurement;
 using DravoVanSoftware.Common.Data.GPS;
-using DravoVanSoftware.Common.Data.HW;
 using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.SportTracks.Device;
 using DravoVanSoftware.SportTracks.Data;

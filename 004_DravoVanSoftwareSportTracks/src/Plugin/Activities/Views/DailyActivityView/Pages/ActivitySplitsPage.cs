@@ -13,7 +13,6 @@ using DravoVanSoftware.Common.Visuals.Fitness;
 using DravoVanSoftware.Common.Visuals.Util;
 using DravoVanSoftware.SportTracks.Controller;
 using DravoVanSoftware.SportTracks.Data;
-using DravoVanSoftware.SportTracks.Device;
 using DravoVanSoftware.SportTracks.UI;
 using DravoVanSoftware.SportTracks.UI.Controls;
 using DravoVanSoftware.SportTracks.UI.Controls.Chart;

@@ -12,7 +12,6 @@ using DravoVanSoftware.SportTracks.Data;
 using DravoVanSoftware.SportTracks.UI;
 using DravoVanSoftware.SportTracks.UI.Content;
 using DravoVanSoftware.SportTracks.Util;
-using DravoVanSoftware.SportTracks.Controller.UI;
 using TextBox = DravoVanSoftware.Common.Visuals.TextBox;
 using Button = DravoVanSoftware.Common.Visuals.Button;
 

@@ -9,7 +9,7 @@ using DravoVanSoftware.SportTracks.Controller;
 using DravoVanSoftware.SportTracks.Util;
 using DravoVanSoftware.SportTracks.Plugin.Activities.Preferences;
 using DravoVanSoftware.SportTracks.UI;
-using DravoVanSoftware.SportTracks.UI.ViewPanel;
+using static DravoVanSoftware.SportTracks.UI.ViewPanel;
 using DravoVanSoftware.SportTracks.UI.Controls.Chart;
 using DravoVanSoftware.SportTracks.UI.Controls.Mapping;
 using DravoVanSoftware.Common.Data;
@@ -17,7 +17,7 @@ using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.Common.Data.GPS;
 using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.Common.Visuals.Fitness;
-using DravoVanSoftware.Common.Visuals.TreeList;
+using static DravoVanSoftware.Common.Visuals.TreeList;
 using DravoVanSoftware.Common.Visuals.Chart;
 using DravoVanSoftware.Common.Visuals.Util;
 

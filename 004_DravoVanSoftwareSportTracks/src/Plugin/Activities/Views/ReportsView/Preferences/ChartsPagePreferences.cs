@@ -8,12 +8,12 @@ using DravoVanSoftware.Common.Data.Measurement;
 using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.SportTracks.UI.Controls;
 using DravoVanSoftware.SportTracks.UI.Controls.Chart;
-using DravoVanSoftware.SportTracks.UI.Controls.MultiPartPanel;
+using static DravoVanSoftware.SportTracks.UI.Controls.MultiPartPanel;
 using DravoVanSoftware.SportTracks.Util;
 using DravoVanSoftware.Common.Data;
 using DravoVanSoftware.SportTracks.Controller;
 using DravoVanSoftware.SportTracks.Data;
-using DravoVanSoftware.SportTracks.Data.GroupedActivities;
+using static DravoVanSoftware.SportTracks.Data.GroupedActivities;
 using DravoVanSoftware.SportTracks.Plugin.Activities.Views.ReportsView.Pages.Chart;
 
 namespace DravoVanSoftware.SportTracks.Plugin.Activities.Views.ReportsView.Preferences

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.Common.Visuals;
-using DravoVanSoftware.Common.Visuals.TreeList;
+using static DravoVanSoftware.Common.Visuals.TreeList;
 using DravoVanSoftware.Common.Visuals.Util;
 using DravoVanSoftware.SportTracks.Plugin.Equipment.Preferences;
 using DravoVanSoftware.SportTracks.UI;

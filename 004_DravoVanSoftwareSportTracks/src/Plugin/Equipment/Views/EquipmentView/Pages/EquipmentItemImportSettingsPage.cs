@@ -6,7 +6,7 @@ using System.Globalization;
 using System.Windows.Forms;
 using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.Common.Visuals;
-using DravoVanSoftware.Common.Visuals.TreeList;
+using static DravoVanSoftware.Common.Visuals.TreeList;
 using DravoVanSoftware.SportTracks.Data.Fitness;
 using DravoVanSoftware.SportTracks.Properties;
 using DravoVanSoftware.SportTracks.Util;

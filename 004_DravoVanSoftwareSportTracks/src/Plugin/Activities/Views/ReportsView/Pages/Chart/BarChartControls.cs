@@ -8,7 +8,7 @@ using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.SportTracks.UI.Controls.Chart;
 using DravoVanSoftware.SportTracks.Data;
-using DravoVanSoftware.SportTracks.Data.GroupedActivities;
+using static DravoVanSoftware.SportTracks.Data.GroupedActivities;
 using DravoVanSoftware.SportTracks.UI;
 using Button = DravoVanSoftware.Common.Visuals.Button;
 using ActivityGroupBy = DravoVanSoftware.SportTracks.Data.GroupedActivities.GroupBy;

@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using System.Globalization;
 using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.SportTracks;
-using DravoVanSoftware.SportTracks.Data.GroupedActivities;
+using static DravoVanSoftware.SportTracks.Data.GroupedActivities;
 using DravoVanSoftware.SportTracks.UI;
 using DravoVanSoftware.SportTracks.UI.Controls.Chart;
 using DravoVanSoftware.SportTracks.Util;

@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.SportTracks;
-using DravoVanSoftware.SportTracks.Data.GroupedActivities;
+using static DravoVanSoftware.SportTracks.Data.GroupedActivities;
 using DravoVanSoftware.SportTracks.UI;
 using DravoVanSoftware.SportTracks.UI.Controls.Chart;
-using DravoVanSoftware.SportTracks.UI.Controls.Chart.ActivityReportChartDataProviders;
+using static DravoVanSoftware.SportTracks.UI.Controls.Chart.ActivityReportChartDataProviders;
 using DravoVanSoftware.SportTracks.Util;
 using DravoVanSoftware.SportTracks.Properties;
 

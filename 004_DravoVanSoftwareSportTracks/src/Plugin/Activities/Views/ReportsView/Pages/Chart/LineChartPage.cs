@@ -1,5 +1,5 @@
 using DravoVanSoftware.SportTracks.UI.Controls.Chart;
-using DravoVanSoftware.SportTracks.Plugin.Activities.Views.ReportsView.Preferences.ChartsPagePreferences;
+using static DravoVanSoftware.SportTracks.Plugin.Activities.Views.ReportsView.Preferences.ChartsPagePreferences;
 using System.Collections.Generic;
 using System;
 using System.Globalization;

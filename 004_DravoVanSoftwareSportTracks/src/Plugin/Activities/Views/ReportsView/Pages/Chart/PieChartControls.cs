@@ -7,11 +7,11 @@ using System.Windows.Forms;
 using DravoVanSoftware.Common.Data;
 using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.Common.Visuals;
-using DravoVanSoftware.SportTracks.Data.GroupedActivities;
+using static DravoVanSoftware.SportTracks.Data.GroupedActivities;
 using DravoVanSoftware.SportTracks.Properties;
 using DravoVanSoftware.SportTracks.UI;
 using DravoVanSoftware.SportTracks.UI.Controls.Chart;
-using DravoVanSoftware.SportTracks.UI.Controls.Chart.ActivityReportChartDataProviders;
+using static DravoVanSoftware.SportTracks.UI.Controls.Chart.ActivityReportChartDataProviders;
 using GroupByKind = DravoVanSoftware.SportTracks.Data.GroupedActivities.GroupBy;
 
 namespace DravoVanSoftware.SportTracks.Plugin.Activities.Views.ReportsView.Pages.Chart

@@ -11,7 +11,7 @@ using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.SportTracks.Data;
 using DravoVanSoftware.SportTracks.Plugin.Activities.Views.ReportsView.Preferences;
 using DravoVanSoftware.SportTracks.UI.Controls.Chart;
-using DravoVanSoftware.SportTracks.UI.Controls.Chart.ActivityReportChartDataProviders;
+using static DravoVanSoftware.SportTracks.UI.Controls.Chart.ActivityReportChartDataProviders;
 using DevPanel = DravoVanSoftware.Common.Visuals.Panel;
 
 namespace DravoVanSoftware.SportTracks.Plugin.Activities.Views.ReportsView.Pages.Chart

@@ -8,10 +8,9 @@ using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.SportTracks.UI.Controls;
 using DravoVanSoftware.Common.Data;
 using DravoVanSoftware.Common.Data.Fitness;
-using DravoVanSoftware.SportTracks.UI.Resources;
 using DravoVanSoftware.SportTracks.UI;
 using DravoVanSoftware.SportTracks.UI.Controls.Chart;
-using DravoVanSoftware.SportTracks.Data.GroupedActivities;
+using static DravoVanSoftware.SportTracks.Data.GroupedActivities;
 using GroupByType = DravoVanSoftware.SportTracks.Data.GroupedActivities.GroupBy;
 
 namespace DravoVanSoftware.SportTracks.Plugin.Activities.Views.ReportsView.Pages.Chart

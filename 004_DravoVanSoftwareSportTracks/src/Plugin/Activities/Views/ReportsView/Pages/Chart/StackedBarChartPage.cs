@@ -3,12 +3,9 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Drawing;
 using System.Windows.Forms;
-using DravoVanSoftware.SportTracks.Device;
 using DravoVanSoftware.SportTracks.Data;
 using DravoVanSoftware.SportTracks.UI;
 using DravoVanSoftware.SportTracks.UI.Controls;
-using DravoVanSoftware.SportTracks.Device.USB;
-using DravoVanSoftware.SportTracks.Device.USB.Advanced;
 using DravoVanSoftware.SportTracks.UI.Forms;
 using System.Threading;
 using DravoVanSoftware.Common.Visuals;
@@ -17,8 +14,8 @@ using DravoVanSoftware.Common.Data.GPS;
 using DravoVanSoftware.Common.Data.Fitness.CustomData;
 using DravoVanSoftware.SportTracks.Plugin.Activities.Views.ReportsView.Pages.Chart;
 using DravoVanSoftware.SportTracks.UI.Controls.Chart;
-using DravoVanSoftware.SportTracks.UI.Controls.Chart.ActivityReportChartDataProviders;
-using DravoVanSoftware.SportTracks.Plugin.Activities.Views.ReportsView.Preferences.ChartsPagePreferences;
+using static DravoVanSoftware.SportTracks.UI.Controls.Chart.ActivityReportChartDataProviders;
+using static DravoVanSoftware.SportTracks.Plugin.Activities.Views.ReportsView.Preferences.ChartsPagePreferences;
 using DravoVanSoftware.Common.Visuals.Chart;
 
 namespace DravoVanSoftware.SportTracks.Plugin.Activities.Views.ReportsView.Pages.Chart

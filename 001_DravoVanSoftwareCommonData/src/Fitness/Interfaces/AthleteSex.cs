@@ -1,0 +1,11 @@
+namespace DravoVanSoftware.Common.Data.Fitness
+{
+	public enum AthleteSex
+	{
+		Undefined,
+		Male,
+		Female,
+		/// <summary>Same as Undefined.</summary>
+		Unknown = Undefined
+	}
+}

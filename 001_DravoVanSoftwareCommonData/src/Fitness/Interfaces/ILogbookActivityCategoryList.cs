@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace DravoVanSoftware.Common.Data.Fitness
+{
+	/// <summary>
+	/// The top level activity categories of a logbook.
+	/// </summary>
+	public interface ILogbookActivityCategoryList : IList<IActivityCategory>, INotifyCollectionChanged<IActivityCategory>
+	{
+	}
+}

@@ -1,0 +1,45 @@
+using DravoVanSoftware.Common.Data.Fitness;
+using DravoVanSoftware.SportTracks.Properties;
+
+namespace DravoVanSoftware.SportTracks.Algorithm.CalorieCalculation
+{
+    /// <summary>
+    /// Swimming calorie estimate from the athlete's weight and the average speed, by the metabolic
+    /// equivalent of each speed band.
+    /// </summary>
+    internal class Swimming : CalorieCalculationBase, ICalorieCalculationMethod
+    {
+        public static string Id
+        {
+            get { return "5c8e9f21-7b4a-4d36-8e2f-1a9c3b6d5e02"; } // do not change -- permanently identifies this provider
+        }
+
+        /// <summary>
+        /// MET by average speed in km/h: below 2: 6, below 3: 8.3, below 4: 10, otherwise 11. Example:
+        /// 2.5 km in 1 h at 70 kg gives 8.3 x 70 x 1 = 581.
+        /// </summary>
+        public int CalculateCaloriesExpended(IAthlete athlete, IActivity activity, string configurationOptions)
+        {
+            double kg, km, hours;
+            if (!GetWeightDistanceTime(athlete, activity, out kg, out km, out hours))
+                return 0;
+            double speed = km / hours;
+            double met;
+            if (speed < 2) met = 6;
+            else if (speed < 3) met = 8.3;
+            else if (speed < 4) met = 10;
+            else met = 11;
+            return MetCalories(met, kg, hours);
+        }
+
+        public string Name
+        {
+            get { return Resources.Algorithm_CalorieCalculation_Swimming; }
+        }
+
+        public string ReferenceId
+        {
+            get { return Id; }
+        }
+    }
+}

@@ -1,0 +1,243 @@
+namespace DravoVanSoftware.SportTracks.Xml.DravoVanSoftware.FitnessLogbook.v1
+{
+    using System;
+    using System.Xml.Serialization;
+
+    // Fitness logbook v1 file classes read by FitlogV1Importer, beside the point, pause and marker
+    // classes of SportTracks.Schema.cs.
+
+    /// <summary>Root of a v1 logbook file: one log per athlete.</summary>
+    [XmlType(AnonymousType = true, Namespace = Ns.Uri)]
+    [XmlRoot(Namespace = Ns.Uri, IsNullable = false)]
+    public class FitnessWorkbook
+    {
+        [XmlElement("AthleteLog")]
+        public AthleteLog[] AthleteLog;
+    }
+
+    internal static class Ns
+    {
+        public const string Uri = "http://www.dravovansoftware.com/xmlschemas/FitnessLogbook/v1";
+    }
+
+    [XmlType(Namespace = Ns.Uri)]
+    public class AthleteLog
+    {
+        [XmlElement("Activity")]
+        public Activity[] Activity;
+    }
+
+    /// <summary>One activity with its totals, laps, track and pauses.</summary>
+    [XmlType(Namespace = Ns.Uri)]
+    public class Activity
+    {
+        public Duration Duration;
+        public Distance Distance;
+        public Elevation Elevation;
+        public HeartRate HeartRate;
+        public Cadence Cadence;
+        public Power Power;
+        public Calories Calories;
+        public string Notes;
+        public string Name;
+
+        [XmlArrayItem("Lap", IsNullable = false)]
+        public Lap[] Laps;
+
+        [XmlArrayItem("Marker", IsNullable = false)]
+        public Marker[] DistanceMarkers;
+
+        public Intensity Intensity;
+        public Weather Weather;
+        public Category Category;
+        public Location Location;
+
+        [XmlArrayItem("EquipmentItem", IsNullable = false)]
+        public EquipmentItem[] EquipmentUsed;
+
+        public Track Track;
+
+        [XmlArrayItem("Pause", IsNullable = false)]
+        public Pause[] TrackClock;
+
+        [XmlAttribute]
+        public DateTime StartTime;
+    }
+
+    [XmlType(Namespace = Ns.Uri)]
+    public class Duration
+    {
+        [XmlAttribute]
+        public double TotalSeconds;
+        [XmlIgnore]
+        public bool TotalSecondsSpecified;
+    }
+
+    [XmlType(Namespace = Ns.Uri)]
+    public class Distance
+    {
+        [XmlAttribute]
+        public float TotalMeters;
+        [XmlIgnore]
+        public bool TotalMetersSpecified;
+    }
+
+    [XmlType(Namespace = Ns.Uri)]
+    public class Elevation
+    {
+        [XmlAttribute]
+        public float AscendMeters;
+        [XmlIgnore]
+        public bool AscendMetersSpecified;
+        [XmlAttribute]
+        public float DescendMeters;
+        [XmlIgnore]
+        public bool DescendMetersSpecified;
+    }
+
+    [XmlType(Namespace = Ns.Uri)]
+    public class HeartRate
+    {
+        [XmlAttribute]
+        public float AverageBPM;
+        [XmlIgnore]
+        public bool AverageBPMSpecified;
+        [XmlAttribute]
+        public float MaximumBPM;
+        [XmlIgnore]
+        public bool MaximumBPMSpecified;
+    }
+
+    [XmlType(Namespace = Ns.Uri)]
+    public class Cadence
+    {
+        [XmlAttribute]
+        public float AverageRPM;
+        [XmlIgnore]
+        public bool AverageRPMSpecified;
+        [XmlAttribute]
+        public float MaximumRPM;
+        [XmlIgnore]
+        public bool MaximumRPMSpecified;
+    }
+
+    [XmlType(Namespace = Ns.Uri)]
+    public class Power
+    {
+        [XmlAttribute]
+        public float AverageWatts;
+        [XmlIgnore]
+        public bool AverageWattsSpecified;
+        [XmlAttribute]
+        public float MaximumWatts;
+        [XmlIgnore]
+        public bool MaximumWattsSpecified;
+    }
+
+    [XmlType(Namespace = Ns.Uri)]
+    public class Calories
+    {
+        [XmlAttribute]
+        public float TotalCal;
+        [XmlIgnore]
+        public bool TotalCalSpecified;
+    }
+
+    /// <summary>A lap: start, duration and its own totals.</summary>
+    [XmlType(Namespace = Ns.Uri)]
+    public class Lap
+    {
+        public Distance Distance;
+        public Elevation Elevation;
+        public HeartRate HeartRate;
+        public Cadence Cadence;
+        public Power Power;
+        public Calories Calories;
+
+        [XmlAttribute]
+        public DateTime StartTime;
+
+        [XmlAttribute]
+        public double DurationSeconds;
+    }
+
+    /// <summary>Intensity number as text, with an optional description.</summary>
+    [XmlType(Namespace = Ns.Uri)]
+    public class Intensity
+    {
+        [XmlAttribute]
+        public string Value;
+    }
+
+    [XmlType(Namespace = Ns.Uri)]
+    public class Weather
+    {
+        [XmlAttribute]
+        public float Temp;
+
+        [XmlAttribute]
+        public WeatherCondition Conditions;
+        [XmlIgnore]
+        public bool ConditionsSpecified;
+
+        [XmlText]
+        public string[] Text;
+    }
+
+    [XmlType(Namespace = Ns.Uri)]
+    public enum WeatherCondition
+    {
+        Clear,
+        ScatterClouds,
+        PartClouds,
+        MostClouds,
+        Overcast,
+        Clouds,
+        Haze,
+        ChanceRain,
+        LightRain,
+        Rain,
+        HeavyRain,
+        ChanceThunder,
+        Thunder,
+        Snow,
+    }
+
+    /// <summary>Activity category, by reference id and name.</summary>
+    [XmlType(Namespace = Ns.Uri)]
+    public class Category
+    {
+        [XmlAttribute]
+        public string Id;
+        [XmlAttribute]
+        public string Name;
+    }
+
+    [XmlType(Namespace = Ns.Uri)]
+    public class Location
+    {
+        [XmlAttribute]
+        public string Name;
+    }
+
+    /// <summary>Equipment used, by reference id.</summary>
+    [XmlType(Namespace = Ns.Uri)]
+    public class EquipmentItem
+    {
+        [XmlAttribute]
+        public string Id;
+        [XmlAttribute]
+        public string Name;
+    }
+
+    /// <summary>Track points, timed in seconds from StartTime.</summary>
+    [XmlType(Namespace = Ns.Uri)]
+    public class Track
+    {
+        [XmlElement("pt")]
+        public pt[] pt;
+
+        [XmlAttribute]
+        public DateTime StartTime;
+    }
+}

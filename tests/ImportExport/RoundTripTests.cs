@@ -1,0 +1,118 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+
+using DravoVanSoftware.Common.Data;
+using DravoVanSoftware.Common.Data.Fitness;
+using DravoVanSoftware.Common.Data.GPS;
+using DravoVanSoftware.SportTracks.Actions.Activity;
+using Xunit;
+
+namespace DravoVanSoftware.Tests.ImportExport
+{
+    /// <summary>
+    /// An activity made here is exported by the export action and read back by the importer the
+    /// wizard uses for that file type.
+    /// </summary>
+    [Collection("Application instance")]
+    public class RoundTripTests : IDisposable
+    {
+        private static readonly DateTime T0 = new DateTime(2024, 6, 1, 7, 30, 0, DateTimeKind.Utc);
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "importexport-" + Guid.NewGuid().ToString("N"));
+
+        public RoundTripTests()
+        {
+            Directory.CreateDirectory(folder);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(folder, true);
+        }
+
+        /// <summary>
+        /// Five minutes: a point every 30 s, heart rate 100 + s/6, two laps, a marker at 500 m
+        /// and a timer pause from 120 s to 150 s.
+        /// </summary>
+        internal static IActivity Run(ImportFixture fixture)
+        {
+            IActivity activity = fixture.AddActivity(T0);
+            activity.Name = "Lunch run";
+            activity.Notes = "Out and back";
+            activity.GPSRoute = new GPSRoute2();
+            activity.HeartRatePerMinuteTrack = new NumericTimeDataSeries2();
+            for (int s = 0; s <= 300; s += 30)
+            {
+                activity.GPSRoute.Add(T0.AddSeconds(s), new GPSPoint(46.5f + s * 0.00002f, 7.25f, 500 + s / 10f));
+                activity.HeartRatePerMinuteTrack.Add(T0.AddSeconds(s), 100 + s / 6f);
+            }
+            activity.Laps.Add(T0, TimeSpan.FromSeconds(150)).TotalDistanceMeters = 330;
+            activity.Laps.Add(T0.AddSeconds(150), TimeSpan.FromSeconds(150)).TotalDistanceMeters = 340;
+            activity.DistanceMarkersMeters.Add(500);
+            activity.TimerPauses.Add(new ValueRange<DateTime>(T0.AddSeconds(120), T0.AddSeconds(150)));
+            activity.TotalCalories = 61;
+            return activity;
+        }
+
+        private string Export(object action, string name)
+        {
+            string file = Path.Combine(folder, name);
+            action.GetType().GetMethod("Export", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(action, new object[] { file });
+            return file;
+        }
+
+        private static void SameRoute(IGPSRoute expected, IGPSRoute actual)
+        {
+            Assert.Equal(expected.Count, actual.Count);
+            for (int i = 0; i < expected.Count; i++)
+            {
+                Assert.Equal(expected.EntryDateTime(expected[i]), actual.EntryDateTime(actual[i]).ToUniversalTime());
+                Assert.Equal(expected[i].Value.LatitudeDegrees, actual[i].Value.LatitudeDegrees, 5);
+                Assert.Equal(expected[i].Value.LongitudeDegrees, actual[i].Value.LongitudeDegrees, 5);
+                Assert.Equal(expected[i].Value.ElevationMeters, actual[i].Value.ElevationMeters, 2);
+            }
+        }
+
+        [Fact]
+        public void GpxExportReadsBackTheRouteNameAndNotes()
+        {
+            ImportFixture fixture = new ImportFixture();
+            IActivity run = Run(fixture);
+            string file = Export(new ExportToGPX(new Selection(run)), "run.gpx");
+
+            IActivity back = Assert.Single(fixture.Import(FileImporterTests.Importer("gpx"), file));
+            Assert.Equal(T0, back.StartTime.ToUniversalTime());
+            Assert.Equal("Lunch run", back.Name);
+            Assert.Equal("Out and back", back.Notes);
+            SameRoute(run.GPSRoute, back.GPSRoute);
+        }
+
+        [Fact]
+        public void FitlogExportReadsBackTheWholeActivity()
+        {
+            ImportFixture fixture = new ImportFixture();
+            IActivity run = Run(fixture);
+            string file = Export(new ExportToFitlog(new Selection(run)), "run.fitlog");
+
+            IActivity back = Assert.Single(fixture.Import(FileImporterTests.Importer("fitlog"), file));
+            Assert.Equal(T0, back.StartTime.ToUniversalTime());
+            Assert.Equal("Lunch run", back.Name);
+            Assert.Equal("Out and back", back.Notes);
+            Assert.Same(run.Category, back.Category);
+            Assert.Equal(61, back.TotalCalories, 1);
+            SameRoute(run.GPSRoute, back.GPSRoute);
+            Assert.Equal(run.HeartRatePerMinuteTrack.Count, back.HeartRatePerMinuteTrack.Count);
+            for (int i = 0; i < run.HeartRatePerMinuteTrack.Count; i++)
+                Assert.Equal(run.HeartRatePerMinuteTrack[i].Value, back.HeartRatePerMinuteTrack[i].Value, 2);
+            Assert.Equal(2, back.Laps.Count);
+            Assert.Equal(T0.AddSeconds(150), back.Laps[1].StartTime.ToUniversalTime());
+            Assert.Equal(TimeSpan.FromSeconds(150), back.Laps[1].TotalTime);
+            Assert.Equal(340, back.Laps[1].TotalDistanceMeters, 1);
+            Assert.Equal(new float[] { 500 }, back.DistanceMarkersMeters);
+            IValueRange<DateTime> pause = Assert.Single(back.TimerPauses);
+            Assert.Equal(T0.AddSeconds(120), pause.Lower.ToUniversalTime());
+            Assert.Equal(T0.AddSeconds(150), pause.Upper.ToUniversalTime());
+        }
+    }
+}
