@@ -7,11 +7,12 @@ using System.Windows.Forms;
 using DravoVanSoftware.Common.Data;
 using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.Common.Data.GPS;
-using DravoVanSoftware.SportTracks;
 using DravoVanSoftware.SportTracks.Actions.Activity;
-using DravoVanSoftware.SportTracks.UI.Forms.Edit.DataTracks;
 using Xunit;
+using Application = DravoVanSoftware.SportTracks.Application;
 using DataActivity = DravoVanSoftware.SportTracks.Data.Activity;
+using EditDataTracksForm = DravoVanSoftware.SportTracks.UI.Forms.Edit.DataTracks.EditDataTracks;
+using TrimData = DravoVanSoftware.SportTracks.UI.Forms.Edit.DataTracks.TrimData;
 
 namespace DravoVanSoftware.Tests.ImportExport
 {
@@ -95,7 +96,7 @@ namespace DravoVanSoftware.Tests.ImportExport
             {
                 try
                 {
-                    EditDataTracks form = new EditDataTracks();
+                    EditDataTracksForm form = new EditDataTracksForm();
                     form.ThemeChanged(Application.Instance.VisualTheme);
                     form.Activity = ride;
                     form.CreateControl();

@@ -49,7 +49,7 @@ namespace DravoVanSoftware.Tests.ImportExport
                 Assert.Equal(47.0, activity.GPSRoute[0].Value.LatitudeDegrees, 3);
                 Assert.Equal(47.003, activity.GPSRoute[3].Value.LatitudeDegrees, 3);
                 Assert.Equal(8.0, activity.GPSRoute[3].Value.LongitudeDegrees, 3);
-                Assert.Equal(180, activity.GPSRoute.TotalElapsedSeconds, 0);
+                Assert.Equal(180.0, (double)activity.GPSRoute.TotalElapsedSeconds, 0);
             }
             else
             {
@@ -62,7 +62,7 @@ namespace DravoVanSoftware.Tests.ImportExport
                 Assert.Equal(start, hr.StartTime.ToUniversalTime());
                 Assert.Equal(120, hr[0].Value, 1);
                 Assert.Equal(150, hr[3].Value, 1);
-                Assert.Equal(180, hr.TotalElapsedSeconds, 0);
+                Assert.Equal(180.0, (double)hr.TotalElapsedSeconds, 0);
             }
             if (lap)
             {

@@ -2,18 +2,20 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Xml;
 
 using DravoVanSoftware.Common.Data;
 using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.Common.Data.GPS;
 using DravoVanSoftware.SportTracks.Actions.Activity;
+using DravoVanSoftware.SportTracks.Xml.Google;
 using Xunit;
 
 namespace DravoVanSoftware.Tests.ImportExport
 {
     /// <summary>
     /// An activity made here is exported by the export action and read back by the importer the
-    /// wizard uses for that file type.
+    /// wizard uses for that file type; the KML for the globe viewer is checked as it is handed over.
     /// </summary>
     [Collection("Application instance")]
     public class RoundTripTests : IDisposable
@@ -113,6 +115,22 @@ namespace DravoVanSoftware.Tests.ImportExport
             IValueRange<DateTime> pause = Assert.Single(back.TimerPauses);
             Assert.Equal(T0.AddSeconds(120), pause.Lower.ToUniversalTime());
             Assert.Equal(T0.AddSeconds(150), pause.Upper.ToUniversalTime());
+        }
+
+        [Fact]
+        public void KmlForTheGlobeViewerDrawsTheRouteLine()
+        {
+            ImportFixture fixture = new ImportFixture();
+            IActivity run = Run(fixture);
+
+            XmlDocument kml = ExportToGoogleEarth.CreateDocument(new List<IGPSRouteItem> { run }, new KmlConvert.OptionsInfo());
+
+            XmlNode line = kml.SelectSingleNode("//*[local-name()='LineString']/*[local-name()='coordinates']");
+            string[] points = line.InnerText.Split(new string[] { Environment.NewLine + " " }, StringSplitOptions.None);
+            Assert.Equal(run.GPSRoute.Count, points.Length);
+            string[] last = points[points.Length - 1].Split(',');
+            Assert.Equal(run.GPSRoute[run.GPSRoute.Count - 1].Value.LongitudeDegrees, XmlConvert.ToSingle(last[0]), 5);
+            Assert.Equal(run.GPSRoute[run.GPSRoute.Count - 1].Value.LatitudeDegrees, XmlConvert.ToSingle(last[1]), 5);
         }
     }
 }

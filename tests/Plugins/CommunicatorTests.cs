@@ -1,31 +1,58 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
-using System.Xml.Serialization;
+using DravoVanSoftware.Common.Data;
+using DravoVanSoftware.Common.Data.Fitness;
+using DravoVanSoftware.Common.Visuals;
+using DravoVanSoftware.Common.Visuals.Fitness;
+using DravoVanSoftware.SportTracks.Device.GarminAPI;
 using DravoVanSoftware.SportTracks.Device.GarminGPS;
-using GarminGPS.Xml.Garmin.v2;
 using Xunit;
 
 namespace DravoVanSoftware.Tests.Plugins
 {
     /// <summary>
-    /// Part 007's web control against the device browser plug-in stand-in
-    /// (stubs/CommunicatorPlugin, loaded as Mono's browser engine) and its device folders.
+    /// Parts 005 and 007 against the device browser plug-in stand-in (stubs/CommunicatorPlugin,
+    /// loaded as Mono's browser engine) and a copy of its wrist unit's folder: a TCX history of
+    /// two runs (188 and 215 track points; 3 laps each).
     /// </summary>
-    public class CommunicatorTests
+    public class CommunicatorTests : IDisposable
     {
-        private static string Engine()
+        private readonly string devices = StandIn.Temp("devices");
+        private readonly string wrist;
+        private readonly ResolveEventHandler resolve;
+
+        public CommunicatorTests()
         {
             string folder = Path.Combine(StandIn.Folder, "CommunicatorPlugin");
-            string dll = Path.Combine(folder, "mono-webkit.dll");
-            if (!File.Exists(dll) || File.GetLastWriteTimeUtc(dll) < File.GetLastWriteTimeUtc(Path.Combine(folder, "CommunicatorEngine.cs")))
+            string engine = Path.Combine(folder, "mono-webkit.dll");
+            if (!File.Exists(engine) || File.GetLastWriteTimeUtc(engine) < File.GetLastWriteTimeUtc(Path.Combine(folder, "CommunicatorEngine.cs")))
             {
-                Process make = Process.Start("make", "-s -C \"" + folder + "\"");
-                make.WaitForExit();
+                Process.Start("make", "-s -C \"" + folder + "\"").WaitForExit();
             }
-            return dll;
+            resolve = delegate (object sender, ResolveEventArgs e)
+            {
+                return e.Name.StartsWith("mono-webkit") ? Assembly.LoadFrom(engine) : null;
+            };
+            AppDomain.CurrentDomain.AssemblyResolve += resolve;
+            Environment.SetEnvironmentVariable("MONO_BROWSER_ENGINE", "webkit");
+
+            wrist = Path.Combine(devices, "0-wrist-unit");
+            Directory.CreateDirectory(wrist);
+            foreach (string file in Directory.GetFiles(Path.Combine(folder, "devices/0-wrist-unit")))
+                File.Copy(file, Path.Combine(wrist, Path.GetFileName(file)));
+            Environment.SetEnvironmentVariable("COMMUNICATOR_DEVICES", devices);
+        }
+
+        public void Dispose()
+        {
+            AppDomain.CurrentDomain.AssemblyResolve -= resolve;
+            Environment.SetEnvironmentVariable("MONO_BROWSER_ENGINE", null);
+            Environment.SetEnvironmentVariable("COMMUNICATOR_DEVICES", null);
+            Directory.Delete(devices, true);
         }
 
         private static void Pump(Func<bool> done)
@@ -39,70 +66,80 @@ namespace DravoVanSoftware.Tests.Plugins
             Assert.True(done());
         }
 
+        private class Monitor : IJobMonitor
+        {
+            public readonly List<float> Percent = new List<float>();
+            public string Error;
+            public string StatusText { set { } }
+            public float PercentComplete { set { Percent.Add(value); } }
+            public string ErrorText { set { Error = value; } }
+            public bool Cancelled { get { return false; } }
+        }
+
         /// <summary>
-        /// Finding devices lists each with its data types; reading a device's history returns its
-        /// TCX file, which reads into activities and laps; writing a course stores it on the device.
+        /// A listed device imports in two calls (the second on the UI thread): it finds the
+        /// device, reads its TCX history and makes one activity per run with its route, laps and
+        /// notes, then signals completion (-2).
         /// </summary>
         [Fact]
-        public void ControlFindsDevicesReadsHistoryAndWritesCourse()
+        public void DeviceImportsHistoryIntoActivities()
         {
-            string engine = Engine();
-            string devices = StandIn.Temp("devices");
-            string wrist = Path.Combine(devices, "0-wrist-unit");
-            Directory.CreateDirectory(wrist);
-            foreach (string file in Directory.GetFiles(Path.Combine(StandIn.Folder, "CommunicatorPlugin/devices/0-wrist-unit")))
-                File.Copy(file, Path.Combine(wrist, Path.GetFileName(file)));
-            ResolveEventHandler resolve = delegate (object sender, ResolveEventArgs e)
+            List<Recorder<IActivity>> activities = new List<Recorder<IActivity>>();
+            Recorder<IImportResults> results = new Recorder<IImportResults>();
+            results.Methods["AddActivity"] = delegate (object[] args)
             {
-                return e.Name.StartsWith("mono-webkit") ? Assembly.LoadFrom(engine) : null;
+                Recorder<IActivity> activity = new Recorder<IActivity>();
+                activity.Values["StartTime"] = args[0];
+                activity.Values["DistanceMarkersMeters"] = new List<float>();
+                activity.Values["TimerPauses"] = new ValueRangeSeries<DateTime>();
+                List<DateTime> lapStarts = new List<DateTime>();
+                activity.Values["LapStarts"] = lapStarts;
+                Recorder<IActivityLaps> laps = new Recorder<IActivityLaps>();
+                laps.Methods["Add"] = delegate (object[] lap) { lapStarts.Add((DateTime)lap[0]); return new Recorder<ILapInfo>().Object; };
+                activity.Values["Laps"] = laps.Object;
+                activities.Add(activity);
+                return activity.Object;
             };
-            AppDomain.CurrentDomain.AssemblyResolve += resolve;
-            Environment.SetEnvironmentVariable("MONO_BROWSER_ENGINE", "webkit");
-            Environment.SetEnvironmentVariable("COMMUNICATOR_DEVICES", devices);
-            try
-            {
-                GarminDeviceControl control = new GarminDeviceControl();
-                SportTracks.Device.GarminGPS.Device[] found = null;
-                string history = null;
-                bool written = false;
-                control.FinishFindDevices += delegate (object sender, GarminDeviceControl.FinishFindDevicesEventArgs e) { found = e.Devices; };
-                control.FinishReadFromDevice += delegate (object sender, GarminDeviceControl.TransferCompleteEventArgs e) { history = e.Success ? e.XmlData : ""; };
-                control.FinishWriteToDevice += delegate (object sender, GarminDeviceControl.TransferCompleteEventArgs e) { written = e.Success; };
 
-                Pump(() => control.Ready);
-                Assert.True(control.Initialize());
-                control.FindDevices();
-                Pump(() => found != null);
-                Assert.Single(found);
-                Assert.Equal("Wrist unit", found[0].DisplayName);
-                Assert.Equal("280", found[0].SoftwareVersion);
-                DataType type = Assert.Single(found[0].DataTypes.DataType);
-                Assert.Equal("FitnessHistory", type.Type);
-                Assert.Equal("tcx", type.Extension);
-                Assert.True(type.CanRead);
+            IFitnessDevice device = new ExtendFitnessDevices().FitnessDevices[0];
+            Monitor monitor = new Monitor();
+            Assert.True(device.Import("", monitor, results.Object));
+            Assert.Equal(new float[] { 0, -1 }, monitor.Percent);
+            Assert.True(device.Import("", monitor, results.Object));
+            Pump(() => monitor.Percent.Contains(-2) || monitor.Percent.Contains(-3));
 
-                control.ReadTcxHistory(found[0]);
-                Pump(() => history != null);
-                TrainingCenterDatabase_t tcd = (TrainingCenterDatabase_t)new XmlSerializer(typeof(TrainingCenterDatabase_t)).Deserialize(new StringReader(history));
-                Assert.Equal(2, tcd.Activities.Activity.Length);
-                Assert.Equal(3, tcd.Activities.Activity[1].Lap.Length);
-                Assert.Equal(Intensity_t.Resting, tcd.Activities.Activity[1].Lap[2].Intensity);
-                Assert.Equal(new DateTime(2026, 5, 2, 7, 30, 0, DateTimeKind.Utc), tcd.Activities.Activity[0].Lap[0].StartTime.ToUniversalTime());
-                Trackpoint_t point = tcd.Activities.Activity[0].Lap[0].Track[0].Trackpoint[1];
-                Assert.Equal(118, point.HeartRateBpm.Value);
-                Assert.True(point.DistanceMetersSpecified);
+            Assert.Null(monitor.Error);
+            Assert.Equal(2, activities.Count);
+            IActivity first = activities[0].Object;
+            Assert.Equal(new DateTime(2026, 5, 2, 7, 30, 0, DateTimeKind.Utc), first.StartTime.ToUniversalTime());
+            Assert.Equal(188, first.GPSRoute.Count);
+            Assert.Equal(188, first.HeartRatePerMinuteTrack.Count);
+            Assert.Equal("Morning loop", first.Notes);
+            Assert.Equal(3, ((List<DateTime>)activities[0].Values["LapStarts"]).Count);
+            Assert.Equal(3, ((List<DateTime>)activities[1].Values["LapStarts"]).Count);
+        }
 
-                control.WriteCourse(found[0], "<TrainingCenterDatabase />", "1");
-                Pump(() => written);
-                Assert.Equal("<TrainingCenterDatabase />", File.ReadAllText(Path.Combine(wrist, "NewFiles", "1.tcx")));
-            }
-            finally
-            {
-                AppDomain.CurrentDomain.AssemblyResolve -= resolve;
-                Environment.SetEnvironmentVariable("MONO_BROWSER_ENGINE", null);
-                Environment.SetEnvironmentVariable("COMMUNICATOR_DEVICES", null);
-                Directory.Delete(devices, true);
-            }
+        /// <summary>
+        /// A course written through the control is stored on the device the control found.
+        /// </summary>
+        [Fact]
+        public void CourseWrittenReachesTheDevice()
+        {
+            GarminDeviceControl control = new GarminDeviceControl();
+            SportTracks.Device.GarminGPS.Device[] found = null;
+            bool written = false;
+            control.FinishFindDevices += delegate (object sender, GarminDeviceControl.FinishFindDevicesEventArgs e) { found = e.Devices; };
+            control.FinishWriteToDevice += delegate (object sender, GarminDeviceControl.TransferCompleteEventArgs e) { written = e.Success; };
+
+            Pump(() => control.Ready);
+            Assert.True(control.Initialize());
+            control.FindDevices();
+            Pump(() => found != null);
+            Assert.Equal("Wrist unit", Assert.Single(found).DisplayName);
+
+            control.WriteCourse(found[0], "<TrainingCenterDatabase />", "1");
+            Pump(() => written);
+            Assert.Equal("<TrainingCenterDatabase />", File.ReadAllText(Path.Combine(wrist, "NewFiles", "1.tcx")));
         }
     }
 }

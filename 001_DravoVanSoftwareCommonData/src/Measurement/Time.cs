@@ -15,6 +15,7 @@ namespace DravoVanSoftware.Common.Data.Measurement
 		/// </summary>
 		public enum TimeOfDay
 		{
+			Unspecified = -2,
 			Any = -1,
 			Night = 0,
 			WakeTime = 1,

@@ -1010,7 +1010,9 @@ namespace DravoVanSoftware.SportTracks.Data
 			Climb,
 			HeartRate,
 			Cadence,
-			Power
+			Power,
+			Activity,
+			AllSelectedActivities
 		}
 
 		/// <summary>

@@ -8,7 +8,6 @@ using DravoVanSoftware.Common.Visuals.Fitness;
 using DravoVanSoftware.Common.Visuals.Mapping;
 using DravoVanSoftware.SportTracks.Plugin;
 using DravoVanSoftware.SportTracks.Plugin.Mapping;
-using DravoVanSoftware.SportTracks.Tools.Heatmaps;
 
 namespace DravoVanSoftware.SportTracks.Plugin
 {

@@ -9,6 +9,7 @@ using System.Xml.Serialization;
 using DravoVanSoftware.SportTracks.Xml.DravoVanSoftware.FitnessLogbook.v1;
 using Activity = DravoVanSoftware.SportTracks.Xml.DravoVanSoftware.FitnessLogbook.v1.Activity;
 using EquipmentItem = DravoVanSoftware.SportTracks.Xml.DravoVanSoftware.FitnessLogbook.v1.EquipmentItem;
+using Marker = DravoVanSoftware.SportTracks.Xml.DravoVanSoftware.FitnessLogbook.v1.Marker;
 using DravoVanSoftware.SportTracks.Data;
 
 

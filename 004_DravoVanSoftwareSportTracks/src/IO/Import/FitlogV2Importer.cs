@@ -11,6 +11,7 @@ using DravoVanSoftware.SportTracks.Data;
 using DravoVanSoftware.SportTracks.Xml.DravoVanSoftware.FitnessLogbook.v2;
 using EquipmentItem = DravoVanSoftware.SportTracks.Xml.DravoVanSoftware.FitnessLogbook.v2.EquipmentItem;
 using Activity = DravoVanSoftware.SportTracks.Xml.DravoVanSoftware.FitnessLogbook.v2.Activity;
+using Marker = DravoVanSoftware.SportTracks.Xml.DravoVanSoftware.FitnessLogbook.v2.Marker;
 
 namespace DravoVanSoftware.SportTracks.IO.Import
 {

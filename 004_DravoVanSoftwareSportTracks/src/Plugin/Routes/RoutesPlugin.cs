@@ -8,7 +8,6 @@ using DravoVanSoftware.SportTracks.Util;
 using DravoVanSoftware.SportTracks.UI;
 using DravoVanSoftware.SportTracks.UI.Forms;
 using DravoVanSoftware.SportTracks.Data;
-using DravoVanSoftware.SportTracks.Transfer;
 
 namespace DravoVanSoftware.SportTracks.Plugin.Routes
 {

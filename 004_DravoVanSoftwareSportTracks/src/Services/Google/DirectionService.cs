@@ -61,7 +61,7 @@ namespace DravoVanSoftware.SportTracks.Services.Google {
 				// travel mode.
 				parameters += "&mode=" + mode.ToString().ToLower();
 				parameters += "&sensor=false";
-				string url = string.Format("http://maps.googleapis.com/maps/api/directions/xml?{0}", parameters);
+				string url = string.Format(Properties.Settings.Default.GoogleDirections_Url, parameters);
 
 				MemoryStream memStream = null;
 				try {

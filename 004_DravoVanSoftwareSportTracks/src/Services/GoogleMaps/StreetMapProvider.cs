@@ -4,7 +4,8 @@ using DravoVanSoftware.Common.Data.GPS;
 using System.Drawing.Drawing2D;
 using DravoVanSoftware.SportTracks.Properties;
 
-namespace DravoVanSoftware.SportTracks.Services.GoogleMaps;
+namespace DravoVanSoftware.SportTracks.Services.GoogleMaps
+{
 
 // A MapProvider class that provides a Google Map 
 [System.Runtime.InteropServices.ComVisible(true)]
@@ -33,4 +34,5 @@ internal class StreetMapProvider : BaseMapProvider, IMapProvider, IMapProjection
     }
 
 
+}
 }

@@ -141,6 +141,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
         /// <summary>Right axis of each secondary chart type, kept between refreshes so their zoom stays.</summary>
         protected IDictionary<ChartType, IAxis> rightAxis = new Dictionary<ChartType, IAxis>();
         private bool bAutozoomNextRefresh;
+        private bool canSelectMoreCharts;
 
         public ActivityChartBase()
         {
@@ -195,6 +196,22 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
                     activity = value;
                     bAutozoomNextRefresh = true;
                     RefreshData();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Whether the context menu offers to pick more charts for the right axes.
+        /// </summary>
+        public bool CanSelectMoreCharts
+        {
+            get { return canSelectMoreCharts; }
+            set
+            {
+                if (canSelectMoreCharts != value)
+                {
+                    canSelectMoreCharts = value;
+                    RefreshChartContextMenu();
                 }
             }
         }
@@ -600,6 +617,10 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
             if (activity != null)
             {
                 lineChart.ContextMenuStrip = new STContextMenu(theme);
+                if (canSelectMoreCharts)
+                {
+                    lineChart.ContextMenuStrip.Items.Add(new ToolStripMenuItem(Resources.Common_Action_ShowMoreCharts, Resources.Image_16_Chart, delegate(object sender, EventArgs e) { SelectMoreCharts(); }));
+                }
                 lineChart.ContextMenuStrip.Items.Add(new ToolStripMenuItem(Resources.Common_Action_FitToWindow, Resources.Image_16_CenterChart, delegate(object sender, EventArgs e) { FitToWindow(); }));
                 lineChart.ContextMenuStrip.Items.Add(new ToolStripSeparator());
                 lineChart.ContextMenuStrip.Items.Add(new ToolStripMenuItem(CommonResources.Text.ActionSaveImage + "...", CommonResources.Images.Save16, delegate(object sender, EventArgs e) { SaveToImage(); }));

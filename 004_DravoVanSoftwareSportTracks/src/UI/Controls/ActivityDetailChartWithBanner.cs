@@ -7,6 +7,7 @@ using System.Globalization;
 
 using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.Common.Data;
+using DravoVanSoftware.SportTracks.Data.Options;
 using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.SportTracks.Properties;
 

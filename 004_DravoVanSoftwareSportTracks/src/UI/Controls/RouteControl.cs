@@ -9,13 +9,12 @@ using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.Common.Data.GPS;
 using DravoVanSoftware.Common.Data.Measurement;
 using DravoVanSoftware.SportTracks.UI.Controls.Mapping;
-using DravoVanSoftware.Common.Visuals.Resources;
 using DravoVanSoftware.Common.Data;
 using DravoVanSoftware.SportTracks.Util;
 using DravoVanSoftware.SportTracks.Plugin;
 using DravoVanSoftware.Common.Visuals.Mapping;
 using System.Drawing.Imaging;
-using DravoVanSoftware.SportTracks.UI.Controls.Mapping.MousePanDragHandler;
+using static DravoVanSoftware.SportTracks.UI.Controls.Mapping.MousePanDragHandler;
 using System.ComponentModel;
 
 namespace DravoVanSoftware.SportTracks.UI.Controls

@@ -267,7 +267,7 @@ namespace DravoVanSoftware.SportTracks.UI.Forms
         {
             // When unlicensed, autoroute is not updated. RefreshControls then resets the checkbox
             // to the stored value, so checking it reverts after the trial error is shown.
-            if (Application.Instance.IsLicensed)
+            if (SportTracks.Application.Instance.IsLicensed)
             {
                 autoroute = autorouteCheckbox.Checked;
             }

@@ -911,7 +911,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities.Controls
 					switch (columnId)
 					{
 						case "AthleteCaloriesConsumed":
-							float calories = Athlete.TotalCalories(logbookAthlete, timeRange.Lower, timeRange.Upper);
+							float calories = Data.Athlete.TotalCalories(logbookAthlete, timeRange.Lower, timeRange.Upper);
 							if (!float.IsNaN(calories))
 							{
 								// Diary calories are stored in calories and converted to the
@@ -920,17 +920,17 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities.Controls
 							}
 							return TextUtils.ToString(calories, "N0");
 						case "AthleteMood":
-							return Athlete.MoodText(Athlete.AverageMood(logbookAthlete, timeRange.Lower, timeRange.Upper));
+							return Data.Athlete.MoodText(Data.Athlete.AverageMood(logbookAthlete, timeRange.Lower, timeRange.Upper));
 						case "AthleteSleepHours":
-							return TextUtils.ToString(Athlete.AverageSleepHours(logbookAthlete, timeRange.Lower, timeRange.Upper), "");
+							return TextUtils.ToString(Data.Athlete.AverageSleepHours(logbookAthlete, timeRange.Lower, timeRange.Upper), "");
 						case "AthleteSleepQuality":
-							return Athlete.MoodText(Athlete.AverageSleepQuality(logbookAthlete, timeRange.Lower, timeRange.Upper));
+							return Data.Athlete.MoodText(Data.Athlete.AverageSleepQuality(logbookAthlete, timeRange.Lower, timeRange.Upper));
 						case "AthleteSick":
-							return DaysText(Athlete.TotalSickDays(logbookAthlete, timeRange.Lower, timeRange.Upper));
+							return DaysText(Data.Athlete.TotalSickDays(logbookAthlete, timeRange.Lower, timeRange.Upper));
 						case "AthleteInjured":
-							return DaysText(Athlete.TotalInjuredDays(logbookAthlete, timeRange.Lower, timeRange.Upper));
+							return DaysText(Data.Athlete.TotalInjuredDays(logbookAthlete, timeRange.Lower, timeRange.Upper));
 						case "AthleteMissedWorkout":
-							return DaysText(Athlete.TotalMissedDays(logbookAthlete, timeRange.Lower, timeRange.Upper));
+							return DaysText(Data.Athlete.TotalMissedDays(logbookAthlete, timeRange.Lower, timeRange.Upper));
 					}
 					return "";
 				}
@@ -973,11 +973,11 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities.Controls
 					}
 					return TextUtils.ToString(calories, "N0");
 				case "AthleteMood":
-					return Athlete.MoodText(entry.Mood);
+					return Data.Athlete.MoodText(entry.Mood);
 				case "AthleteSleepHours":
 					return TextUtils.ToString(entry.SleepHours, "");
 				case "AthleteSleepQuality":
-					return Athlete.MoodText(entry.SleepQuality);
+					return Data.Athlete.MoodText(entry.SleepQuality);
 				case "AthleteSick":
 					return TextOrYes(entry.SickText, entry.Sick);
 				case "AthleteInjured":
@@ -1098,12 +1098,12 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities.Controls
 						case "AthleteSleepQuality":
 							// No rated entries passes 0 to MoodText, the same value an unrated
 							// single entry carries.
-							if (float.IsNaN(value)) return Athlete.MoodText(0);
+							if (float.IsNaN(value)) return Data.Athlete.MoodText(0);
 							// The average is rounded and clamped to the 1..3 range that MoodText
 							// is given here. For example, an average of 2.6 becomes 3 and 0.4
 							// becomes 1.
 							int mood = Math.Min(3, Math.Max(1, (int)Math.Round(value)));
-							return Athlete.MoodText(mood);
+							return Data.Athlete.MoodText(mood);
 						case "AthleteSleepHours":
 							return TextUtils.ToString(value, "");
 					}

@@ -5,9 +5,7 @@ using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.Common.Visuals.Chart;
 using DravoVanSoftware.Common.Visuals.Fitness;
 using static DravoVanSoftware.Common.Visuals.TreeList;
-using DravoVanSoftware.SportTracks.Plugin.Browser.Chart;
 using DravoVanSoftware.SportTracks.Plugin.Browser.Preferences;
-using DravoVanSoftware.SportTracks.Plugin.Browser.Reports;
 
 namespace DravoVanSoftware.SportTracks.Plugin.Browser.Views
 {

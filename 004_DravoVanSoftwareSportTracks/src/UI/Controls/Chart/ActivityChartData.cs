@@ -42,6 +42,11 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
         ActivityCharts.ZoneBandTypes ZoneBandType { get; }
 
         /// <summary>
+        /// The group of the chart in the chart selection menu.
+        /// </summary>
+        string MenuGroup { get; }
+
+        /// <summary>
         /// The base name of the data series we are going to get data for.
         /// </summary>
         /// <param name="activity">The activity</param>
@@ -137,6 +142,11 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
         /// The display name of the chart.
         /// </summary>
         string FullName { get; }
+
+        /// <summary>
+        /// The group of the chart in the chart selection menu.
+        /// </summary>
+        string MenuGroup { get; }
 
         #region Used for custom data
         /// <summary>

@@ -201,7 +201,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
             {
                 foreach (CurveItem curve in GraphPane.CurveList)
                 {
-                    if ((curve.RangeSelection != null) && (curve.RangeSelection.Count > 0))
+                    if ((curve.Selection().RangeSelection != null) && (curve.Selection().RangeSelection.Count > 0))
                     {
                         fitToSelection = true;
                         break;
@@ -279,7 +279,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
             if (chartDataProvider != null)
                 AutozoomAxisToData(graphics, pane, axis, chartDataProvider);
             else
-                axis.ResetAutoScale(pane);
+                axis.ResetAutoScale(pane, graphics);
         }
 
         protected override IList<IActivityDetailsChartDataProvider> GetValidSecondaryChartDataProviders(
@@ -521,12 +521,12 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
                 }
                 else
                 {
-                    axis.ResetAutoScale(pane);
+                    axis.ResetAutoScale(pane, graphics);
                 }
             }
             else
             {
-                axis.ResetAutoScale(pane);
+                axis.ResetAutoScale(pane, graphics);
             }
         }
         #endregion
@@ -538,7 +538,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
         private bool AddDistanceDataSeries(ZedGraphControl chart, Axis yAxis, IActivityDetailsChartDataProvider chartDataProvider)
         {
             GraphPane.XAxis.Type = AxisType.Linear;
-            GraphPane.XAxis.Scale.MinimumDecimals = Length.DefaultDecimalPrecision(DistanceUnits);
+            GraphPane.XAxis.SetMinimumDecimals(Length.DefaultDecimalPrecision(DistanceUnits));
             GraphPane.XAxis.MajorGrid.IsVisible = true;
             GraphPane.XAxis.Title.Text = CommonResources.Text.LabelDistance +
                                                 " (" + Length.LabelPlural(DistanceUnits) + ")";
@@ -562,8 +562,8 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
         /// </summary>
         private bool AddTimeDataSeries(ZedGraphControl chart, Axis yAxis, IActivityDetailsChartDataProvider chartDataProvider)
         {
-            GraphPane.XAxis.Type = AxisType.Date;
-            GraphPane.XAxis.Scale.MinimumDecimals = 0;
+            GraphPane.XAxis.SetTimeAxis();
+            GraphPane.XAxis.SetMinimumDecimals(0);
             GraphPane.XAxis.MajorGrid.IsVisible = true;
             GraphPane.XAxis.Title.Text = CommonResources.Text.LabelTime;
 
@@ -587,7 +587,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
         private bool AddZoneDataSeries(ZedGraphControl chart, Axis yAxis, IActivityDetailsChartDataProvider chartDataProvider)
         {
             GraphPane.XAxis.Type = AxisType.Text;
-            GraphPane.XAxis.Scale.MinimumDecimals = 0;
+            GraphPane.XAxis.SetMinimumDecimals(0);
             GraphPane.XAxis.MajorGrid.IsVisible = false;
             GraphPane.XAxis.Title.Text = "";
 
@@ -642,7 +642,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
                 return null;
 
             CurveItem curve = AddGraphCurveItem(yAxis, chartType, points, color);
-            curve.ForceZeroYValue = chartDataProvider.ForceZeroYValue;
+            curve.Selection().ForceZeroYValue = chartDataProvider.ForceZeroYValue;
             return curve;
         }
         #endregion
@@ -831,9 +831,9 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
                 case ActivityCharts.DetailChartXAxisType.Zone:
                     {
                         IList<IValueRange<int>> zoneNumbers = new List<IValueRange<int>>();
-                        if ((e.Curve != null) && (e.Curve.RangeSelection != null))
+                        if ((e.Curve != null) && (e.Curve.Selection().RangeSelection != null))
                         {
-                            foreach (RangeSelection range in e.Curve.RangeSelection)
+                            foreach (RangeSelection range in e.Curve.Selection().RangeSelection)
                             {
                                 if ((!float.IsNaN(range.Min.X)) && (!float.IsNaN(range.Max.X)))
                                     zoneNumbers.Add(new ValueRange<int>((int)range.Min.X, (int)range.Max.X));
@@ -850,9 +850,9 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
                         DateTime activityStart = Type.GetChartDataStartTime(activity);
 
                         IList<IValueRange<DateTime>> timeRanges = new List<IValueRange<DateTime>>();
-                        if ((e.Curve != null) && (e.Curve.RangeSelection != null))
+                        if ((e.Curve != null) && (e.Curve.Selection().RangeSelection != null))
                         {
-                            foreach (RangeSelection range in e.Curve.RangeSelection)
+                            foreach (RangeSelection range in e.Curve.Selection().RangeSelection)
                             {
                                 if ((!float.IsNaN(range.Min.X)) && (!float.IsNaN(range.Max.X)))
                                 {
@@ -872,9 +872,9 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
                 case ActivityCharts.DetailChartXAxisType.Distance:
                     {
                         IList<IValueRange<float>> distanceRanges = new List<IValueRange<float>>();
-                        if ((e.Curve != null) && (e.Curve.RangeSelection != null))
+                        if ((e.Curve != null) && (e.Curve.Selection().RangeSelection != null))
                         {
-                            foreach (RangeSelection range in e.Curve.RangeSelection)
+                            foreach (RangeSelection range in e.Curve.Selection().RangeSelection)
                             {
                                 if ((!float.IsNaN(range.Min.X)) && (!float.IsNaN(range.Max.X)))
                                 {

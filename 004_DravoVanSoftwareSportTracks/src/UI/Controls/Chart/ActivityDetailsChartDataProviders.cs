@@ -427,8 +427,8 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
                             // Time-axis x values exclude pauses, so pauses are added back to get
                             // clock times. The duration is the x span itself, which is already
                             // moving time.
-                            startTime = activityStart.AddTimeAndPauses(TimeSpan.FromSeconds(selection.Min.X), nonMovingTimes);
-                            endTime = activityStart.AddTimeAndPauses(TimeSpan.FromSeconds(selection.Max.X), nonMovingTimes);
+                            startTime = DateTimeRangeSeries.AddTimeAndPauses(activityStart, TimeSpan.FromSeconds(selection.Min.X), nonMovingTimes);
+                            endTime = DateTimeRangeSeries.AddTimeAndPauses(activityStart, TimeSpan.FromSeconds(selection.Max.X), nonMovingTimes);
                             secondsDuration = selection.Max.X - selection.Min.X;
                             break;
                         }
@@ -512,12 +512,12 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
             protected static void AddZoneCalculateSpanHandler(IZoneCategoryDataProvider dataProvider, IActivity activity, CurveItem curveItem,
                 ZoneCategoryInfo zoneCategory)
             {
-                curveItem.CalculateSpanLabel += delegate(GraphPane pane, CurveItem curve){
+                curveItem.Selection().CalculateSpanLabel += delegate(GraphPane pane, CurveItem curve){
                     // The running sum holds value × weight until the division below, and only then
                     // becomes the average.
                     double seconds = 0, metersPerSecond = 0;
                     bool overMeters = dataProvider.AverageOverZoneDistance(activity, zoneCategory);
-                    foreach (ZoneInfo zone in ZonesForSelection(curve.RangeSelection, zoneCategory))
+                    foreach (ZoneInfo zone in ZonesForSelection(curve.Selection().RangeSelection, zoneCategory))
                     {
                         double secondsInZone = zone.TotalTime.TotalSeconds;
                         // Pace has to be averaged per distance, not per time, to come out as
@@ -587,17 +587,17 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
                 switch (ActivitySpeedUnits(activity))
                 {
                     case Speed.Units.Speed:
-                        axis.Scale.MinimumDecimals = 1;
+                        axis.SetMinimumDecimals(1);
                         break;
                     case Speed.Units.Pace:
                         // Pace values are seconds per pace distance, so the axis is formatted as
                         // time rather than as plain numbers.
-                        axis.Type = AxisType.Time;
+                        axis.SetTimeAxis();
                         break;
                 }
                 // Zero-lever checking is turned off so the speed axis is not stretched down to
                 // zero, which keeps small speed changes visible.
-                axis.Scale.CheckZeroLever = false;
+                axis.SetCheckZeroLever(false);
             }
         
             protected Speed.Units ActivitySpeedUnits(IActivity activity)
@@ -736,12 +736,12 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
             /// </summary>
             public override void AddCalculateSpanHandler(IActivity activity, CurveItem curveItem)
             {
-                curveItem.CalculateSpanLabel += delegate(GraphPane pane, CurveItem curve)
+                curveItem.Selection().CalculateSpanLabel += delegate(GraphPane pane, CurveItem curve)
                 {
                     ActivityInfo info = ActivityInfoCache.Instance.GetInfo(activity);
                     INumericTimeDataSeries distances = info.MovingDistanceMetersTrack;
                     double totalMeters = 0, totalSeconds = 0;
-                    foreach (RangeSelection selection in curve.RangeSelection)
+                    foreach (RangeSelection selection in curve.Selection().RangeSelection)
                     {
                         DateTime startTime, endTime;
                         double secondsDuration;
@@ -846,7 +846,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
             /// </summary>
             public override void AddCalculateSpanHandler(IActivity activity, CurveItem curveItem)
             {
-                curveItem.CalculateSpanLabel += delegate(GraphPane pane, CurveItem curve)
+                curveItem.Selection().CalculateSpanLabel += delegate(GraphPane pane, CurveItem curve)
                 {
                     ActivityInfo info = ActivityInfoCache.Instance.GetInfo(activity);
                     IValueRangeSeries<DateTime> nonMovingTimes = info.NonMovingTimes;
@@ -857,13 +857,13 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
                     float cutoff = GetCutoff(activity);
 
                     double totalVal = 0, totalSeconds = 0;
-                    foreach (RangeSelection selection in curve.RangeSelection)
+                    foreach (RangeSelection selection in curve.Selection().RangeSelection)
                     {
                         DateTime startTime, endTime;
                         double secondsDuration;
                         if (TimesForSelection(activity, selection, out startTime, out endTime, out secondsDuration))
                         {
-                            dataTrack.MinMaxAvgRange(startTime, endTime, nonMovingTimes, cutoff,
+                            Common.Data.Algorithm.NumericTimeDataSeries.MinMaxAvgRange(dataTrack, startTime, endTime, nonMovingTimes, cutoff,
                                 out overallMin, out overallMax, out overallAvg, out withinMax, out withinAvg);
                             // A selection with no average inside it adds neither value nor time,
                             // so it cannot pull the average toward zero.
@@ -918,7 +918,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
             public override void ConfigureValueAxis(IActivity activity, Axis axis)
             {
                 base.ConfigureValueAxis(activity, axis);
-                axis.Scale.MinimumDecimals = Length.DefaultDecimalPrecision(activity.Category.ElevationUnits);
+                axis.SetMinimumDecimals(Length.DefaultDecimalPrecision(activity.Category.ElevationUnits));
             }
 
             public override IActivityDetailsChartDataProvider ConvertType(ActivityCharts.DetailChartXAxisType xAxisType)
@@ -959,9 +959,9 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
             /// </summary>
             public override void AddCalculateSpanHandler(IActivity activity, CurveItem curveItem)
             {
-                curveItem.CalculateSpanLabel += delegate(GraphPane pane, CurveItem curve)
+                curveItem.Selection().CalculateSpanLabel += delegate(GraphPane pane, CurveItem curve)
                 {
-                    double val = curve.RangeSelection.Change(pane);
+                    double val = curve.Selection().RangeSelection.Change(pane);
                     return (val > 0 ? "+" : "") + curve.ValueAxis(pane).Scale.MakeLabel(pane, 0, val, 1);
                 };
             }
@@ -1000,7 +1000,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
             public override void ConfigureValueAxis(IActivity activity, Axis axis)
             {
                 base.ConfigureValueAxis(activity, axis);
-                axis.Scale.MinimumDecimals = 1;
+                axis.SetMinimumDecimals(1);
             }
 
             public override IActivityDetailsChartDataProvider ConvertType(ActivityCharts.DetailChartXAxisType xAxisType)
@@ -1302,7 +1302,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
             /// </summary>
             public override void AddCalculateSpanHandler(IActivity activity, CurveItem curveItem)
             {
-                curveItem.CalculateSpanLabel += delegate(GraphPane pane, CurveItem curve)
+                curveItem.Selection().CalculateSpanLabel += delegate(GraphPane pane, CurveItem curve)
                 {
                     ActivityInfo info = ActivityInfoCache.Instance.GetInfo(activity);
                     IValueRangeSeries<DateTime> nonMovingTimes = info.NonMovingTimes;
@@ -1316,13 +1316,13 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
                         return "";
 
                     double totalVal = 0, totalSeconds = 0;
-                    foreach (RangeSelection selection in curve.RangeSelection)
+                    foreach (RangeSelection selection in curve.Selection().RangeSelection)
                     {
                         DateTime startTime, endTime;
                         double secondsDuration;
                         if (TimesForSelection(activity, selection, out startTime, out endTime, out secondsDuration))
                         {
-                            dataTrack.MinMaxAvgRange(startTime, endTime, nonMovingTimes, float.NaN,
+                            Common.Data.Algorithm.NumericTimeDataSeries.MinMaxAvgRange(dataTrack, startTime, endTime, nonMovingTimes, float.NaN,
                                 out overallMin, out overallMax, out overallAvg, out withinMax, out withinAvg);
                             if (!float.IsNaN(withinAvg))
                             {
@@ -1739,11 +1739,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
                 base.ConfigureValueAxis(activity, axis);
                 // Both label paths are hooked, so the axis labels and the scale values go through
                 // the power balance formatter rather than showing the raw left-power percentage.
-                axis.ScaleFormatEvent += delegate(GraphPane pane, Axis ax, double val, int index, int precision)
-                {
-                    return ActivityDetailChart.PowerBalanceFormatter.GetLabel(val, precision);
-                };
-                axis.Scale.ScaleFormatEvent += delegate(GraphPane pane, Axis ax, double val, int index)
+                axis.ScaleFormatEvent += delegate(GraphPane pane, Axis ax, double val, int index)
                 {
                     return ActivityDetailChart.PowerBalanceFormatter.GetLabel(val, 1);
                 };
@@ -2084,7 +2080,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
             public override void ConfigureValueAxis(IActivity activity, Axis axis)
             {
                 base.ConfigureValueAxis(activity, axis);
-                axis.Scale.MinimumDecimals = Length.DefaultDecimalPrecision(activity.Category.DistanceUnits);
+                axis.SetMinimumDecimals(Length.DefaultDecimalPrecision(activity.Category.DistanceUnits));
             }
 
             public override IList<ChartDataSeriesInfo<ZoneInfo>> GetDataByZones(IActivity activity, ZoneCategoryInfo zoneCategory)
@@ -2139,7 +2135,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
             public override void ConfigureValueAxis(IActivity activity, Axis axis)
             {
                 base.ConfigureValueAxis(activity, axis);
-                axis.Type = AxisType.Time;
+                axis.SetTimeAxis();
             }
 
             public override IList<ChartDataSeriesInfo<ZoneInfo>> GetDataByZones(IActivity activity, ZoneCategoryInfo zoneCategory)

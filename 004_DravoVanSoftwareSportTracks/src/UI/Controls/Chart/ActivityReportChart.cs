@@ -66,7 +66,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
             // chart plots per activity or per zone instead.
             if (splitType != GroupedActivities.GroupBy.None)
             {
-                IList<GroupedItem<IActivity>> list = GroupedActivities.GroupItems(null, allActivities, splitType, comparer);
+                IList<GroupedItem<IActivity>> list = GroupedActivities.GroupItems((IActivityCategory)null, allActivities, splitType, comparer);
                 foreach (GroupedActivities groupedItem in list)
                     groups.Add(groupedItem);
             }
@@ -107,7 +107,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
             return null;
         }
 
-        protected override bool AddDataSeries(ZedGraph.ZedGraphControl chart, ZedGraph.Axis yAxis, IActivityReportChartDataProvider chartDataProvider)
+        protected override bool AddDataSeries(ZedGraphControl chart, ZedGraph.Axis yAxis, IActivityReportChartDataProvider chartDataProvider)
         {
             // Determine if we processing named zones, i.e. heart rate names
             int zoneGroupByCategoryNum = 0;

@@ -127,7 +127,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
             public override void ConfigureValueAxis(Axis axis)
             {
                 base.ConfigureValueAxis(axis);
-                axis.Type = AxisType.Time;
+                axis.SetTimeAxis();
             }
 
             #region Grouped Data
@@ -279,7 +279,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
             public override void ConfigureValueAxis(Axis axis)
             {
                 base.ConfigureValueAxis(axis);
-                axis.Type = AxisType.Time;
+                axis.SetTimeAxis();
             }
 
             #region Grouped Data
@@ -453,7 +453,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
             public override void ConfigureValueAxis(Axis axis)
             {
                 base.ConfigureValueAxis(axis);
-                axis.Type = AxisType.Time;
+                axis.SetTimeAxis();
             }
 
             #region Grouped Data

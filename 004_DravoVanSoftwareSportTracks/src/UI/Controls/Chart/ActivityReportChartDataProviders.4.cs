@@ -104,7 +104,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
                }
             }
             // This local is read from CategoryFilter but not used afterwards in this method.
-            string categoryFilter = CategoryFilter;
+            IActivityCategory categoryFilter = CategoryFilter;
             IDictionary<INamedLowHighZone, float> values = new Dictionary<INamedLowHighZone, float>();
             foreach (KeyValuePair<INamedLowHighZone, double> pair in maxByZone)
             {

@@ -35,7 +35,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
 				{
 					// Pool lengths are gathered across the whole group, so the average covers all
 					// of the group's lengths together.
-					IList<Pair<double, SwimFormat>> poollengths = GetPoolLengths (group);
+					IList<IPoolLengthInfo> poollengths = GetPoolLengths (group);
 					// Each group gets one value, the average strokes per length over its pool
 					// lengths.
 					AddValue (dict, group, LapPoolLengths.AverageStrokesPerLength(poollengths));
@@ -49,7 +49,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
 				foreach (IActivity act in activities)
 				{
 					// Pool lengths from this one activity only.
-					IList<Pair<double, SwimFormat>> poollengths = GetPoolLengths (act);
+					IList<IPoolLengthInfo> poollengths = GetPoolLengths (act);
 					AddValue (dict, act, LapPoolLengths.AverageStrokesPerLength (poollengths));
 				}
 				return new[] { new ChartDataSeriesInfo<IActivity> (DataType, DataColor, dict) };
@@ -87,7 +87,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
 				IDictionary<GroupedActivities, float> dict = new Dictionary<GroupedActivities, float> ();
 				foreach (GroupedActivities group in groups)
 				{
-					IList<Pair<double, SwimFormat>> poollengths = GetPoolLengths (group);
+					IList<IPoolLengthInfo> poollengths = GetPoolLengths (group);
 					// Same pattern as the strokes series, but averaging the combined
 					// time-and-stroke score per length.
 					AddValue (dict, group, LapPoolLengths.AverageSWOLF (poollengths));
@@ -100,7 +100,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
 				IDictionary<IActivity, float> dict = new Dictionary<IActivity, float> ();
 				foreach (IActivity act in activities)
 				{
-					IList<Pair<double, SwimFormat>> poollengths = GetPoolLengths (act);
+					IList<IPoolLengthInfo> poollengths = GetPoolLengths (act);
 					AddValue (dict, act, LapPoolLengths.AverageSWOLF (poollengths));
 				}
 				return new[] { new ChartDataSeriesInfo<IActivity> (DataType, DataColor, dict) };
@@ -138,7 +138,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
 				IDictionary<GroupedActivities, float> dict = new Dictionary<GroupedActivities, float> ();
 				foreach (GroupedActivities group in groups)
 				{
-					IList<Pair<double, SwimFormat>> poollengths = GetPoolLengths (group);
+					IList<IPoolLengthInfo> poollengths = GetPoolLengths (group);
 					// Efficiency is averaged per length across all pool lengths of the group.
 					AddValue (dict, group, LapPoolLengths.AverageEfficiency (poollengths));
 				}
@@ -150,7 +150,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
 				IDictionary<IActivity, float> dict = new Dictionary<IActivity, float> ();
 				foreach (IActivity act in activities)
 				{
-					IList<Pair<double, SwimFormat>> poollengths = GetPoolLengths (act);
+					IList<IPoolLengthInfo> poollengths = GetPoolLengths (act);
 					AddValue (dict, act, LapPoolLengths.AverageEfficiency (poollengths));
 				}
 				return new[] { new ChartDataSeriesInfo<IActivity> (DataType, DataColor, dict) };
@@ -188,7 +188,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
 				IDictionary<GroupedActivities, float> dict = new Dictionary<GroupedActivities, float> ();
 				foreach (GroupedActivities group in groups)
 				{
-					IList<Pair<double, SwimFormat>> poollengths = GetPoolLengths (group);
+					IList<IPoolLengthInfo> poollengths = GetPoolLengths (group);
 					// Stroke rate is computed over the group's pool lengths as a whole.
 					AddValue (dict, group, LapPoolLengths.StrokeRate (poollengths));
 				}
@@ -200,7 +200,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
 				IDictionary<IActivity, float> dict = new Dictionary<IActivity, float> ();
 				foreach (IActivity act in activities)
 				{
-					IList<Pair<double, SwimFormat>> poollengths = GetPoolLengths (act);
+					IList<IPoolLengthInfo> poollengths = GetPoolLengths (act);
 					AddValue (dict, act, LapPoolLengths.StrokeRate (poollengths));
 				}
 				return new[] { new ChartDataSeriesInfo<IActivity> (DataType, DataColor, dict) };
@@ -254,7 +254,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
 			{
 				base.ConfigureValueAxis (axis);
 				// At least one decimal is kept so that small distances don't round to whole units.
-				axis.Scale.MinimumDecimals = 1;
+				axis.SetMinimumDecimals(1);
 			}
 
 			public IList<ChartDataSeriesInfo<GroupedActivities>> GetGroupedData (IList<GroupedActivities> groups)
@@ -324,7 +324,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
 			{
 				base.ConfigureValueAxis (axis);
 				// The time axis makes ticks show as durations instead of raw seconds.
-				axis.Type = AxisType.time;
+				axis.SetTimeAxis();
 			}
 
 			public IList<ChartDataSeriesInfo<GroupedActivities>> GetGroupedData (IList<GroupedActivities> groups)
@@ -398,7 +398,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
 			{
 				base.ConfigureValueAxis (axis);
 				// Pace is plotted as a time per distance, so the axis shows durations.
-				axis.Type = AxisType.time;
+				axis.SetTimeAxis();
 			}
 
 			public IList<ChartDataSeriesInfo<GroupedActivities>> GetGroupedData (IList<GroupedActivities> groups)

@@ -139,7 +139,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
         base.ConfigureValueAxis(axis);
         // Distances are shown with at least one decimal so short rest totals do not round to whole
         // units.
-        axis.Scale.MinimumDecimals = 1;
+        axis.SetMinimumDecimals(1);
       }
 
       public IList<ChartDataSeriesInfo<GroupedActivities>> GetGroupedData(IList<GroupedActivities> groups)
@@ -202,7 +202,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
       {
         base.ConfigureValueAxis(axis);
         // Series values are seconds from TotalSeconds, so the axis must format them as timespans.
-        axis.Type = AxisType.Timespan;
+        axis.SetTimeAxis();
       }
 
       public IList<ChartDataSeriesInfo<GroupedActivities>> GetGroupedData(IList<GroupedActivities> groups)
@@ -271,7 +271,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
       {
         base.ConfigureValueAxis(axis);
         // Values here are seconds per distance unit, so the axis shows them as timespans.
-        axis.Type = AxisType.Timespan;
+        axis.SetTimeAxis();
 
       }
 
@@ -603,13 +603,9 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
       {
         base.ConfigureValueAxis(axis);
         // At least one decimal keeps small weight changes visible on the axis.
-        axis.Scale.MinimumDecimals = 1;
+        axis.SetMinimumDecimals(1);
       }
 
-      /// <summary>
-      /// The span label handler is built once and shared by all instances.
-      /// </summary>
-      private static CurveItem.CalculateSpanLabelHandler hn = new CurveItem.CalculateSpanLabelHandler(ActivityReportChartDataProviderBase.CalculateActivityInfoSpanLabel);
       #endregion
     }
   }

@@ -20,13 +20,13 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
         {
             public override void AddCalculateSpanHandler(CurveItem curveItem)
             {
-                curveItem.CalculateSpanLabel += delegate(GraphPane pane, CurveItem curve)
+                curveItem.Selection().CalculateSpanLabel += delegate(GraphPane pane, CurveItem curve)
                     {
                         // The span label shows the change across the selected range; a positive
                         // change gets an explicit plus sign, while a negative one already carries
                         // its minus from the formatter, e.g. 2.5 gives "+2.5" and -1.2 gives
                         // "-1.2".
-                        double rangeChange = curve.RangeSelection.Change(pane);
+                        double rangeChange = curve.Selection().RangeSelection.Change(pane);
                         // Formatting goes through the value axis scale so the label uses the same
                         // units and decimals as the axis ticks.
                         return (rangeChange > 0 ? "+" : "") + curve.ValueAxis(pane).Scale.MakeLabel(pane, 0, rangeChange, 1);
@@ -118,9 +118,9 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
 
             public override void AddCalculateSpanHandler(CurveItem curveItem)
             {
-                curveItem.CalculateSpanLabel += delegate(GraphPane pane, CurveItem curve)
+                curveItem.Selection().CalculateSpanLabel += delegate(GraphPane pane, CurveItem curve)
                 {
-                    double rangeChange = curve.RangeSelection.Change(pane);
+                    double rangeChange = curve.Selection().RangeSelection.Change(pane);
                     return (rangeChange > 0 ? "+" : "") + curve.ValueAxis(pane).Scale.MakeLabel(pane, 0, rangeChange, 1);
                 };
             }
@@ -195,13 +195,13 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
                 base.ConfigureValueAxis(axis);
                 // BMI values differ by fractions, e.g. 22.4 against 22.9, so at least one decimal
                 // is kept on the axis to tell them apart.
-                axis.Scale.MinimumDecimals = 1;
+                axis.SetMinimumDecimals(1);
             }
             public override void AddCalculateSpanHandler(CurveItem curveItem)
             {
-                curveItem.CalculateSpanLabel += delegate(GraphPane pane, CurveItem curve)
+                curveItem.Selection().CalculateSpanLabel += delegate(GraphPane pane, CurveItem curve)
                 {
-                    double rangeChange = curve.RangeSelection.Change(pane);
+                    double rangeChange = curve.Selection().RangeSelection.Change(pane);
                     return (rangeChange > 0 ? "+" : "") + curve.ValueAxis(pane).Scale.MakeLabel(pane, 0, rangeChange, 1);
                 };
             }

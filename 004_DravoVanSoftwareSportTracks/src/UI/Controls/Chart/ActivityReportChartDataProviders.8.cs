@@ -405,7 +405,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
             public override void ConfigureValueAxis(Axis axis)
             {
                 base.ConfigureValueAxis(axis);
-                axis.Type = AxisType.Time;
+                axis.SetTimeAxis();
             }
 
 

@@ -43,7 +43,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
          public virtual string ChartAxisLabel { get { return Name; } }
          public virtual void ConfigureValueAxis(Axis axis)
          {
-            axis.Type = AxisType.Value;
+            axis.Type = AxisType.Linear; axis.ResetLabelFormat();
             axis.Title.Text = ChartAxisLabel;
          }
 
@@ -470,7 +470,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
             base.ConfigureValueAxis(axis);
             // Distances are shown with at least one decimal place, since short totals in miles or
             // kilometers are often below 10.
-            axis.Scale.MinimumDecimals = 1;
+            axis.SetMinimumDecimals(1);
          }
          
          public IList<ChartDataSeriesInfo<GroupedActivities>> GetGroupedData(IList<GroupedActivities> groups)
@@ -577,7 +577,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
          public override void ConfigureValueAxis(Axis axis)
          {
             base.ConfigureValueAxis(axis);
-            axis.Scale.MinimumDecimals = 1;
+            axis.SetMinimumDecimals(1);
          }
          
          public override string PieValueString(double value, NumberFormatInfo labelFormat)
@@ -634,7 +634,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
             
             // This is set after the base call so the time axis replaces the value axis type chosen
             // there. The title set by the base call is kept.
-            axis.Type = AxisType.Time;
+            axis.SetTimeAxis();
          }
          
          public IList<ChartDataSeriesInfo<GroupedActivities>> GetGroupedData(IList<GroupedActivities> groups)

@@ -61,7 +61,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
                 // The activities are grouped under the default comparer, so within a group they
                 // are ordered newest first by start time.
                 IList<GroupedItem<IActivity>> boxGroups =
-                    GroupedActivities.GroupItems(null, allActivities, groupBy,
+                    GroupedActivities.GroupItems((IActivityCategory)null, allActivities, groupBy,
                         DravoVanSoftware.SportTracks.UI.Comparer.ActivityComparer.Default());
                 // Each grouped item is cast to GroupedActivities here; an item of any other type
                 // would throw an invalid cast.

@@ -49,7 +49,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
          if (groupByType != GroupedActivities.GroupBy.None)
          {
             // Get grouped activities
-            var data = GroupedActivities.GroupItems(null, allActivities, groupByType, sort);
+            var data = GroupedActivities.GroupItems((IActivityCategory)null, allActivities, groupByType, sort);
             foreach (GroupedActivities item in data)
             {
                this.groups.Add(item);
@@ -294,9 +294,6 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
             // chart's units.
             this.LabelType = PieLabelType.Value;
             this.LabelDetail.FontSpec.Border.Color = Color.FromArgb(50, 50, 50);
-            this.LabelDetail.FontSpec.Padding.All = 2;
-            this.LabelDetail.FontSpec.Padding.Left = 4;
-            this.LabelDetail.FontSpec.Padding.Right = 4;
          }
          protected override string PieValueString(double value, NumberFormatInfo labelFormat)
          {

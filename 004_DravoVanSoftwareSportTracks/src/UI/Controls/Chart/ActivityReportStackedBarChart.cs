@@ -26,7 +26,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
 			GraphPane.Legend.IsVisible = true;
 			GraphPane.Legend.Position = LegendPos.BottomFlushLeft;
 			GraphPane.Legend.Border.IsVisible = false;
-			GraphPane.LineType = LineType.ZigZag;
+			GraphPane.LineType = LineType.Normal;
 			GraphPane.BarSettings.Type = BarType.Stack;
 			GraphPane.BarSettings.ClusterScaleWidth = 0;
 			GraphPane.BarSettings.MinBarGap = 0.0f;
@@ -49,13 +49,13 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
 			if (groupByType == GroupedActivities.GroupBy.None)
 				groupByType = GroupedActivities.GroupBy.Month; // default to this
 			groups.Clear();
-			IList<GroupedItem<IActivity>> gs = GroupedActivities.GroupItems(null, allActivities, groupByType, c);
+			IList<GroupedItem<IActivity>> gs = GroupedActivities.GroupItems((IActivityCategory)null, allActivities, groupByType, c);
 			foreach (GroupedActivities ga in gs)
 				groups.Add(ga);
 
 			stackGroups.Clear();
 			GroupedActivities.GroupBy stackByType = GroupedActivities.ParseGroupBy(stackBy);
-			IList<GroupedItem<IActivity>> ss = GroupedActivities.GroupItems(null, allActivities, stackByType, c);
+			IList<GroupedItem<IActivity>> ss = GroupedActivities.GroupItems((IActivityCategory)null, allActivities, stackByType, c);
 			if (ss != null)
 			{
 				foreach (GroupedActivities sa in ss)
@@ -189,7 +189,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
 				if (groupByType != GroupedActivities.GroupBy.None)
 				{
 					// Stack category list
-					IList<GroupedItem<IActivity>> gaStack = GroupedActivities.GroupItems(null, ga.AllContainedItems, groupByType, c);
+					IList<GroupedItem<IActivity>> gaStack = GroupedActivities.GroupItems((IActivityCategory)null, ga.AllContainedItems, groupByType, c);
 					List<GroupedActivities> gsStack = new List<GroupedActivities>();
 					foreach (GroupedActivities gaStack2 in gaStack)
 					{

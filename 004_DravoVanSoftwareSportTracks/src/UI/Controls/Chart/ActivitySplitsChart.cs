@@ -321,7 +321,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
 				{
 					ret = true;
 					CurveItem curveItem = AddGraphCurveItem(yAxis, info.ChartType, list, info.Color);
-					curveItem.ForceZeroYValue = chartDataProvider.ForceZeroYValue;
+					curveItem.Selection().ForceZeroYValue = chartDataProvider.ForceZeroYValue;
 					chartDataProvider.AddCalculateSpanHandler(xAxisLabelType, activity, curveItem, laps);
 				}
 			}
@@ -367,7 +367,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
 				}
 
 				// gradient fill
-				GradientFillObj gradFill = new GradientFillObj(0, zoneBand.Low, 1.0, height, CoordType.XScaleAxisValue);
+				GradientFillObj gradFill = new GradientFillObj(0, zoneBand.Low, 1.0, height, CoordType.XChartFractionYScale);
 				// The fill spans the full X width (0 to 1 in chart fraction) from Low upward by
 				// the height.
 				gradFill.MaximumSize = new Size(0, 50);
@@ -427,9 +427,9 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
 			// what the user picked.
 			selectedLapIndexes.Clear();
 			List<LapDetailInfo> selectedLaps = new List<LapDetailInfo>();
-			if ((e.Curve != null) && (e.Curve.RangeSelection != null))
+			if ((e.Curve != null) && (e.Curve.Selection().RangeSelection != null))
 			{
-				foreach (RangeSelection rangeSelection in e.Curve.RangeSelection)
+				foreach (RangeSelection rangeSelection in e.Curve.Selection().RangeSelection)
 				{
 					if (float.IsNaN(rangeSelection.Min.X) || float.IsNaN(rangeSelection.Max.X))
 						continue;

@@ -120,7 +120,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
          /// </summary>
          public virtual void ConfigureValueAxis(IActivity activity, Axis axis)
          {
-            axis.Type = AxisType.double_;
+            axis.Type = AxisType.Linear;
             axis.Title.Text = ChartAxisLabel;
          }
 
@@ -144,7 +144,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
          /// </summary>
          public virtual void AddCalculateSpanHandler(ActivityCharts.SplitsChartXAxisLabelType labelType, IActivity activity, CurveItem curveItem, IList<LapDetailInfo> laps)
          {
-            curveItem.CalculateSpanLabel += new CurveItem.CalculateSpanLabelHandler(delegate(GraphPane pane, CurveItem curve)
+            curveItem.Selection().CalculateSpanLabel += new CalculateSpanLabelHandler(delegate(GraphPane pane, CurveItem curve)
             {
                double total = 0;
                double sum = 0;
@@ -153,7 +153,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
                // selection is weighted the same way.
                bool averageOverDistance = AverageOverLapDistance(labelType, activity, laps);
 
-               foreach(LapDetailInfo lap in LapsForSelection(curve.RangeSelection, laps))
+               foreach(LapDetailInfo lap in LapsForSelection(curve.Selection().RangeSelection, laps))
                {
                   // Time weighting is the default. Distance weighting is used where the value is a
                   // time per distance, such as pace, so long slow laps count in proportion to the
@@ -325,7 +325,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
          public override void ConfigureValueAxis(IActivity activity, Axis axis)
          {
             base.ConfigureValueAxis(activity, axis);
-            axis.Type = AxisType.time;
+            axis.SetTimeAxis();
          }
 
          /// <summary>
@@ -335,9 +335,9 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
          /// </summary>
          public override void AddCalculateSpanHandler(ActivityCharts.SplitsChartXAxisLabelType labelType, IActivity activity, CurveItem curveItem, IList<LapDetailInfo> laps)
          {
-            curveItem.CalculateSpanLabel += new CurveItem.CalculateSpanLabelHandler(delegate(GraphPane pane, CurveItem curve)
+            curveItem.Selection().CalculateSpanLabel += new CalculateSpanLabelHandler(delegate(GraphPane pane, CurveItem curve)
                {
-                  double value = curve.RangeSelection.Change(pane);
+                  double value = curve.Selection().RangeSelection.Change(pane);
                   return (value>0 ? "+" : "")+curve.ValueAxis(pane).Scale.MakeLabel(pane, 0, value, 1);
                });
          }
@@ -470,15 +470,15 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
             switch(ActivitySpeedUnits(activity))
             {
                case Speed.Units.PerHour:
-                  axis.Scale.MinimumDecimals = 1;
+                  axis.SetMinimumDecimals(1);
                   break;
 
                case Speed.Units.Pace:
-                  axis.Type = AxisType.time;
+                  axis.SetTimeAxis();
                   break;
             }
 
-            axis.Scale.CheckZeroLever = false;
+            axis.SetCheckZeroLever(false);
          }
 
          /// <summary>
@@ -1044,7 +1044,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
          public override void ConfigureValueAxis(IActivity activity, Axis axis)
          {
             base.ConfigureValueAxis(activity, axis);
-            axis.Scale.CheckZeroLever = false;
+            axis.SetCheckZeroLever(false);
          }
 
          public IList<ChartDataSeriesInfo<LapDetailInfo>> GetLapsData(ActivityCharts.SplitsChartXAxisLabelType labelType, IActivity activity, IList<LapDetailInfo> laps)
@@ -1126,7 +1126,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
          public override void ConfigureValueAxis(IActivity activity, Axis axis)
          {
             base.ConfigureValueAxis(activity, axis);
-            axis.Scale.CheckZeroLever = false;
+            axis.SetCheckZeroLever(false);
          }
 
          public IList<ChartDataSeriesInfo<LapDetailInfo>> GetLapsData(ActivityCharts.SplitsChartXAxisLabelType labelType, IActivity activity, IList<LapDetailInfo> laps)
@@ -1192,7 +1192,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
          public override void ConfigureValueAxis(IActivity activity, Axis axis)
          {
             base.ConfigureValueAxis(activity, axis);
-            axis.Scale.CheckZeroLever = false;
+            axis.SetCheckZeroLever(false);
          }
 
          public IList<ChartDataSeriesInfo<LapDetailInfo>> GetLapsData(ActivityCharts.SplitsChartXAxisLabelType labelType, IActivity activity, IList<LapDetailInfo> laps)
@@ -1287,7 +1287,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
          public override void ConfigureValueAxis(IActivity activity, Axis axis)
          {
             base.ConfigureValueAxis(activity, axis);
-            axis.Scale.CheckZeroLever = false;
+            axis.SetCheckZeroLever(false);
          }
 
          public IList<ChartDataSeriesInfo<LapDetailInfo>> GetLapsData(ActivityCharts.SplitsChartXAxisLabelType labelType, IActivity activity, IList<LapDetailInfo> laps)
@@ -1352,7 +1352,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
          public override void ConfigureValueAxis(IActivity activity, Axis axis)
          {
             base.ConfigureValueAxis(activity, axis);
-            axis.Scale.CheckZeroLever = false;
+            axis.SetCheckZeroLever(false);
          }
 
          public IList<ChartDataSeriesInfo<LapDetailInfo>> GetLapsData(ActivityCharts.SplitsChartXAxisLabelType labelType, IActivity activity, IList<LapDetailInfo> laps)
@@ -1409,7 +1409,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
          public override void ConfigureValueAxis(IActivity activity, Axis axis)
          {
             base.ConfigureValueAxis(activity, axis);
-            axis.Scale.CheckZeroLever = false;
+            axis.SetCheckZeroLever(false);
          }
 
          public IList<ChartDataSeriesInfo<LapDetailInfo>> GetLapsData(ActivityCharts.SplitsChartXAxisLabelType labelType, IActivity activity, IList<LapDetailInfo> laps)
@@ -1471,7 +1471,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
          public override void ConfigureValueAxis(IActivity activity, Axis axis)
          {
             base.ConfigureValueAxis(activity, axis);
-            axis.Scale.CheckZeroLever = false;
+            axis.SetCheckZeroLever(false);
          }
 
          public IList<ChartDataSeriesInfo<LapDetailInfo>> GetLapsData(ActivityCharts.SplitsChartXAxisLabelType labelType, IActivity activity, IList<LapDetailInfo> laps)
@@ -1532,7 +1532,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
          public override void ConfigureValueAxis(IActivity activity, Axis axis)
          {
             base.ConfigureValueAxis(activity, axis);
-            axis.Scale.CheckZeroLever = false;
+            axis.SetCheckZeroLever(false);
          }
 
          public IList<ChartDataSeriesInfo<LapDetailInfo>> GetLapsData(ActivityCharts.SplitsChartXAxisLabelType labelType, IActivity activity, IList<LapDetailInfo> laps)
@@ -1593,7 +1593,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
          public override void ConfigureValueAxis(IActivity activity, Axis axis)
          {
             base.ConfigureValueAxis(activity, axis);
-            axis.Scale.CheckZeroLever = false;
+            axis.SetCheckZeroLever(false);
          }
 
          public IList<ChartDataSeriesInfo<LapDetailInfo>> GetLapsData(ActivityCharts.SplitsChartXAxisLabelType labelType, IActivity activity, IList<LapDetailInfo> laps)

@@ -33,7 +33,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
                         RefreshData(true);
                 };
             }
-            SelectData += new ZedGraph.ZedGraphControl.SelectDataHandler(AthleteHistoryChart_SelectData);
+            SelectData += new ZedGraphControl.SelectDataHandler(AthleteHistoryChart_SelectData);
         }
 
         #region Public Properties
@@ -262,14 +262,14 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
             return bHaveData;
         }
 
-        void AthleteHistoryChart_SelectData(object sender, ZedGraph.ZedGraphControl.SelectDataEventArgs e)
+        void AthleteHistoryChart_SelectData(object sender, ZedGraphControl.SelectDataEventArgs e)
         {
             // Any new selection from the chart replaces the earlier list; if the event has no
             // curve or ranges, the selection ends up empty.
             selectedDates.Clear();
-            if (null != e.Curve && null != e.Curve.RangeSelection)
+            if (null != e.Curve && null != e.Curve.Selection().RangeSelection)
             {
-                foreach (RangeSelection range in e.Curve.RangeSelection)
+                foreach (RangeSelection range in e.Curve.Selection().RangeSelection)
                 {
                     //skipping NaN values
                     if (!Single.IsNaN(range.Min.X) && !Single.IsNaN(range.Max.X))

@@ -17,7 +17,7 @@ using DravoVanSoftware.SportTracks.Data;
 
 namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
 {
-  class AthleteHistoryChartDataProviders
+  namespace AthleteHistoryChartDataProviders
   {
     /// <summary>
     /// Shared base for the history chart providers. It holds the provider id and the default axis
@@ -80,11 +80,11 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
       /// </summary>
       public virtual void AddCalculateSpanHandler(CurveItem curveItem)
       {
-        curveItem.CalculateSpanLabel += delegate(GraphPane pane, CurveItem curve)
+        curveItem.Selection().CalculateSpanLabel += delegate(GraphPane pane, CurveItem curve)
         {
           // Change is the value difference across the selected range. Positive values get an
           // explicit "+", and negative values keep their own minus sign, so 1.5 shows as "+1.5".
-          double change = curve.RangeSelection.Change(pane);
+          double change = curve.Selection().RangeSelection.Change(pane);
           return (change > 0 ? "+" : "") + curve.ValueAxis(pane).Scale.MakeLabel(pane, (int)0, (double)change, (int)1);
         };
       }
@@ -123,7 +123,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
       {
         base.ConfigureValueAxis(axis);
         // One decimal place, so small weight changes stay visible on the axis.
-        axis.Scale.MinimumDecimals = 1;
+        axis.SetMinimumDecimals(1);
       }
 
       public IList<ChartDataSeriesInfo<DateTime>> GetDataByDate(IAthlete athlete)
@@ -837,7 +837,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
         base.ConfigureValueAxis(axis);
         // Set after the base call, so it overrides the linear type the base sets, while keeping
         // the base title.
-        axis.Type = AxisType.Time;
+        axis.SetTimeAxis();
       }
       public override void AddCalculateSpanHandler(CurveItem curveItem)
       {

@@ -225,9 +225,9 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
          // Max.X. Both values are in display units until they are converted below.
          float from = float.NaN;
          float to = float.NaN;
-         if (e.Curve != null && e.Curve.RangeSelection != null && route != null)
+         if (e.Curve != null && e.Curve.Selection().RangeSelection != null && route != null)
          {
-            foreach (RangeSelection selectRange in e.Curve.RangeSelection)
+            foreach (RangeSelection selectRange in e.Curve.Selection().RangeSelection)
             {
                if (!float.IsNaN(selectRange.Min.X))
                {
@@ -322,9 +322,9 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
 
             public override void AddCalculateSpanHandler(CurveItem curveItem)
             {
-               curveItem.CalculateSpanLabel += delegate(GraphPane pane, CurveItem curve)
+               curveItem.Selection().CalculateSpanLabel += delegate(GraphPane pane, CurveItem curve)
                {
-                  double change = curve.RangeSelection.Change(pane);
+                  double change = curve.Selection().RangeSelection.Change(pane);
                   // Only positive changes get an explicit "+". Negative values already carry their
                   // sign, and zero gets none.
                   return (change > 0 ? "+" : "") + curve.ValueAxis(pane).Scale.MakeLabel(pane, 0, change, 1);

@@ -15,7 +15,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Mapping
         #region Private members
 
         private IMapProjection projection = new ShadingMercatorMapProjection ();
-        private string baseUrl = "http://hillshading.example/hill/{2}/{0}/{1}.png";
+        private string baseUrl = Properties.Settings.Default.ElevationShading_TileUrl;
 
         #endregion
 

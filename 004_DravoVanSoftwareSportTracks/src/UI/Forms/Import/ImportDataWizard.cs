@@ -1151,7 +1151,7 @@ namespace DravoVanSoftware.SportTracks.UI.Forms.Import
 				{
 					// Each activity counts for its location and every parent location, with at
 					// most 60 per location.
-					Location loc = Location.Parse(hist.Location);
+					Location loc = Data.Location.Parse(hist.Location);
 					while (loc != null)
 					{
 						if (!locationMap.ContainsKey(loc))

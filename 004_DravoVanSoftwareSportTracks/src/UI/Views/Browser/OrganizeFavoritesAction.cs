@@ -6,7 +6,7 @@ using DravoVanSoftware.Common.Visuals.Fitness;
 using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.SportTracks.Plugin.Browser;
 
-namespace DravoVanSoftware.SportTracks.UI.Views.Browser
+namespace DravoVanSoftware.SportTracks.Plugin.Browser.Actions
 {
     /// <summary>
     /// Toolbar action that opens the favorites organizer view. It is always enabled and has no menu
@@ -44,7 +44,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Browser
         public void Run(Rectangle rectButton)
         {
             // The button rectangle is not used, and the view is opened without a bookmark.
-            application.ShowView(OrganizeFavoritesView.ViewId, null);
+            application.ShowView(Views.OrganizeFavoritesView.ViewId, null);
         }
 
         public string Title

@@ -3,12 +3,12 @@ using System.Xml;
 
 using DravoVanSoftware.Common.Visuals;
 
-namespace DravoVanSoftware.SportTracks.UI.Views.Browser
+namespace DravoVanSoftware.SportTracks.Plugin.Browser.Preferences
 {
 	/// <summary>
 	/// Named web link stored in a shortcuts folder.
 	/// </summary>
-	internal class UrlShortcut : INamedChildItem
+	internal class UrlShortcut : IShortcutFolderItem
 	{
 		private class xmlTags {
 			public const string name = "name";
@@ -16,7 +16,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Browser
 		}
 
 		private ShortcutsFolder folder;
-		public ShortcutsFolder Folder {
+		public ShortcutsFolder ParentFolder {
 			get {
 				return folder;
 			}

@@ -5,15 +5,14 @@ using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.Common.Visuals.Fitness;
 
 using DravoVanSoftware.SportTracks.Actions;
-using DravoVanSoftware.SportTracks.Forms;
 using DravoVanSoftware.SportTracks.Plugin.Equipment;
 
-namespace DravoVanSoftware.SportTracks.UI.Views.Equipment
+namespace DravoVanSoftware.SportTracks.Plugin.Equipment.Views.EquipmentView.Actions
 {
 	/// <summary>
 	/// Removes the currently selected element from the logbook
 	/// </summary>
-	class RemoveEquipmentItemAction : ActionBase
+	class RemoveEquipmentItemAction : SportTracks.Actions.ActionBase
 	{
 		/// <summary>
 		/// Removes the selected equipment item after the user confirms.
@@ -47,7 +46,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Equipment
 		#region Action Overrides
 		public override string Title {
 			get {
-				return Properties.Resources.UI_Views_Equipment_RemoveEquipmentItemAction_Text;
+				return CommonResources.Text.ActionRemove;
 			}
 		}
 		public override System.Drawing.Image Image {
@@ -68,7 +67,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Equipment
 				object obj = SelectedItem;
 				// The type check runs first, so the prompt appears only for an equipment item.
 				if (obj is IEquipmentItem && MessageDialog.Show(Properties.Resources.UI_Views_Equipment_RemoveEquipmentItemAction_RemoveConfirmationPrompt_Text,
-						Properties.Resources.UI_Views_Equipment_RemoveEquipmentItemAction_RemoveConfirmationPrompt_Title,
+						Properties.Resources.Common_Prompt_ConfirmRemove_Title,
 						System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Warning) == System.Windows.Forms.DialogResult.Yes) {
 					IEquipmentItem equipmentItem = (IEquipmentItem)obj;
 					// Detaches the item from its parent's sub-parts before taking it out of the

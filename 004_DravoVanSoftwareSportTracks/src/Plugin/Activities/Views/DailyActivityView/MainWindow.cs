@@ -36,7 +36,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView
       private SplitContainer bottomSplitContainer;
       private ActivitySummaryInfoPage summaryInfoPage;
       protected PageSelectorBanner leftSideBanner;
-      private Panel leftSidePagesContainer;
+      private System.Windows.Forms.Panel leftSidePagesContainer;
       private RouteControlSelectorBanner rightSideBanner;
       private ActivityGPSRoutePage gpsRoutePage;
       private TableLayoutPanel leftSideTableLayoutPanel;

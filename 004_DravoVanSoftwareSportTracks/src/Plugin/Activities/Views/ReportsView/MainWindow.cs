@@ -651,8 +651,8 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities.Views.ReportsView
 		{
 			// The calendar follows the list only when the selection yields a single activity or a
 			// day group. Other groups leave the calendar date unchanged.
-			IActivity selectedActivity = CollectionUtils.GetSingleItemOfType<IActivity>(activitiesList.SelectedItems);
-			GroupedActivities selectedGroup = CollectionUtils.GetSingleItemOfType<GroupedActivities>(activitiesList.SelectedItems);
+			IActivity selectedActivity = Common.Visuals.Util.CollectionUtils.GetSingleItemOfType<IActivity>(activitiesList.SelectedItems);
+			GroupedActivities selectedGroup = Common.Visuals.Util.CollectionUtils.GetSingleItemOfType<GroupedActivities>(activitiesList.SelectedItems);
 			if (selectedActivity != null)
 			{
 				// The activity's local start date is used, so an evening activity stays on the
@@ -865,7 +865,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities.Views.ReportsView
 
 		private void ShowSelectedActivityInDailyView()
 		{
-			IActivity selectedActivity = CollectionUtils.GetSingleItemOfType<IActivity>(this.SelectedItems);
+			IActivity selectedActivity = Common.Visuals.Util.CollectionUtils.GetSingleItemOfType<IActivity>(this.SelectedItems);
 			if (selectedActivity != null)
 			{
 				// The same "id=" form that BookmarkRouteItem reads.
@@ -898,7 +898,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities.Views.ReportsView
 		private IContainer components = null;
 		private SplitContainer mainSplitContainer;
 		private TableLayoutPanel bottomTableLayoutPanel;
-		private Panel detailPanel;
+		private System.Windows.Forms.Panel detailPanel;
 		private TableLayoutPanel topTableLayoutPanel;
 		private MainWindowButtonPanel listButtons;
 		private ActivityFilterSelector filterSelector;

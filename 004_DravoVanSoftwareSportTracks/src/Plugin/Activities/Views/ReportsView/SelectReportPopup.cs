@@ -75,7 +75,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities.Views.ReportsView
     {
       set
       {
-        if (SportTracks.Util.Application.Instance.IsLicensed)
+        if (SportTracks.Application.Instance.IsLicensed)
         {
           // Items are appended to what the list already holds. The tree is bound to this same list
           // instance.

@@ -7,7 +7,6 @@ using DravoVanSoftware.Common.Visuals.Fitness;
 using DravoVanSoftware.SportTracks.Actions;
 using DravoVanSoftware.SportTracks.Plugin.Athlete.Preferences;
 using DravoVanSoftware.SportTracks.Plugin.Athlete.Views.AthleteView.Actions;
-using DravoVanSoftware.SportTracks.Plugin.Athlete.Views.AthleteView.Editors;
 using DravoVanSoftware.SportTracks.UI;
 using DravoVanSoftware.SportTracks.UI.Views;
 

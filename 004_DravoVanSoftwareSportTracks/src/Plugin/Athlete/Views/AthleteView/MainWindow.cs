@@ -162,14 +162,14 @@ namespace DravoVanSoftware.SportTracks.Plugin.Athlete.Views.AthleteView
          set
          {
             // A date wins over a group. If the list holds neither, the selection stays as it was.
-            DateTime selectedDate = CollectionUtils.GetSingleItemOfType<DateTime>(value);
+            DateTime selectedDate = Common.Visuals.Util.CollectionUtils.GetSingleItemOfType<DateTime>(value);
             if (selectedDate != DateTime.MinValue)
             {
                SelectedDate = selectedDate;
             }
             else
             {
-               GroupedAthleteInfoEntries selectedGroup = CollectionUtils.GetSingleItemOfType<GroupedAthleteInfoEntries>(value);
+               GroupedAthleteInfoEntries selectedGroup = Common.Visuals.Util.CollectionUtils.GetSingleItemOfType<GroupedAthleteInfoEntries>(value);
                if (selectedGroup != null)
                {
                   SelectedGroup = selectedGroup;
@@ -192,14 +192,14 @@ namespace DravoVanSoftware.SportTracks.Plugin.Athlete.Views.AthleteView
 
       protected virtual void OnHistoryListSelectedItemsChanged(object sender, EventArgs e)
       {
-         IAthleteInfoEntry selectedEntry = CollectionUtils.GetSingleItemOfType<IAthleteInfoEntry>(historyList.SelectedItems);
+         IAthleteInfoEntry selectedEntry = Common.Visuals.Util.CollectionUtils.GetSingleItemOfType<IAthleteInfoEntry>(historyList.SelectedItems);
          if (selectedEntry != null)
          {
             SelectedDate = selectedEntry.Date;
          }
          else
          {
-            GroupedAthleteInfoEntries selectedGroup = CollectionUtils.GetSingleItemOfType<GroupedAthleteInfoEntries>(historyList.SelectedItems);
+            GroupedAthleteInfoEntries selectedGroup = Common.Visuals.Util.CollectionUtils.GetSingleItemOfType<GroupedAthleteInfoEntries>(historyList.SelectedItems);
             if (selectedGroup != null)
             {
                SelectedGroup = selectedGroup;
@@ -419,7 +419,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Athlete.Views.AthleteView
 
       void RefreshTrialLabel()
       {
-         IValueRange<DateTime> trialDates = null;
+         DravoVanSoftware.Common.Data.IValueRange<DateTime> trialDates = null;
          if (athlete != null) trialDates = ((Data.Athlete)athlete).EntryDatesExcludedDuringTrial;
          // A null range means the trial excludes no entries. Row 0 holds the warning panel, so a
          // height of 0 collapses it.

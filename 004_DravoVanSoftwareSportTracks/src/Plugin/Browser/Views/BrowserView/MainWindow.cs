@@ -9,7 +9,6 @@ using System.Xml.Serialization;
 
 using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.Common.Visuals.Util;
-using DravoVanSoftware.SportTracks.Device;
 using DravoVanSoftware.SportTracks;
 using DravoVanSoftware.SportTracks.UI;
 using DravoVanSoftware.SportTracks.UI.Views;
@@ -592,7 +591,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Browser.Views.BrowserView
         {
           // Only the first UrlShortcut in the list is used. If there is none, the set does
           // nothing.
-          UrlShortcut item = CollectionUtils.GetFirstItemOfType<UrlShortcut>(value);
+          UrlShortcut item = Common.Visuals.Util.CollectionUtils.GetFirstItemOfType<UrlShortcut>(value);
           if (item != null)
             webBrowser.Navigate(FixUrl(item.Url));
         }

@@ -521,11 +521,11 @@ namespace DravoVanSoftware.SportTracks.Plugin.Equipment.Views.EquipmentView
       IList<GroupByInfo> items = new List<GroupByInfo>();
       // GroupBy keys are the enum names, which match the keys of groupPropertyMap and the values
       // parsed back in SetGroupBy.
-      items.Add(new GroupByInfo(GroupedEquipmentItems.GroupBy.None.ToString(), CommonResources.Text.LabelNone));
-      items.Add(new GroupByInfo(GroupedEquipmentItems.GroupBy.InUse.ToString(), DravoVanSoftware.SportTracks.Properties.Resources.Common_Label_InUse));
-      items.Add(new GroupByInfo(GroupedEquipmentItems.GroupBy.Type.ToString(), CommonResources.Text.LabelType));
-      items.Add(new GroupByInfo(GroupedEquipmentItems.GroupBy.Brand.ToString(), DravoVanSoftware.SportTracks.Properties.Resources.Common_Label_Brand));
-      items.Add(new GroupByInfo(GroupedEquipmentItems.GroupBy.Usage.ToString(), DravoVanSoftware.SportTracks.Properties.Resources.Common_Label_Usage));
+      items.Add(new GroupByInfo(GroupedEquipmentItems.GroupBy.None.ToString(), CommonResources.Text.LabelNone, false));
+      items.Add(new GroupByInfo(GroupedEquipmentItems.GroupBy.InUse.ToString(), DravoVanSoftware.SportTracks.Properties.Resources.Common_Label_InUse, false));
+      items.Add(new GroupByInfo(GroupedEquipmentItems.GroupBy.Type.ToString(), CommonResources.Text.LabelType, false));
+      items.Add(new GroupByInfo(GroupedEquipmentItems.GroupBy.Brand.ToString(), DravoVanSoftware.SportTracks.Properties.Resources.Common_Label_Brand, false));
+      items.Add(new GroupByInfo(GroupedEquipmentItems.GroupBy.Usage.ToString(), DravoVanSoftware.SportTracks.Properties.Resources.Common_Label_Usage, false));
       return items;
     }
 

@@ -131,7 +131,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Equipment.Views.EquipmentView
             case ExpectedLifeType.Distance:
               Length.Units unit = distanceUnits;
               // The parser returns metres, so 1500 m is stored as 1.5 km. A NaN result leaves 0.
-              double d = Length.ParseDistanceMeters(text, out unit);
+              double d = Length.ParseDistanceMeters(text, ref unit);
               if (!double.IsNaN(d))
                 val = (float)Length.Convert(d, Length.Units.Meter, Length.Units.Kilometer);
               break;

@@ -10,7 +10,6 @@ using DravoVanSoftware.SportTracks.UI.Content;
 using DravoVanSoftware.SportTracks.Util;
 using CommonResources = DravoVanSoftware.Common.Visuals.CommonResources;
 using Length=DravoVanSoftware.Common.Data.Measurement.Length;
-using mActivity = DravoVanSoftware.SportTracks.Activity;
 using Time=DravoVanSoftware.Common.Data.Measurement.Time;
 using CustomDataTypeUI = DravoVanSoftware.Common.Visuals.Fitness.CustomData.CustomDataTypeUI;
 
@@ -112,7 +111,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Equipment.Views.EquipmentView
     }
     protected override string GetText(GroupedItem<IEquipmentItem> group, Column column)
     {
-      if (IsFirstColumn(column)) return TextUtils.ReplaceBlankWithNoneParens(group.GroupName);
+      if (column.Parent != null && column.Parent.Columns.IndexOf(column) == 0) return TextUtils.ReplaceBlankWithNoneParens(group.GroupName);
       if (blankGroupColumns.Contains(column.Id)) return "";
       string[] columnName = column.Id.Split('.');
       if (columnName.Length == 2 && columnName[0] == "Custom")

@@ -49,7 +49,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Equipment.Views.EquipmentView
             // Dereferences myMainWindow, which stays null until CreatePageControl runs. Adding an
             // item therefore assumes the page control was created first.
             addAction.ItemAdded += (sender, e) => myMainWindow.ItemAdded();
-            ActionMenuAction actionMenu = new SportTracks.Actions.EditMenuAction(application,
+            SportTracks.Actions.ActionMenuAction actionMenu = new SportTracks.Actions.EditMenuAction(application,
                 ExtendActionsManager.Instance.GetEquipmentViewActions(ExtendViewActions.Location.EditMenu, this));
             actionMenu.AlwaysVisible = true;
             actions = new IAction[] {

@@ -338,8 +338,8 @@ namespace DravoVanSoftware.SportTracks.Plugin.Equipment.Views.EquipmentView
     private SplitContainer bottomSplitContainer;
     private EquipmentItemSummaryInfoPage summaryInfoPage;
     protected PageSelectorBanner leftSideBanner;
-    private Panel leftSidePagesContainer;
-    private Panel rightSidePagesContainer;
+    private System.Windows.Forms.Panel leftSidePagesContainer;
+    private System.Windows.Forms.Panel rightSidePagesContainer;
     protected PageSelectorBanner rightSideBanner;
 
     protected override void Dispose(bool disposing)
@@ -356,10 +356,10 @@ namespace DravoVanSoftware.SportTracks.Plugin.Equipment.Views.EquipmentView
       mainSplitContainer = new SplitContainer();
       equipmentList = new EquipmentList();
       bottomSplitContainer = new SplitContainer();
-      leftSidePagesContainer = new Panel();
+      leftSidePagesContainer = new System.Windows.Forms.Panel();
       leftSideBanner = new PageSelectorBanner();
       summaryInfoPage = new EquipmentItemSummaryInfoPage();
-      rightSidePagesContainer = new Panel();
+      rightSidePagesContainer = new System.Windows.Forms.Panel();
       rightSideBanner = new PageSelectorBanner();
       mainSplitContainer.Panel1.SuspendLayout();
       mainSplitContainer.Panel2.SuspendLayout();

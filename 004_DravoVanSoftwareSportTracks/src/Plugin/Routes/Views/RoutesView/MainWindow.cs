@@ -18,7 +18,6 @@ namespace DravoVanSoftware.SportTracks.Plugin.Routes.Views.RoutesView
    using DravoVanSoftware.Common.Visuals.Mapping;
    using DravoVanSoftware.SportTracks.Plugin.Routes.Views.RoutesView.Actions;
    using DravoVanSoftware.SportTracks.UI.Controls.Mapping;
-   using DravoVanSoftware.SportTracks.Resources;
    using DravoVanSoftware.Common.Data.Fitness;
    using DravoVanSoftware.Common.Visuals.Fitness;
    using DravoVanSoftware.Common.Data;

@@ -297,9 +297,9 @@ namespace DravoVanSoftware.SportTracks.Plugin.Routes.Views.RoutesView
     public static IList<IRoute> SelectedRoutes(ICollection selectedItems)
     {
       List<IRoute> items = new List<IRoute>();
-      items.AddRange(CollectionUtils.GetItemsOfType<IRoute>(selectedItems));
+      items.AddRange(Common.Visuals.Util.CollectionUtils.GetItemsOfType<IRoute>(new ArrayList(selectedItems)));
 
-      foreach (GroupedRoutes groupedRoutes in CollectionUtils.GetItemsOfType<GroupedRoutes>(selectedItems))
+      foreach (GroupedRoutes groupedRoutes in Common.Visuals.Util.CollectionUtils.GetItemsOfType<GroupedRoutes>(new ArrayList(selectedItems)))
       {
         items.AddRange(groupedRoutes.AllContainedItems);
       }

@@ -6,7 +6,6 @@ using System.Drawing;
 using DravoVanSoftware.Common.Data.Measurement;
 using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.Common.Visuals.Mapping;
-using DravoVanSoftware.Common.Visuals.Map;
 using DravoVanSoftware.Common.Visuals.Fitness;
 using DravoVanSoftware.Common.Data;
 using DravoVanSoftware.Common.Data.GPS;
@@ -21,7 +20,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Mapping.PointerModes
     /// second click fixes the end. The overlays show the straight-line distance, and when both
     /// points lie on the same route item, the distance along that route.
     /// </summary>
-    class MeasurePointerMode : PointerModeBase
+    class MeasurePointerMode : PointerModeBase, IRouteControlPointerMode
     {
       public static Guid ID = new Guid("8E5497FC-89F4-4b85-B5AE-6605BB3CE916");
 

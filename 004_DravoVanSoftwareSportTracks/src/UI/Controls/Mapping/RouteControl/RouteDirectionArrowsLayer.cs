@@ -9,7 +9,6 @@ using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.Common.Visuals.Mapping;
 using DravoVanSoftware.Common.Visuals.Drawing;
 
-using DravoVanSoftware.SportTracks.BuiltInExtensions.GPSToolbox.MapTileServers;
 using DravoVanSoftware.SportTracks.Util;
 
 namespace DravoVanSoftware.SportTracks.UI.Controls.Mapping.RouteControl

@@ -54,7 +54,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView
       private System.Windows.Forms.Label maxPowerLabel;
       private DravoVanSoftware.Common.Visuals.TextBox maxPowerTextBox;
       private ZoneInfoList zonesList;
-      protected DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView.Pages.ActivityDetailChartWithBanner chart;
+      protected DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView.ActivityDetailChartWithBanner chart;
       private System.Windows.Forms.Label avgPowerLabel;
 
       protected override void Dispose(bool disposing)
@@ -73,8 +73,8 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView
 			this.avgPowerTextBox = new DravoVanSoftware.Common.Visuals.TextBox();
 			this.maxPowerLabel = new System.Windows.Forms.Label();
 			this.maxPowerTextBox = new DravoVanSoftware.Common.Visuals.TextBox();
-			this.zonesList = new DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView.Pages.ZoneInfoList();
-			this.chart = new DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView.Pages.ActivityDetailChartWithBanner();
+			this.zonesList = new DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView.ZoneInfoList();
+			this.chart = new DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView.ActivityDetailChartWithBanner();
 			this.avgPowerLabel = new System.Windows.Forms.Label();
 			this.splitContainer.Panel1.SuspendLayout();
 			this.splitContainer.Panel2.SuspendLayout();
@@ -277,7 +277,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView
             IList<IActivity> actList = AllSelectedActivities;
             if (actList.Count > 0)
             {
-               GroupedActivities allActivities = GroupedActivities.CreateTotalsRow(null, actList);
+               GroupedActivities allActivities = GroupedActivities.CreateTotalsRow((IActivityCategory)null, actList);
                avgPowerTextBox.Text = TextUtils.ToString(allActivities.AveragePower, "0.0");
                // The max box takes the totals row's MaximumAveragePower value.
                maxPowerTextBox.Text = TextUtils.ToString(allActivities.MaximumAveragePower, "0.0");

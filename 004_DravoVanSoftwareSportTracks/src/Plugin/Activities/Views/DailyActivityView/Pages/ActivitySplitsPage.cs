@@ -43,7 +43,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView
       private ChartPageBanner chartBanner;
       private System.Windows.Forms.TableLayoutPanel chartLayoutPanel;
       private ChartPageChartToolbar chartToolbar;
-      private ActivitySplitsChart chart;
+      private UI.Controls.Chart.ActivitySplitsChart chart;
       private ChartTypeBannerController<IActivitySplitsChartDataProvider> chartBannerController;
       private Plugin.Activities.Preferences.SplitsPagePreferences preferences;
       private bool changingLapData;
@@ -80,7 +80,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView
          chartBanner = new ChartPageBanner();
          toolTip = new System.Windows.Forms.ToolTip(components);
          chartToolbar = new ChartPageChartToolbar();
-         chart = new ActivitySplitsChart();
+         chart = new UI.Controls.Chart.ActivitySplitsChart();
          splitContainer.Panel1.SuspendLayout();
          splitContainer.Panel2.SuspendLayout();
          splitContainer.SuspendLayout();
@@ -716,7 +716,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView
       protected void OnPagePropertyChanged(object sender, PropertyChangedEventArgs e) {
          // Maximizing the chart collapses the list half of the split container.
          if (e.PropertyName == "PageMaximized") {
-            chartBanner.ViewState = PageMaximized ? UI.ViewPanel.PanelState.Panel2Maximized : UI.ViewPanel.PanelState.Panel2LowerHalf;
+            chartBanner.ViewState = PageMaximized ? UI.ViewPanel.PanelState.Maximized : UI.ViewPanel.PanelState.Panel2LowerHalf;
             if (splitContainer != null) {
                splitContainer.Panel1Collapsed = PageMaximized;
             }
@@ -994,7 +994,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView
       }
 
       private LapDetailInfo SelectedLap {
-         get { return (SelectedActivity == null) ? null : CollectionUtils.GetSingleItemOfType<LapDetailInfo>(lapList.SelectedItems); }
+         get { return (SelectedActivity == null) ? null : Common.Visuals.Util.CollectionUtils.GetSingleItemOfType<LapDetailInfo>(lapList.SelectedItems); }
       }
 
       /// <summary>

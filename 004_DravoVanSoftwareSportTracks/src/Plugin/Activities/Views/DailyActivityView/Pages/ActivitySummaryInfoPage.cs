@@ -451,7 +451,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView
         if (activities.Count > 0)
         {
           // Find the first date among the activities and the last date among them
-          GroupedActivities totals = GroupedActivities.CreateTotalsRow(null, activities);
+          GroupedActivities totals = GroupedActivities.CreateTotalsRow((IActivityCategory)null, activities);
           this.categoryTextBox.Text = totals.CategoryName;
           this.locationTextBox.Text = totals.Location;
           

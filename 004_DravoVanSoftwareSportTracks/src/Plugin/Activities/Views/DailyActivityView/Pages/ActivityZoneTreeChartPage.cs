@@ -225,7 +225,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView
                 if (SelectedActivity == null || ZonesList == null)
                     return null;
                 else
-                    return CollectionUtils.GetFirstItemOfType<ZoneInfo>(ZonesList.SelectedItems);
+                    return Common.Visuals.Util.CollectionUtils.GetFirstItemOfType<ZoneInfo>(ZonesList.SelectedItems);
             }
         }
         

@@ -10,14 +10,12 @@ using DravoVanSoftware.SportTracks.Plugin.Athlete.Views.DailyActivityView;
 using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.Common.Data;
 using DravoVanSoftware.Common.Data.Fitness.CustomData;
-using DravoVanSoftware.SportTracks.Data.Fitness.CustomData;
 using System.Globalization;
 using DravoVanSoftware.Common.Visuals;
 using System.Drawing;
 using System.ComponentModel;
 using DravoVanSoftware.Common.Visuals.Util;
 using System.Reflection;
-using DravoVanSoftware.SportTracks.Data.View;
 
 namespace DravoVanSoftware.SportTracks.Plugin.Athlete.Views.AthleteView.Pages
 {
@@ -218,7 +216,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Athlete.Views.AthleteView.Pages
         {
             DateTime start;
             DateTime end;
-            GetSelectedDates(CollectionUtils.GetSingleItemOfType<object>(SelectionProvider.SelectedItems), out start, out end);
+            GetSelectedDates(Common.Visuals.Util.CollectionUtils.GetSingleItemOfType<object>(SelectionProvider.SelectedItems), out start, out end);
             chart.SetSelectedDates(start, end);
         }
 

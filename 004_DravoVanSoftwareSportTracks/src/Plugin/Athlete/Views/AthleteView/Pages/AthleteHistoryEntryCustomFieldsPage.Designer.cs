@@ -1,5 +1,3 @@
-using DravoVanSoftware.SportTracks.Plugin.Athlete.Views.Common;
-using DravoVanSoftware.SportTracks.Plugin.Activities.Views.Common;
 
 namespace DravoVanSoftware.SportTracks.Plugin.Athlete.Views.AthleteView.Pages
 {

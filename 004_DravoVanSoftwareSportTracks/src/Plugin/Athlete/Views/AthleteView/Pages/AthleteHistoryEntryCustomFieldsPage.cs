@@ -6,10 +6,8 @@ using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.SportTracks.Plugin.Activities.Preferences;
 using DravoVanSoftware.SportTracks.Plugin.Athlete.Preferences;
-using DravoVanSoftware.SportTracks.Plugin.Athlete.Views.Common;
 using DravoVanSoftware.SportTracks.Properties;
 using DravoVanSoftware.SportTracks.UI.Controls;
-using DravoVanSoftware.SportTracks.Plugin.Activities.Views.Common;
 
 namespace DravoVanSoftware.SportTracks.Plugin.Athlete.Views.AthleteView.Pages
 {

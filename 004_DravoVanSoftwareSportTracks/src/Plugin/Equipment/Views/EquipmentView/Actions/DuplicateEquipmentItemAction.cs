@@ -48,7 +48,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Equipment.Views.EquipmentView.Acti
 		{
 			get
 			{
-                return CollectionUtils.GetSingleItemOfType<IEquipmentItem>(selectionProvider.SelectedItems) != null;
+                return Common.Visuals.Util.CollectionUtils.GetSingleItemOfType<IEquipmentItem>(selectionProvider.SelectedItems) != null;
 			}
 		}
 
@@ -62,7 +62,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Equipment.Views.EquipmentView.Acti
 
 		public override void Run(Rectangle rectButton)
 		{
-            IEquipmentItem item = CollectionUtils.GetSingleItemOfType<IEquipmentItem>(selectionProvider.SelectedItems);
+            IEquipmentItem item = Common.Visuals.Util.CollectionUtils.GetSingleItemOfType<IEquipmentItem>(selectionProvider.SelectedItems);
             if (application.Logbook == null || item == null)
             {
                 return;

@@ -7,11 +7,8 @@ using System.Windows.Forms;
 using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.Common.Visuals;
 using static DravoVanSoftware.Common.Visuals.TreeList;
-using DravoVanSoftware.SportTracks.Data.Fitness;
 using DravoVanSoftware.SportTracks.Properties;
 using DravoVanSoftware.SportTracks.Util;
-using DravoVanSoftware.SportTracks.Views;
-using DravoVanSoftware.SportTracks.Forms;
 using System.Drawing;
 
 #endregion

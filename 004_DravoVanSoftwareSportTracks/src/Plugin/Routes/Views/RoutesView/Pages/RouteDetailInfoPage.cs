@@ -14,7 +14,6 @@ using DravoVanSoftware.Common.Visuals.Util;
 using DravoVanSoftware.SportTracks.Controller;
 using DravoVanSoftware.SportTracks.Data;
 using DravoVanSoftware.SportTracks.Plugin;
-using DravoVanSoftware.SportTracks.Rtf;
 using DravoVanSoftware.SportTracks.UI.Controls.Chart;
 using DravoVanSoftware.SportTracks.UI.Forms;
 using DravoVanSoftware.SportTracks.Util;

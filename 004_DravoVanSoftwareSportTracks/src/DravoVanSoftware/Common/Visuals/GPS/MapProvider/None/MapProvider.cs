@@ -5,7 +5,8 @@ using DravoVanSoftware.Common.Data.GPS;
 using System.Drawing.Drawing2D;
 using DravoVanSoftware.SportTracks.Properties;
 
-namespace DravoVanSoftware.Common.Visuals.GPS.MapProvider.None;
+namespace DravoVanSoftware.Common.Visuals.GPS.MapProvider.None
+{
 
 // A MapProvider class that provides a null (empty) map (for path only display) 
 [System.Runtime.InteropServices.ComVisible(true)]
@@ -146,4 +147,5 @@ internal class MapProvider : IMapProvider, IMapProjection
         // No map images exist, so there is no image rectangle.
         return Rectangle.Empty;
     }
+}
 }

@@ -1,0 +1,272 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
+using System.Windows.Forms;
+
+using DravoVanSoftware.Common.Data.Fitness;
+using DravoVanSoftware.Common.Data.Measurement;
+using DravoVanSoftware.Common.Visuals;
+using DravoVanSoftware.Common.Visuals.Fitness;
+using DravoVanSoftware.SportTracks;
+using DravoVanSoftware.SportTracks.Data;
+using DravoVanSoftware.SportTracks.Data.Settings;
+using DravoVanSoftware.SportTracks.Plugin.Activities;
+using DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView;
+using DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView.Actions;
+using DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView.Pages;
+using DravoVanSoftware.SportTracks.Plugin.Activities.Views.ReportsView;
+using DravoVanSoftware.SportTracks.Util;
+using Xunit;
+
+using Application = DravoVanSoftware.SportTracks.Application;
+using Column = DravoVanSoftware.Common.Visuals.TreeList.Column;
+
+namespace DravoVanSoftware.Tests.Views.Activities
+{
+    /// <summary>
+    /// The activities and reports views on a logbook made here: the add and remove actions, a lap
+    /// added through the splits page, and the report list's totals per month. The application is
+    /// the program's own in its trial state, with a calendar of its own instead of the main window.
+    /// </summary>
+    [Collection("Application")]
+    public class ActivitiesViewTests : IDisposable
+    {
+        private static readonly FieldInfo InstanceField = typeof(Application).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic);
+        private readonly object previousApplication = InstanceField.GetValue(null);
+        private readonly TestApplication application;
+        private readonly Logbook logbook = new Logbook();
+
+        public ActivitiesViewTests()
+        {
+            ApplicationConfiguration.LoadConfiguration();
+            Logbook.CreateDefaultActivityCategories(logbook);
+            application = (TestApplication)FormatterServices.GetUninitializedObject(typeof(TestApplication));
+            GC.SuppressFinalize(application);
+            application.calendar = new TestCalendar();
+            SetField("licenseStatus", new Licensing.LicenseInfo());
+            SetField("preferences", new SystemPreferences(ApplicationConfiguration.Instance));
+            SetField("displayOptions", new DravoVanSoftware.SportTracks.Data.Options.DisplayOptions());
+            SetField("logbook", logbook);
+            InstanceField.SetValue(null, application);
+            ActivitiesPlugin.Instance.Application = application;
+        }
+
+        public void Dispose()
+        {
+            InstanceField.SetValue(null, previousApplication);
+        }
+
+        private void SetField(string name, object value)
+        {
+            typeof(Application).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(application, value);
+        }
+
+        /// <summary>Noon of a local day, as the logbook keeps it (UTC).</summary>
+        private static DateTime LocalNoon(int year, int month, int day)
+        {
+            return new DateTime(year, month, day, 12, 0, 0, DateTimeKind.Local).ToUniversalTime();
+        }
+
+        /// <summary>
+        /// Runs the action while a timer answers the confirmation dialog it opens.
+        /// </summary>
+        private static void RunAnswering(IAction action, DialogResult answer)
+        {
+            Timer timer = new Timer();
+            timer.Interval = 50;
+            timer.Tick += delegate
+            {
+                foreach (Form form in System.Windows.Forms.Application.OpenForms.Cast<Form>().ToList())
+                {
+                    if (form is MessageDialog && form.Visible)
+                    {
+                        timer.Stop();
+                        form.DialogResult = answer;
+                    }
+                }
+            };
+            timer.Start();
+            try
+            {
+                action.Run(Rectangle.Empty);
+            }
+            finally
+            {
+                timer.Stop();
+                timer.Dispose();
+            }
+        }
+
+        [Fact]
+        public void ActionsAddAnActivityOnTheCalendarDayAndRemoveItOnlyWhenConfirmed()
+        {
+            application.calendar.Selected = new DateTime(2026, 3, 14);
+            TestSelection selection = new TestSelection();
+
+            AddActivityAction add = new AddActivityAction(application, selection);
+            int added = 0;
+            add.ItemAdded += delegate { added++; };
+            add.Run(Rectangle.Empty);
+
+            IActivity activity = Assert.Single(logbook.Activities);
+            Assert.Equal(1, added);
+            Assert.Equal(new DateTime(2026, 3, 14), activity.StartTime.ToLocalTime().Date);
+            Assert.False(activity.HasStartTime);
+
+            RemoveActivityAction remove = new RemoveActivityAction(application, selection);
+            remove.Refresh();
+            Assert.False(remove.Enabled);
+
+            selection.SelectedItems = new object[] { activity };
+            remove.Refresh();
+            Assert.True(remove.Enabled);
+
+            RunAnswering(remove, DialogResult.No);
+            Assert.Same(activity, Assert.Single(logbook.Activities));
+
+            RunAnswering(remove, DialogResult.Yes);
+            Assert.Empty(logbook.Activities);
+        }
+
+        [Fact]
+        public void SplitsPageAddsALapEndingAtTheChosenTime()
+        {
+            DateTime start = LocalNoon(2026, 3, 14);
+            IActivity activity = logbook.Activities.Add(start);
+            activity.DistanceMetersTrack = new DravoVanSoftware.Common.Data.DistanceDataTrack2();
+            for (int second = 0; second <= 1800; second += 10)
+            {
+                activity.DistanceMetersTrack.Add(start.AddSeconds(second), second * 3.0f);
+            }
+
+            ActivitySplitsPage page = new ActivitySplitsPage();
+            page.Application = application;
+            TestSelection selection = new TestSelection();
+            selection.SelectedItems = new object[] { activity };
+            page.SelectionProvider = selection;
+            page.SplitType = ActivitySplit.SplitTypes.CustomTime;
+
+            // The page's add button opens the add-lap dialog; the lap ends 10 minutes in.
+            Timer timer = new Timer();
+            timer.Interval = 50;
+            timer.Tick += delegate
+            {
+                foreach (Form form in System.Windows.Forms.Application.OpenForms.Cast<Form>().ToList())
+                {
+                    AddLap dialog = form as AddLap;
+                    if (dialog != null && dialog.Visible)
+                    {
+                        timer.Stop();
+                        dialog.EndTime = TimeSpan.FromMinutes(10);
+                        dialog.DialogResult = DialogResult.OK;
+                    }
+                }
+            };
+            timer.Start();
+            try
+            {
+                typeof(ActivitySplitsPage).GetMethod("OnAddSplitButtonClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(page, null);
+            }
+            finally
+            {
+                timer.Dispose();
+            }
+
+            ILapInfo lap = Assert.Single(activity.Laps);
+            Assert.Equal(start, lap.StartTime);
+            Assert.Equal(TimeSpan.FromMinutes(10), lap.TotalTime);
+        }
+
+        [Fact]
+        public void ReportListTotalsTheActivitiesOfEachMonth()
+        {
+            IActivity[] activities = new IActivity[]
+            {
+                logbook.Activities.Add(LocalNoon(2026, 3, 3)),
+                logbook.Activities.Add(LocalNoon(2026, 3, 20)),
+                logbook.Activities.Add(LocalNoon(2026, 4, 2)),
+            };
+            float[] kilometers = { 5, 7, 10 };
+            for (int i = 0; i < activities.Length; i++)
+            {
+                activities[i].UseEnteredData = true;
+                activities[i].TotalDistanceMetersEntered = kilometers[i] * 1000;
+                activities[i].TotalTimeEntered = TimeSpan.FromMinutes(30);
+            }
+
+            ReportsActivityList list = new ReportsActivityList();
+            list.Logbook = logbook;
+            list.DistanceUnits = Length.Units.Kilometer;
+            list.GroupBy = GroupedActivities.GroupBy.YearMonth.ToString();
+            list.SetActivities(activities);
+
+            IList<GroupedActivities> months = ((IList)list.RowData).OfType<GroupedActivities>()
+                .Where(group => !GroupedActivities.IsTotalsRow(group)).ToList();
+            Assert.Equal(2, months.Count);
+            GroupedActivities march = months.Single(group => group.AllContainedItems.Contains(activities[0]));
+            GroupedActivities april = months.Single(group => group.AllContainedItems.Contains(activities[2]));
+            Assert.Equal(2, march.AllContainedItems.Count);
+
+            Column distance = new Column(DravoVanSoftware.SportTracks.Plugin.Activities.Controls.ActivityList.ColumnIds.TotalDistance);
+            Assert.Equal(12.0, double.Parse(list.LabelProvider.GetText(march, distance)), 1);
+            Assert.Equal(10.0, double.Parse(list.LabelProvider.GetText(april, distance)), 1);
+        }
+
+        /// <summary>The application with a calendar of its own.</summary>
+        private class TestApplication : Application, IApplication
+        {
+            public TestCalendar calendar;
+
+            ICalendar IApplication.Calendar
+            {
+                get { return calendar; }
+            }
+        }
+
+        private class TestCalendar : ICalendar
+        {
+            private DateTime selected = DateTime.Today;
+
+            public DateTime Selected
+            {
+                get { return selected; }
+                set
+                {
+                    selected = value;
+                    if (SelectedChanged != null) SelectedChanged(this, EventArgs.Empty);
+                }
+            }
+
+            public event EventHandler SelectedChanged;
+
+            public void SetHighlightedDates(IList<DateTime> dates)
+            {
+            }
+
+            public void SetMarkedDates(IList<DateTime> dates)
+            {
+            }
+        }
+
+        private class TestSelection : ISelectionProvider
+        {
+            private IList selected = new object[0];
+
+            public IList SelectedItems
+            {
+                get { return selected; }
+                set
+                {
+                    selected = value;
+                    if (SelectedItemsChanged != null) SelectedItemsChanged(this, EventArgs.Empty);
+                }
+            }
+
+            public event EventHandler SelectedItemsChanged;
+        }
+    }
+}
