@@ -31,7 +31,9 @@ namespace DravoVanSoftware.Tests.Plugins
             string engine = Path.Combine(folder, "mono-webkit.dll");
             if (!File.Exists(engine) || File.GetLastWriteTimeUtc(engine) < File.GetLastWriteTimeUtc(Path.Combine(folder, "CommunicatorEngine.cs")))
             {
-                Process.Start("make", "-s -C \"" + folder + "\"").WaitForExit();
+                // as stubs/CommunicatorPlugin/Makefile does
+                Process.Start("mcs", "-nologo -target:library -out:\"" + engine + "\" -r:Mono.WebBrowser.dll -r:System.Windows.Forms.dll \""
+                    + Path.Combine(folder, "CommunicatorEngine.cs") + "\"").WaitForExit();
             }
             resolve = delegate (object sender, ResolveEventArgs e)
             {

@@ -36,7 +36,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Browser
         {
             XmlDocument xmlDoc = new XmlDocument();
             XmlNamespaceManager nsmgr = new XmlNamespaceManager(xmlDoc.NameTable);
-            nsmgr.AddNamespace("ns", "");
+            nsmgr.AddNamespace("ns", "urn:uuid:D0EB2ED5-49B6-44e3-B13C-CF15BE7DD7DD");
             favorites.ReadXml(xmlDoc, nsmgr, xmlDoc.CreateElement(xmlTags.BrowserFavorites));
         }
 

@@ -4,7 +4,8 @@ using DravoVanSoftware.Common.Visuals.Fitness;
 using DravoVanSoftware.SportTracks.Plugin.Equipment.Preferences;
 using DravoVanSoftware.SportTracks.Util;
 using DravoVanSoftware.SportTracks.UI;
-using DravoVanSoftware.SportTracks.UI.Controls.Chart.EquipmentUseChart;
+using DravoVanSoftware.SportTracks.UI.Controls.Chart;
+using static DravoVanSoftware.SportTracks.UI.Controls.Chart.EquipmentUseChart;
 
 namespace DravoVanSoftware.SportTracks.Plugin.Equipment
 {

@@ -50,7 +50,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
         /// Charts injured days. Per period, it charts the logbook's injured-day total. Per
         /// activity, it charts a 0/1 flag.
         /// </summary>
-        public class AthleteInjured : ActivityReportChartDataProviderBase
+        public class AthleteInjured : ActivityReportChartDataProviderBase, IActivityReportChartDataProvider
         {
             /// <summary>
             /// The new modifier hides the inherited static id. This GUID is the identity of the
@@ -143,7 +143,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
         /// Charts missed-workout days. It follows the same per-period and per-activity rules as the
         /// injured provider.
         /// </summary>
-        public class AthleteMissedWorkout : ActivityReportChartDataProviderBase
+        public class AthleteMissedWorkout : ActivityReportChartDataProviderBase, IActivityReportChartDataProvider
         {
             new private static Guid id = new Guid("c65b3245-fe30-4384-bd66-2d73f1235e7d");
             public AthleteMissedWorkout(ChartDataSeriesType chartType)
@@ -322,7 +322,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
             }
         }
 
-        public class Custom_Number : CustomDataChartProviderBase
+        public class Custom_Number : CustomDataChartProviderBase, IActivityReportChartDataProvider
         {
             public Custom_Number(ChartDataSeriesType chartType, Guid customFieldId, String customFieldName)
                 : base(ProviderId, chartType, customFieldId, customFieldName)
@@ -393,7 +393,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
 
         }
 
-        public class Custom_TimeSpan : CustomDataChartProviderBase
+        public class Custom_TimeSpan : CustomDataChartProviderBase, IActivityReportChartDataProvider
         {
             public Custom_TimeSpan(ChartDataSeriesType chartType, Guid customFieldId, String customFieldName)
                 : base(ProviderId, chartType, customFieldId, customFieldName)

@@ -274,7 +274,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
                     //skipping NaN values
                     if (!Single.IsNaN(range.Min.X) && !Single.IsNaN(range.Max.X))
                         selectedDates.Add(new ValueRange<DateTime>(
-                            new XDate(range.Min.X).DateTime, new XDate(range.Max.X).DateTime));
+                            new XDate((double)range.Min.X).DateTime, new XDate((double)range.Max.X).DateTime));
                 }
             }
         }

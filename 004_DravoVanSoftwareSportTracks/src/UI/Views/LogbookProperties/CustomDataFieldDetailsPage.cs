@@ -12,6 +12,8 @@ using DravoVanSoftware.SportTracks.Controller;
 using DravoVanSoftware.SportTracks.Data;
 using DravoVanSoftware.SportTracks.Util;
 
+using CollectionUtils = DravoVanSoftware.SportTracks.Util.CollectionUtils;
+using Panel = System.Windows.Forms.Panel;
 namespace DravoVanSoftware.SportTracks.UI.Views.LogbookProperties
 {
     internal partial class CustomDataFieldDetailsPage : DetailPageBase

@@ -15,6 +15,7 @@ using System.Globalization;
 using CommonResources = DravoVanSoftware.Common.Visuals.CommonResources;
 using Resources = DravoVanSoftware.SportTracks.Properties.Resources;
 
+using CollectionUtils = DravoVanSoftware.SportTracks.Util.CollectionUtils;
 namespace DravoVanSoftware.SportTracks.UI.Views.LogbookProperties
 {
   partial class CustomDataFieldsPage : UserControl, ISettingsPage, INotifyPropertyChanged

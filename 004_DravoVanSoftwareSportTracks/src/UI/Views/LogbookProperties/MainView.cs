@@ -1,6 +1,5 @@
 using DravoVanSoftware.Common.Data.GPS;
 using DravoVanSoftware.Common.Visuals;
-using DravoVanSoftware.SportTracks.Device;
 
 namespace DravoVanSoftware.SportTracks.UI.Views.LogbookProperties
 {

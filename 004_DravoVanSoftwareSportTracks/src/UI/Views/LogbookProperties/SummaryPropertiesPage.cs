@@ -102,7 +102,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.LogbookProperties
 
          if (logbook == null)
          {
-            ControlUtils.SetText("", filenameValueLabel, createdValueLabel, fileSizeValueLabel);
+            ControlUtils.SetText("", new System.Windows.Forms.Control[] { filenameValueLabel, createdValueLabel, fileSizeValueLabel });
             statisticsTree.RowData = null;
          }
          else

@@ -3,8 +3,6 @@ using System.Windows.Forms;
 
 using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.Common.Data;
-using DravoVanSoftware.SportTracks.Device;
-using DravoVanSoftware.SportTracks.Device.Scansynch;
 using DravoVanSoftware.SportTracks.Util;
 
 namespace DravoVanSoftware.SportTracks.UI.Views.Settings

@@ -60,7 +60,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Athlete.Views.DailyActivityView {
       }
 
         protected virtual void OnDateZoomButtonClick(object sender, EventArgs e) {
-            STContextMenu menu = new STContextMenu(theme);
+            STContextMenu menu = new STContextMenu(Application.Instance.VisualTheme);
             menu.RightToLeft = this.dateZoomButton.RightToLeft;
             menu.ShowCheckMargin = false;
             menu.ShowImageMargin = false;

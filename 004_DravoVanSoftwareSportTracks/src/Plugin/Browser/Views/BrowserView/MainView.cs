@@ -9,7 +9,7 @@ using DravoVanSoftware.Common.Visuals.Fitness;
 
 namespace DravoVanSoftware.SportTracks.Plugin.Browser.Views.BrowserView
 {
-   internal class MainView : MainViewBase
+   internal class MainView : MainViewBase, IView
    {
       private IApplication application;
       private IList<IAction> actions;

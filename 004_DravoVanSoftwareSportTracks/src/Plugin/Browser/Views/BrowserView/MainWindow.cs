@@ -87,7 +87,18 @@ namespace DravoVanSoftware.SportTracks.Plugin.Browser.Views.BrowserView
 
       // Navigate to homepage.     
       if (Application.Instance != null && plugin.Favorites.Homepage != null)
-        webBrowser.Navigate(plugin.Favorites.Homepage.Url);
+        NavigateTo(plugin.Favorites.Homepage.Url);
+    }
+
+    /// <summary>
+    /// Mono's WebBrowser has no engine: its Url stays empty and Navigated never comes. There the
+    /// URL asked for is put in the URL box, which then stands for the current page.
+    /// </summary>
+    private void NavigateTo(string url)
+    {
+      webBrowser.Navigate(url);
+      if (Application.IsMonoRunning && webBrowser.Url == null)
+        urlTextBox.Text = url;
     }
 
     /// <summary>
@@ -141,7 +152,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Browser.Views.BrowserView
     {
       // A null or empty bookmark is ignored and the current page stays.
       if (bookmark != null && bookmark.Length > 0)
-        webBrowser.Navigate(bookmark);
+        NavigateTo(bookmark);
     }
 
     /// <summary>
@@ -161,7 +172,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Browser.Views.BrowserView
     {
       // Each read builds a new provider, and that provider adds its own Navigated handler to the
       // browser.
-      get { return new UrlSelectionProviderImpl(this.webBrowser); }
+      get { return new UrlSelectionProviderImpl(this.webBrowser, this.urlTextBox); }
     }
 
     /// <summary>
@@ -175,7 +186,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Browser.Views.BrowserView
       popup.ShortcutSelected += delegate(object sender, EventArgs e) 
       { 
         if (popup.Selected != null)                
-          webBrowser.Navigate(popup.Selected.Url); 
+          NavigateTo(popup.Selected.Url); 
       };
 
       popup.Favorites = plugin.Favorites;
@@ -574,14 +585,16 @@ namespace DravoVanSoftware.SportTracks.Plugin.Browser.Views.BrowserView
     {
       public event EventHandler SelectedItemsChanged;
       System.Windows.Forms.WebBrowser webBrowser;
+      DravoVanSoftware.Common.Visuals.TextBox urlTextBox;
 
       /// <summary>
       /// Provides the currently viewed URL (for the details panel.)
       /// The value is a collection containing either Url or Browsershortcut.
       /// </summary>
-      public UrlSelectionProviderImpl(System.Windows.Forms.WebBrowser webBrowser)
+      public UrlSelectionProviderImpl(System.Windows.Forms.WebBrowser webBrowser, DravoVanSoftware.Common.Visuals.TextBox urlTextBox)
       {
         this.webBrowser = webBrowser;
+        this.urlTextBox = urlTextBox;
         webBrowser.Navigated += delegate(object sender, WebBrowserNavigatedEventArgs e) { if (SelectedItemsChanged != null) SelectedItemsChanged(this, new EventArgs()); };
       }
 
@@ -599,7 +612,12 @@ namespace DravoVanSoftware.SportTracks.Plugin.Browser.Views.BrowserView
         {
           // When no page is loaded, an empty array is returned rather than null.
           if (webBrowser.Url == null || webBrowser.Url.ToString().Length == 0)
+          {
+            // Without an engine (Mono) the URL box holds the page asked for.
+            if (Application.IsMonoRunning && urlTextBox.Text.Trim().Length > 0)
+              return new UrlShortcut[] { new UrlShortcut(null, urlTextBox.Text.Trim(), FixUrl(urlTextBox.Text.Trim())) };
             return new UrlShortcut[0];
+          }
           else
             return new UrlShortcut[] { new UrlShortcut(null, webBrowser.DocumentTitle, webBrowser.Url.ToString()) };
         }

@@ -14,6 +14,7 @@ using DravoVanSoftware.SportTracks.Plugin;
 using DravoVanSoftware.SportTracks.UI.Content;
 using DravoVanSoftware.SportTracks.Util;
 
+using CollectionUtils = DravoVanSoftware.SportTracks.Util.CollectionUtils;
 namespace DravoVanSoftware.SportTracks.UI.Views.Categories.Page {
    class ActivityCategoriesPage : UserControl, IActivityCategoryView, INotifyPropertyChanged {
       #region Designer
@@ -371,7 +372,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Categories.Page {
 
          // Packing runs after the add button's text is set, so the layout uses the localized text
          // width.
-         ControlPackManager<Control> buttonPacker = new ControlPackManager<Control>(moveUpButton, moveDownButton, removeButton, addButton);
+         ControlPackManager<Control> buttonPacker = new ControlPackManager<Control>(new Control[] { moveUpButton, moveDownButton, removeButton, addButton });
          buttonPacker.PackDirection = ControlPackManager<Control>.Direction.Right;
          buttonPacker.PackControls();
 
@@ -412,7 +413,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Categories.Page {
       #region Controls
       protected virtual IActivityCategory SelectedActivityCategory {
          get {
-            return CollectionUtils.GetSingleItemOfType<IActivityCategory>(selectionProvider.SelectedItems);
+            return CollectionUtils.GetSingleItemOfType<IActivityCategory>(new List<IActivityCategory>(selectionProvider.SelectedItems));
          }
       }
 

@@ -98,8 +98,8 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Categories.Page
             this.theme = theme;
             this.BackColor = theme.Control;
 
-            ControlUtils.ThemeChanged(theme, distanceLabel, distanceTextBox, 
-                distanceUnitsLabel, distanceUnitsTextBox, sampleTextLabel);
+            ControlUtils.ThemeChanged(theme, new System.Windows.Forms.Control[] { distanceLabel, distanceTextBox, 
+                distanceUnitsLabel, distanceUnitsTextBox, sampleTextLabel });
         }
 
         /// <summary>

@@ -12,7 +12,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Categories.Page
 	/// Settings page for climb zone categories. Zones are listed from highest to lowest value,
 	/// around a flat zone that cannot be removed.
 	/// </summary>
-	class ClimbZonesPage : ZoneCategoryPageBase, INotifyPropertyChanged
+	class ClimbZonesPage : ZoneCategoryPageBase, Common.Visuals.ISettingsPage, INotifyPropertyChanged
 	{
 		private ZoneCategoryDetailsPage zoneCategoryDetailsPage;
 		/// <summary>

@@ -10,6 +10,7 @@ using DravoVanSoftware.SportTracks.Util;
 using Speed = DravoVanSoftware.Common.Data.Measurement.Speed;
 using Length = DravoVanSoftware.Common.Data.Measurement.Length;
 
+using Panel = System.Windows.Forms.Panel;
 namespace DravoVanSoftware.SportTracks.UI.Views.Categories.Page
 {
   internal class SpeedZoneDetailsPage : ZoneCategoryDetailsPage
@@ -216,7 +217,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Categories.Page
 
       public virtual void ThemeChanged(ITheme visualTheme)
       {
-        ControlUtils.ThemeChanged(visualTheme, label, paceRadio, speedRadio);
+        ControlUtils.ThemeChanged(visualTheme, new System.Windows.Forms.Control[] { label, paceRadio, speedRadio });
       }
 
       public virtual void UICultureChanged(System.Globalization.CultureInfo culture)

@@ -9,7 +9,6 @@ using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.Common.Data.Measurement;
 using DravoVanSoftware.Common.Data.GPS;
 using DravoVanSoftware.Common.Visuals;
-using DravoVanSoftware.SportTracks.Device;
 using DravoVanSoftware.SportTracks.Data;
 
 namespace DravoVanSoftware.SportTracks.UI.Views.Categories.Page

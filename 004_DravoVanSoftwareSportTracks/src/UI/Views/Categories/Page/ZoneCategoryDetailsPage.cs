@@ -12,6 +12,7 @@ using System.Globalization;
 using DravoVanSoftware.SportTracks.Util;
 using DravoVanSoftware.SportTracks.Data;
 
+using CollectionUtils = DravoVanSoftware.SportTracks.Util.CollectionUtils;
 namespace DravoVanSoftware.SportTracks.UI.Views.Categories.Page
 {
 	internal class ZoneCategoryDetailsPage : DetailPageBase

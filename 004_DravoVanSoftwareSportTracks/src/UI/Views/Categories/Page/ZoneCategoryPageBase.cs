@@ -9,6 +9,8 @@ using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.Common.Visuals.Util;
 using DravoVanSoftware.SportTracks.Util;
 
+using CollectionUtils = DravoVanSoftware.SportTracks.Util.CollectionUtils;
+using Panel = System.Windows.Forms.Panel;
 namespace DravoVanSoftware.SportTracks.UI.Views.Categories.Page
 {
 	/// <summary>

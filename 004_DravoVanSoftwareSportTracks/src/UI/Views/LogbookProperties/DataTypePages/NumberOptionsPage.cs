@@ -9,6 +9,7 @@ using DravoVanSoftware.Common.Data.Fitness.CustomData;
 using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.Common.Visuals.Util;
 
+using CollectionUtils = DravoVanSoftware.SportTracks.Util.CollectionUtils;
 namespace DravoVanSoftware.SportTracks.UI.Views.LogbookProperties.DataTypePages
 {
     internal partial class NumberOptionsPage : DetailPageBase, IDetailPage, INotifyPropertyChanged

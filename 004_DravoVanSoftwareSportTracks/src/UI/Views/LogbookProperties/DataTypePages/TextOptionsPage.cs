@@ -6,11 +6,11 @@ using System.Globalization;
 using DravoVanSoftware.Common.Data.Fitness.CustomData;
 using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.Common.Visuals.Util;
-using DravoVanSoftware.SportTracks.Forms;
 using DravoVanSoftware.SportTracks.Properties;
 using DravoVanSoftware.SportTracks.Util;
 using Image = System.Drawing.Image;
 
+using CollectionUtils = DravoVanSoftware.SportTracks.Util.CollectionUtils;
 namespace DravoVanSoftware.SportTracks.UI.Views.LogbookProperties.DataTypePages
 {
 	internal partial class TextOptionsPage : DetailPageBase, INotifyPropertyChanged
@@ -38,9 +38,9 @@ namespace DravoVanSoftware.SportTracks.UI.Views.LogbookProperties.DataTypePages
 			base.ThemeChanged(visualTheme);
 
 			ControlUtils.ThemeChanged(visualTheme,
-				styleLabel, styleTextBox, hierarchyLabel,
+				new System.Windows.Forms.Control[] { styleLabel, styleTextBox, hierarchyLabel,
 				separatorLabel, separatorTextBox, linesLabel, linesTextBox,
-				summarizeLabel, summarizeTextBox);
+				summarizeLabel, summarizeTextBox });
 		}
 
 		public override void UICultureChanged(CultureInfo culture)
@@ -102,7 +102,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.LogbookProperties.DataTypePages
 				{
 					ControlUtils.SetText(
 						"",
-					   styleTextBox, separatorTextBox, linesTextBox);
+					   new System.Windows.Forms.Control[] { styleTextBox, separatorTextBox, linesTextBox });
 
 					hierachyCheckBox.Checked = false;
 				}

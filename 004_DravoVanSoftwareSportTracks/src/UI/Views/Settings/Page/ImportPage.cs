@@ -7,7 +7,6 @@ using DravoVanSoftware.Common.Visuals.Fitness;
 using DravoVanSoftware.Common.Data.Measurement;
 using DravoVanSoftware.SportTracks.Data.Settings;
 using DravoVanSoftware.SportTracks.Controller;
-using DravoVanSoftware.SportTracks.Helpers;
 using DravoVanSoftware.SportTracks.Properties;
 
 namespace DravoVanSoftware.SportTracks.UI.Views.Settings.Page

@@ -16,7 +16,6 @@ using System.Windows.Forms;
 using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.Common.Visuals.Fitness;
 using DravoVanSoftware.Common.Data;
-using DravoVanSoftware.SportTracks.Device;
 using DravoVanSoftware.SportTracks.Plugin;
 using DravoVanSoftware.SportTracks.Util;
 using DravoVanSoftware.SportTracks.IO.Installer;
@@ -77,10 +76,10 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Settings.Page
             base.ThemeChanged(visualTheme);
 
             ControlUtils.ThemeChanged(visualTheme,
-                labelInstalledPlugins,
+                new System.Windows.Forms.Control[] { labelInstalledPlugins,
                 viewPluginCatalogButton,
                 pluginsList,
-                bannerPluginDetails);
+                bannerPluginDetails });
             this.detailsPage.ThemeChanged(visualTheme);
 
             // The lock colour is derived from Theme.ControlText, so it is rebuilt whenever the

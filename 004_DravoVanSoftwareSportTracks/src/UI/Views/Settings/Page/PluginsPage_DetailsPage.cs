@@ -128,7 +128,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Settings.Page
             this.updateButton.Text = this.UpdateButtonText;
             // Packing runs last so it sees the visibility and texts set above, including the
             // update text, which changes per module.
-            ControlPackManager<DravoVanSoftware.Common.Visuals.Button> buttonPackManager = new ControlPackManager<DravoVanSoftware.Common.Visuals.Button>(this.moreInformationButton, this.updateButton, this.discussButton, this.uninstallButton);
+            ControlPackManager<DravoVanSoftware.Common.Visuals.Button> buttonPackManager = new ControlPackManager<DravoVanSoftware.Common.Visuals.Button>(new DravoVanSoftware.Common.Visuals.Button[] { this.moreInformationButton, this.updateButton, this.discussButton, this.uninstallButton });
             buttonPackManager.Padding = 3; buttonPackManager.PackControls();
         }
 

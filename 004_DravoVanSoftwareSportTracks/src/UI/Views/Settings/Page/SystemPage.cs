@@ -71,9 +71,9 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Settings.Page
 		public override void ThemeChanged(ITheme visualTheme)
 		{
 			base.ThemeChanged(visualTheme);
-			ControlUtils.ThemeChanged<System.Windows.Forms.Control>(visualTheme, labelVersion, labelVersionValue, btnSystemLog,
+			ControlUtils.ThemeChanged<System.Windows.Forms.Control>(visualTheme, new System.Windows.Forms.Control[] { labelVersion, labelVersionValue, btnSystemLog,
 				licensingInfoLabel, paymentInvoiceIdLabel, paymentInvoiceIdTextBox, installationIdLabel,
-				installationIdTextBox, activationCodeLabel, activationCodeTextBox, buyButton, activateButton);
+				installationIdTextBox, activationCodeLabel, activationCodeTextBox, buyButton, activateButton });
 		}
 
 		public override void UICultureChanged(CultureInfo culture)
@@ -184,7 +184,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Settings.Page
 			buyButton.Text = Resources.UI_Views_Settings_Page_SystemPage_buyButton_Text;
 
 			// The buy button will only be visible if there is no valid activation.
-			bool validLicense = (licenseInfo.Status == Licensing.LicenseStatus.NoLicense || licenseInfo.Status == Licensing.LicenseStatus.ValidLicense);
+			bool validLicense = (licenseInfo.Status == Licensing.LicenseStatus.NotRequired || licenseInfo.Status == Licensing.LicenseStatus.ValidLicense);
 			buyButton.Visible = !validLicense;
 
 			// The activate button will always be visible, but the text will change depending on whether
@@ -196,7 +196,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Settings.Page
 		#region private-members
 		protected virtual void ShowSystemLog()
 		{
-			Application.Instance.ShowView(Common.Visuals.StandardViewIds.Browser, "file://" + Logger.LogFilePath);
+			Application.Instance.ShowView(StandardViewIds.Browser, "file://" + Logger.LogFilePath);
 		}
 
 		#endregion

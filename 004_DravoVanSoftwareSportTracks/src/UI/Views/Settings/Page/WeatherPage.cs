@@ -14,7 +14,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Settings.Page
     /// <summary>
     /// Settings page for weather configuration
     /// </summary>
-    internal class WeatherPage : SettingsPageBase
+    internal class WeatherPage : SettingsPageBase, ISettingsPage
     {
         /// <summary>
         /// Constructor

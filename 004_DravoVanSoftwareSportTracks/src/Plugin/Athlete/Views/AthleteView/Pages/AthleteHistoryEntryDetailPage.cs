@@ -225,6 +225,12 @@ namespace DravoVanSoftware.SportTracks.Plugin.Athlete.Views.AthleteView.Pages
             base.OnSelectedItemsChanged();
         }
 
+        protected override void OnSelectionProviderChanged()
+        {
+            ControlModelAccessors.SetModel(SelectedEntry, modelAccessors);
+            base.OnSelectionProviderChanged();
+        }
+
         protected override void RefreshControls()
         {
             IAthleteInfoEntry entry = SelectedEntry;

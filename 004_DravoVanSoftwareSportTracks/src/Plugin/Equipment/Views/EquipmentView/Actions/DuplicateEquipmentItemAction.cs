@@ -67,6 +67,12 @@ namespace DravoVanSoftware.SportTracks.Plugin.Equipment.Views.EquipmentView.Acti
             {
                 return;
             }
+            // Like the add action, the trial cap is checked here too: the copy would pass it.
+            if (!CanAdd)
+            {
+                Licensing.ShowTrialError_CantAddEquipment(this);
+                return;
+            }
 
             IEquipmentItem newItem = application.Logbook.Equipment.AddCopy(item);
             

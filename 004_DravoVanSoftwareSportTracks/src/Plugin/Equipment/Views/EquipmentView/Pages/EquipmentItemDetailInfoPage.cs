@@ -174,6 +174,12 @@ namespace DravoVanSoftware.SportTracks.Plugin.Equipment.Views.EquipmentView.Page
             base.OnSelectedItemsChanged();
         }
 
+        protected override void OnSelectionProviderChanged()
+        {
+            ControlModelAccessors.SetModel(SelectedEquipmentItem, modelAccessors);
+            base.OnSelectionProviderChanged();
+        }
+
         protected override void RefreshControls()
         {
             IEquipmentItem item = SelectedEquipmentItem;

@@ -12,9 +12,10 @@ using DravoVanSoftware.SportTracks.Controller;
 using DravoVanSoftware.SportTracks.Util;
 using Resources = DravoVanSoftware.SportTracks.Properties.Resources;
 
+using CollectionUtils = DravoVanSoftware.SportTracks.Util.CollectionUtils;
 namespace DravoVanSoftware.SportTracks.UI.Views.Settings.Page.Display
 {
-    internal partial class ThemesPage : Settings.Page.SettingsPageBase
+    internal partial class ThemesPage : SettingsPageBase, ISettingsPage
     {
         #region Private Classes
 
@@ -206,8 +207,8 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Settings.Page.Display
         {
             base.ThemeChanged(visualTheme);
 
-            ControlUtils.ThemeChanged<Control>(this.Theme, themesTreeList, resetThemeButton, copyThemeButton,
-                exportButton, importButton, themeDetailsBanner);
+            ControlUtils.ThemeChanged<Control>(this.Theme, new Control[] { themesTreeList, resetThemeButton, copyThemeButton,
+                exportButton, importButton, themeDetailsBanner });
         }
 
         public override void UICultureChanged(System.Globalization.CultureInfo culture)
