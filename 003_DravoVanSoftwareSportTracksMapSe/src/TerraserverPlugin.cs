@@ -121,7 +121,7 @@ namespace DravoVanSoftware.SportTracks.MapServer.Terraserver
                 // picked up. Application must be set before the first call.
                 if (mapTileCacheRootFolder == null)
                 {
-                    mapTileCacheRootFolder = System.IO.Path.Combine(Application.SystemPreferences.WebFilesFolder, MapTilesSubfolder);
+                    mapTileCacheRootFolder = System.IO.Path.Combine(Application.Configuration.CommonWebFilesFolder, MapTilesSubfolder);
                     if (!System.IO.Directory.Exists(mapTileCacheRootFolder))
                     {
                         System.IO.Directory.CreateDirectory(mapTileCacheRootFolder);

@@ -114,6 +114,7 @@ namespace DravoVanSoftware.Tests.ImportExport
                                 continue;
                             answered = true;
                             Invoke(trim, "btnOk_Click");
+                            break;
                         }
                     };
                     System.Windows.Forms.Application.Idle += answer;

@@ -32,17 +32,19 @@ namespace DravoVanSoftware.Tests.ImportExport
     /// </summary>
     internal class ImportFixture : IImportResults, IJobMonitor
     {
-        public readonly Logbook Logbook = new Logbook();
+        public readonly Logbook Logbook;
         public readonly List<IActivity> Added = new List<IActivity>();
         public string Error;
 
         public ImportFixture()
         {
-            Logbook.CreateDefaultActivityCategories(Logbook);
+            ApplicationConfiguration.LoadConfiguration();
+            Logbook = new Logbook();
             Application app = (Application)FormatterServices.GetUninitializedObject(typeof(Application));
             GC.SuppressFinalize(app);
             SetField(app, "licenseStatus", new Licensing.LicenseInfo());
             SetField(app, "preferences", new SystemPreferences(ApplicationConfiguration.Instance));
+            SetField(app, "displayOptions", new DravoVanSoftware.SportTracks.Data.Options.DisplayOptions());
             SetField(app, "logbook", Logbook);
             typeof(Application).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, app);
         }

@@ -25,7 +25,7 @@ namespace DravoVanSoftware.Tests.Model
     /// The logbook model, its file and backups, the preferences file, the calorie methods and the
     /// job manager, without the main window: the application object is one in its trial state.
     /// </summary>
-    [Collection("Application")]
+    [Collection("Application instance")]
     public class ModelTests : IDisposable
     {
         private static readonly FieldInfo InstanceField = typeof(Application).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic);

@@ -73,9 +73,16 @@ namespace DravoVanSoftware.Common.Data
 			entries[index] = new TimeValueEntry<T>(entries[index].ElapsedSeconds, value);
 		}
 
+		/// <summary>
+		/// Removing the first entry moves StartTime to the new first entry.
+		/// </summary>
 		public void RemoveAt(int index)
 		{
 			entries.RemoveAt(index);
+			uint shift = index == 0 && entries.Count > 0 ? entries[0].ElapsedSeconds : 0;
+			for (int i = 0; shift > 0 && i < entries.Count; i++)
+				entries[i] = new TimeValueEntry<T>(entries[i].ElapsedSeconds - shift, entries[i].Value);
+			startTime = startTime.AddSeconds(shift);
 		}
 
 		public int IndexOf(ITimeValueEntry<T> entry)

@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 
 using DravoVanSoftware.Common.Data.Fitness;
 
@@ -7,7 +9,7 @@ namespace DravoVanSoftware.Common.Visuals.Fitness
 	/// <summary>
 	/// A report of the reports view: a named filter over the logbook's activities.
 	/// </summary>
-	public interface IActivityReport
+	public interface IActivityReport : INotifyPropertyChanged, IExtensionData
 	{
 		string Name { get; }
 		/// <summary>
@@ -18,5 +20,7 @@ namespace DravoVanSoftware.Common.Visuals.Fitness
 		/// The logbook's activities that match the report.
 		/// </summary>
 		IList<IActivity> Activities { get; }
+		/// <summary>Raised before the report is saved, so pages can store their extension data.</summary>
+		event EventHandler BeforeSave;
 	}
 }

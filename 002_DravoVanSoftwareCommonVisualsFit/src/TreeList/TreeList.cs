@@ -409,6 +409,22 @@ namespace DravoVanSoftware.Common.Visuals
         }
 
         /// <summary>
+        /// Selects every row shown (rows inside collapsed nodes are left out), as Ctrl+A does.
+        /// </summary>
+        public void SelectAllVisible()
+        {
+            UserSelect(ShownElements);
+        }
+
+        /// <summary>
+        /// Clears the selection, raising the change events as a user's choice does.
+        /// </summary>
+        public void SelectNone()
+        {
+            UserSelect(new ArrayList());
+        }
+
+        /// <summary>
         /// Same as Selected.
         /// </summary>
         [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]

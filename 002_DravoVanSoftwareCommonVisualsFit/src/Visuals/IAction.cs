@@ -12,6 +12,8 @@ namespace DravoVanSoftware.Common.Visuals
         string Title { get; }
         Image Image { get; }
         bool Enabled { get; }
+        /// <summary>False when the action does not apply where it is offered and is left out.</summary>
+        bool Visible { get; }
         /// <summary>True when running the action opens a menu of its own.</summary>
         bool HasMenuArrow { get; }
         /// <summary>Brings Enabled and the other state up to date.</summary>

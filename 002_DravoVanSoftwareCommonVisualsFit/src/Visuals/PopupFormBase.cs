@@ -44,9 +44,39 @@ namespace DravoVanSoftware.Common.Visuals
             x = Math.Max(area.Left, Math.Min(x, area.Right - Width));
             y = Math.Max(area.Top, Math.Min(y, area.Bottom - Height));
             Location = new Point(x, y);
-            Show();
-            Activate();
-            RefreshPopupSelection();
+            isShowing = true;
+            try
+            {
+                Show();
+                Activate();
+                RefreshPopupSelection();
+            }
+            finally
+            {
+                isShowing = false;
+            }
+        }
+
+        /// <summary>
+        /// True while Popup is opening the window and setting its selection, so a subclass can
+        /// tell those selection changes from the user's.
+        /// </summary>
+        protected bool IsShowing
+        {
+            get { return isShowing; }
+        }
+        private bool isShowing;
+
+        /// <summary>
+        /// For a child control's PreviewKeyDown: Escape in the control closes the popup, as it
+        /// does in the window.
+        /// </summary>
+        protected void OnControlPreviewKeyDown(object sender, PreviewKeyDownEventArgs e)
+        {
+            if (e.KeyCode == Keys.Escape)
+            {
+                ClosePopup();
+            }
         }
 
         /// <summary>Sets the size before showing; rect is the area the popup opens under.</summary>

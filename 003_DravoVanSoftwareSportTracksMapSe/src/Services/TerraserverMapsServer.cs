@@ -290,7 +290,7 @@ namespace DravoVanSoftware.SportTracks.MapServer.Terraserver.Services
 
             // For example, theme 1, scene 10, X 12 and Y 34 give
             // <root>\Aerial\<scale>\Scene10\12-34.
-            return System.IO.Path.Combine(folder, theme + @"\" + tileInfo.TileId.Scale + @"\Scene" + tileInfo.TileId.Scene + @"\" + tileInfo.TileId.X + "-" + tileInfo.TileId.Y);
+            return System.IO.Path.Combine(System.IO.Path.Combine(folder, theme, tileInfo.TileId.Scale.ToString(), "Scene" + tileInfo.TileId.Scene), tileInfo.TileId.X + "-" + tileInfo.TileId.Y);
         }
 
         private void Connect()

@@ -28,6 +28,26 @@ namespace DravoVanSoftware.SportTracks.Actions
         {
         }
         
+        /// <summary>
+        /// True keeps the menu shown even when it has no actions to offer; otherwise an empty menu
+        /// is left out.
+        /// </summary>
+        public bool AlwaysVisible
+        {
+            get { return alwaysVisible; }
+            set { alwaysVisible = value; }
+        }
+        private bool alwaysVisible;
+
+        public override bool Visible
+        {
+            get
+            {
+                IList<IAction> actions = Actions;
+                return alwaysVisible || (actions != null && actions.Count > 0);
+            }
+        }
+
         public override void Run(Rectangle rectButton)
         {
             // Kept so a chosen item can be positioned relative to the button after the menu

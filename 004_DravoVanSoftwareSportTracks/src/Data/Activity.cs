@@ -226,14 +226,14 @@ namespace DravoVanSoftware.SportTracks.Data
         private float totalDistanceMetersEntered;
         private TimeSpan totalTimeEntered = TimeSpan.Zero;
         private float totalCalories;
-        private float totalAscendMetersEntered = float.NaN;
-        private float totalDescendMetersEntered = float.NaN;
-        private float averageHeartRatePerMinuteEntered = float.NaN;
-        private float maximumHeartRatePerMinuteEntered = float.NaN;
-        private float averageCadencePerMinuteEntered = float.NaN;
-        private float maximumCadencePerMinuteEntered = float.NaN;
-        private float averagePowerWattsEntered = float.NaN;
-        private float maximumPowerWattsEntered = float.NaN;
+        private float totalAscendMetersEntered;
+        private float totalDescendMetersEntered;
+        private float averageHeartRatePerMinuteEntered;
+        private float maximumHeartRatePerMinuteEntered;
+        private float averageCadencePerMinuteEntered;
+        private float maximumCadencePerMinuteEntered;
+        private float averagePowerWattsEntered;
+        private float maximumPowerWattsEntered;
 
         private IGPSRoute gpsRoute;
         private IDistanceDataTrack distanceMetersTrack;
@@ -910,14 +910,14 @@ namespace DravoVanSoftware.SportTracks.Data
             totalDistanceMetersEntered = XmlUtils.ReadFloatAttrib(node, xmlTags.totalDistance, 0);
             totalTimeEntered = TimeSpan.FromSeconds(XmlUtils.ReadAttrib(node, xmlTags.totalTime, 0.0));
             totalCalories = XmlUtils.ReadFloatAttrib(node, xmlTags.totalCalories, 0);
-            totalAscendMetersEntered = XmlUtils.ReadFloatAttrib(node, xmlTags.totalAscend, float.NaN);
-            totalDescendMetersEntered = XmlUtils.ReadFloatAttrib(node, xmlTags.totalDescend, float.NaN);
-            averageHeartRatePerMinuteEntered = XmlUtils.ReadFloatAttrib(node, xmlTags.averageHeartRate, float.NaN);
-            maximumHeartRatePerMinuteEntered = XmlUtils.ReadFloatAttrib(node, xmlTags.maximumHeartRate, float.NaN);
-            averageCadencePerMinuteEntered = XmlUtils.ReadFloatAttrib(node, xmlTags.averageCadence, float.NaN);
-            maximumCadencePerMinuteEntered = XmlUtils.ReadFloatAttrib(node, xmlTags.maximumCadence, float.NaN);
-            averagePowerWattsEntered = XmlUtils.ReadFloatAttrib(node, xmlTags.averagePower, float.NaN);
-            maximumPowerWattsEntered = XmlUtils.ReadFloatAttrib(node, xmlTags.maximumPower, float.NaN);
+            totalAscendMetersEntered = XmlUtils.ReadFloatAttrib(node, xmlTags.totalAscend, 0);
+            totalDescendMetersEntered = XmlUtils.ReadFloatAttrib(node, xmlTags.totalDescend, 0);
+            averageHeartRatePerMinuteEntered = XmlUtils.ReadFloatAttrib(node, xmlTags.averageHeartRate, 0);
+            maximumHeartRatePerMinuteEntered = XmlUtils.ReadFloatAttrib(node, xmlTags.maximumHeartRate, 0);
+            averageCadencePerMinuteEntered = XmlUtils.ReadFloatAttrib(node, xmlTags.averageCadence, 0);
+            maximumCadencePerMinuteEntered = XmlUtils.ReadFloatAttrib(node, xmlTags.maximumCadence, 0);
+            averagePowerWattsEntered = XmlUtils.ReadFloatAttrib(node, xmlTags.averagePower, 0);
+            maximumPowerWattsEntered = XmlUtils.ReadFloatAttrib(node, xmlTags.maximumPower, 0);
 
             XmlElement weatherNode = (XmlElement)node.SelectSingleNode("ns:" + xmlTags.Weather, nsmgr);
             if (weatherNode != null)

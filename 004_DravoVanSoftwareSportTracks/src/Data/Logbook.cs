@@ -1163,10 +1163,40 @@ namespace DravoVanSoftware.SportTracks.Data
 		/// A null or empty name raises nothing, which lets callers such as the lap handler skip the
 		/// notification.
 		/// </summary>
+		/// <summary>
+		/// While set, property changes are collected (each name once, in first-seen order) and
+		/// raised when it is cleared.
+		/// </summary>
+		public bool QueueEvents
+		{
+			get { return queueEvents; }
+			set
+			{
+				if (value == queueEvents)
+					return;
+				queueEvents = value;
+				if (!queueEvents)
+				{
+					List<string> held = new List<string>(queuedPropertyNames);
+					queuedPropertyNames.Clear();
+					foreach (string propertyName in held)
+						OnPropertyChanged(propertyName);
+				}
+			}
+		}
+		private bool queueEvents;
+		private readonly List<string> queuedPropertyNames = new List<string>();
+
 		private void OnPropertyChanged(string propertyName)
 		{
 			if (propertyName == null || propertyName.Length == 0)
 				return;
+			if (queueEvents)
+			{
+				if (!queuedPropertyNames.Contains(propertyName))
+					queuedPropertyNames.Add(propertyName);
+				return;
+			}
 			// Copy to a temporary variable to be thread-safe.
 			PropertyChangedEventHandler invocationList = this.ph;
 			if (invocationList != null)

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.Common.Visuals;
@@ -23,10 +24,36 @@ namespace DravoVanSoftware.SportTracks.Plugin
         public IList<IAction> GetActions(IActivity activity)
         {
             return new IAction[] {
-                    new Actions.Activity.CopyActivity(activity),
-                    new Actions.Activity.EditDataTracks(activity),
-                    new Actions.Activity.SplitActivity(activity),
+                    new Actions.Activity.CopyActivity(new SingleActivitySelection(activity)),
+                    new Actions.Activity.EditDataTracks(new SingleActivitySelection(activity)),
+                    new Actions.Activity.SplitActivity(new SingleActivitySelection(activity)),
             };
+        }
+
+        /// <summary>
+        /// A selection that holds the one activity the actions were asked for.
+        /// </summary>
+        private class SingleActivitySelection : ISelectionProvider
+        {
+            private System.Collections.IList selected;
+
+            public SingleActivitySelection(IActivity activity)
+            {
+                selected = new IActivity[] { activity };
+            }
+
+            public System.Collections.IList SelectedItems
+            {
+                get { return selected; }
+                set
+                {
+                    selected = value;
+                    if (SelectedItemsChanged != null)
+                        SelectedItemsChanged(this, EventArgs.Empty);
+                }
+            }
+
+            public event EventHandler SelectedItemsChanged;
         }
     }
 }

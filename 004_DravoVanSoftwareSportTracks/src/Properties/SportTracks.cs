@@ -479,6 +479,31 @@ namespace DravoVanSoftware.SportTracks.Properties {
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
+        internal static string UI_Controls_ItemListArranger_labelSelected_Text {
+            get {
+                return ResourceManager.GetString("UI_Controls_ItemListArranger_labelSelected_Text", resourceCulture);
+            }
+        }
+        internal static string UI_Controls_ItemListArranger_labelAvailable_Text {
+            get {
+                return ResourceManager.GetString("UI_Controls_ItemListArranger_labelAvailable_Text", resourceCulture);
+            }
+        }
+        internal static string UI_Controls_ItemListArranger_btnAdd_Text {
+            get {
+                return ResourceManager.GetString("UI_Controls_ItemListArranger_btnAdd_Text", resourceCulture);
+            }
+        }
+        internal static string Common_Action_SaveImage {
+            get {
+                return ResourceManager.GetString("Common_Action_SaveImage", resourceCulture);
+            }
+        }
+        internal static System.Drawing.Bitmap Image_16_View_2Pane_LowerHalf {
+            get {
+                return (System.Drawing.Bitmap)ResourceManager.GetObject("Image_16_View_2Pane_LowerHalf", resourceCulture);
+            }
+        }
     }
 }
 

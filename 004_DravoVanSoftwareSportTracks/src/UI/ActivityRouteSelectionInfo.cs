@@ -151,7 +151,7 @@ namespace DravoVanSoftware.SportTracks.UI
 
          bool isSelected = false;
          // Translate
-         foreach (IGPSRoute seg in RouteControl.RouteSelectionSegment.GetRouteSegmentsForDistanceRanges(route, distanceMetersRanges))
+         foreach (IGPSRoute seg in DravoVanSoftware.SportTracks.UI.Controls.Mapping.RouteControl.RouteSelectionSegment.GetRouteSegmentsForDistanceRanges(route, distanceMetersRanges))
          {
             if (isSelected && seg.Count > 0)
                newTimes.Add(new ValueRange<DateTime>(

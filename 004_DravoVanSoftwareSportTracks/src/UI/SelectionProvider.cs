@@ -352,6 +352,15 @@ namespace DravoVanSoftware.SportTracks.UI
         this.categoryNumber = categoryNumber;
         this.isGrouped = isGrouped;
       }
+      /// <summary>
+      /// The zone category number in an id "Kind.N" or "Kind.N.M"; 0 for the bare "Kind".
+      /// </summary>
+      protected static int CategoryNumberOf(string id)
+      {
+        string[] parts = id.Split('.');
+        int number;
+        return parts.Length > 1 && int.TryParse(parts[1], out number) ? number : 0;
+      }
       public ILogbook Logbook { get { return logbook; } set { logbook = value; } }
       public override string Text(string columnId)
       {
@@ -452,6 +461,7 @@ namespace DravoVanSoftware.SportTracks.UI
     {
       public static int DefaultWidth = 80;
       public HeartRateZoneColumn(string id, int categoryNumber, bool isGrouped) : base(id, categoryNumber, DefaultWidth, isGrouped) { }
+      public HeartRateZoneColumn(string id, bool isGrouped) : this(id, CategoryNumberOf(id), isGrouped) { }
       public override IZoneCategoryList Categories { get { return Logbook.HeartRateZones; } }
       protected override string ZoneTitleResourceId { get { return "UI_Views_Categories_Page_HeartRateZonesPage_Title"; } }
     }
@@ -459,6 +469,7 @@ namespace DravoVanSoftware.SportTracks.UI
     {
       public static int DefaultWidth = 80;
       public SpeedZoneColumn(string id, int categoryNumber, bool isGrouped) : base(id, categoryNumber, DefaultWidth, isGrouped) { }
+      public SpeedZoneColumn(string id, bool isGrouped) : this(id, CategoryNumberOf(id), isGrouped) { }
       public override IZoneCategoryList Categories { get { return Logbook.SpeedZones; } }
       protected override string ZoneTitleResourceId { get { return "UI_Views_Categories_Page_SpeedZonesPage_Title"; } }
     }
@@ -466,6 +477,7 @@ namespace DravoVanSoftware.SportTracks.UI
     {
       public static int DefaultWidth = 80;
       public ClimbZoneColumn(string id, int categoryNumber, bool isGrouped) : base(id, categoryNumber, DefaultWidth, isGrouped) { }
+      public ClimbZoneColumn(string id, bool isGrouped) : this(id, CategoryNumberOf(id), isGrouped) { }
       public override IZoneCategoryList Categories { get { return Logbook.ClimbZones; } }
       protected override string ZoneTitleResourceId { get { return "UI_Views_Categories_Page_ClimbZonesPage_Title"; } }
     }
@@ -473,6 +485,7 @@ namespace DravoVanSoftware.SportTracks.UI
     {
       public static int DefaultWidth = 80;
       public CadenceZoneColumn(string id, int categoryNumber, bool isGrouped) : base(id, categoryNumber, DefaultWidth, isGrouped) { }
+      public CadenceZoneColumn(string id, bool isGrouped) : this(id, CategoryNumberOf(id), isGrouped) { }
       public override IZoneCategoryList Categories { get { return Logbook.CadenceZones; } }
       protected override string ZoneTitleResourceId { get { return "UI_Views_Categories_Page_CadenceZonesPage_Title"; } }
     }
@@ -480,6 +493,7 @@ namespace DravoVanSoftware.SportTracks.UI
     {
       public static int DefaultWidth = 80;
       public PowerZoneColumn(string id, int categoryNumber, bool isGrouped) : base(id, categoryNumber, DefaultWidth, isGrouped) { }
+      public PowerZoneColumn(string id, bool isGrouped) : this(id, CategoryNumberOf(id), isGrouped) { }
       public override IZoneCategoryList Categories { get { return Logbook.PowerZones; } }
       protected override string ZoneTitleResourceId { get { return "UI_Views_Categories_Page_PowerZonesPage_Title"; } }
     }

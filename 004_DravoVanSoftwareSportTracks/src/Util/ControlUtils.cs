@@ -82,6 +82,11 @@ namespace DravoVanSoftware.SportTracks.Util
             }
         }
 
+        public static void ThemeChanged<ControlType>(ITheme visualTheme, params ControlType[] controls) where ControlType : Control
+        {
+            ThemeChanged(visualTheme, (ICollection<ControlType>)controls);
+        }
+
         /// <summary>
         /// A null theme leaves every control unchanged. Only the first matching branch applies, so
         /// a control matching several types gets one treatment, and unlisted types are skipped.

@@ -40,6 +40,14 @@ namespace DravoVanSoftware.SportTracks.Util
             return newName;
         }
 
+        /// <summary>
+        /// Short label of a speed or pace per one distance unit, such as "km/h" or "min/mi".
+        /// </summary>
+        public static string SpeedUnits(Speed.Units speedUnits, Length.Units distanceUnits)
+        {
+            return Speed.Label(speedUnits, new Length(1, distanceUnits));
+        }
+
         public static string ToSpeedText(double distanceMeters, TimeSpan duration,
                                          Speed.Units speedUnits, Length speedLength)
         {

@@ -32,18 +32,18 @@ namespace DravoVanSoftware.Tests.Views.Activities
     /// added through the splits page, and the report list's totals per month. The application is
     /// the program's own in its trial state, with a calendar of its own instead of the main window.
     /// </summary>
-    [Collection("Application")]
+    [Collection("Application instance")]
     public class ActivitiesViewTests : IDisposable
     {
         private static readonly FieldInfo InstanceField = typeof(Application).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic);
         private readonly object previousApplication = InstanceField.GetValue(null);
         private readonly TestApplication application;
-        private readonly Logbook logbook = new Logbook();
+        private readonly Logbook logbook;
 
         public ActivitiesViewTests()
         {
             ApplicationConfiguration.LoadConfiguration();
-            Logbook.CreateDefaultActivityCategories(logbook);
+            logbook = new Logbook();
             application = (TestApplication)FormatterServices.GetUninitializedObject(typeof(TestApplication));
             GC.SuppressFinalize(application);
             application.calendar = new TestCalendar();
@@ -51,6 +51,7 @@ namespace DravoVanSoftware.Tests.Views.Activities
             SetField("preferences", new SystemPreferences(ApplicationConfiguration.Instance));
             SetField("displayOptions", new DravoVanSoftware.SportTracks.Data.Options.DisplayOptions());
             SetField("logbook", logbook);
+            SetField("logbookEvents", new DravoVanSoftware.SportTracks.Events.ApplicationLogbookPropertyChangeEvents(application));
             InstanceField.SetValue(null, application);
             ActivitiesPlugin.Instance.Application = application;
         }
@@ -137,6 +138,7 @@ namespace DravoVanSoftware.Tests.Views.Activities
         {
             DateTime start = LocalNoon(2026, 3, 14);
             IActivity activity = logbook.Activities.Add(start);
+            activity.Category = ActivityCategory.FindCategoryById(logbook.ActivityCategories, ActivityCategory.MyCategories_ID);
             activity.DistanceMetersTrack = new DravoVanSoftware.Common.Data.DistanceDataTrack2();
             for (int second = 0; second <= 1800; second += 10)
             {
@@ -145,6 +147,7 @@ namespace DravoVanSoftware.Tests.Views.Activities
 
             ActivitySplitsPage page = new ActivitySplitsPage();
             page.Application = application;
+            page.ThemeChanged(application.VisualTheme);
             TestSelection selection = new TestSelection();
             selection.SelectedItems = new object[] { activity };
             page.SelectionProvider = selection;
@@ -198,10 +201,19 @@ namespace DravoVanSoftware.Tests.Views.Activities
                 activities[i].TotalTimeEntered = TimeSpan.FromMinutes(30);
             }
 
+            // The list selects the main window's calendar day on its first fill: a window holding
+            // only its side bar's calendar.
+            object sideBar = FormatterServices.GetUninitializedObject(typeof(DravoVanSoftware.SportTracks.UI.Controls.SideBar));
+            object window = FormatterServices.GetUninitializedObject(typeof(DravoVanSoftware.SportTracks.MainWindow));
+            GC.SuppressFinalize(sideBar);
+            GC.SuppressFinalize(window);
+            sideBar.GetType().GetField("calendar", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(sideBar, new Calendar());
+            window.GetType().GetField("sideBar", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(window, sideBar);
+            SetField("mainWindow", window);
             ReportsActivityList list = new ReportsActivityList();
             list.Logbook = logbook;
             list.DistanceUnits = Length.Units.Kilometer;
-            list.GroupBy = GroupedActivities.GroupBy.YearMonth.ToString();
+            list.GroupBy = GroupedActivities.GroupBy.Month.ToString();
             list.SetActivities(activities);
 
             IList<GroupedActivities> months = ((IList)list.RowData).OfType<GroupedActivities>()
@@ -211,7 +223,7 @@ namespace DravoVanSoftware.Tests.Views.Activities
             GroupedActivities april = months.Single(group => group.AllContainedItems.Contains(activities[2]));
             Assert.Equal(2, march.AllContainedItems.Count);
 
-            Column distance = new Column(DravoVanSoftware.SportTracks.Plugin.Activities.Controls.ActivityList.ColumnIds.TotalDistance);
+            Column distance = list.Columns.Single(column => column.Id == DravoVanSoftware.SportTracks.Plugin.Activities.Controls.ActivityList.ColumnIds.TotalDistance);
             Assert.Equal(12.0, double.Parse(list.LabelProvider.GetText(march, distance)), 1);
             Assert.Equal(10.0, double.Parse(list.LabelProvider.GetText(april, distance)), 1);
         }

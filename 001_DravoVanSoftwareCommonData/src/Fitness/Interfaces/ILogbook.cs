@@ -37,6 +37,12 @@ namespace DravoVanSoftware.Common.Data.Fitness
 		bool Save();
 
 		/// <summary>
+		/// While true the logbook holds back its change notifications; setting it back to false
+		/// raises each held property change once.
+		/// </summary>
+		bool QueueEvents { get; set; }
+
+		/// <summary>
 		/// Raised just before the logbook is saved.
 		/// </summary>
 		event EventHandler BeforeSave;

@@ -109,7 +109,7 @@ namespace DravoVanSoftware.SportTracks.Actions.Activity
             get
             {
                 KmlConvert.OptionsInfo options = new KmlConvert.OptionsInfo();
-                Data.Settings.IRouteSettings routeSettings = ((Data.Settings.SystemPreferences)Application.Instance.SystemPreferences).RouteSettings;
+                DravoVanSoftware.Common.Visuals.Fitness.IRouteSettings routeSettings = ((Data.Settings.SystemPreferences)Application.Instance.SystemPreferences).RouteSettings;
                 options.RouteColor = routeSettings.RouteColor;
                 options.RouteWidth = routeSettings.RouteWidth;
                 return options;

@@ -99,6 +99,7 @@ namespace DravoVanSoftware.SportTracks.Data.Preferences
                 ActiveAvgPace,
                 RestAvgPace,
                 Custom,
+                Data,
             }
         }
 

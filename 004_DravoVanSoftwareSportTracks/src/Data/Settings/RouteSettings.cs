@@ -5,30 +5,10 @@ using System.Drawing;
 using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.Common.Visuals.Chart;
 using DravoVanSoftware.Common.Visuals.Mapping;
+using DravoVanSoftware.Common.Visuals.Fitness;
 
 namespace DravoVanSoftware.SportTracks.Data.Settings
 {
-    /// <summary>
-    /// How routes are drawn on maps.
-    /// </summary>
-    interface IRouteSettings
-    {
-        Color RouteColor { get; set; }
-        Color RouteSelectedColor { get; set; }
-        int RouteWidth { get; set; }
-        bool ShowRouteArrows { get; set; }
-        Marker.Type MarkerShape { get; set; }
-        int MarkerSize { get; set; }
-        Color MarkerColor { get; set; }
-        bool ShowGPSPoints { get; set; }
-        bool ShowStoppedMarkers { get; set; }
-        IList<string> MarkerDetails { get; set; }
-        IList<string> LapMarkerDetails { get; set; }
-        bool ShowLatLonLines { get; set; }
-        Color LatLonLineColor { get; set; }
-        int LatLonLineWidth { get; set; }
-    }
-
     /// <summary>
     /// Route drawing settings. Each real change notifies the owning SystemPreferences (when there
     /// is one) with a "RouteSettings."-prefixed name, then its own listeners.
@@ -45,8 +25,8 @@ namespace DravoVanSoftware.SportTracks.Data.Settings
         private Color markerColor = Color.FromArgb(255, 0, 0);
         private bool showGPSPoints;
         private bool showStoppedMarkers;
-        private IList<string> markerDetails = new List<string>();
-        private IList<string> lapMarkerDetails = new List<string>();
+        private string[] markerDetails = new string[0];
+        private string[] lapMarkerDetails = new string[0];
         private bool showLatLonLines;
         private Color latLonLineColor = Color.FromArgb(128, 128, 128);
         private int latLonLineWidth = 1;
@@ -116,19 +96,19 @@ namespace DravoVanSoftware.SportTracks.Data.Settings
         /// <summary>
         /// Ids of the details shown in a route point's info box.
         /// </summary>
-        public IList<string> MarkerDetails
+        public string[] MarkerDetails
         {
             get { return markerDetails; }
-            set { markerDetails = new List<string>(value ?? new string[0]); Changed("MarkerDetails"); }
+            set { markerDetails = value ?? new string[0]; Changed("MarkerDetails"); }
         }
 
         /// <summary>
         /// Ids of the details shown in a lap marker's info box.
         /// </summary>
-        public IList<string> LapMarkerDetails
+        public string[] LapMarkerDetails
         {
             get { return lapMarkerDetails; }
-            set { lapMarkerDetails = new List<string>(value ?? new string[0]); Changed("LapMarkerDetails"); }
+            set { lapMarkerDetails = value ?? new string[0]; Changed("LapMarkerDetails"); }
         }
 
         public bool ShowLatLonLines

@@ -290,7 +290,12 @@ namespace DravoVanSoftware.SportTracks.Data.Settings
 
         // Subsections
 
-        public IRouteSettings RouteSettings
+        public RouteSettings RouteSettings
+        {
+            get { return routeSettings; }
+        }
+
+        IRouteSettings ISystemPreferences.RouteSettings
         {
             get { return routeSettings; }
         }

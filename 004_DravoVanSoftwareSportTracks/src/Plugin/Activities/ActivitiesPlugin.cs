@@ -23,6 +23,16 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities
         private const string ReportsPrefs21 = "21"; // previous custom report format
         private const string ReportsPrefs30 = "30";
 
+        /// <summary>
+        /// Which laps of an interval workout the splits list shows.
+        /// </summary>
+        public enum SplitsListFilterType
+        {
+            AllIntervals,
+            ActiveIntervals,
+            RestIntervals
+        }
+
         #region Singleton
         /// <summary>
         /// A single shared instance holds the chart registries and the display preferences. The

@@ -8,6 +8,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities
 {
 
 using System;
+using DravoVanSoftware.Common.Visuals;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Xml;
@@ -38,13 +39,13 @@ internal class ActivityCadencePageOptions : ListOptionsBase
     /// Create the options containing the zone list and chart options
     /// </summary>
     public ActivityCadencePageOptions()
-        : base(ZoneColumnIds.Name, null)
+        : base(Views.DailyActivityView.ZoneInfoList.ColumnIds.Name, null)
     {
         // Default visible columns. Name comes first and is the single locked column.
-        Columns.Add(new ListItemOptions(ZoneColumnIds.Name, 120));
-        Columns.Add(new ListItemOptions(ZoneColumnIds.Distance, 70));
-        Columns.Add(new ListItemOptions(ZoneColumnIds.Time, 70));
-        Columns.Add(new ListItemOptions(ZoneColumnIds.Percent, 70));
+        Columns.Add(new ListItemOptions(Views.DailyActivityView.ZoneInfoList.ColumnIds.Name, 120));
+        Columns.Add(new ListItemOptions(Views.DailyActivityView.ZoneInfoList.ColumnIds.Distance, 70));
+        Columns.Add(new ListItemOptions(Views.DailyActivityView.ZoneInfoList.ColumnIds.Time, 70));
+        Columns.Add(new ListItemOptions(Views.DailyActivityView.ZoneInfoList.ColumnIds.Percent, 70));
         this.NumLockedColumns = 1;
     }
 
@@ -69,22 +70,22 @@ internal class ActivityCadencePageOptions : ListOptionsBase
     /// <summary>
     /// Returns a complete list of all possible columns
     /// </summary>
-    public IDictionary<string, IListItem> AllColumns(IActivity activity)
+    public IDictionary<string, IListColumnDefinition> AllColumns(IActivity activity)
     {
         // Every column the page can show, keyed by column id. The width given here is that
         // column's default width. The two speed columns take the activity to choose between speed
         // and pace labels.
-        IDictionary<string, IListItem> all = new Dictionary<string, IListItem>();
-        all.Add(ZoneColumnIds.Name, ListItemInfo.TextFromResource(ZoneColumnIds.Name, "Common_Label_Zone", "", 120, StringAlignment.Near));
-        all.Add(ZoneColumnIds.Range, ListItemInfo.TextFromResource(ZoneColumnIds.Range, "Common_Label_Range", "", 120, StringAlignment.Center));
-        all.Add(ZoneColumnIds.Distance, ListItemInfo.TextFromResource(ZoneColumnIds.Distance, "Common_Label_Distance", "", 70, StringAlignment.Far));
-        all.Add(ZoneColumnIds.Time, ListItemInfo.TextFromResource(ZoneColumnIds.Time, "Common_Label_Time", "", 70, StringAlignment.Far));
-        all.Add(ZoneColumnIds.Speed, new SpeedOrPaceColumn(activity, ZoneColumnIds.Speed, "Common_Label_Speed", "Common_Label_Pace", 70, StringAlignment.Far));
-        all.Add(ZoneColumnIds.SpeedVsAverage, new SpeedOrPaceColumn(activity, ZoneColumnIds.SpeedVsAverage, "Common_Label_SpeedVsAverage", "Common_Label_PaceVsAverage", 90, StringAlignment.Far));
-        all.Add(ZoneColumnIds.Percent, ListItemInfo.TextFromResource(ZoneColumnIds.Percent, "Common_Label_Percent", "", 70, StringAlignment.Far));
-        all.Add(ZoneColumnIds.ElevationChange, ListItemInfo.TextFromResource(ZoneColumnIds.ElevationChange, "Common_Label_ElevationChange", "", 70, StringAlignment.Far));
-        all.Add(ZoneColumnIds.AverageHeartRate, ListItemInfo.TextFromResource(ZoneColumnIds.AverageHeartRate, "Common_Label_AvgHR", "", 100, StringAlignment.Far));
-        all.Add(ZoneColumnIds.MaximumHeartRate, ListItemInfo.TextFromResource(ZoneColumnIds.MaximumHeartRate, "Common_Label_MaxHR", "", 100, StringAlignment.Far));
+        IDictionary<string, IListColumnDefinition> all = new Dictionary<string, IListColumnDefinition>();
+        all.Add(Views.DailyActivityView.ZoneInfoList.ColumnIds.Name, ListItemInfo.TextFromResource(Views.DailyActivityView.ZoneInfoList.ColumnIds.Name, "Common_Label_Zone", "", 120, StringAlignment.Near));
+        all.Add(Views.DailyActivityView.ZoneInfoList.ColumnIds.Range, ListItemInfo.TextFromResource(Views.DailyActivityView.ZoneInfoList.ColumnIds.Range, "Common_Label_Range", "", 120, StringAlignment.Center));
+        all.Add(Views.DailyActivityView.ZoneInfoList.ColumnIds.Distance, ListItemInfo.TextFromResource(Views.DailyActivityView.ZoneInfoList.ColumnIds.Distance, "Common_Label_Distance", "", 70, StringAlignment.Far));
+        all.Add(Views.DailyActivityView.ZoneInfoList.ColumnIds.Time, ListItemInfo.TextFromResource(Views.DailyActivityView.ZoneInfoList.ColumnIds.Time, "Common_Label_Time", "", 70, StringAlignment.Far));
+        all.Add(Views.DailyActivityView.ZoneInfoList.ColumnIds.Speed, new SpeedOrPaceColumn(activity, Views.DailyActivityView.ZoneInfoList.ColumnIds.Speed, "Common_Label_Speed", "Common_Label_Pace", 70, StringAlignment.Far));
+        all.Add(Views.DailyActivityView.ZoneInfoList.ColumnIds.SpeedVsAverage, new SpeedOrPaceColumn(activity, Views.DailyActivityView.ZoneInfoList.ColumnIds.SpeedVsAverage, "Common_Label_SpeedVsAverage", "Common_Label_PaceVsAverage", 90, StringAlignment.Far));
+        all.Add(Views.DailyActivityView.ZoneInfoList.ColumnIds.Percent, ListItemInfo.TextFromResource(Views.DailyActivityView.ZoneInfoList.ColumnIds.Percent, "Common_Label_Percent", "", 70, StringAlignment.Far));
+        all.Add(Views.DailyActivityView.ZoneInfoList.ColumnIds.ElevationChange, ListItemInfo.TextFromResource(Views.DailyActivityView.ZoneInfoList.ColumnIds.ElevationChange, "Common_Label_ElevationChange", "", 70, StringAlignment.Far));
+        all.Add(Views.DailyActivityView.ZoneInfoList.ColumnIds.AverageHeartRate, ListItemInfo.TextFromResource(Views.DailyActivityView.ZoneInfoList.ColumnIds.AverageHeartRate, "Common_Label_AvgHR", "", 100, StringAlignment.Far));
+        all.Add(Views.DailyActivityView.ZoneInfoList.ColumnIds.MaximumHeartRate, ListItemInfo.TextFromResource(Views.DailyActivityView.ZoneInfoList.ColumnIds.MaximumHeartRate, "Common_Label_MaxHR", "", 100, StringAlignment.Far));
         return all;
     }
 
@@ -95,7 +96,7 @@ internal class ActivityCadencePageOptions : ListOptionsBase
             //Return all column ids to ensure correct ordering with current version of column setting functionality
             ICollection<KeyValuePair<string, int>> defaultSpecs = new List<KeyValuePair<string, int>>();
             // Only each column's id and width are used here, so no activity is passed.
-            IDictionary<string, IListItem> all = this.AllColumns(null);
+            IDictionary<string, IListColumnDefinition> all = this.AllColumns(null);
             foreach (var item in all)
             {
                 defaultSpecs.Add(new KeyValuePair<string, int>(item.Key, item.Value.Width));

@@ -24,13 +24,13 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities
 		/// default columns. Range, Speed and the other columns are available but hidden at first.
 		/// </summary>
 		public ActivityPowerPageOptions() :
-			base(UI.Views.Activities.ZoneColumnIds.Name, null)
+			base(Views.DailyActivityView.ZoneInfoList.ColumnIds.Name, null)
 		{
 			// Insert columns in default order
-			Columns.Add(new ListItemOptions(UI.Views.Activities.ZoneColumnIds.Name, 120));
-			Columns.Add(new ListItemOptions(UI.Views.Activities.ZoneColumnIds.Distance, 70));
-			Columns.Add(new ListItemOptions(UI.Views.Activities.ZoneColumnIds.Time, 70));
-			Columns.Add(new ListItemOptions(UI.Views.Activities.ZoneColumnIds.Percent, 70));
+			Columns.Add(new ListItemOptions(Views.DailyActivityView.ZoneInfoList.ColumnIds.Name, 120));
+			Columns.Add(new ListItemOptions(Views.DailyActivityView.ZoneInfoList.ColumnIds.Distance, 70));
+			Columns.Add(new ListItemOptions(Views.DailyActivityView.ZoneInfoList.ColumnIds.Time, 70));
+			Columns.Add(new ListItemOptions(Views.DailyActivityView.ZoneInfoList.ColumnIds.Percent, 70));
 			NumLockedColumns = 1;
 		}
 
@@ -51,19 +51,19 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities
 		/// affecting other callers. Speed columns use the activity to pick speed or pace labels.
 		/// DefaultColumnSpecs passes null here.
 		/// </summary>
-		public IDictionary<string, IListItem> AllColumns(IActivity activity)
+		public IDictionary<string, IListColumnDefinition> AllColumns(IActivity activity)
 		{
-			IDictionary<string, IListItem> copy = new Dictionary<string, IListItem>();
-			copy.Add(UI.Views.Activities.ZoneColumnIds.Name, ListItemInfo.TextFromResource(UI.Views.Activities.ZoneColumnIds.Name, "Common_Label_Zone", "", 120, StringAlignment.Near));
-			copy.Add(UI.Views.Activities.ZoneColumnIds.Range, ListItemInfo.TextFromResource(UI.Views.Activities.ZoneColumnIds.Range, "Common_Label_Range", "", 120, StringAlignment.Center));
-			copy.Add(UI.Views.Activities.ZoneColumnIds.Distance, ListItemInfo.TextFromResource(UI.Views.Activities.ZoneColumnIds.Distance, "Common_Label_Distance", "", 70, StringAlignment.Far));
-			copy.Add(UI.Views.Activities.ZoneColumnIds.Time, ListItemInfo.TextFromResource(UI.Views.Activities.ZoneColumnIds.Time, "Common_Label_Time", "", 70, StringAlignment.Far));
-			copy.Add(UI.Views.Activities.ZoneColumnIds.Speed, new SpeedOrPaceColumn(activity, UI.Views.Activities.ZoneColumnIds.Speed, "Common_Label_Speed", "Common_Label_Pace", 70, StringAlignment.Far));
-			copy.Add(UI.Views.Activities.ZoneColumnIds.SpeedVsAverage, new SpeedOrPaceColumn(activity, UI.Views.Activities.ZoneColumnIds.SpeedVsAverage, "Common_Label_SpeedVsAverage", "Common_Label_PaceVsAverage", 90, StringAlignment.Far));
-			copy.Add(UI.Views.Activities.ZoneColumnIds.Percent, ListItemInfo.TextFromResource(UI.Views.Activities.ZoneColumnIds.Percent, "Common_Label_Percent", "", 70, StringAlignment.Far));
-			copy.Add(UI.Views.Activities.ZoneColumnIds.ElevationChange, ListItemInfo.TextFromResource(UI.Views.Activities.ZoneColumnIds.ElevationChange, "Common_Label_ElevationChange", "", 70, StringAlignment.Far));
-			copy.Add(UI.Views.Activities.ZoneColumnIds.AverageHeartRate, ListItemInfo.TextFromResource(UI.Views.Activities.ZoneColumnIds.AverageHeartRate, "Common_Label_AvgHR", "", 100, StringAlignment.Far));
-			copy.Add(UI.Views.Activities.ZoneColumnIds.MaximumHeartRate, ListItemInfo.TextFromResource(UI.Views.Activities.ZoneColumnIds.MaximumHeartRate, "Common_Label_MaxHR", "", 100, StringAlignment.Far));
+			IDictionary<string, IListColumnDefinition> copy = new Dictionary<string, IListColumnDefinition>();
+			copy.Add(Views.DailyActivityView.ZoneInfoList.ColumnIds.Name, ListItemInfo.TextFromResource(Views.DailyActivityView.ZoneInfoList.ColumnIds.Name, "Common_Label_Zone", "", 120, StringAlignment.Near));
+			copy.Add(Views.DailyActivityView.ZoneInfoList.ColumnIds.Range, ListItemInfo.TextFromResource(Views.DailyActivityView.ZoneInfoList.ColumnIds.Range, "Common_Label_Range", "", 120, StringAlignment.Center));
+			copy.Add(Views.DailyActivityView.ZoneInfoList.ColumnIds.Distance, ListItemInfo.TextFromResource(Views.DailyActivityView.ZoneInfoList.ColumnIds.Distance, "Common_Label_Distance", "", 70, StringAlignment.Far));
+			copy.Add(Views.DailyActivityView.ZoneInfoList.ColumnIds.Time, ListItemInfo.TextFromResource(Views.DailyActivityView.ZoneInfoList.ColumnIds.Time, "Common_Label_Time", "", 70, StringAlignment.Far));
+			copy.Add(Views.DailyActivityView.ZoneInfoList.ColumnIds.Speed, new SpeedOrPaceColumn(activity, Views.DailyActivityView.ZoneInfoList.ColumnIds.Speed, "Common_Label_Speed", "Common_Label_Pace", 70, StringAlignment.Far));
+			copy.Add(Views.DailyActivityView.ZoneInfoList.ColumnIds.SpeedVsAverage, new SpeedOrPaceColumn(activity, Views.DailyActivityView.ZoneInfoList.ColumnIds.SpeedVsAverage, "Common_Label_SpeedVsAverage", "Common_Label_PaceVsAverage", 90, StringAlignment.Far));
+			copy.Add(Views.DailyActivityView.ZoneInfoList.ColumnIds.Percent, ListItemInfo.TextFromResource(Views.DailyActivityView.ZoneInfoList.ColumnIds.Percent, "Common_Label_Percent", "", 70, StringAlignment.Far));
+			copy.Add(Views.DailyActivityView.ZoneInfoList.ColumnIds.ElevationChange, ListItemInfo.TextFromResource(Views.DailyActivityView.ZoneInfoList.ColumnIds.ElevationChange, "Common_Label_ElevationChange", "", 70, StringAlignment.Far));
+			copy.Add(Views.DailyActivityView.ZoneInfoList.ColumnIds.AverageHeartRate, ListItemInfo.TextFromResource(Views.DailyActivityView.ZoneInfoList.ColumnIds.AverageHeartRate, "Common_Label_AvgHR", "", 100, StringAlignment.Far));
+			copy.Add(Views.DailyActivityView.ZoneInfoList.ColumnIds.MaximumHeartRate, ListItemInfo.TextFromResource(Views.DailyActivityView.ZoneInfoList.ColumnIds.MaximumHeartRate, "Common_Label_MaxHR", "", 100, StringAlignment.Far));
 			return copy;
 		}
 
@@ -75,9 +75,9 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities
 		{
 			get
 			{
-				IDictionary<string, IListItem> allColumns = AllColumns(null);
+				IDictionary<string, IListColumnDefinition> allColumns = AllColumns(null);
 				IList<KeyValuePair<string, int>> columns = new List<KeyValuePair<string, int>>();
-				foreach (KeyValuePair<string, IListItem> pair in allColumns)
+				foreach (KeyValuePair<string, IListColumnDefinition> pair in allColumns)
 				{
 					columns.Add(new KeyValuePair<string, int>(pair.Key, pair.Value.Width));
 				}

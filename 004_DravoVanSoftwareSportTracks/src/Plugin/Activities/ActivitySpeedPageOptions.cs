@@ -1,10 +1,12 @@
 using System;
+using DravoVanSoftware.Common.Visuals;
 using System.Collections.Generic;
 using System.Xml;
 using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.SportTracks.Data;
 using DravoVanSoftware.SportTracks.UI;
 using static DravoVanSoftware.SportTracks.UI.Controls.ActivityDetailChart;
+using static DravoVanSoftware.SportTracks.UI.Controls.ActivityChartBase;
 using DravoVanSoftware.SportTracks.Util;
 
 namespace DravoVanSoftware.SportTracks.Plugin.Activities
@@ -27,13 +29,13 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities
         /// stays in view while the others scroll.
         /// </summary>
         public ActivitySpeedPageOptions()
-            : base(UI.Views.Activities.ZoneColumnIds.Name, null)
+            : base(Views.DailyActivityView.ZoneInfoList.ColumnIds.Name, null)
         {
-            this.Columns.Add(new ListItemOptions(UI.Views.Activities.ZoneColumnIds.Name, 120));
-            this.Columns.Add(new ListItemOptions(UI.Views.Activities.ZoneColumnIds.Speed, 70));
-            this.Columns.Add(new ListItemOptions(UI.Views.Activities.ZoneColumnIds.Distance, 70));
-            this.Columns.Add(new ListItemOptions(UI.Views.Activities.ZoneColumnIds.Time, 70));
-            this.Columns.Add(new ListItemOptions(UI.Views.Activities.ZoneColumnIds.Percent, 70));
+            this.Columns.Add(new ListItemOptions(Views.DailyActivityView.ZoneInfoList.ColumnIds.Name, 120));
+            this.Columns.Add(new ListItemOptions(Views.DailyActivityView.ZoneInfoList.ColumnIds.Speed, 70));
+            this.Columns.Add(new ListItemOptions(Views.DailyActivityView.ZoneInfoList.ColumnIds.Distance, 70));
+            this.Columns.Add(new ListItemOptions(Views.DailyActivityView.ZoneInfoList.ColumnIds.Time, 70));
+            this.Columns.Add(new ListItemOptions(Views.DailyActivityView.ZoneInfoList.ColumnIds.Percent, 70));
             this.NumLockedColumns = 1;
         }
 
@@ -54,39 +56,39 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities
         /// throws, so each id may appear only once. activity may be null; it is handed to the speed
         /// columns unchecked.
         /// </summary>
-        public IDictionary<string, IListItem> AllColumns(IActivity activity)
+        public IDictionary<string, IListColumnDefinition> AllColumns(IActivity activity)
         {
-            IDictionary<string, IListItem> allColumns = new Dictionary<string, IListItem>();
-            allColumns.Add(UI.Views.Activities.ZoneColumnIds.Name, ListItemInfo.TextFromResource(
-                UI.Views.Activities.ZoneColumnIds.Name, "Common_Label_Zone", "",
+            IDictionary<string, IListColumnDefinition> allColumns = new Dictionary<string, IListColumnDefinition>();
+            allColumns.Add(Views.DailyActivityView.ZoneInfoList.ColumnIds.Name, ListItemInfo.TextFromResource(
+                Views.DailyActivityView.ZoneInfoList.ColumnIds.Name, "Common_Label_Zone", "",
                 120, System.Drawing.StringAlignment.Near));
-            allColumns.Add(UI.Views.Activities.ZoneColumnIds.Range, ListItemInfo.TextFromResource(
-                UI.Views.Activities.ZoneColumnIds.Range, "Common_Label_Range", "",
+            allColumns.Add(Views.DailyActivityView.ZoneInfoList.ColumnIds.Range, ListItemInfo.TextFromResource(
+                Views.DailyActivityView.ZoneInfoList.ColumnIds.Range, "Common_Label_Range", "",
                 120, System.Drawing.StringAlignment.Center));
-            allColumns.Add(UI.Views.Activities.ZoneColumnIds.Distance, ListItemInfo.TextFromResource(
-                UI.Views.Activities.ZoneColumnIds.Distance, "Common_Label_Distance", "",
+            allColumns.Add(Views.DailyActivityView.ZoneInfoList.ColumnIds.Distance, ListItemInfo.TextFromResource(
+                Views.DailyActivityView.ZoneInfoList.ColumnIds.Distance, "Common_Label_Distance", "",
                 70, System.Drawing.StringAlignment.Far));
-            allColumns.Add(UI.Views.Activities.ZoneColumnIds.Time, ListItemInfo.TextFromResource(
-                UI.Views.Activities.ZoneColumnIds.Time, "Common_Label_Time", "",
+            allColumns.Add(Views.DailyActivityView.ZoneInfoList.ColumnIds.Time, ListItemInfo.TextFromResource(
+                Views.DailyActivityView.ZoneInfoList.ColumnIds.Time, "Common_Label_Time", "",
                 70, System.Drawing.StringAlignment.Far));
-            allColumns.Add(UI.Views.Activities.ZoneColumnIds.Speed,
-                new SpeedOrPaceColumn(activity, UI.Views.Activities.ZoneColumnIds.Speed, "Common_Label_Speed", "Common_Label_Pace",
+            allColumns.Add(Views.DailyActivityView.ZoneInfoList.ColumnIds.Speed,
+                new SpeedOrPaceColumn(activity, Views.DailyActivityView.ZoneInfoList.ColumnIds.Speed, "Common_Label_Speed", "Common_Label_Pace",
                 70, System.Drawing.StringAlignment.Far));
-            allColumns.Add(UI.Views.Activities.ZoneColumnIds.SpeedVsAverage,
-                new SpeedOrPaceColumn(activity, UI.Views.Activities.ZoneColumnIds.SpeedVsAverage, "Common_Label_SpeedVsAverage", "Common_Label_PaceVsAverage",
+            allColumns.Add(Views.DailyActivityView.ZoneInfoList.ColumnIds.SpeedVsAverage,
+                new SpeedOrPaceColumn(activity, Views.DailyActivityView.ZoneInfoList.ColumnIds.SpeedVsAverage, "Common_Label_SpeedVsAverage", "Common_Label_PaceVsAverage",
                 90, System.Drawing.StringAlignment.Far));
 
-            allColumns.Add(UI.Views.Activities.ZoneColumnIds.Percent, ListItemInfo.TextFromResource(
-                UI.Views.Activities.ZoneColumnIds.Percent, "Common_Label_Percent", "",
+            allColumns.Add(Views.DailyActivityView.ZoneInfoList.ColumnIds.Percent, ListItemInfo.TextFromResource(
+                Views.DailyActivityView.ZoneInfoList.ColumnIds.Percent, "Common_Label_Percent", "",
                 70, System.Drawing.StringAlignment.Far));
-            allColumns.Add(UI.Views.Activities.ZoneColumnIds.ElevationChange, ListItemInfo.TextFromResource(
-                UI.Views.Activities.ZoneColumnIds.ElevationChange, "Common_Label_ElevationChange", "",
+            allColumns.Add(Views.DailyActivityView.ZoneInfoList.ColumnIds.ElevationChange, ListItemInfo.TextFromResource(
+                Views.DailyActivityView.ZoneInfoList.ColumnIds.ElevationChange, "Common_Label_ElevationChange", "",
                 70, System.Drawing.StringAlignment.Far));
-            allColumns.Add(UI.Views.Activities.ZoneColumnIds.AverageHeartRate, ListItemInfo.TextFromResource(
-                UI.Views.Activities.ZoneColumnIds.AverageHeartRate, "Common_Label_AvgHR", "",
+            allColumns.Add(Views.DailyActivityView.ZoneInfoList.ColumnIds.AverageHeartRate, ListItemInfo.TextFromResource(
+                Views.DailyActivityView.ZoneInfoList.ColumnIds.AverageHeartRate, "Common_Label_AvgHR", "",
                 100, System.Drawing.StringAlignment.Far));
-            allColumns.Add(UI.Views.Activities.ZoneColumnIds.MaximumHeartRate, ListItemInfo.TextFromResource(
-                UI.Views.Activities.ZoneColumnIds.MaximumHeartRate, "Common_Label_MaxHR", "",
+            allColumns.Add(Views.DailyActivityView.ZoneInfoList.ColumnIds.MaximumHeartRate, ListItemInfo.TextFromResource(
+                Views.DailyActivityView.ZoneInfoList.ColumnIds.MaximumHeartRate, "Common_Label_MaxHR", "",
                 100, System.Drawing.StringAlignment.Far));
             return allColumns;
         }
@@ -99,9 +101,9 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities
         {
             get
             {
-                IDictionary<string, IListItem> allColumns = AllColumns(null);
+                IDictionary<string, IListColumnDefinition> allColumns = AllColumns(null);
                 IList<KeyValuePair<string, int>> defaultColumns = new List<KeyValuePair<string, int>>();
-                foreach (KeyValuePair<string, IListItem> pair in allColumns)
+                foreach (KeyValuePair<string, IListColumnDefinition> pair in allColumns)
                 {
                     defaultColumns.Add(new KeyValuePair<string, int>(
                         pair.Key, pair.Value.Width));

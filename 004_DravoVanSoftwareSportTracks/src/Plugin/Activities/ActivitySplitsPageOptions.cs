@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using DravoVanSoftware.Common.Visuals;
 using System.Xml;
 using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.SportTracks.Data;
@@ -22,17 +23,17 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities
         /// <summary>
         /// The first default column is passed to the base as well, together with null.
         /// </summary>
-        public ActivitySplitsPageOptions() : base(ActivityPage_Splits.ColumnIds.EndElapsed, null)
+        public ActivitySplitsPageOptions() : base(Views.DailyActivityView.LapDetailList.ColumnIds.EndElapsed, null)
         {
             //Setting default columns
-            Columns.Add(new ListItemOptions(ActivityPage_Splits.ColumnIds.EndElapsed, 70));
-            Columns.Add(new ListItemOptions(ActivityPage_Splits.ColumnIds.EndDistanceMeters, 70));
-            Columns.Add(new ListItemOptions(ActivityPage_Splits.ColumnIds.LapElapsed, 70));
-            Columns.Add(new ListItemOptions(ActivityPage_Splits.ColumnIds.LapDistanceMeters, 86));
-            Columns.Add(new ListItemOptions(ActivityPage_Splits.ColumnIds.SplitSpeed, 70));
-            Columns.Add(new ListItemOptions(ActivityPage_Splits.ColumnIds.SpeedChangeLast, 96));
-            Columns.Add(new ListItemOptions(ActivityPage_Splits.ColumnIds.SpeedVsAverage, 90));
-            Columns.Add(new ListItemOptions(ActivityPage_Splits.ColumnIds.ElevationChange, 70));
+            Columns.Add(new ListItemOptions(Views.DailyActivityView.LapDetailList.ColumnIds.EndElapsed, 70));
+            Columns.Add(new ListItemOptions(Views.DailyActivityView.LapDetailList.ColumnIds.EndDistanceMeters, 70));
+            Columns.Add(new ListItemOptions(Views.DailyActivityView.LapDetailList.ColumnIds.LapElapsed, 70));
+            Columns.Add(new ListItemOptions(Views.DailyActivityView.LapDetailList.ColumnIds.LapDistanceMeters, 86));
+            Columns.Add(new ListItemOptions(Views.DailyActivityView.LapDetailList.ColumnIds.SplitSpeed, 70));
+            Columns.Add(new ListItemOptions(Views.DailyActivityView.LapDetailList.ColumnIds.SpeedChangeLast, 96));
+            Columns.Add(new ListItemOptions(Views.DailyActivityView.LapDetailList.ColumnIds.SpeedVsAverage, 90));
+            Columns.Add(new ListItemOptions(Views.DailyActivityView.LapDetailList.ColumnIds.ElevationChange, 70));
             // The first two default columns, elapsed time and distance, stay locked while the rest
             // scroll.
             NumLockedColumns = 2;
@@ -60,76 +61,76 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities
         /// Builds every column the splits list can show, keyed by column id. Speed columns get the
         /// activity so they can show speed or pace; the default column specs pass null here.
         /// </summary>
-        public IDictionary<string, IListItem> AllColumns(IActivity activity)
+        public IDictionary<string, IListColumnDefinition> AllColumns(IActivity activity)
         {
-            IDictionary<string, IListItem> c = new Dictionary<string, IListItem>();
+            IDictionary<string, IListColumnDefinition> c = new Dictionary<string, IListColumnDefinition>();
             // Each id can be added only once, since Dictionary.Add throws on a duplicate key.
-            c.Add(ActivityPage_Splits.ColumnIds.StartTime,
-                ListItemInfo.TextFromResource(ActivityPage_Splits.ColumnIds.StartTime,
+            c.Add(Views.DailyActivityView.LapDetailList.ColumnIds.StartTime,
+                ListItemInfo.TextFromResource(Views.DailyActivityView.LapDetailList.ColumnIds.StartTime,
                 "Common_Label_StartTime", "", 70, System.Drawing.StringAlignment.Far));
-            c.Add(ActivityPage_Splits.ColumnIds.EndElapsed,
-                ListItemInfo.TextFromResource(ActivityPage_Splits.ColumnIds.EndElapsed,
+            c.Add(Views.DailyActivityView.LapDetailList.ColumnIds.EndElapsed,
+                ListItemInfo.TextFromResource(Views.DailyActivityView.LapDetailList.ColumnIds.EndElapsed,
                 "Common_Label_Time", "", 70, System.Drawing.StringAlignment.Far));
-            c.Add(ActivityPage_Splits.ColumnIds.EndDistanceMeters,
-                ListItemInfo.TextFromResource(ActivityPage_Splits.ColumnIds.EndDistanceMeters,
+            c.Add(Views.DailyActivityView.LapDetailList.ColumnIds.EndDistanceMeters,
+                ListItemInfo.TextFromResource(Views.DailyActivityView.LapDetailList.ColumnIds.EndDistanceMeters,
                 "Common_Label_Distance", "", 70, System.Drawing.StringAlignment.Far));
-            c.Add(ActivityPage_Splits.ColumnIds.EndTime, ListItemInfo.TextFromResource(
-                ActivityPage_Splits.ColumnIds.EndTime, "Common_Label_EndTime", "", 70,
+            c.Add(Views.DailyActivityView.LapDetailList.ColumnIds.EndTime, ListItemInfo.TextFromResource(
+                Views.DailyActivityView.LapDetailList.ColumnIds.EndTime, "Common_Label_EndTime", "", 70,
                 System.Drawing.StringAlignment.Far));
-            c.Add(ActivityPage_Splits.ColumnIds.LapElapsed,
-                ListItemInfo.TextFromResource(ActivityPage_Splits.ColumnIds.LapElapsed,
+            c.Add(Views.DailyActivityView.LapDetailList.ColumnIds.LapElapsed,
+                ListItemInfo.TextFromResource(Views.DailyActivityView.LapDetailList.ColumnIds.LapElapsed,
                 "Common_Label_SplitTime", "", 70, System.Drawing.StringAlignment.Far));
-            c.Add(ActivityPage_Splits.ColumnIds.LapDistanceMeters,
-                ListItemInfo.TextFromResource(ActivityPage_Splits.ColumnIds.LapDistanceMeters,
+            c.Add(Views.DailyActivityView.LapDetailList.ColumnIds.LapDistanceMeters,
+                ListItemInfo.TextFromResource(Views.DailyActivityView.LapDetailList.ColumnIds.LapDistanceMeters,
                 "Common_Label_SplitDistance", "", 86, System.Drawing.StringAlignment.Far));
             // SpeedOrPaceColumn takes both a speed label and a pace label, and the activity
             // decides which one is shown.
-            c.Add(ActivityPage_Splits.ColumnIds.SplitSpeed, new SpeedOrPaceColumn(activity,
-                ActivityPage_Splits.ColumnIds.SplitSpeed, "Common_Label_SplitSpeed",
+            c.Add(Views.DailyActivityView.LapDetailList.ColumnIds.SplitSpeed, new SpeedOrPaceColumn(activity,
+                Views.DailyActivityView.LapDetailList.ColumnIds.SplitSpeed, "Common_Label_SplitSpeed",
                 "Common_Label_SplitPace", 70, System.Drawing.StringAlignment.Far));
-            c.Add(ActivityPage_Splits.ColumnIds.AccumulatedSpeed, new SpeedOrPaceColumn(activity,
-                ActivityPage_Splits.ColumnIds.AccumulatedSpeed, "Common_Label_AccumulatedSpeed",
+            c.Add(Views.DailyActivityView.LapDetailList.ColumnIds.AccumulatedSpeed, new SpeedOrPaceColumn(activity,
+                Views.DailyActivityView.LapDetailList.ColumnIds.AccumulatedSpeed, "Common_Label_AccumulatedSpeed",
                 "Common_Label_AccumulatedPace", 70, System.Drawing.StringAlignment.Far));
-            c.Add(ActivityPage_Splits.ColumnIds.SpeedChangeLast, new SpeedOrPaceColumn(activity,
-                ActivityPage_Splits.ColumnIds.SpeedChangeLast, "Common_Label_SpeedChangeLast",
+            c.Add(Views.DailyActivityView.LapDetailList.ColumnIds.SpeedChangeLast, new SpeedOrPaceColumn(activity,
+                Views.DailyActivityView.LapDetailList.ColumnIds.SpeedChangeLast, "Common_Label_SpeedChangeLast",
                 "Common_Label_PaceChangeLast", 96, System.Drawing.StringAlignment.Far));
-            c.Add(ActivityPage_Splits.ColumnIds.SpeedVsAverage, new SpeedOrPaceColumn(activity,
-                ActivityPage_Splits.ColumnIds.SpeedVsAverage, "Common_Label_SpeedVsAverage",
+            c.Add(Views.DailyActivityView.LapDetailList.ColumnIds.SpeedVsAverage, new SpeedOrPaceColumn(activity,
+                Views.DailyActivityView.LapDetailList.ColumnIds.SpeedVsAverage, "Common_Label_SpeedVsAverage",
                 "Common_Label_PaceVsAverage", 90, System.Drawing.StringAlignment.Far));
-            c.Add(ActivityPage_Splits.ColumnIds.ElevationChange,
-                ListItemInfo.TextFromResource(ActivityPage_Splits.ColumnIds.ElevationChange,
+            c.Add(Views.DailyActivityView.LapDetailList.ColumnIds.ElevationChange,
+                ListItemInfo.TextFromResource(Views.DailyActivityView.LapDetailList.ColumnIds.ElevationChange,
                 "Common_Label_ElevationChange", "", 70, System.Drawing.StringAlignment.Far));
-            c.Add(ActivityPage_Splits.ColumnIds.StartingHeartRate,
-                ListItemInfo.TextFromResource(ActivityPage_Splits.ColumnIds.StartingHeartRate,
+            c.Add(Views.DailyActivityView.LapDetailList.ColumnIds.StartingHeartRate,
+                ListItemInfo.TextFromResource(Views.DailyActivityView.LapDetailList.ColumnIds.StartingHeartRate,
                 "Common_Label_StartingHR", "", 100, System.Drawing.StringAlignment.Far));
-            c.Add(ActivityPage_Splits.ColumnIds.EndingHeartRate,
-                ListItemInfo.TextFromResource(ActivityPage_Splits.ColumnIds.EndingHeartRate,
+            c.Add(Views.DailyActivityView.LapDetailList.ColumnIds.EndingHeartRate,
+                ListItemInfo.TextFromResource(Views.DailyActivityView.LapDetailList.ColumnIds.EndingHeartRate,
                 "Common_Label_EndingHR", "", 100, System.Drawing.StringAlignment.Far));
-            c.Add(ActivityPage_Splits.ColumnIds.AverageHeartRate,
-                ListItemInfo.TextFromResource(ActivityPage_Splits.ColumnIds.AverageHeartRate,
+            c.Add(Views.DailyActivityView.LapDetailList.ColumnIds.AverageHeartRate,
+                ListItemInfo.TextFromResource(Views.DailyActivityView.LapDetailList.ColumnIds.AverageHeartRate,
                 "Common_Label_AvgHR", "", 100, System.Drawing.StringAlignment.Far));
-            c.Add(ActivityPage_Splits.ColumnIds.MaximumHeartRate,
-                ListItemInfo.TextFromResource(ActivityPage_Splits.ColumnIds.MaximumHeartRate,
+            c.Add(Views.DailyActivityView.LapDetailList.ColumnIds.MaximumHeartRate,
+                ListItemInfo.TextFromResource(Views.DailyActivityView.LapDetailList.ColumnIds.MaximumHeartRate,
                 "Common_Label_MaxHR", "", 100, System.Drawing.StringAlignment.Far));
-            c.Add(ActivityPage_Splits.ColumnIds.AverageCadence,
-                ListItemInfo.TextFromResource(ActivityPage_Splits.ColumnIds.AverageCadence,
+            c.Add(Views.DailyActivityView.LapDetailList.ColumnIds.AverageCadence,
+                ListItemInfo.TextFromResource(Views.DailyActivityView.LapDetailList.ColumnIds.AverageCadence,
                 "Common_Label_AvgCadence", "", 100, System.Drawing.StringAlignment.Far));
-            c.Add(ActivityPage_Splits.ColumnIds.MaximumCadence,
-                ListItemInfo.TextFromResource(ActivityPage_Splits.ColumnIds.MaximumCadence,
+            c.Add(Views.DailyActivityView.LapDetailList.ColumnIds.MaximumCadence,
+                ListItemInfo.TextFromResource(Views.DailyActivityView.LapDetailList.ColumnIds.MaximumCadence,
                 "Common_Label_MaxCadence", "", 100, System.Drawing.StringAlignment.Far));
-            c.Add(ActivityPage_Splits.ColumnIds.AveragePower,
-                ListItemInfo.TextFromResource(ActivityPage_Splits.ColumnIds.AveragePower,
+            c.Add(Views.DailyActivityView.LapDetailList.ColumnIds.AveragePower,
+                ListItemInfo.TextFromResource(Views.DailyActivityView.LapDetailList.ColumnIds.AveragePower,
                 "Common_Label_AvgPower", "", 100, System.Drawing.StringAlignment.Far));
-            c.Add(ActivityPage_Splits.ColumnIds.MaximumPower,
-                ListItemInfo.TextFromResource(ActivityPage_Splits.ColumnIds.MaximumPower,
+            c.Add(Views.DailyActivityView.LapDetailList.ColumnIds.MaximumPower,
+                ListItemInfo.TextFromResource(Views.DailyActivityView.LapDetailList.ColumnIds.MaximumPower,
                 "Common_Label_MaxPower", "", 100, System.Drawing.StringAlignment.Far));
-            c.Add(ActivityPage_Splits.ColumnIds.Notes,
-                ListItemInfo.TextFromResource(ActivityPage_Splits.ColumnIds.Notes, "Common_Label_Notes",
+            c.Add(Views.DailyActivityView.LapDetailList.ColumnIds.Notes,
+                ListItemInfo.TextFromResource(Views.DailyActivityView.LapDetailList.ColumnIds.Notes, "Common_Label_Notes",
                 "", 160, System.Drawing.StringAlignment.Near));
             // The lap number column is narrow and centred; the other numeric columns are
             // right-aligned.
-            c.Add(ActivityPage_Splits.ColumnIds.LapNumber,
-                ListItemInfo.TextFromResource(ActivityPage_Splits.ColumnIds.LapNumber, "Common_Label_NumberSymbol",
+            c.Add(Views.DailyActivityView.LapDetailList.ColumnIds.LapNumber,
+                ListItemInfo.TextFromResource(Views.DailyActivityView.LapDetailList.ColumnIds.LapNumber, "Common_Label_NumberSymbol",
                 "", 30, System.Drawing.StringAlignment.Center));
             return c;
         }
@@ -152,9 +153,9 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities
         {
             get
             {
-                IDictionary<string, IListItem> allColumns = AllColumns(null);
+                IDictionary<string, IListColumnDefinition> allColumns = AllColumns(null);
                 ICollection<KeyValuePair<string, int>> result = new List<KeyValuePair<string, int>>();
-                foreach (KeyValuePair<string, IListItem> column in allColumns)
+                foreach (KeyValuePair<string, IListColumnDefinition> column in allColumns)
                     result.Add(new KeyValuePair<string, int>(column.Key, column.Value.Width));
                 return result;
             }

@@ -1,9 +1,11 @@
 using System;
+using DravoVanSoftware.Common.Visuals;
 using System.Collections.Generic;
 using System.Text;
 
 using DravoVanSoftware.SportTracks.Data;
 using DravoVanSoftware.SportTracks.UI;
+using static DravoVanSoftware.SportTracks.UI.ListColumnInfo;
 using DravoVanSoftware.SportTracks.Properties;
 using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.SportTracks.Util;
@@ -17,7 +19,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities
         /// Sorted by id, so every walk over this map (available columns, default specs) comes out
         /// in alphabetical id order, not in the order the columns are added below.
         /// </summary>
-        IDictionary<string, IListItem> allColumns = new SortedDictionary<string, IListItem>();
+        IDictionary<string, IListColumnDefinition> allColumns = new SortedDictionary<string, IListColumnDefinition>();
 
         public ActivityViewListOptions(string sortColumn, string groupBy)
             : base(sortColumn, groupBy)
@@ -110,11 +112,11 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities
         /// <summary>
         /// Same columns as GetAvailableColumns, keyed by id. When ids repeat, the first one wins.
         /// </summary>
-        public IDictionary<string, IListItem> GetAllColumns(ILogbook logbook)
+        public IDictionary<string, IListColumnDefinition> GetAllColumns(ILogbook logbook)
         {
-            IDictionary<string, IListItem> dict = new Dictionary<string, IListItem>();
-            ICollection<IListItem> available = GetAvailableColumns(logbook);
-            foreach (IListItem item in available)
+            IDictionary<string, IListColumnDefinition> dict = new Dictionary<string, IListColumnDefinition>();
+            ICollection<IListColumnDefinition> available = GetAvailableColumns(logbook);
+            foreach (IListColumnDefinition item in available)
             {
                 if (!dict.ContainsKey(item.Id))
                 {
@@ -129,11 +131,11 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities
         /// that kind. Without a logbook, or when the kind's zone list is null, the placeholder
         /// itself is returned.
         /// </summary>
-        public ICollection<IListItem> GetAvailableColumns(ILogbook logbook)
+        public ICollection<IListColumnDefinition> GetAvailableColumns(ILogbook logbook)
         {
-            ICollection<IListItem> availableColumns = new List<IListItem>();
+            ICollection<IListColumnDefinition> availableColumns = new List<IListColumnDefinition>();
 
-            foreach (IListItem info in allColumns.Values)
+            foreach (IListColumnDefinition info in allColumns.Values)
             {
                 if (logbook != null)
                 {
@@ -199,7 +201,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities
         /// <summary>
         /// Only the five zone kind ids are handled. Any other id yields null.
         /// </summary>
-        private IListItem CreateZoneColumn(string id, string columnId, bool isGrouped)
+        private IListColumnDefinition CreateZoneColumn(string id, string columnId, bool isGrouped)
         {
             switch (id)
             {
@@ -265,7 +267,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities
 
             // Shadows the field. This map holds the logbook-expanded columns used for default
             // widths below.
-            IDictionary<string, IListItem> allColumns = GetAllColumns(logbook);
+            IDictionary<string, IListColumnDefinition> allColumns = GetAllColumns(logbook);
             IList<ListItemOptions> options = GetSelectedOptions();
 
             // Keyed by full id, first entry winning, so a reselected column keeps the options it
@@ -557,7 +559,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities
             get
             {
                 IList<KeyValuePair<string, int>> columnSpecs = new List<KeyValuePair<string, int>>();                
-                foreach (KeyValuePair<string, IListItem> kvp in allColumns)
+                foreach (KeyValuePair<string, IListColumnDefinition> kvp in allColumns)
                 {
                     columnSpecs.Add( new KeyValuePair<string, int>( kvp.Key, kvp.Value.Width ) );
                 }

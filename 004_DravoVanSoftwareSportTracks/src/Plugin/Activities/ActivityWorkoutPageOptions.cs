@@ -1,4 +1,5 @@
 using System;
+using DravoVanSoftware.Common.Visuals;
 using System.Collections.Generic;
 using System.Xml;
 using DravoVanSoftware.SportTracks.Data;
@@ -24,13 +25,13 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities
       /// The Name column is passed as the base's first argument and also kept as the single locked
       /// column, so it stays pinned while the rest scroll.
       /// </summary>
-      public ActivityWorkoutPageOptions() : base(ZoneColumnIds.Name, null)
+      public ActivityWorkoutPageOptions() : base(Views.DailyActivityView.ZoneInfoList.ColumnIds.Name, null)
       {
-         Columns.Add(new ListItemOptions(ZoneColumnIds.Name, 120));
-         Columns.Add(new ListItemOptions(ZoneColumnIds.AverageHeartRate, 100));
-         Columns.Add(new ListItemOptions(ZoneColumnIds.Distance, 70));
-         Columns.Add(new ListItemOptions(ZoneColumnIds.Time, 70));
-         Columns.Add(new ListItemOptions(ZoneColumnIds.Percent, 70));
+         Columns.Add(new ListItemOptions(Views.DailyActivityView.ZoneInfoList.ColumnIds.Name, 120));
+         Columns.Add(new ListItemOptions(Views.DailyActivityView.ZoneInfoList.ColumnIds.AverageHeartRate, 100));
+         Columns.Add(new ListItemOptions(Views.DailyActivityView.ZoneInfoList.ColumnIds.Distance, 70));
+         Columns.Add(new ListItemOptions(Views.DailyActivityView.ZoneInfoList.ColumnIds.Time, 70));
+         Columns.Add(new ListItemOptions(Views.DailyActivityView.ZoneInfoList.ColumnIds.Percent, 70));
          NumLockedColumns = 1;
       }
 
@@ -50,21 +51,21 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities
       /// Builds every column the page can show, keyed by column id; a column missing here cannot
       /// appear in the list.
       /// </summary>
-      public IDictionary<string,IListItem> AllColumns(IActivity activity)
+      public IDictionary<string,IListColumnDefinition> AllColumns(IActivity activity)
       {
-         IDictionary<string, IListItem> columns = new Dictionary<string, IListItem>();
-         columns.Add(ZoneColumnIds.Name, ListItemInfo.TextFromResource(ZoneColumnIds.Name, "Common_Label_Zone", "", 120, System.Drawing.StringAlignment.Near));
-         columns.Add(ZoneColumnIds.Range, ListItemInfo.TextFromResource(ZoneColumnIds.Range, "Common_Label_Range", "", 120, System.Drawing.StringAlignment.Center));
-         columns.Add(ZoneColumnIds.Distance, ListItemInfo.TextFromResource(ZoneColumnIds.Distance, "Common_Label_Distance", "", 70, System.Drawing.StringAlignment.Far));
-         columns.Add(ZoneColumnIds.Time, ListItemInfo.TextFromResource(ZoneColumnIds.Time, "Common_Label_Time", "", 70, System.Drawing.StringAlignment.Far));
+         IDictionary<string, IListColumnDefinition> columns = new Dictionary<string, IListColumnDefinition>();
+         columns.Add(Views.DailyActivityView.ZoneInfoList.ColumnIds.Name, ListItemInfo.TextFromResource(Views.DailyActivityView.ZoneInfoList.ColumnIds.Name, "Common_Label_Zone", "", 120, System.Drawing.StringAlignment.Near));
+         columns.Add(Views.DailyActivityView.ZoneInfoList.ColumnIds.Range, ListItemInfo.TextFromResource(Views.DailyActivityView.ZoneInfoList.ColumnIds.Range, "Common_Label_Range", "", 120, System.Drawing.StringAlignment.Center));
+         columns.Add(Views.DailyActivityView.ZoneInfoList.ColumnIds.Distance, ListItemInfo.TextFromResource(Views.DailyActivityView.ZoneInfoList.ColumnIds.Distance, "Common_Label_Distance", "", 70, System.Drawing.StringAlignment.Far));
+         columns.Add(Views.DailyActivityView.ZoneInfoList.ColumnIds.Time, ListItemInfo.TextFromResource(Views.DailyActivityView.ZoneInfoList.ColumnIds.Time, "Common_Label_Time", "", 70, System.Drawing.StringAlignment.Far));
          // A null activity is passed when only the widths are wanted, so the speed and pace
          // columns must accept null.
-         columns.Add(ZoneColumnIds.Speed, new SpeedOrPaceColumn(activity, ZoneColumnIds.Speed, "Common_Label_Speed", "Common_Label_Pace", 70, System.Drawing.StringAlignment.Far));
-         columns.Add(ZoneColumnIds.SpeedVsAverage, new SpeedOrPaceColumn(activity, ZoneColumnIds.SpeedVsAverage, "Common_Label_SpeedVsAverage", "Common_Label_PaceVsAverage", 90, System.Drawing.StringAlignment.Far));
-         columns.Add(ZoneColumnIds.Percent, ListItemInfo.TextFromResource(ZoneColumnIds.Percent, "Common_Label_Percent", "", 70, System.Drawing.StringAlignment.Far));
-         columns.Add(ZoneColumnIds.ElevationChange, ListItemInfo.TextFromResource(ZoneColumnIds.ElevationChange, "Common_Label_ElevationChange", "", 70, System.Drawing.StringAlignment.Far));
-         columns.Add(ZoneColumnIds.AverageHeartRate, ListItemInfo.TextFromResource(ZoneColumnIds.AverageHeartRate, "Common_Label_AvgHR", "", 100, System.Drawing.StringAlignment.Far));
-         columns.Add(ZoneColumnIds.MaximumHeartRate, ListItemInfo.TextFromResource(ZoneColumnIds.MaximumHeartRate, "Common_Label_MaxHR", "", 100, System.Drawing.StringAlignment.Far));
+         columns.Add(Views.DailyActivityView.ZoneInfoList.ColumnIds.Speed, new SpeedOrPaceColumn(activity, Views.DailyActivityView.ZoneInfoList.ColumnIds.Speed, "Common_Label_Speed", "Common_Label_Pace", 70, System.Drawing.StringAlignment.Far));
+         columns.Add(Views.DailyActivityView.ZoneInfoList.ColumnIds.SpeedVsAverage, new SpeedOrPaceColumn(activity, Views.DailyActivityView.ZoneInfoList.ColumnIds.SpeedVsAverage, "Common_Label_SpeedVsAverage", "Common_Label_PaceVsAverage", 90, System.Drawing.StringAlignment.Far));
+         columns.Add(Views.DailyActivityView.ZoneInfoList.ColumnIds.Percent, ListItemInfo.TextFromResource(Views.DailyActivityView.ZoneInfoList.ColumnIds.Percent, "Common_Label_Percent", "", 70, System.Drawing.StringAlignment.Far));
+         columns.Add(Views.DailyActivityView.ZoneInfoList.ColumnIds.ElevationChange, ListItemInfo.TextFromResource(Views.DailyActivityView.ZoneInfoList.ColumnIds.ElevationChange, "Common_Label_ElevationChange", "", 70, System.Drawing.StringAlignment.Far));
+         columns.Add(Views.DailyActivityView.ZoneInfoList.ColumnIds.AverageHeartRate, ListItemInfo.TextFromResource(Views.DailyActivityView.ZoneInfoList.ColumnIds.AverageHeartRate, "Common_Label_AvgHR", "", 100, System.Drawing.StringAlignment.Far));
+         columns.Add(Views.DailyActivityView.ZoneInfoList.ColumnIds.MaximumHeartRate, ListItemInfo.TextFromResource(Views.DailyActivityView.ZoneInfoList.ColumnIds.MaximumHeartRate, "Common_Label_MaxHR", "", 100, System.Drawing.StringAlignment.Far));
          return columns;
       }
 
@@ -76,9 +77,9 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities
       {
          get
          {
-            IDictionary<string, IListItem> c = AllColumns(null);
+            IDictionary<string, IListColumnDefinition> c = AllColumns(null);
             IList<KeyValuePair<string, int>> specs = new List<KeyValuePair<string, int>>();
-            foreach (KeyValuePair<string, IListItem> i in c)
+            foreach (KeyValuePair<string, IListColumnDefinition> i in c)
             {
                specs.Add(new KeyValuePair<string, int>(i.Key, i.Value.Width));
             }

@@ -122,33 +122,33 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities {
 		/// Builds every column this page can show, keyed by column id; the numbers are default
 		/// pixel widths.
 		/// </summary>
-		public IDictionary<string, IListItem> AllColumns(IActivity activity) {
-			IDictionary<string, IListItem> listItems = new Dictionary<string, IListItem>();
+		public IDictionary<string, IListColumnDefinition> AllColumns(IActivity activity) {
+			IDictionary<string, IListColumnDefinition> listItems = new Dictionary<string, IListColumnDefinition>();
 
-			listItems.Add(ZoneColumnIds.Name, ListItemInfo.TextFromResource(ZoneColumnIds.Name, "Common_Label_Zone", "", 120, StringAlignment.Near));
-			listItems.Add(ZoneColumnIds.Range, ListItemInfo.TextFromResource(ZoneColumnIds.Range, "Common_Label_Range", "", 120, StringAlignment.Center));
-			listItems.Add(ZoneColumnIds.Distance, ListItemInfo.TextFromResource(ZoneColumnIds.Distance, "Common_Label_Distance", "", 70, StringAlignment.Far));
-			listItems.Add(ZoneColumnIds.Time, ListItemInfo.TextFromResource(ZoneColumnIds.Time, "Common_Label_Time", "", 70, StringAlignment.Far));
+			listItems.Add(Views.DailyActivityView.ZoneInfoList.ColumnIds.Name, ListItemInfo.TextFromResource(Views.DailyActivityView.ZoneInfoList.ColumnIds.Name, "Common_Label_Zone", "", 120, StringAlignment.Near));
+			listItems.Add(Views.DailyActivityView.ZoneInfoList.ColumnIds.Range, ListItemInfo.TextFromResource(Views.DailyActivityView.ZoneInfoList.ColumnIds.Range, "Common_Label_Range", "", 120, StringAlignment.Center));
+			listItems.Add(Views.DailyActivityView.ZoneInfoList.ColumnIds.Distance, ListItemInfo.TextFromResource(Views.DailyActivityView.ZoneInfoList.ColumnIds.Distance, "Common_Label_Distance", "", 70, StringAlignment.Far));
+			listItems.Add(Views.DailyActivityView.ZoneInfoList.ColumnIds.Time, ListItemInfo.TextFromResource(Views.DailyActivityView.ZoneInfoList.ColumnIds.Time, "Common_Label_Time", "", 70, StringAlignment.Far));
 			// Speed columns take the activity so they can show speed or pace labels;
 			// DefaultColumnSpecs passes null here.
-			listItems.Add(ZoneColumnIds.Speed, new SpeedOrPaceColumn(activity, ZoneColumnIds.Speed, "Common_Label_Speed", "Common_Label_Pace", 70, StringAlignment.Far));
-			listItems.Add(ZoneColumnIds.SpeedVsAverage, new SpeedOrPaceColumn(activity, ZoneColumnIds.SpeedVsAverage, "Common_Label_SpeedVsAverage", "Common_Label_PaceVsAverage", 90, StringAlignment.Far));
-			listItems.Add(ZoneColumnIds.Percent, ListItemInfo.TextFromResource(ZoneColumnIds.Percent, "Common_Label_Percent", "", 70, StringAlignment.Far));
-			listItems.Add(ZoneColumnIds.ElevationChange, ListItemInfo.TextFromResource(ZoneColumnIds.ElevationChange, "Common_Label_ElevationChange", "", 70, StringAlignment.Far));
-			listItems.Add(ZoneColumnIds.AverageHeartRate, ListItemInfo.TextFromResource(ZoneColumnIds.AverageHeartRate, "Common_Label_AvgHR", "", 100, StringAlignment.Far));
-			listItems.Add(ZoneColumnIds.MaximumHeartRate, ListItemInfo.TextFromResource(ZoneColumnIds.MaximumHeartRate, "Common_Label_MaxHR", "", 100, StringAlignment.Far));
+			listItems.Add(Views.DailyActivityView.ZoneInfoList.ColumnIds.Speed, new SpeedOrPaceColumn(activity, Views.DailyActivityView.ZoneInfoList.ColumnIds.Speed, "Common_Label_Speed", "Common_Label_Pace", 70, StringAlignment.Far));
+			listItems.Add(Views.DailyActivityView.ZoneInfoList.ColumnIds.SpeedVsAverage, new SpeedOrPaceColumn(activity, Views.DailyActivityView.ZoneInfoList.ColumnIds.SpeedVsAverage, "Common_Label_SpeedVsAverage", "Common_Label_PaceVsAverage", 90, StringAlignment.Far));
+			listItems.Add(Views.DailyActivityView.ZoneInfoList.ColumnIds.Percent, ListItemInfo.TextFromResource(Views.DailyActivityView.ZoneInfoList.ColumnIds.Percent, "Common_Label_Percent", "", 70, StringAlignment.Far));
+			listItems.Add(Views.DailyActivityView.ZoneInfoList.ColumnIds.ElevationChange, ListItemInfo.TextFromResource(Views.DailyActivityView.ZoneInfoList.ColumnIds.ElevationChange, "Common_Label_ElevationChange", "", 70, StringAlignment.Far));
+			listItems.Add(Views.DailyActivityView.ZoneInfoList.ColumnIds.AverageHeartRate, ListItemInfo.TextFromResource(Views.DailyActivityView.ZoneInfoList.ColumnIds.AverageHeartRate, "Common_Label_AvgHR", "", 100, StringAlignment.Far));
+			listItems.Add(Views.DailyActivityView.ZoneInfoList.ColumnIds.MaximumHeartRate, ListItemInfo.TextFromResource(Views.DailyActivityView.ZoneInfoList.ColumnIds.MaximumHeartRate, "Common_Label_MaxHR", "", 100, StringAlignment.Far));
 			return listItems;
 		}
 		/// <summary>
 		/// Name is the sort column, and five columns are visible by default, with Name locked as
 		/// the first.
 		/// </summary>
-		public ActivityElevationPageOptions() : base(ZoneColumnIds.Name, null) {
-			Columns.Add(new ListItemOptions(ZoneColumnIds.Name, 120));
-			Columns.Add(new ListItemOptions(ZoneColumnIds.ElevationChange, 70));
-			Columns.Add(new ListItemOptions(ZoneColumnIds.Distance, 70));
-			Columns.Add(new ListItemOptions(ZoneColumnIds.Time, 70));
-			Columns.Add(new ListItemOptions(ZoneColumnIds.Percent, 70));
+		public ActivityElevationPageOptions() : base(Views.DailyActivityView.ZoneInfoList.ColumnIds.Name, null) {
+			Columns.Add(new ListItemOptions(Views.DailyActivityView.ZoneInfoList.ColumnIds.Name, 120));
+			Columns.Add(new ListItemOptions(Views.DailyActivityView.ZoneInfoList.ColumnIds.ElevationChange, 70));
+			Columns.Add(new ListItemOptions(Views.DailyActivityView.ZoneInfoList.ColumnIds.Distance, 70));
+			Columns.Add(new ListItemOptions(Views.DailyActivityView.ZoneInfoList.ColumnIds.Time, 70));
+			Columns.Add(new ListItemOptions(Views.DailyActivityView.ZoneInfoList.ColumnIds.Percent, 70));
 			NumLockedColumns = 1;
 		}
 
@@ -158,9 +158,9 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities {
 		/// </summary>
 		protected override ICollection<KeyValuePair<string, int>> DefaultColumnSpecs {
 			get {
-                IDictionary<string, IListItem> allListItems = AllColumns(null);
+                IDictionary<string, IListColumnDefinition> allListItems = AllColumns(null);
 				IList<KeyValuePair<string, int>> columns = new List<KeyValuePair<string, int>>();
-				foreach (KeyValuePair<string, IListItem> item in allListItems)
+				foreach (KeyValuePair<string, IListColumnDefinition> item in allListItems)
 				{
 					columns.Add(new KeyValuePair<string, int>(item.Key, item.Value.Width));
 				}

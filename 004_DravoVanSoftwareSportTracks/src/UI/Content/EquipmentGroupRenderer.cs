@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using static DravoVanSoftware.Common.Visuals.TreeList;
 using DrawItemState = DravoVanSoftware.Common.Visuals.TreeList.DrawItemState;
 using DravoVanSoftware.Common.Visuals;
+using DravoVanSoftware.Common.Data;
 using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.Common.Data.Measurement;
 

@@ -460,6 +460,20 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
         #endregion
 
         #region Public methods
+        /// <summary>
+        /// Holds back redrawing while a caller changes several things; false when an update is
+        /// already open, and then the caller must not call EndUpdate.
+        /// </summary>
+        public bool BeginUpdate()
+        {
+            return lineChart.BeginUpdate();
+        }
+
+        public void EndUpdate()
+        {
+            lineChart.EndUpdate();
+        }
+
         public void RefreshData()
         {
             bool bBeginUpdateSuccessful = true;
@@ -652,16 +666,6 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
                 return true;
             }
             return false;
-        }
-
-        protected bool SelectMoreCharts(IList<IListItem> allColumns, ref IList<string> selected)
-        {
-            IList<IListColumnDefinition> columns = new List<IListColumnDefinition>();
-            foreach (IListItem item in allColumns)
-            {
-                columns.Add(item as IListColumnDefinition ?? new ListItemInfo(item.Id, item.Text(item.Id), item.GroupName, item.Width, item.Align));
-            }
-            return SelectMoreCharts(columns, ref selected);
         }
 
         protected override void Dispose(bool disposing)

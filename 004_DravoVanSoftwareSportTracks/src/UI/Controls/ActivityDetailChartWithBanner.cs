@@ -7,8 +7,8 @@ using System.Globalization;
 
 using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.Common.Data;
-using DravoVanSoftware.SportTracks.Data.Options;
 using DravoVanSoftware.Common.Visuals;
+using DravoVanSoftware.SportTracks.Data.Options;
 using DravoVanSoftware.SportTracks.Properties;
 
 namespace DravoVanSoftware.SportTracks.UI.Controls

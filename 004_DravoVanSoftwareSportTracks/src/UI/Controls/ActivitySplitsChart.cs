@@ -168,11 +168,11 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
     /// <summary>
     /// Builds a new list on every read, because the titles depend on the current activity.
     /// </summary>
-    private IList<Data.IListItem> AllSecondaryColumns
+    private IList<DravoVanSoftware.Common.Visuals.IListColumnDefinition> AllSecondaryColumns
     {
       get
       {
-        IList<Data.IListItem> secondaryColumns = new List<Data.IListItem>();
+        IList<DravoVanSoftware.Common.Visuals.IListColumnDefinition> secondaryColumns = new List<DravoVanSoftware.Common.Visuals.IListColumnDefinition>();
 
         secondaryColumns.Add(new ListItemInfo(ChartType.ZoneTime.ToString(), ActivitySplitsChart.ChartTitleForType(activity, ChartType.ZoneTime), null, 100, StringAlignment.Near));
         secondaryColumns.Add(new ListItemInfo(ChartType.ZoneSpeed.ToString(), ActivitySplitsChart.ChartTitleForType(activity, ChartType.ZoneSpeed), null, 100, StringAlignment.Near));
@@ -649,7 +649,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
             switch (this.xAxisLabelType)
             {
               case XAxisLabelType.Time:
-                categoryText = TextUtils.ToString(lap.EndElapsed);
+                categoryText = Common.Data.Measurement.Time.ToString(lap.EndElapsed);
                 break;
               case XAxisLabelType.DistanceActivity:
               case XAxisLabelType.DistanceKilometer:

@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using DravoVanSoftware.Common.Data;
 using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.Common.Visuals;
+using DravoVanSoftware.Common.Visuals.Forms;
 using DravoVanSoftware.Common.Visuals.Chart;
 using DravoVanSoftware.Common.Visuals.Chart.Formatter;
 using DravoVanSoftware.Common.Visuals.Fitness;
@@ -425,10 +426,10 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
     protected bool SelectMoreCharts(IList<ProviderType> allSecondaryProviders, ref IList<string> selectedIds)
     {
       //Get current items
-      ICollection<IListItem> availableCharts = ListItems(allSecondaryProviders);
+      ICollection<IListColumnDefinition> availableCharts = ListItems(allSecondaryProviders);
 
       //Show Chart Details dialog
-      ListSettings dialog = new ListSettings();
+      ListSettingsDialog dialog = new ListSettingsDialog();
       dialog.Text = Resources.Common_Label_ChartDetails;
       dialog.ThemeChanged(theme);
       dialog.AllowFixedColumnSelect = false;
@@ -438,7 +439,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
       dialog.AddButtonLabel = Resources.UI_Controls_Chart_SelectMoreCharts_AddButton_Text;
 
       dialog.Icon = Resources.Icon_16_Chart;
-      dialog.ColumnsAvailable = availableCharts;
+      dialog.AvailableColumns = availableCharts;
       dialog.SelectedColumns = selectedIds;
 
       if (dialog.ShowDialog() == DialogResult.OK)
@@ -470,9 +471,9 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
 
     #endregion
     #region Private Methods
-    private IList<IListItem> ListItems(IList<ProviderType> providers)
+    private IList<IListColumnDefinition> ListItems(IList<ProviderType> providers)
     {
-      IList<IListItem> items = new List<IListItem>();
+      IList<IListColumnDefinition> items = new List<IListColumnDefinition>();
       foreach (ProviderType provider in providers)
       {
         items.Add(new ListItemInfo(provider.Id, provider.Name, null, 100, StringAlignment.Near));

@@ -17,7 +17,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
       private class ItemGroup
       {
          private string name;
-         private SortedList<string, IListItem> items = new SortedList<string, IListItem>();
+         private SortedList<string, IListColumnDefinition> items = new SortedList<string, IListColumnDefinition>();
 
          public ItemGroup(string name)
          {
@@ -29,7 +29,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
             get { return name; }
          }
 
-         public IList<IListItem> Items
+         public IList<IListColumnDefinition> Items
          {
             get { return items.Values; }
          }
@@ -41,7 +41,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
             return "";
          }
 
-         public void AddItem(IListItem item)
+         public void AddItem(IListColumnDefinition item)
          {
             // Items are keyed and ordered by Id; a second item with the same Id throws.
             items.Add(item.Id, item);
@@ -60,14 +60,14 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
          #endregion
       }
 
-      private class EmptyInfoItem : IListItem
+      private class EmptyInfoItem : IListColumnDefinition
       {
          public override string ToString()
          {
             return "";
          }
 
-         #region IListItem Members
+         #region IListColumnDefinition Members
 
          public string Id
          {
@@ -108,9 +108,9 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
 
          public string GetText(object element, TreeList.Column column)
          {
-            if (element is IListItem)
+            if (element is IListColumnDefinition)
             {
-               IListItem item = (IListItem)element;
+               IListColumnDefinition item = (IListColumnDefinition)element;
                // Each item passes its own Id as the column id. The group name is prefixed because
                // the chosen list is flat, so "Heart rate" and "Avg" show as "Heart rate - Avg".
                string str = item.Text(item.Id);
@@ -161,7 +161,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
                      // Only real items with a non-empty Id are highlighted, so group headers and
                      // placeholders never look selected. The brush is made once per paint and
                      // disposed in the finally block.
-                     if (state.Selected && rows[row] is IListItem && ((IListItem)rows[row]).Id.Length > 0)
+                     if (state.Selected && rows[row] is IListColumnDefinition && ((IListColumnDefinition)rows[row]).Id.Length > 0)
                      {
                         if (backBrush == null)
                            backBrush = new SolidBrush(RowSelectedColor);
@@ -215,7 +215,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
       private class ContentProvider : TreeList.DefaultContentProvider
       {
          private IList<ItemGroup> groups = new List<ItemGroup>();
-         private IDictionary<IListItem, ItemGroup> itemParents = new Dictionary<IListItem, ItemGroup>();
+         private IDictionary<IListColumnDefinition, ItemGroup> itemParents = new Dictionary<IListColumnDefinition, ItemGroup>();
 
          public ContentProvider()
          {
@@ -230,7 +230,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
                itemParents.Clear();
                foreach (ItemGroup group in groups)
                {
-                  foreach (IListItem item in group.Items)
+                  foreach (IListColumnDefinition item in group.Items)
                   {
                      // Add throws if the same item instance appears in two groups.
                      itemParents.Add(item, group);
@@ -259,16 +259,16 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
 
          public override object GetParent(object element)
          {
-            if (element is IListItem && itemParents.ContainsKey((IListItem)element))
-               return itemParents[(IListItem)element];
+            if (element is IListColumnDefinition && itemParents.ContainsKey((IListColumnDefinition)element))
+               return itemParents[(IListColumnDefinition)element];
             return null;
          }
       }
 
       #endregion
 
-      private ICollection<IListItem> allItems = new List<IListItem>();
-      private IDictionary<string, IListItem> itemsById = new Dictionary<string, IListItem>();
+      private ICollection<IListColumnDefinition> allItems = new List<IListColumnDefinition>();
+      private IDictionary<string, IListColumnDefinition> itemsById = new Dictionary<string, IListColumnDefinition>();
       private IList<string> selectedItemIds = new List<string>();
       private ContentProvider contentProvider = new ContentProvider();
 
@@ -301,13 +301,13 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
 
       [Browsable(false)]
       [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-      public ICollection<IListItem> ItemsAvailable
+      public ICollection<IListColumnDefinition> ItemsAvailable
       {
          set
          {
             allItems = value;
             itemsById.Clear();
-            foreach (IListItem item in allItems)
+            foreach (IListColumnDefinition item in allItems)
             {
                // The first item wins for each Id. Duplicates stay in allItems, and
                // ItemGroup.AddItem throws on a repeated Id.
@@ -425,7 +425,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
 
       private void btnAdd_Click(object sender, EventArgs e)
       {
-         IList<IListItem> items = RightSelected;
+         IList<IListColumnDefinition> items = RightSelected;
          if (items.Count > 0)
          {
             object[] selectedArray = new object[items.Count];
@@ -457,7 +457,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
 
       private void btnRemove_Click(object sender, EventArgs e)
       {
-         IList<IListItem> items = LeftSelected;
+         IList<IListColumnDefinition> items = LeftSelected;
          if (items.Count > 0)
          {
             // At least one column must remain unless AllowZeroSelected is set. With 3 chosen,
@@ -493,7 +493,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
 
       private void btnUp_Click(object sender, EventArgs e)
       {
-         IListItem item = LeftSingleSelected;
+         IListColumnDefinition item = LeftSingleSelected;
          if (item != null)
          {
             // Moving up is a remove then insert one slot earlier. With [a, b, c] and c picked,
@@ -521,7 +521,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
 
       private void btnDown_Click(object sender, EventArgs e)
       {
-         IListItem item = LeftSingleSelected;
+         IListColumnDefinition item = LeftSingleSelected;
          if (item != null)
          {
             // The +1 works because removing the item shifts the later ones left. With [a, b, c]
@@ -546,34 +546,34 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
          }
       }
 
-      private IListItem LeftSingleSelected
+      private IListColumnDefinition LeftSingleSelected
       {
          get
          {
             IList selected = treeSelected.Selected;
-            if (selected != null && selected.Count == 1 && selected[0] is IListItem)
+            if (selected != null && selected.Count == 1 && selected[0] is IListColumnDefinition)
             {
-               return (IListItem)selected[0];
+               return (IListColumnDefinition)selected[0];
             }
             return null;
          }
       }
 
-      private IList<IListItem> LeftSelected
+      private IList<IListColumnDefinition> LeftSelected
       {
          get
          {
-            IList<IListItem> result = new List<IListItem>();
+            IList<IListColumnDefinition> result = new List<IListColumnDefinition>();
             IList selected = treeSelected.Selected;
             if (selected != null && selected.Count > 0)
             {
                foreach (object o in selected)
                {
-                  // Group headers are not IListItem and placeholders have an empty Id, so neither
+                  // Group headers are not IListColumnDefinition and placeholders have an empty Id, so neither
                   // can be moved.
-                  if (o is IListItem && ((IListItem)o).Id.Length > 0)
+                  if (o is IListColumnDefinition && ((IListColumnDefinition)o).Id.Length > 0)
                   {
-                     result.Add((IListItem)o);
+                     result.Add((IListColumnDefinition)o);
                   }
                }
             }
@@ -581,19 +581,19 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
          }
       }
 
-      private IList<IListItem> RightSelected
+      private IList<IListColumnDefinition> RightSelected
       {
          get
          {
-            IList<IListItem> result = new List<IListItem>();
+            IList<IListColumnDefinition> result = new List<IListColumnDefinition>();
             IList selected = treeAvailable.Selected;
             if (selected != null && selected.Count > 0)
             {
                foreach (object o in selected)
                {
-                  if (o is IListItem && ((IListItem)o).Id.Length > 0)
+                  if (o is IListColumnDefinition && ((IListColumnDefinition)o).Id.Length > 0)
                   {
-                     result.Add((IListItem)o);
+                     result.Add((IListColumnDefinition)o);
                   }
                }
             }
@@ -603,7 +603,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
 
       private void RefreshLists()
       {
-         IList<IListItem> selectedItems = new List<IListItem>();
+         IList<IListColumnDefinition> selectedItems = new List<IListColumnDefinition>();
 
          // The right-hand list follows the order of selectedItemIds. Ids with no matching item are
          // skipped here but stay in the list.
@@ -617,7 +617,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
 
          ItemGroup defaultGroup = new ItemGroup(null);
          SortedList<string, ItemGroup> names = new SortedList<string, ItemGroup>();
-         foreach (IListItem item in allItems)
+         foreach (IListColumnDefinition item in allItems)
          {
             string groupName = item.GroupName;
             if (groupName == null || groupName.Length == 0)
@@ -645,7 +645,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
          ArrayList availableItems = new ArrayList();
          // Ungrouped items were all added to defaultGroup above and are filtered here, while named
          // groups were filtered as they were filled. Both paths leave out ids already chosen.
-         foreach (IListItem item in defaultGroup.Items)
+         foreach (IListColumnDefinition item in defaultGroup.Items)
          {
             if (!selectedItemIds.Contains(item.Id))
             {
@@ -691,13 +691,13 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
       {
          // Up and Down need exactly one chosen item; a multi-selection leaves selIndex at -1 and
          // disables both.
-         IListItem selItem = LeftSingleSelected;
+         IListColumnDefinition selItem = LeftSingleSelected;
          int selIndex = -1;
          if (selItem != null)
          {
             selIndex = selectedItemIds.IndexOf(selItem.Id);
          }
-         IList<IListItem> leftItems = LeftSelected;
+         IList<IListColumnDefinition> leftItems = LeftSelected;
 
          btnAdd.Enabled = (RightSelected.Count > 0);
          btnRemove.Enabled = (leftItems.Count > 0 && (selectedItemIds.Count > leftItems.Count || bAllowZeroSelected));

@@ -24,7 +24,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls {
 				popup.Items.Add(CreateSplitByItem(splitType, none, lapType, selectHandler));
 				// The second separator follows Kilometers, so the grouping depends on the enum's
 				// declared order.
-				if(splitType==ActivitySplit.SplitTypes.Kilometers) {
+				if(splitType==ActivitySplit.SplitTypes.Kilometer) {
 					popup.Items.Add(new ToolStripSeparator());
 				}
 			}          

@@ -10,10 +10,7 @@ using System.Windows.Forms;
 using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.Common.Visuals.Fitness;
 using DravoVanSoftware.SportTracks.Data;
-using DravoVanSoftware.SportTracks.Device;
-using DravoVanSoftware.SportTracks.RouteEditing;
 using DravoVanSoftware.SportTracks.Util;
-using DravoVanSoftware.SportTracks.Data.Fitness.CustomData;
 using DravoVanSoftware.Common.Visuals.Fitness.CustomData;
 
 namespace DravoVanSoftware.SportTracks.UI.Views

@@ -136,7 +136,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views
             get
             {
                 // The tree has MultiSelect off, so at most one node is selected.
-                TreeListNode node = CollectionUtils.GetFirstItemOfType<TreeListNode>(pagesTree.SelectedItems);
+                TreeListNode node = DravoVanSoftware.Common.Visuals.Util.CollectionUtils.GetFirstItemOfType<TreeListNode>(pagesTree.SelectedItems);
                 if (node == null)
                     return null;
                 else

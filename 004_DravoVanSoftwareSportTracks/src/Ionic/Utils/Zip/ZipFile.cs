@@ -19,12 +19,15 @@ namespace Ionic.Utils.Zip
         }
 
         /// <summary>
-        /// Reads the archive's directory from the stream, which must stay open while entries are
-        /// extracted.
+        /// Reads the archive from the stream's current position to its end into memory, so the
+        /// caller may close the stream before entries are extracted.
         /// </summary>
         public static ZipFile Read(Stream stream)
         {
-            return new ZipFile(Ionic.Zip.ZipFile.Read(stream));
+            MemoryStream copy = new MemoryStream();
+            stream.CopyTo(copy);
+            copy.Position = 0;
+            return new ZipFile(Ionic.Zip.ZipFile.Read(copy));
         }
 
         /// <summary>

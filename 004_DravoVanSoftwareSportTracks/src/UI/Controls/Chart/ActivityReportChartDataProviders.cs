@@ -667,7 +667,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
          axis.Type = AxisType.Text;
          // The label order is fixed: None, then Bad, Neutral and Good. The position of each label
          // must match the numeric value plotted for that mood.
-         axis.Scale.TextLabels = new string[] { CommonResources.Text.LabelNone, Athlete.MoodText(Mood.Bad), Athlete.MoodText(Mood.Neutral), Athlete.MoodText(Mood.Good) };
+         axis.Scale.TextLabels = new string[] { CommonResources.Text.LabelNone, Athlete.MoodText(1), Athlete.MoodText(2), Athlete.MoodText(3) };
       }
    }
 }

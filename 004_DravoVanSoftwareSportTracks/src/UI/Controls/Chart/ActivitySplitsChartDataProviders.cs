@@ -530,7 +530,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
                   return activity.Category.SpeedDistance;
                }
             }
-            else if (ActivitiesPlugin.Instance.Application != null)
+            else if (ActivitiesPlugin.Instance.Application != null && ActivitiesPlugin.Instance.Application.DisplayOptions.SelectedCategoryFilter != null)
             {
                IActivityCategory category = ActivitiesPlugin.Instance.Application.DisplayOptions.SelectedCategoryFilter;
                if (speedUnits == Speed.Units.Pace)

@@ -169,7 +169,7 @@ namespace DravoVanSoftware.SportTracks.UI.Forms.Application
 
     private void txtDateOfBirth_Validated(object sender, EventArgs e)
     {
-      DateOfBirth = ControlUtils.GetValue<DateTime>(logbook.Athlete.DateOfBirth.Date,
+      DateOfBirth = ControlUtils.GetValue(logbook.Athlete.DateOfBirth.Date,
                                  txtDateOfBirth);
     }
 
@@ -177,7 +177,7 @@ namespace DravoVanSoftware.SportTracks.UI.Forms.Application
     {
       // Commits the typed text before opening the calendar, so the popup starts on the date
       // currently shown.
-      DateOfBirth = ControlUtils.GetValue<DateTime>(logbook.Athlete.DateOfBirth.Date,
+      DateOfBirth = ControlUtils.GetValue(logbook.Athlete.DateOfBirth.Date,
                                  txtDateOfBirth);
 
       ControlUtils.OpenCalendarPopup(theme, preferences.StartOfWeek,

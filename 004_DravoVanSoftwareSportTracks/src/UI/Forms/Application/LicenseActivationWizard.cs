@@ -71,6 +71,14 @@ namespace DravoVanSoftware.SportTracks.UI.Forms.Application
             ShowPage(buyPage);
         }
 
+        /// <summary>
+        /// Opens the wizard on the page where an activation code is entered.
+        /// </summary>
+        public void GoToActivatePage()
+        {
+            ShowPage(activatePage);
+        }
+
         public override void ThemeChanged(ITheme visualTheme)
         {
             base.ThemeChanged(visualTheme);

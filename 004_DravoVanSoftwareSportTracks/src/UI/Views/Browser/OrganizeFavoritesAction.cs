@@ -31,6 +31,11 @@ namespace DravoVanSoftware.SportTracks.Plugin.Browser.Actions
             get { return true; }
         }
 
+        public bool Visible
+        {
+            get { return true; }
+        }
+
         public bool HasMenuArrow
         {
             get { return false; }

@@ -170,33 +170,6 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView
             public const string SwimStrokeRate = "SwimStrokeRate";
         }
 
-        #region Speed vs pace utilities
-        // Speed and pace require duplicating columns, one for speed and one for pace.
-        // This column overrides the label based on a preference so it always shows
-        // the caption the user wants.
-        private class SpeedOrPaceColumn : ListColumnInfo {
-            private string speedResourceId, paceResourceId;
-            private IActivity activity;
-            public SpeedOrPaceColumn(string id, string speedResourceId, string paceResourceId, int width, StringAlignment align) : base(id, "", null, width, align) {
-                this.speedResourceId = speedResourceId;
-                this.paceResourceId = paceResourceId;
-            }
-            public override string Text(string columnId) {
-                // The caption follows the activity category's speed units. With no activity it
-                // falls back to the speed caption.
-                return Properties.Resources.ResourceManager.GetString(Units == Speed.Units.Speed ? speedResourceId : paceResourceId);
-            }
-            public IActivity Activity {
-                get { return activity; }
-                set { activity = value; }
-            }
-            /// <summary>
-            /// With no activity the units default to Speed.
-            /// </summary>
-            Speed.Units Units { get { return activity == null ? Speed.Units.Speed : activity.Category.SpeedUnits; } }
-        }
-        #endregion
-
         public static ICollection<ListColumnPreferences> AllColumnPreferences {
             get { return allColumnPreferences; }
         }

@@ -244,43 +244,6 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView
       }
 
       /// <summary>
-      /// A column whose header reads Speed or Pace depending on the activity category's speed
-      /// units.
-      /// </summary>
-      private class SpeedOrPaceColumn : ListColumnInfo
-      {
-         public SpeedOrPaceColumn(string id,
-            string speedResourceId, string paceResourceId,
-            int width, StringAlignment align)
-            : base(id, "", null, width, align)
-         {
-            this.speedResourceId = speedResourceId;
-            this.paceResourceId = paceResourceId;
-         }
-
-         public override String Text(String columnId)
-         {
-            return DravoVanSoftware.SportTracks.Properties.Resources.ResourceManager.GetString(
-               Units == Speed.Units.Speed ? speedResourceId : paceResourceId);
-         }
-
-         public IActivity Activity
-         {
-            get { return  activity; }
-            set { activity = value; }
-         }
-
-         /// <summary>
-         /// Without an activity the header falls back to the speed label.
-         /// </summary>
-         Speed.Units Units { get { return activity == null ? Speed.Units.Speed : activity.Category.SpeedUnits; } }
-
-         private readonly string speedResourceId;
-         private readonly string paceResourceId;
-         private IActivity activity;
-      }
-
-      /// <summary>
       /// Turns a ZoneInfo row into the text for each column; rows that are not ZoneInfo get empty
       /// text.
       /// </summary>

@@ -61,9 +61,9 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities.Views.ReportsView
         {
             // Switching to the reports view first makes it the active view, so the cast below
             // finds it; the search is skipped if its window has not been created yet.
-            SportTracks.UI.Application.Instance.ShowView(StandardViewIds.Reports, "");
+            SportTracks.Application.Instance.ShowView(StandardViewIds.Reports, "");
 
-            MainView view = SportTracks.UI.Application.Instance.ActiveView as MainView;
+            MainView view = SportTracks.Application.Instance.ActiveView as MainView;
             if (view != null && view.myMainWindow != null)
             {
                 view.myMainWindow.DoSearch(text);

@@ -39,7 +39,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Athlete.Views.DailyActivityView {
                 // The choice is stored before it is applied, so it is remembered for later
                 // sessions.
                 AthletePlugin.Instance.Preferences.AthleteView.ChartPage.Zoom = zoomType;
-                AthleteHistoryChart.SetXAxisZoom(Chart, zoomType);
+                UI.Controls.Chart.AthleteHistoryChart.SetXAxisZoom(Chart, zoomType);
             });
             menu.Items.Add(menuItem);
         }

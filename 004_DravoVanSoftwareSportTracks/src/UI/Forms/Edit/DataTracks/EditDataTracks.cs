@@ -107,6 +107,8 @@ namespace DravoVanSoftware.SportTracks.UI.Forms.Edit.DataTracks
       /// until StoreStartTime applies it to the series.
       /// </summary>
       private DateTime trackStartTime = DateTime.MinValue;
+      // The series' own start when trackStartTime was last taken from it.
+      private DateTime seriesStartTime = DateTime.MinValue;
       private Dictionary<DataTrack, string> dataTrackLabels = new Dictionary<DataTrack, string>();
       private Dictionary<DataTrack, INumericTimeDataSeries> dataSeries = new Dictionary<DataTrack, INumericTimeDataSeries>();
       private Dictionary<DataTrack, ActivityChartBase.ChartType> chartTypes = new Dictionary<DataTrack, ActivityChartBase.ChartType>();
@@ -925,6 +927,11 @@ namespace DravoVanSoftware.SportTracks.UI.Forms.Edit.DataTracks
          {
             trackStartTime = DateTime.MinValue;
          }
+         else
+            // An edit that moved the series' first point moves the start with it, keeping any
+            // pending shift.
+            trackStartTime = SelectedDataSeries.StartTime + ( trackStartTime - seriesStartTime );
+         seriesStartTime = SelectedDataSeries.StartTime;
 
          // Out chart refresh/selection logic behaves differently depending on whether we were given a new data series
          bool isChartUpdate = chart.BeginUpdate();
@@ -965,6 +972,7 @@ namespace DravoVanSoftware.SportTracks.UI.Forms.Edit.DataTracks
             trackStartTime = SelectedDataSeries.StartTime;
          else
             trackStartTime = DateTime.MinValue;
+         seriesStartTime = SelectedDataSeries.StartTime;
       }
 
       /// <summary>

@@ -1849,7 +1849,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities.Reports
         /// <summary>
         /// Dialog to save chart image to a file
         /// </summary>
-        private class SaveChartImage : DravoVanSoftware.SportTracks.UI.Forms.SaveImage
+        private class SaveChartImage : DravoVanSoftware.Common.Visuals.SaveImage
         {
             #region Class Members
             /// <summary>

@@ -35,6 +35,11 @@ namespace DravoVanSoftware.SportTracks.Device.GarminGPS
             get { return route.TotalDistanceMeters>0; }
         }
 
+        public bool Visible
+        {
+            get { return true; }
+        }
+
         public bool HasMenuArrow
         {
             get { return false; }

@@ -172,7 +172,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView
             if (firstActivity == null) {
                 IList<IActivity> selectedActivities = this.AllSelectedActivities;
                 if (selectedActivities.Count > 0) {
-                    GroupedActivities totalsRow = GroupedActivities.CreateTotalsRow(null, selectedActivities);
+                    GroupedActivities totalsRow = GroupedActivities.CreateTotalsRow((IActivityCategory)null, selectedActivities);
                     this.avgCadenceTextBox.Text = TextUtils.ToString(totalsRow.AverageCadence, "0.0");
                     this.maxCadenceTextBox.Text = TextUtils.ToString(totalsRow.MaximumAverageCadence, "0.0");
                 }

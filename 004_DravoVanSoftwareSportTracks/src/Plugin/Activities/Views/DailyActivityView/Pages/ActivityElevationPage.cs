@@ -35,7 +35,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView
       private void InitializeComponent()
       {
          this.splitContainer = new System.Windows.Forms.SplitContainer();
-         this.zonesList = new DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView.Pages.ZoneInfoList();
+         this.zonesList = new DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView.ZoneInfoList();
          this.chart = new DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView.ActivityDetailChartWithBanner();
          this.splitContainer.Panel1.SuspendLayout();
          this.splitContainer.Panel2.SuspendLayout();

@@ -1698,7 +1698,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView
          bool valid = false;
          // Only every second segment is converted: the first, third and later ones are skipped and
          // the second, fourth and later ones become time ranges.
-         foreach (IGPSRoute selectedSegment in RouteControl.RouteSelectionSegment.GetRouteSegmentsForDistanceRanges(route, distanceMetersRanges)) {
+         foreach (IGPSRoute selectedSegment in DravoVanSoftware.SportTracks.UI.Controls.Mapping.RouteControl.RouteSelectionSegment.GetRouteSegmentsForDistanceRanges(route, distanceMetersRanges)) {
             if (valid && selectedSegment.Count > 0) {
                results.Add(new ValueRange<DateTime>(selectedSegment.StartTime.AddSeconds(selectedSegment[0].ElapsedSeconds), selectedSegment.StartTime.AddSeconds(selectedSegment[selectedSegment.Count - 1].ElapsedSeconds)));
             }

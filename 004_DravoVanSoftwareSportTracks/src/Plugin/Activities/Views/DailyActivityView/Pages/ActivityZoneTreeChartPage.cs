@@ -165,6 +165,11 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView
         
         #region Chart configuration
 
+        protected void ConfigureChart(params IActivityDetailsChartDataProvider[] chartTypes)
+        {
+            ConfigureChart((IList<IActivityDetailsChartDataProvider>)chartTypes);
+        }
+
         /// <summary>
         /// The chart types are defined in sub-classes as they are view/activity type specific
         /// @param chartTypes Only the given chart types are displayed in the chart.
@@ -560,7 +565,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView
         {
             IList<IValueRange<DateTime>> timeRanges = new List<IValueRange<DateTime>>();
             bool firstPointIsSelected = false;
-            foreach (IGPSRoute routeSegment in RouteControl.RouteSelectionSegment.GetRouteSegmentsForDistanceRanges(route, distanceMetersRanges))
+            foreach (IGPSRoute routeSegment in DravoVanSoftware.SportTracks.UI.Controls.Mapping.RouteControl.RouteSelectionSegment.GetRouteSegmentsForDistanceRanges(route, distanceMetersRanges))
             {
                 if (firstPointIsSelected && routeSegment.Count > 0)
                 {

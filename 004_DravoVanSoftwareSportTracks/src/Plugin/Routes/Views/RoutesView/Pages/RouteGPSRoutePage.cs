@@ -9,6 +9,7 @@ using DravoVanSoftware.SportTracks.Data;
 using DravoVanSoftware.SportTracks.UI.Controls.Mapping;
 using DravoVanSoftware.Common.Visuals.Mapping;
 using DravoVanSoftware.SportTracks.UI;
+using DravoVanSoftware.SportTracks.UI.Controls;
 using RouteControlItem = DravoVanSoftware.SportTracks.UI.Controls.Mapping.RouteControlItem;
 
 

@@ -16,9 +16,12 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Settings.Page.Display
                 "RouteWidth", "ShowRouteArrows", "MarkerSize", "ShowGPSPoints", "ShowStoppedMarkers", "ShowLatLonLines", "LatLonLineWidth");
         }
 
+        /// <summary>The page's id, for bookmarks that open the settings view on it.</summary>
+        public static readonly Guid PageId = new Guid("9a4b6c13-2e7d-4f80-b5c1-3d9e0f2a7b48");
+
         public Guid Id
         {
-            get { return new Guid("9a4b6c13-2e7d-4f80-b5c1-3d9e0f2a7b48"); }
+            get { return PageId; }
         }
 
         public override string PageName

@@ -22,7 +22,7 @@ namespace DravoVanSoftware.Tests.Start
     /// window shows the default view and the new logbook wizard runs; the logbook actions; the
     /// trial limits; the update check against the update stand-in.
     /// </summary>
-    [Collection("Start")]
+    [Collection("Application instance")]
     public class StartTests
     {
         private const int WaitMs = 60000;

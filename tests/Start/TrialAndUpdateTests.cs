@@ -12,13 +12,12 @@ namespace DravoVanSoftware.Tests.Start
 {
     using STApplication = DravoVanSoftware.SportTracks.Application;
 
-    [Collection("Start")]
+    [Collection("Application instance")]
     public class TrialAndUpdateTests
     {
-        /// <summary>An unlicensed program instance (as Main makes it), unless one is running.</summary>
+        /// <summary>A new unlicensed program instance, as Main makes it (other tests leave stand-ins behind).</summary>
         private static STApplication Program()
         {
-            if (STApplication.Instance == null)
             {
                 STApplication program = new STApplication();
                 ApplicationConfiguration.LoadConfiguration();

@@ -28,26 +28,28 @@ using DravoVanSoftware.SportTracks.Util;
 using Xunit;
 
 using Application = DravoVanSoftware.SportTracks.Application;
-using TreeList = DravoVanSoftware.Common.Visuals.TreeList;
 
 namespace DravoVanSoftware.Tests.Views.Settings
 {
+    using TreeList = DravoVanSoftware.Common.Visuals.TreeList;
+
     /// <summary>
     /// The categories, settings and logbook properties views on a logbook made here, through the
     /// pages' own code, with the program's application in its trial state.
     /// </summary>
-    [Collection("Application")]
+    [Collection("Application instance")]
     public class SettingsViewsTests : IDisposable
     {
         private static readonly FieldInfo InstanceField = typeof(Application).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic);
         private readonly object previousApplication = InstanceField.GetValue(null);
         private readonly Application application;
-        private readonly Logbook logbook = new Logbook();
+        private readonly Logbook logbook;
         private readonly string folder = Path.Combine(Path.GetTempPath(), "settings-views-" + Guid.NewGuid().ToString("N"));
 
         public SettingsViewsTests()
         {
             ApplicationConfiguration.LoadConfiguration();
+            logbook = new Logbook();
             Logbook.CreateDefaultActivityCategories(logbook);
             application = (Application)FormatterServices.GetUninitializedObject(typeof(Application));
             GC.SuppressFinalize(application);
@@ -176,8 +178,9 @@ namespace DravoVanSoftware.Tests.Views.Settings
         }
 
         [Fact]
-        public void PluginsPageFindsAnUpdateInTheCatalogAndInstallsItsPackage([CallerFilePath] string source = "")
+        public void PluginsPageFindsAnUpdateInTheCatalogAndInstallsItsPackage()
         {
+            string source = SourceFile();
             string stub = Path.Combine(Path.GetDirectoryName(source), "..", "..", "..", "stubs", "PluginCatalog", "plugincatalog.py");
             TcpListener free = new TcpListener(IPAddress.Loopback, 0);
             free.Start();
@@ -281,6 +284,11 @@ namespace DravoVanSoftware.Tests.Views.Settings
             public string UserDataFolder { get { return folder; } }
             public string UserPluginsFolder { get { return Path.Combine(folder, "UserPlugins"); } }
             public string UserPluginsDataFolder { get { return Path.Combine(UserPluginsFolder, "Data"); } }
+        }
+    
+        private static string SourceFile([CallerFilePath] string source = "")
+        {
+            return source;
         }
     }
 }

@@ -39,24 +39,24 @@ namespace DravoVanSoftware.Tests.Views.Other
     /// with the program's own application in its trial state. Dialogs the actions open are
     /// answered by a timer.
     /// </summary>
-    [Collection("Application")]
+    [Collection("Application instance")]
     public class OtherViewsTests : IDisposable
     {
         private static readonly FieldInfo InstanceField = typeof(Application).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic);
         private readonly object previousApplication = InstanceField.GetValue(null);
         private readonly TestApplication application;
-        private readonly Logbook logbook = new Logbook();
+        private readonly Logbook logbook;
 
         public OtherViewsTests()
         {
             ApplicationConfiguration.LoadConfiguration();
+            logbook = new Logbook();
             application = (TestApplication)FormatterServices.GetUninitializedObject(typeof(TestApplication));
             GC.SuppressFinalize(application);
             application.calendar = new TestCalendar();
             application.shownViews = new List<KeyValuePair<Guid, string>>();
             SetField("licenseStatus", new Licensing.LicenseInfo());
             SetField("preferences", new SystemPreferences(ApplicationConfiguration.Instance));
-            SetField("displayOptions", new DravoVanSoftware.SportTracks.Data.Options.DisplayOptions());
             SetField("logbook", logbook);
             InstanceField.SetValue(null, application);
             AthletePlugin.Instance.Application = application;
@@ -188,11 +188,16 @@ namespace DravoVanSoftware.Tests.Views.Other
             Assert.Same(route, Assert.Single(selection.SelectedItems));
 
             route.Name = "Harbour loop";
+            route.GPSRoute = new DravoVanSoftware.Common.Data.GPS.GPSRoute2();
+            route.GPSRoute.Add(new DateTime(2026, 3, 14, 10, 0, 0, DateTimeKind.Utc), new DravoVanSoftware.Common.Data.GPS.GPSPoint(51.50f, -0.12f, 10));
+            route.GPSRoute.Add(new DateTime(2026, 3, 14, 10, 5, 0, DateTimeKind.Utc), new DravoVanSoftware.Common.Data.GPS.GPSPoint(51.51f, -0.11f, 12));
             DuplicateRouteAction duplicate = new DuplicateRouteAction(selection);
             duplicate.Run(Rectangle.Empty);
             Assert.Equal(2, logbook.Routes.Count);
             IRoute copy = logbook.Routes.Single(r => r != route);
             Assert.Contains("Harbour loop", copy.Name);
+            Assert.Equal(2, copy.GPSRoute.Count);
+            Assert.NotSame(route.GPSRoute, copy.GPSRoute);
             Assert.Contains(application.shownViews, v => v.Key == StandardViewIds.Routes && v.Value.Contains("id=" + copy.ReferenceId));
 
             RemoveRouteAction remove = new RemoveRouteAction(application, selection);
