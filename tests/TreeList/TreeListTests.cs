@@ -107,6 +107,22 @@ namespace DravoVanSoftware.Tests.TreeList
         }
 
         [Fact]
+        public void LastColumnOfWidthZeroFillsTheRestOfTheList()
+        {
+            TestList list = new TestList();
+            list.Columns.Add(new TreeList.Column("A", "A", 100, StringAlignment.Near));
+            TreeList.Column fill = new TreeList.Column("B", "B", 0, StringAlignment.Near);
+            fill.CanSelect = true;
+            list.Columns.Add(fill);
+            List<string> clicked = new List<string>();
+            list.ColumnClicked += delegate(object sender, TreeList.ColumnEventArgs e) { clicked.Add(e.Column.Id); };
+
+            list.ClickAt(new Point(250, 10));
+
+            Assert.Equal(new[] { "B" }, clicked);
+        }
+
+        [Fact]
         public void DraggingAHeaderEdgeResizesTheColumnAndRaisesColumnResizedOnRelease()
         {
             TestList list = new TestList();

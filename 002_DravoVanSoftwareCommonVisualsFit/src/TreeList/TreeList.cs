@@ -1145,7 +1145,9 @@ namespace DravoVanSoftware.Common.Visuals
             {
                 x -= hOffset;
             }
-            return new Rectangle(x, area.Y, columns[index].Width, area.Height);
+            // A last column of width 0 fills the rest of the area (single-column lists).
+            int width = columns[index].Width == 0 && index == columns.Count - 1 ? Math.Max(0, area.Right - x) : columns[index].Width;
+            return new Rectangle(x, area.Y, width, area.Height);
         }
 
         /// <summary>

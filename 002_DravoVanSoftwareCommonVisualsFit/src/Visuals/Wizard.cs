@@ -122,7 +122,7 @@ namespace DravoVanSoftware.Common.Visuals
                 Control control = page.CreatePageControl();
                 control.Dock = DockStyle.Fill;
                 panelMain.Controls.Add(control);
-                page.ThemeChanged(theme);
+                if (theme != null) page.ThemeChanged(theme);
                 page.UICultureChanged(CultureInfo.CurrentUICulture);
                 page.PropertyChanged += OnPagePropertyChanged;
                 page.ShowPage(null);

@@ -82,7 +82,9 @@ namespace DravoVanSoftware.SportTracks.Controller
 			if (value == null) value = "";
 			// Null shows as empty text and surrounding whitespace is dropped. The box can
 			// therefore differ from the stored model value.
-			TextBox.Text = value.Trim();
+			// Text that differs only by surrounding whitespace is left as typed, so a space
+			// being typed is not dropped with the caret thrown back to the start.
+			if (TextBox.Text.Trim() != value.Trim()) TextBox.Text = value.Trim();
 		}
 
 	}

@@ -132,6 +132,12 @@ namespace DravoVanSoftware.SportTracks.Plugin
             Logger.GetLogger(GetType()).Error("An exception occurred retrieving map tile providers from plugin.", ex);
           }
         }
+        // Maps offered only in the older map provider form, wrapped; a map also offered as tiles is kept once.
+        foreach (DravoVanSoftware.Common.Visuals.Fitness.GPS.IMapProvider mapProvider in MapProviderManager.Instance.AllMapProviders)
+        {
+          if (!providers.Exists(delegate(IMapTileProvider p) { return p.Id == mapProvider.Id; }))
+            providers.Add(new MapProviderTileProvider(mapProvider));
+        }
 
         return providers;
       }

@@ -229,6 +229,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
 				this.routeControl.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
             | System.Windows.Forms.AnchorStyles.Left) 
             | System.Windows.Forms.AnchorStyles.Right)));
+				this.routeControl.Dock = System.Windows.Forms.DockStyle.Fill;
 				this.routeControl.Location = new System.Drawing.Point(2, 2);
 				this.routeControl.Name = "routeControl";
 				this.routeControl.Size = new System.Drawing.Size(519, 217);

@@ -227,6 +227,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities.Controls
 				case "StartTime":
 					return StartTime(item);
 				case "DayOfWeek":
+				case "TimeOfDayText":
 					return ""; // Can't have a meaningful day of the week for a range.
 				case "TotalDistance":
 					return DistanceText(item.DistanceMeters, distanceUnits);
@@ -487,6 +488,12 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities.Controls
 			{
 				case "StartTime":
 					return StartTime(item);
+				case "TimeOfDayText":
+					return item.HasStartTime ? TextUtils.ToShortTimeString(Activity.LocalTime(item, item.StartTime)) : "";
+				case "CategoryPath":
+					return ActivityCategory.CategoryPath(item.Category);
+				case "CategoryName":
+					return ActivityCategory.CategoryName(item.Category);
 				case "DayOfWeek":
 					// DayNames is indexed by DayOfWeek, which counts from Sunday as 0, using the
 					// current thread's culture.

@@ -27,6 +27,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Equipment.Views.EquipmentView.Acti
 
 			// Disable to start
 			Enabled = false;
+			selectionProvider.SelectedItemsChanged += delegate { Refresh(); };
 		}
 
 		/// <summary>

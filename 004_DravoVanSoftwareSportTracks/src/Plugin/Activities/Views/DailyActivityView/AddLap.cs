@@ -191,6 +191,8 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView
 
         protected virtual void OnTimeRepeatingTextBoxValidated(object sender, EventArgs e)
         {
+            // The empty box of the mode not chosen must not overwrite the chosen time.
+            if (!this.createRepeatingRadio.Checked) return;
             try
             {
                 this.endTime = Time.ParseTimeSpan(this.timeRepeatingTextBox.Text, true);
