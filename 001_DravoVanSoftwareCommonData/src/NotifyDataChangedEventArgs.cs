@@ -26,7 +26,12 @@ namespace DravoVanSoftware.Common.Data
 		/// <summary>
 		/// Indicates a property was set.
 		/// </summary>
-		PropertySet
+		PropertySet,
+
+		/// <summary>
+		/// Indicates many items changed at once (e.g. after an import); the changed items are in NewItems.
+		/// </summary>
+		Reset
 	}
 	
 	/// <inheritdoc cref="System.EventArgs"/>

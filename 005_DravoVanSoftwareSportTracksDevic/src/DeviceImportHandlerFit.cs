@@ -6,6 +6,7 @@ using System.Xml;
 using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.Common.Visuals.Fitness;
 using DravoVanSoftware.SportTracks.Device.GarminAPI.FitFile;
+using DravoVanSoftware.SportTracks.Device.GarminGPS;
 using System.Threading;
 using System.Diagnostics;
 
@@ -39,7 +40,7 @@ namespace DravoVanSoftware.SportTracks.Device.GarminAPI
     /// </summary>
     private IDictionary<string, string> readActivitiesCompressedFITData = new Dictionary<string, string>();
 
-    public DeviceImportHandlerFit(DeviceConfigurationInfo configInfo, Device device, IJobMonitor monitor, IImportResults importResults, GarminDeviceControl deviceControl)
+    public DeviceImportHandlerFit(DeviceConfigurationInfo configInfo, GarminGPS.Device device, IJobMonitor monitor, IImportResults importResults, GarminDeviceControl deviceControl)
       : base(configInfo, device, monitor, importResults, deviceControl)
     {
     }

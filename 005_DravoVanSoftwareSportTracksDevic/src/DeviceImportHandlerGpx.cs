@@ -9,7 +9,8 @@ using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.Common.Data.GPS;
 using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.Common.Visuals.Fitness;
-using DravoVanSoftware.SportTracks.Device.GarminAPI.Xml.Topografix.Gpx11;
+using DravoVanSoftware.SportTracks.Device.GarminGPS;
+using GarminGPS.Xml.Topografix.Gpx11;
 
 namespace DravoVanSoftware.SportTracks.Device.GarminAPI
 {
@@ -20,7 +21,7 @@ namespace DravoVanSoftware.SportTracks.Device.GarminAPI
   {
     string xmlData;
 
-    public DeviceImportHandlerGpx(DeviceConfigurationInfo configInfo, Device device, IJobMonitor monitor, IImportResults importResults, GarminDeviceControl deviceControl)
+    public DeviceImportHandlerGpx(DeviceConfigurationInfo configInfo, GarminGPS.Device device, IJobMonitor monitor, IImportResults importResults, GarminDeviceControl deviceControl)
       : base(configInfo, device, monitor, importResults, deviceControl)
     {
     }

@@ -205,8 +205,11 @@ namespace DravoVanSoftware.Common.Visuals
             private bool canSelect;
             private TreeList parent;
 
+            /// <summary>
+            /// A column of width 0: as the last column it fills the rest of the list.
+            /// </summary>
             public Column()
-                : this(null, "", 100, StringAlignment.Near)
+                : this(null, "", 0, StringAlignment.Near)
             {
             }
 

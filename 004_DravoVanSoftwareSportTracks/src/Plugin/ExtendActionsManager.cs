@@ -7,6 +7,7 @@ using static DravoVanSoftware.Common.Visuals.Fitness.ExtendViewActions;
 using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.SportTracks.UI.Comparer;
 using DravoVanSoftware.Common.Data;
+using DravoVanSoftware.Common.Data.Fitness;
 
 namespace DravoVanSoftware.SportTracks.Plugin
 {
@@ -24,6 +25,10 @@ namespace DravoVanSoftware.SportTracks.Plugin
         private IList<IExtendRouteViewActions> routeViewActionExtensions = new List<IExtendRouteViewActions>();
         private IList<IExtendAthleteViewActions> athleteViewActionExtensions = new List<IExtendAthleteViewActions>();
 		private IList<IExtendEquipmentViewActions> equipmentViewActionExtensions = new List<IExtendEquipmentViewActions>();
+        private IList<IExtendActivityEditActions> activityEditActionExtensions = new List<IExtendActivityEditActions>();
+        private IList<IExtendActivityExportActions> activityExportActionExtensions = new List<IExtendActivityExportActions>();
+        private IList<IExtendRouteEditActions> routeEditActionExtensions = new List<IExtendRouteEditActions>();
+        private IList<IExtendRouteExportActions> routeExportActionExtensions = new List<IExtendRouteExportActions>();
 
 
 		private ExtendActionsManager() {}
@@ -196,6 +201,106 @@ namespace DravoVanSoftware.SportTracks.Plugin
         }
         #endregion
 
+        #region Activity and route edit and export actions
+        /// <summary>
+        /// Edit actions that add-ins offer for one activity.
+        /// </summary>
+        public IList<IAction> GetActivityEditActions(IActivity activity)
+        {
+            LoadActionExtensions();
+            return CollectActions(activityEditActionExtensions, delegate(IExtendActivityEditActions e) { return e.GetActions(activity); }, "activity edit");
+        }
+
+        /// <summary>
+        /// Edit actions that add-ins offer for several activities at once.
+        /// </summary>
+        public IList<IAction> GetActivityEditActions(IList<IActivity> activities)
+        {
+            LoadActionExtensions();
+            return CollectActions(activityEditActionExtensions, delegate(IExtendActivityEditActions e) { return e.GetActions(activities); }, "activity edit");
+        }
+
+        /// <summary>
+        /// Export actions that add-ins offer for one activity.
+        /// </summary>
+        public IList<IAction> GetActivityExportActions(IActivity activity)
+        {
+            LoadActionExtensions();
+            return CollectActions(activityExportActionExtensions, delegate(IExtendActivityExportActions e) { return e.GetActions(activity); }, "activity export");
+        }
+
+        /// <summary>
+        /// Export actions that add-ins offer for several activities at once.
+        /// </summary>
+        public IList<IAction> GetActivityExportActions(IList<IActivity> activities)
+        {
+            LoadActionExtensions();
+            return CollectActions(activityExportActionExtensions, delegate(IExtendActivityExportActions e) { return e.GetActions(activities); }, "activity export");
+        }
+
+        /// <summary>
+        /// Edit actions that add-ins offer for one route.
+        /// </summary>
+        public IList<IAction> GetRouteEditActions(IRoute route)
+        {
+            LoadActionExtensions();
+            return CollectActions(routeEditActionExtensions, delegate(IExtendRouteEditActions e) { return e.GetActions(route); }, "route edit");
+        }
+
+        /// <summary>
+        /// Edit actions that add-ins offer for several routes at once.
+        /// </summary>
+        public IList<IAction> GetRouteEditActions(IList<IRoute> routes)
+        {
+            LoadActionExtensions();
+            return CollectActions(routeEditActionExtensions, delegate(IExtendRouteEditActions e) { return e.GetActions(routes); }, "route edit");
+        }
+
+        /// <summary>
+        /// Export actions that add-ins offer for one route.
+        /// </summary>
+        public IList<IAction> GetRouteExportActions(IRoute route)
+        {
+            LoadActionExtensions();
+            return CollectActions(routeExportActionExtensions, delegate(IExtendRouteExportActions e) { return e.GetActions(route); }, "route export");
+        }
+
+        /// <summary>
+        /// Export actions that add-ins offer for several routes at once.
+        /// </summary>
+        public IList<IAction> GetRouteExportActions(IList<IRoute> routes)
+        {
+            LoadActionExtensions();
+            return CollectActions(routeExportActionExtensions, delegate(IExtendRouteExportActions e) { return e.GetActions(routes); }, "route export");
+        }
+
+        /// <summary>
+        /// The actions of every extension, sorted by name; an extension that fails or returns
+        /// null adds none.
+        /// </summary>
+        private IList<IAction> CollectActions<T>(IList<T> extensions, Func<T, IList<IAction>> getActions, string kind)
+        {
+            List<IAction> results = new List<IAction>();
+            foreach (T extension in extensions)
+            {
+                try
+                {
+                    IList<IAction> actions = getActions(extension);
+                    if (actions != null)
+                    {
+                        results.AddRange(actions);
+                    }
+                }
+                catch (Exception e1)
+                {
+                    Logger.GetLogger(GetType()).Error("An exception occurred retrieving " + kind + " actions from plugin.", e1);
+                }
+            }
+            results.Sort(new ActionNameComparer());
+            return results;
+        }
+        #endregion
+
         /// <summary>
         /// Builds the extension lists from all loaded plugin assemblies, at most once per process.
         /// </summary>
@@ -232,6 +337,10 @@ namespace DravoVanSoftware.SportTracks.Plugin
             routeViewActionExtensions = PluginManager.ConstructExtensionProviders<IExtendRouteViewActions>(assemblies, typeof(IExtendRouteViewActions));
             athleteViewActionExtensions = PluginManager.ConstructExtensionProviders<IExtendAthleteViewActions>(assemblies, typeof(IExtendAthleteViewActions));
             equipmentViewActionExtensions = PluginManager.ConstructExtensionProviders<IExtendEquipmentViewActions>(assemblies, typeof(IExtendEquipmentViewActions));
+            activityEditActionExtensions = PluginManager.ConstructExtensionProviders<IExtendActivityEditActions>(assemblies, typeof(IExtendActivityEditActions));
+            activityExportActionExtensions = PluginManager.ConstructExtensionProviders<IExtendActivityExportActions>(assemblies, typeof(IExtendActivityExportActions));
+            routeEditActionExtensions = PluginManager.ConstructExtensionProviders<IExtendRouteEditActions>(assemblies, typeof(IExtendRouteEditActions));
+            routeExportActionExtensions = PluginManager.ConstructExtensionProviders<IExtendRouteExportActions>(assemblies, typeof(IExtendRouteExportActions));
         }
 
 		/**

@@ -33,6 +33,22 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities
             RestIntervals
         }
 
+        /// <summary>
+        /// Menu text for a splits list filter.
+        /// </summary>
+        public static string SplitFilterText(SplitsListFilterType type)
+        {
+            switch (type)
+            {
+                case SplitsListFilterType.ActiveIntervals:
+                    return Properties.Resources.UI_Views_Activities_ActivityPage_Splits_SplitFilter_ActiveIntervals_Text;
+                case SplitsListFilterType.RestIntervals:
+                    return Properties.Resources.UI_Views_Activities_ActivityPage_Splits_SplitFilter_RestIntervals_Text;
+                default:
+                    return Properties.Resources.UI_Views_Activities_ActivityPage_Splits_SplitFilter_AllIntervals_Text;
+            }
+        }
+
         #region Singleton
         /// <summary>
         /// A single shared instance holds the chart registries and the display preferences. The
@@ -192,6 +208,73 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities
             {
                 return ActivityPreferences.Instance;
             }
+        }
+
+        // Options of the older activity screens (UI/Views/Activities), made on first use and
+        // held for the session.
+        private DailyViewOptions dailyViewOptions;
+        private ActivitySplitsPageOptions splitsPageOptions;
+        private ActivitySpeedPageOptions speedPageOptions;
+        private ActivityElevationPageOptions elevationPageOptions;
+        private ActivityWorkoutPageOptions workoutPageOptions;
+        private ActivityCadencePageOptions cadencePageOptions;
+        private ActivityPowerPageOptions powerPageOptions;
+
+        public DailyViewOptions DailyViewOptions
+        {
+            get { return dailyViewOptions ?? (dailyViewOptions = new DailyViewOptions()); }
+        }
+
+        public ActivitySplitsPageOptions SplitsPageOptions
+        {
+            get { return splitsPageOptions ?? (splitsPageOptions = new ActivitySplitsPageOptions()); }
+        }
+
+        public ActivitySpeedPageOptions SpeedPageOptions
+        {
+            get { return speedPageOptions ?? (speedPageOptions = new ActivitySpeedPageOptions()); }
+        }
+
+        public ActivityElevationPageOptions ElevationPageOptions
+        {
+            get { return elevationPageOptions ?? (elevationPageOptions = new ActivityElevationPageOptions()); }
+        }
+
+        public ActivityWorkoutPageOptions WorkoutPageOptions
+        {
+            get { return workoutPageOptions ?? (workoutPageOptions = new ActivityWorkoutPageOptions()); }
+        }
+
+        public ActivityCadencePageOptions CadencePageOptions
+        {
+            get { return cadencePageOptions ?? (cadencePageOptions = new ActivityCadencePageOptions()); }
+        }
+
+        public ActivityPowerPageOptions PowerPageOptions
+        {
+            get { return powerPageOptions ?? (powerPageOptions = new ActivityPowerPageOptions()); }
+        }
+
+        // State of the older reports screen (UI/Views/Activities/Reports): its options, the
+        // reports saved there and the one shown, held for the session.
+        private ReportsViewOptions reportsViewOptions;
+        private IList<ActivityReport> activityReports = new List<ActivityReport>();
+        private ActivityReport currentReport;
+
+        public ReportsViewOptions ReportsViewOptions
+        {
+            get { return reportsViewOptions ?? (reportsViewOptions = new ReportsViewOptions()); }
+        }
+
+        public IList<ActivityReport> ActivityReports
+        {
+            get { return activityReports; }
+        }
+
+        public ActivityReport CurrentReport
+        {
+            get { return currentReport ?? (currentReport = ActivityReport.NewActivityReport()); }
+            set { currentReport = value; }
         }
 
         private void application_PropertyChanged(object sender, PropertyChangedEventArgs e)

@@ -17,6 +17,27 @@ namespace DravoVanSoftware.SportTracks.Plugin.Athlete
     /// </summary>
     class AthleteHistoryChartDataProviders
     {
+        /// <summary>
+        /// One instance of each chart, so the charts can be told apart by reference; weight is the
+        /// default.
+        /// </summary>
+        private static IAthleteHistoryChartDataProvider[] allChartProviders = new IAthleteHistoryChartDataProvider[] {
+            new Weight(), new BodyFatPct(), new BMI(), new Skinfold(), new RestingHeartRate(),
+            new RestingAndMaxHeartRate(), new BloodPressure(), new CaloriesConsumed(), new SleepHours() };
+
+        public static IAthleteHistoryChartDataProvider DefaultChartType
+        {
+            get { return allChartProviders[0]; }
+        }
+
+        /// <summary>
+        /// A new list each time, holding the same instances.
+        /// </summary>
+        public static IList<IAthleteHistoryChartDataProvider> AllChartProviders
+        {
+            get { return new List<IAthleteHistoryChartDataProvider>(allChartProviders); }
+        }
+
         public class Weight : IAthleteHistoryChartDataProvider
         {
             /// <summary>

@@ -137,6 +137,61 @@ namespace DravoVanSoftware.SportTracks.Plugin.Routes
                 return global::DravoVanSoftware.SportTracks.Plugin.Routes.Preferences.RoutesPreferences.Instance;
             }
         }
+
+        private ListOptions listOptions;
+
+        /// <summary>
+        /// List layout of the older routes screen (UI/Views/Routes): the routes list's columns,
+        /// widths, default columns, sort column and grouping. Not saved with the options.
+        /// </summary>
+        public ListOptions ListOptions
+        {
+            get
+            {
+                if (listOptions == null)
+                {
+                    listOptions = new ListOptions(Views.RoutesView.RoutesList.DefaultSortColumn, Views.RoutesView.RoutesList.DefaultGroupBy.ToString());
+                    AddListColumn(Views.RoutesView.RoutesList.ColumnIds.Name, "Common_Label_Name", System.Drawing.StringAlignment.Near);
+                    AddListColumn(Views.RoutesView.RoutesList.ColumnIds.Location, "Common_Label_Location", System.Drawing.StringAlignment.Near);
+                    AddListColumn(Views.RoutesView.RoutesList.ColumnIds.Category, "Common_Label_Category", System.Drawing.StringAlignment.Near);
+                    AddListColumn(Views.RoutesView.RoutesList.ColumnIds.TotalDistance, "Common_Label_Distance", System.Drawing.StringAlignment.Far);
+                    AddListColumn(Views.RoutesView.RoutesList.ColumnIds.NumItems, "UI_Views_Routes_treeRoutesList_Column_NumRoutes_Text", System.Drawing.StringAlignment.Center);
+                    AddListColumn(Views.RoutesView.RoutesList.ColumnIds.Description, "Common_Label_Description", System.Drawing.StringAlignment.Near);
+                    AddListColumn(Views.RoutesView.RoutesList.ColumnIds.TotalTime, "Common_Label_Time", System.Drawing.StringAlignment.Near);
+                    AddListColumn(Views.RoutesView.RoutesList.ColumnIds.StartLocation, "Common_Label_Start", System.Drawing.StringAlignment.Near);
+                    foreach (Data.Preferences.ListColumnPreferences column in Views.RoutesView.RoutesList.DefaultColumnPreferences)
+                    {
+                        listOptions.Columns.Add(new ListItemOptions(column.Id, column.Width));
+                    }
+                }
+                return listOptions;
+            }
+        }
+
+        /// <summary>
+        /// Adds a column of the older routes screen with the routes list's width for that id.
+        /// </summary>
+        private void AddListColumn(string id, string textResourceId, System.Drawing.StringAlignment align)
+        {
+            int width = 100;
+            foreach (Data.Preferences.ListColumnPreferences column in Views.RoutesView.RoutesList.AllColumnPreferences)
+            {
+                if (column.Id == id)
+                {
+                    width = column.Width;
+                }
+            }
+            listOptions.AllColumns.Add(id, ListItemInfo.TextFromResource(id, textResourceId, "", width, align));
+        }
+
+        /// <summary>
+        /// Width of the route detail pane, shared with the routes view's preferences.
+        /// </summary>
+        public int DetailWidth
+        {
+            get { return Preferences.RoutesView.DetailWidth; }
+            set { Preferences.RoutesView.DetailWidth = value; }
+        }
         #endregion
 
         #region Public Methods

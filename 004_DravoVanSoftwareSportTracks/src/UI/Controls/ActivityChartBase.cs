@@ -233,7 +233,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
         }
 
         /// <summary>The athlete of the open logbook, or null.</summary>
-        protected static IAthlete LogbookAthlete
+        protected internal static IAthlete LogbookAthlete
         {
             get
             {
@@ -243,12 +243,12 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
         }
 
         /// <summary>How heart rates are turned into percents, from the analysis settings.</summary>
-        protected static HeartRate.PercentTypes HeartRatePercentType
+        protected internal static HeartRate.PercentTypes HeartRatePercentType
         {
             get { return Application.Instance.SystemPreferences.AnalysisSettings.HeartRatePercentType; }
         }
 
-        protected IZoneCategory SelectedClimbZone
+        protected internal static IZoneCategory SelectedClimbZone
         {
             get { return Application.Instance.DisplayOptions.SelectedClimbZone; }
         }

@@ -27,7 +27,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
     {
       // Setting Type here calls RefreshData. Athlete is still null at this point, so no series are
       // created.
-      Type = AthletePlugin.Instance.DefaultChartType;
+      Type = AthleteHistoryChartDataProviders.DefaultChartType;
       if (AthletePlugin.Instance.Application != null)
       {
         // A unit change redraws the values in the new units without refitting, because
@@ -43,7 +43,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
           }
         };
       }
-      AvailableSecondaryTypes = AthletePlugin.Instance.AllChartProviders;
+      AvailableSecondaryTypes = AthleteHistoryChartDataProviders.AllChartProviders;
     }
 
     /// <summary>

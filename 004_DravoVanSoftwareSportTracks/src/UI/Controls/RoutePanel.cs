@@ -537,7 +537,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
             IList<LapDetailInfo> laps = new List<LapDetailInfo>();
             // With lap markers switched off, or a lap kind not handled below, laps stays empty and
             // only start and finish are shown.
-            if (RoutesPlugin.Instance.ShowLapMarkersOnRoute)
+            if (RoutesPlugin.Instance.Preferences.RouteControl.ShowLapMarkersOnRoute)
             {
                 switch (Application.Instance.DisplayOptions.SelectedLapsType.Kind)
                 {
@@ -870,13 +870,13 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
         private void btnShowLapType_Click(object sender, EventArgs e)
         {
             SplitsMarkerPopup.OpenPopup(theme, btnShowLapType,
-                !RoutesPlugin.Instance.ShowLapMarkersOnRoute,
+                !RoutesPlugin.Instance.Preferences.RouteControl.ShowLapMarkersOnRoute,
                 Plugin.Activities.ActivitiesPlugin.Instance.Application.DisplayOptions.SelectedLapsType,
                 delegate(bool none, ActivityLapsType lapType)
                 {
                     // The popup reports "none" as the inverse of ShowLapMarkersOnRoute. Both
                     // settings are written back from its callback.
-                    RoutesPlugin.Instance.ShowLapMarkersOnRoute = !none;
+                    RoutesPlugin.Instance.Preferences.RouteControl.ShowLapMarkersOnRoute = !none;
                     Plugin.Activities.ActivitiesPlugin.Instance.Application.DisplayOptions.SelectedLapsType = lapType;
                 });
         }
@@ -1173,7 +1173,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
             {
                 // The label shows the pause duration, upper bound minus lower bound.
                 IList<string> components = new string[] {
-                    TextUtils.ToString(pause.Upper - pause.Lower)
+                    DravoVanSoftware.Common.Data.Measurement.Time.ToString(pause.Upper - pause.Lower)
                 };
 
                 return components;
@@ -1315,7 +1315,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
                             components.Add(DistanceText(drawContext, lapInfo.EndDistanceMeters));
                             break;
                         case "TimeElapsed":
-                            components.Add(TextUtils.ToString(lapInfo.EndElapsed));
+                            components.Add(DravoVanSoftware.Common.Data.Measurement.Time.ToString(lapInfo.EndElapsed));
                             break;
                         case "ElevationChange":
                             components.Add(ElevationChangeText(drawContext));
@@ -1374,7 +1374,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
             {
                 Speed.Units speed = activity.Category.SpeedUnits;
                 Length.Units distance = activity.Category.DistanceUnits;
-                return TextUtils.ToSpeedText(lapInfo.LapDistanceMeters, lapInfo.LapElapsed, speed, distance, true);
+                return TextUtils.ToSpeedText(lapInfo.LapDistanceMeters, lapInfo.LapElapsed, speed, new Length(1, distance));
             }
 
             private string HeartRateText(IMapDrawContext drawContext, float heartRate)
@@ -1412,7 +1412,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
                 {
                     // This cast assumes the application's preferences object is the concrete
                     // SystemPreferences type.
-                    return ((Data.Settings.SystemPreferences)ActivitiesPlugin.Instance.Application.SystemPreferences).AnalysisSettings.HeartRatePercentType;
+                    return (Data.HeartRatePercent.PercentTypes)((Data.Settings.SystemPreferences)ActivitiesPlugin.Instance.Application.SystemPreferences).AnalysisSettings.HeartRatePercentType;
                 }
             }
 
@@ -1500,7 +1500,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
                             components.Add(DistanceText(info.DistanceMeters));
                             break;
                         case "TimeElapsed":
-                            components.Add(TextUtils.ToString(info.Time));
+                            components.Add(DravoVanSoftware.Common.Data.Measurement.Time.ToString(info.Time));
                             break;
                         case "ElevationChange":
                             components.Add(ElevationChangeText(info));
@@ -1560,7 +1560,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
             {
                 Speed.Units speed = activity.Category.SpeedUnits;
                 Length.Units distance = activity.Category.DistanceUnits;
-                return TextUtils.ToSpeedText(info.DistanceMeters, info.Time, speed, distance, true);
+                return TextUtils.ToSpeedText(info.DistanceMeters, info.Time, speed, new Length(1, distance));
             }
 
             private string HeartRateText(float heartRate)
@@ -1597,7 +1597,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
             {
                 get
                 {
-                    return ((Data.Settings.SystemPreferences)ActivitiesPlugin.Instance.Application.SystemPreferences).AnalysisSettings.HeartRatePercentType;
+                    return (Data.HeartRatePercent.PercentTypes)((Data.Settings.SystemPreferences)ActivitiesPlugin.Instance.Application.SystemPreferences).AnalysisSettings.HeartRatePercentType;
                 }
             }
 

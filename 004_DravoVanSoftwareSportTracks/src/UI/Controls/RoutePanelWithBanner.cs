@@ -7,8 +7,7 @@ using System.ComponentModel;
 using System.Globalization;
 
 using DravoVanSoftware.Common.Visuals;
-using DravoVanSoftware.Common.Visuals.GPS.Control;
-using DravoVanSoftware.Common.Visuals.GPS.MapControlLayer.GPSRoutes;
+using static DravoVanSoftware.Common.Visuals.GPS.MapControlLayer.GPSRoutes;
 using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.Common.Data.GPS;
 using DravoVanSoftware.Common.Visuals.Fitness.GPS;
@@ -192,7 +191,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
                 {
                     panelRoute.MapProvider = lastProvider;
                 }
-                panelRoute.ShowMapTools = RoutesPlugin.Instance.ShowMapTools;
+                panelRoute.ShowMapTools = RoutesPlugin.Instance.Preferences.RouteControl.ShowMapTools;
             }
         }
         #endregion
@@ -264,12 +263,12 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
                     panelRoute.MapProvider = (IMapProvider)menuItem.Tag;
                     // Saved as a string because LastUsedMapProvider compares against
                     // Id.ToString().
-                    RoutesPlugin.Instance.LastUsedMapId = panelRoute.MapProvider.Id.ToString();
+                    RoutesPlugin.Instance.Preferences.RouteControl.LastUsedMapId = panelRoute.MapProvider.Id.ToString();
                 }
                 else
                 {
                     panelRoute.MapProvider = null;
-                    RoutesPlugin.Instance.LastUsedMapId = null;
+                    RoutesPlugin.Instance.Preferences.RouteControl.LastUsedMapId = null;
                 }
                 RefershBannerText();
 
@@ -282,7 +281,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
             panelRoute.ShowMapTools = !panelRoute.ShowMapTools;
             // Stored in the shared plugin settings so the next OnVisibleChanged restores the same
             // state.
-            RoutesPlugin.Instance.ShowMapTools = panelRoute.ShowMapTools;
+            RoutesPlugin.Instance.Preferences.RouteControl.ShowMapTools = panelRoute.ShowMapTools;
             panelRoute.SetFocusToMapControl();
         }
 
@@ -351,12 +350,12 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
         {
             get
             {
-                if (RoutesPlugin.Instance.LastUsedMapId != null)
+                if (RoutesPlugin.Instance.Preferences.RouteControl.LastUsedMapId != null)
                 {
                     IList<IMapProvider> allProviders = MapProviderManager.Instance.AllMapProviders;
                     foreach (IMapProvider p in allProviders)
                     {
-                        if (p.Id.ToString().Equals(RoutesPlugin.Instance.LastUsedMapId))
+                        if (p.Id.ToString().Equals(RoutesPlugin.Instance.Preferences.RouteControl.LastUsedMapId))
                         {
                             return p;
                         }

@@ -3,7 +3,7 @@ using System.Windows.Forms;
 using DravoVanSoftware.Common.Visuals;
 using static DravoVanSoftware.Common.Visuals.TreeList;
 using DravoVanSoftware.SportTracks.Data;
-using DravoVanSoftware.SportTracks.Data.ActivityFilter;
+using static DravoVanSoftware.SportTracks.Data.ActivityFilter;
 using DravoVanSoftware.SportTracks.Plugin.Activities;
 using DravoVanSoftware.SportTracks.UI.Content;
 using ITheme=DravoVanSoftware.Common.Visuals.ITheme;

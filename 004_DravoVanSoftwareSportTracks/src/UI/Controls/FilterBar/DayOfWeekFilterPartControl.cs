@@ -7,7 +7,7 @@ using System.Drawing;
 using System.Threading;
 using System.Windows.Forms;
 using DravoVanSoftware.Common.Visuals;
-using DravoVanSoftware.SportTracks.Data.ActivityFilter;
+using static DravoVanSoftware.SportTracks.Data.ActivityFilter;
 using DravoVanSoftware.SportTracks.UI.Controls.FilterBar;
 
 #endregion

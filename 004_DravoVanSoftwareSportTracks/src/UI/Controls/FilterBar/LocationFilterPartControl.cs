@@ -7,7 +7,7 @@ using DravoVanSoftware.Common.Visuals;
 using static DravoVanSoftware.Common.Visuals.TreeList;
 using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.SportTracks.Data;
-using DravoVanSoftware.SportTracks.Data.ActivityFilter;
+using static DravoVanSoftware.SportTracks.Data.ActivityFilter;
 using DravoVanSoftware.SportTracks.Plugin.Activities;
 
 namespace DravoVanSoftware.SportTracks.UI.Controls.FilterBar

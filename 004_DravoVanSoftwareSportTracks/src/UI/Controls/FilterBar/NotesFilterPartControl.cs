@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Forms;
 using DravoVanSoftware.Common.Visuals;
-using DravoVanSoftware.SportTracks.Data.ActivityFilter;
+using static DravoVanSoftware.SportTracks.Data.ActivityFilter;
 
 namespace DravoVanSoftware.SportTracks.UI.Controls.FilterBar
 {

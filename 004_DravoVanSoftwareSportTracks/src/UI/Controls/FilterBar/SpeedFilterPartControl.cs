@@ -2,7 +2,7 @@ using System;
 using DravoVanSoftware.Common.Data.Measurement;
 using System.Windows.Forms;
 using DravoVanSoftware.SportTracks.Data.Settings;
-using DravoVanSoftware.SportTracks.Data.ActivityFilter;
+using static DravoVanSoftware.SportTracks.Data.ActivityFilter;
 using DravoVanSoftware.SportTracks.Util;
 using DravoVanSoftware.SportTracks.Plugin.Activities;
 
@@ -28,7 +28,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.FilterBar
 			get { return TextUtils.SpeedUnits(Speed.Units.Speed, DistanceUnits); }
 		}
 
-		public override string LabelText { get { return CommonResources.Text.LabelSpeed; } }
+		public override string LabelText { get { return Common.Visuals.CommonResources.Text.LabelSpeed; } }
 
 		#endregion
 

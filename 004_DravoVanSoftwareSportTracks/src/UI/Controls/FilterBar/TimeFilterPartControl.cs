@@ -1,6 +1,6 @@
 using System;
 
-using DravoVanSoftware.SportTracks.Data.ActivityFilter;
+using static DravoVanSoftware.SportTracks.Data.ActivityFilter;
 using DravoVanSoftware.SportTracks.Util;
 
 namespace DravoVanSoftware.SportTracks.UI.Controls.FilterBar
@@ -19,7 +19,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.FilterBar
 		/// if the parser treats it as hours:minutes.
 		/// </summary>
 		protected override double ParseText(string text) {
-			return Math.Round(TextUtils.ParseTimeSpanMinutes(text).TotalMinutes, 0);
+			return Math.Round(DravoVanSoftware.Common.Data.Measurement.Time.ParseTimeSpan(text + ":00", true).TotalMinutes, 0);
 		}
 		/// <summary>
 		/// NaN means an open bound and shows as empty text.

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using DravoVanSoftware.Common.Visuals;
-using DravoVanSoftware.SportTracks.Data.ActivityFilter;
+using static DravoVanSoftware.SportTracks.Data.ActivityFilter;
 using DravoVanSoftware.SportTracks.Plugin.Activities;
 using DravoVanSoftware.SportTracks.Properties;
 using DravoVanSoftware.SportTracks.Util;
@@ -187,6 +187,8 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.FilterBar
       {
          return Resources.ResourceManager.GetString("UI_Controls_ActivityFilterBar_Operator_" + opType.ToString());
       }
+
+      protected virtual double ParseText(string text) { return double.Parse(text); }
 
       protected virtual string ValueText(double value)
       {

@@ -9,6 +9,7 @@ using DravoVanSoftware.Common.Visuals.Fitness.GPS;
 using DravoVanSoftware.Common.Visuals.GPS;
 using DravoVanSoftware.SportTracks.Data;
 using DravoVanSoftware.SportTracks.Util;
+using MapControlLayer = DravoVanSoftware.Common.Visuals.GPS.MapControlLayer;
 
 namespace DravoVanSoftware.SportTracks.UI.Views.Activities
 {
@@ -193,7 +194,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
         private string TotalTimeString(IMapDrawContext drawContext, bool bSelected)
         {
             TimeSpan totalSeconds = ActivityInfoCache.Instance.GetInfo(this.Activity).Time;
-            return TextUtils.ToString(totalSeconds);
+            return Time.ToString(totalSeconds);
         }
 
         private System.Drawing.Brush BrushText(IMapDrawContext drawContext, bool bSelected)

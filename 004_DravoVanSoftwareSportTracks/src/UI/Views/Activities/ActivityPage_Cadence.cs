@@ -11,6 +11,7 @@ using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.Common.Visuals.Fitness;
 using DravoVanSoftware.Common.Data.Measurement;
 using DravoVanSoftware.SportTracks.Data;
+using ZoneColumnIds = DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView.ZoneInfoList.ColumnIds;
 using DravoVanSoftware.SportTracks.UI.Controls;
 
 namespace DravoVanSoftware.SportTracks.UI.Views.Activities
@@ -366,7 +367,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
             }
             else if (column.Id == ZoneColumnIds.Time)
             {
-               return SportTracks.Util.TextUtils.ToString(info.TotalTime);
+               return DravoVanSoftware.Common.Data.Measurement.Time.ToString(info.TotalTime);
             }
             else if (column.Id == ZoneColumnIds.Distance)
             {
@@ -381,7 +382,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
             }
             else if (column.Id == ZoneColumnIds.Speed)
             {
-               return SportTracks.Util.TextUtils.ToSpeedText(info.TotalDistanceMeters, info.TotalTime, activity.Category.SpeedUnits, activity.Category.DistanceUnits, false);
+               return SportTracks.Util.TextUtils.ToSpeedText(info.TotalDistanceMeters, info.TotalTime, activity.Category.SpeedUnits, new Length(1, activity.Category.DistanceUnits));
             }
             else if (column.Id == ZoneColumnIds.SpeedVsAverage)
             {
@@ -400,7 +401,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
                   // whole activity's average speed.
                   double infoSpeed = info.TotalDistanceMeters / info.TotalTime.TotalSeconds;
                   double activitySpeed = activityInfo.DistanceMeters / activityTimeSec;
-                  return SportTracks.Util.TextUtils.ToSpeedChangeText(activitySpeed, infoSpeed, activity.Category.SpeedUnits, activity.Category.DistanceUnits, false, 2);
+                  return SportTracks.Util.TextUtils.ToSpeedChangeText(activitySpeed, infoSpeed, activity.Category.SpeedUnits, new Length(1, activity.Category.DistanceUnits), 2);
                }
                return "";
             }
@@ -436,7 +437,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
             get
             {
                // Without an application, heart rate is shown as a percent of maximum.
-               return Plugin.Activities.ActivitiesPlugin.Instance.Application == null ? Data.HeartRatePercent.PercentTypes.PercentOfMax : ((Data.Settings.SystemPreferences)(object)Plugin.Activities.ActivitiesPlugin.Instance.Application.SystemPreferences).AnalysisSettings.HeartRatePercentType;
+               return Plugin.Activities.ActivitiesPlugin.Instance.Application == null ? Data.HeartRatePercent.PercentTypes.PercentOfMax : (Data.HeartRatePercent.PercentTypes)((Data.Settings.SystemPreferences)(object)Plugin.Activities.ActivitiesPlugin.Instance.Application.SystemPreferences).AnalysisSettings.HeartRatePercentType;
             }
          }
 
@@ -483,12 +484,12 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
 
       private void treeZones_ContextMenu_ListSettings(object sender, EventArgs e)
       {
-         IDictionary<string, Data.IListItem> allColumns = Plugin.Activities.ActivitiesPlugin.Instance.CadencePageOptions.AllColumns(activity);
+         IDictionary<string, IListColumnDefinition> allColumns = Plugin.Activities.ActivitiesPlugin.Instance.CadencePageOptions.AllColumns(activity);
 
-         Forms.ListSettings dlg = new UI.Forms.ListSettings();
+         Common.Visuals.Forms.ListSettingsDialog dlg = new Common.Visuals.Forms.ListSettingsDialog();
          dlg.ThemeChanged(theme);
          dlg.AllowFixedColumnSelect = true;
-         dlg.ColumnsAvailable = allColumns.Values;
+         dlg.AvailableColumns = allColumns.Values;
          dlg.SelectedColumns = Data.ListItemOptions.ItemIds(Plugin.Activities.ActivitiesPlugin.Instance.CadencePageOptions.Columns);
          dlg.NumFixedColumns = Plugin.Activities.ActivitiesPlugin.Instance.CadencePageOptions.NumLockedColumns;
 
@@ -575,7 +576,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
          }
 
          // Now notify any listeners (like the route) on the selected distances
-         RefreshRouteSelectedDistances(e.StartActualMeters, e.EndActualMeters);
+         RefreshRouteSelectedDistances(e.StartDistance, e.EndDistance);
       }
 
       void chart_SelectedZonesChanged(object sender, ActivityDetailChart.SelectedZonesChangedEventArgs e)
@@ -645,7 +646,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
             treeZones.BeginUpdate();
 
             treeZones.Columns.Clear();
-            IDictionary<string, Data.IListItem> allColumns = Plugin.Activities.ActivitiesPlugin.Instance.CadencePageOptions.AllColumns(activity);
+            IDictionary<string, IListColumnDefinition> allColumns = Plugin.Activities.ActivitiesPlugin.Instance.CadencePageOptions.AllColumns(activity);
             bool first = true;
             foreach (Data.ListItemOptions option in columns)
             {
@@ -669,7 +670,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
 
       private void RefreshTreeColumnNames()
       {
-         IDictionary<string, Data.IListItem> allColumns = Plugin.Activities.ActivitiesPlugin.Instance.CadencePageOptions.AllColumns(activity);
+         IDictionary<string, IListColumnDefinition> allColumns = Plugin.Activities.ActivitiesPlugin.Instance.CadencePageOptions.AllColumns(activity);
          foreach (TreeList.Column column in treeZones.Columns)
          {
             if (allColumns.ContainsKey(column.Id))
@@ -802,7 +803,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
       {
          get
          {
-            return Plugin.Activities.ActivitiesPlugin.Instance.Application == null ? Data.HeartRatePercent.PercentTypes.PercentOfMax : ((Data.Settings.SystemPreferences)(object)Plugin.Activities.ActivitiesPlugin.Instance.Application.SystemPreferences).AnalysisSettings.HeartRatePercentType;
+            return Plugin.Activities.ActivitiesPlugin.Instance.Application == null ? Data.HeartRatePercent.PercentTypes.PercentOfMax : (Data.HeartRatePercent.PercentTypes)((Data.Settings.SystemPreferences)(object)Plugin.Activities.ActivitiesPlugin.Instance.Application.SystemPreferences).AnalysisSettings.HeartRatePercentType;
          }
       }
 

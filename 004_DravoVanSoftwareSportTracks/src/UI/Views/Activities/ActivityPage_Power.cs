@@ -13,6 +13,7 @@ using DravoVanSoftware.SportTracks.UI.Forms;
 using DravoVanSoftware.SportTracks.UI.Content;
 using DravoVanSoftware.SportTracks.Plugin.Activities;
 using DravoVanSoftware.SportTracks.Data;
+using ZoneColumnIds = DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView.ZoneInfoList.ColumnIds;
 using DravoVanSoftware.SportTracks.Util;
 
 namespace DravoVanSoftware.SportTracks.UI.Views.Activities
@@ -54,7 +55,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
                 }
                 else if (column.Id == ZoneColumnIds.Time)
                 {
-                    return DravoVanSoftware.SportTracks.Util.TextUtils.ToString(info.TotalTime);
+                    return DravoVanSoftware.Common.Data.Measurement.Time.ToString(info.TotalTime);
                 }
                 else if (column.Id == ZoneColumnIds.Distance)
                 {
@@ -72,7 +73,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
                 else if (column.Id == ZoneColumnIds.Speed)
                 {
                     return DravoVanSoftware.SportTracks.Util.TextUtils.ToSpeedText(info.TotalDistanceMeters,
-                        info.TotalTime, activity.Category.SpeedUnits, activity.Category.DistanceUnits, false);
+                        info.TotalTime, activity.Category.SpeedUnits, new Length(1, activity.Category.DistanceUnits));
                 }
                 else if (column.Id == ZoneColumnIds.SpeedVsAverage)
                 {
@@ -95,7 +96,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
                             double averageSpeed = wholeDistance / wholeSeconds;
                             double speed = info.TotalDistanceMeters / info.TotalTime.TotalSeconds;
                             return DravoVanSoftware.SportTracks.Util.TextUtils.ToSpeedChangeText(averageSpeed,
-                                speed, activity.Category.SpeedUnits, activity.Category.DistanceUnits, false, 2);
+                                speed, activity.Category.SpeedUnits, new Length(1, activity.Category.DistanceUnits), 2);
                         }
                     }
                     return "";
@@ -137,7 +138,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
                 get
                 {
                     if (ActivitiesPlugin.Instance.Application != null)
-                        return ((DravoVanSoftware.SportTracks.Data.Settings.SystemPreferences)ActivitiesPlugin.Instance.Application.SystemPreferences).AnalysisSettings.HeartRatePercentType;
+                        return (DravoVanSoftware.SportTracks.Data.HeartRatePercent.PercentTypes)((DravoVanSoftware.SportTracks.Data.Settings.SystemPreferences)ActivitiesPlugin.Instance.Application.SystemPreferences).AnalysisSettings.HeartRatePercentType;
                     // Percent of maximum is the fallback when no application is available.
                     return DravoVanSoftware.SportTracks.Data.HeartRatePercent.PercentTypes.PercentOfMax;
                 }
@@ -505,7 +506,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
                 treeZones.Columns.Clear();
 
                 // The available columns depend on the activity, which may be null here.
-                IDictionary<string, IListItem> allCols = ActivitiesPlugin.Instance.PowerPageOptions.AllColumns(activity);
+                IDictionary<string, IListColumnDefinition> allCols = ActivitiesPlugin.Instance.PowerPageOptions.AllColumns(activity);
 
                 // Use the new ones.
                 bool first = true;
@@ -533,7 +534,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
         /// </summary>
         private void RefreshTreeColumnNames()
         {
-            IDictionary<string, IListItem> allCols = ActivitiesPlugin.Instance.PowerPageOptions.AllColumns(activity);
+            IDictionary<string, IListColumnDefinition> allCols = ActivitiesPlugin.Instance.PowerPageOptions.AllColumns(activity);
 
             // Reset the column names, since this might just be a UICulture change.
             foreach (TreeList.Column column in treeZones.Columns)
@@ -717,12 +718,12 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
         }
 
         private void treeZones_ContextMenu_ListSettings(object sender, EventArgs e) {
-            IDictionary<string, IListItem> allCols = ActivitiesPlugin.Instance.PowerPageOptions.AllColumns(activity);
+            IDictionary<string, IListColumnDefinition> allCols = ActivitiesPlugin.Instance.PowerPageOptions.AllColumns(activity);
 
-            ListSettings settings = new ListSettings();
+            DravoVanSoftware.Common.Visuals.Forms.ListSettingsDialog settings = new DravoVanSoftware.Common.Visuals.Forms.ListSettingsDialog();
             settings.ThemeChanged(theme);
             settings.AllowFixedColumnSelect = true;
-            settings.ColumnsAvailable = allCols.Values;
+            settings.AvailableColumns = allCols.Values;
             settings.SelectedColumns = ListItemOptions.ItemIds(ActivitiesPlugin.Instance.PowerPageOptions.Columns);
             settings.NumFixedColumns = ActivitiesPlugin.Instance.PowerPageOptions.NumLockedColumns;
 
@@ -796,7 +797,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
                 bIgnoreCtrlChange = false;
             }
 
-            RefreshRouteSelectedDistances(e.StartActualMeters, e.EndActualMeters);
+            RefreshRouteSelectedDistances(e.StartDistance, e.EndDistance);
         }
 
         private void chart_SelectedZonesChanged(object sender, ActivityDetailChart.SelectedZonesChangedEventArgs e) {

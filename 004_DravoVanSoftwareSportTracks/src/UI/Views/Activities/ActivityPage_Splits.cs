@@ -805,11 +805,11 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
 
         private void treeSplits_ContextMenu_ListSettings(object sender, EventArgs e)
         {
-            IDictionary<String,IListItem> columns = ActivitiesPlugin.Instance.SplitsPageOptions.AllColumns(activity);
-            ListSettings dialog = new ListSettings();
+            IDictionary<String,IListColumnDefinition> columns = ActivitiesPlugin.Instance.SplitsPageOptions.AllColumns(activity);
+            DravoVanSoftware.Common.Visuals.Forms.ListSettingsDialog dialog = new DravoVanSoftware.Common.Visuals.Forms.ListSettingsDialog();
             dialog.ThemeChanged(theme);
             dialog.AllowFixedColumnSelect = true;
-            dialog.ColumnsAvailable = columns.Values;
+            dialog.AvailableColumns = columns.Values;
             dialog.SelectedColumns = ListItemOptions.ItemIds(ActivitiesPlugin.Instance.SplitsPageOptions.Columns);
             dialog.NumFixedColumns = ActivitiesPlugin.Instance.SplitsPageOptions.NumLockedColumns;
             if (dialog.ShowDialog() == DialogResult.OK)
@@ -1088,7 +1088,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
             {
                 treeSplits.BeginUpdate();
                 treeSplits.Columns.Clear();
-                IDictionary<string, IListItem> all = ActivitiesPlugin.Instance.SplitsPageOptions.AllColumns(activity);
+                IDictionary<string, IListColumnDefinition> all = ActivitiesPlugin.Instance.SplitsPageOptions.AllColumns(activity);
                 bool bFirst = true;
                 foreach (ListItemOptions loc in columns)
                 {
@@ -1117,7 +1117,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
         private void RefreshTreeColumnNames()
         {
             // Determine all the available columns
-            IDictionary<String, IListItem> allAvailableColumns = ActivitiesPlugin.Instance.SplitsPageOptions.AllColumns(activity);
+            IDictionary<String, IListColumnDefinition> allAvailableColumns = ActivitiesPlugin.Instance.SplitsPageOptions.AllColumns(activity);
 
             // Set the column header text
             foreach (DravoVanSoftware.Common.Visuals.TreeList.Column col in treeSplits.Columns)
@@ -2679,13 +2679,13 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
                         }
                         if (totalTime.TotalHours >= 10)
                         {
-                            return TextUtils.ToString(endTime, 2, 0);
+                            return DravoVanSoftware.Common.Data.Measurement.Time.ToString(endTime, "00:0:00");
                         }
                         else if (totalTime.TotalHours >= 1)
                         {
-                            return TextUtils.ToString(endTime, 1, 0);
+                            return DravoVanSoftware.Common.Data.Measurement.Time.ToString(endTime, "0:0:00");
                         }
-                        return TextUtils.ToString(endTime, 0, 0);
+                        return DravoVanSoftware.Common.Data.Measurement.Time.ToString(endTime, ":0:00");
                     }
                     else if (column.Id == ColumnIds.EndDistanceMeters)
                     {
@@ -2709,7 +2709,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
                     else if (column.Id == ColumnIds.LapElapsed)
                     {
                         // Duration of this interval
-                        return TextUtils.ToString(lapDetail.LapElapsed);
+                        return DravoVanSoftware.Common.Data.Measurement.Time.ToString(lapDetail.LapElapsed);
                     }
                     else if (column.Id == ColumnIds.LapDistanceMeters)
                     {
@@ -2719,7 +2719,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
                     else if (column.Id == ColumnIds.SplitSpeed)
                     {
                         // Speed for this interval
-                        return TextUtils.ToSpeedText(lapDetail.LapDistanceMeters, lapDetail.LapElapsed, activity.Category.SpeedUnits, DistanceUnits, false);
+                        return TextUtils.ToSpeedText(lapDetail.LapDistanceMeters, lapDetail.LapElapsed, activity.Category.SpeedUnits, new Length(1, DistanceUnits));
                     }
                     else if (column.Id == ColumnIds.AccumulatedSpeed)
                     {
@@ -2734,7 +2734,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
                         {
                             elapsed = page.EndElapsedThisType(lapDetail);
                         }
-                        return TextUtils.ToSpeedText(meters, elapsed, activity.Category.SpeedUnits, DistanceUnits, false);
+                        return TextUtils.ToSpeedText(meters, elapsed, activity.Category.SpeedUnits, new Length(1, DistanceUnits));
                     }
                     else if (column.Id == ColumnIds.SpeedChangeLast)
                     {
@@ -2761,7 +2761,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
                                     // Separate speed text for positive and negative percentages
                                     double lapDetailSpeed = lapDetail.LapDistanceMeters / lapDetail.LapElapsed.TotalSeconds;
                                     double priorLapSpeed = prior.LapDistanceMeters / prior.LapElapsed.TotalSeconds;
-                                    return TextUtils.ToSpeedChangeText(priorLapSpeed, lapDetailSpeed, activity.Category.SpeedUnits, DistanceUnits, false, 2);
+                                    return TextUtils.ToSpeedChangeText(priorLapSpeed, lapDetailSpeed, activity.Category.SpeedUnits, new Length(1, DistanceUnits), 2);
                                 }
                             }
                         }
@@ -2777,7 +2777,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
 
                         ActivityInfo info = ActivityInfoCache.Instance.GetInfo(activity);
                         double seconds = info.Time.TotalSeconds;
-                        float meters = info.DistanceMeters;
+                        float meters = (float)info.DistanceMeters;
                         // The average covers the whole activity, or the active or rest total when
                         // the list is filtered, so the percentage compares like with like.
                         if (page.IsSplitListFiltered)
@@ -2799,7 +2799,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
                             {
                                 double lapDetailSpeed = lapDetail.LapDistanceMeters / lapDetail.LapElapsed.TotalSeconds;
                                 double averageSpeed = meters / seconds;
-                                return TextUtils.ToSpeedChangeText(averageSpeed, lapDetailSpeed, activity.Category.SpeedUnits, DistanceUnits, false, 2);
+                                return TextUtils.ToSpeedChangeText(averageSpeed, lapDetailSpeed, activity.Category.SpeedUnits, new Length(1, DistanceUnits), 2);
                             }
                         }
                         return "";
@@ -2931,7 +2931,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
                 get
                 {
                     SystemPreferences preferences = (SystemPreferences)Plugin.Activities.ActivitiesPlugin.Instance.Application.SystemPreferences;
-                    return preferences.AnalysisSettings.HeartRatePercentType;
+                    return (HeartRatePercent.PercentTypes)preferences.AnalysisSettings.HeartRatePercentType;
                 }
             }
 

@@ -73,7 +73,6 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
 			// The preferences subscription is made only when an application instance exists.
 			if (Plugin.Activities.ActivitiesPlugin.Instance.Application != null)
 				Plugin.Activities.ActivitiesPlugin.Instance.Application.SystemPreferences.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(SystemPreferences_PropertyChanged);
-			selectorEquipment.Application = Plugin.Activities.ActivitiesPlugin.Instance.Application;
 			this.btnCalculateCalories.CenterImage = CommonResources.Images.Calculator16;
 			
 			this.txtDistance.Validated += new System.EventHandler(this.txtDistance_Validated);
@@ -266,11 +265,12 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
 				bClimbEnabled = activity.UseEnteredData || !info.HasElevationTrackData;
 				bTimeEnabled = activity.UseEnteredData || !info.HasAnyTrackData;
 
-				txtTime.Text = TextUtils.ToString(info.Time);
-				txtStopped.Text = TextUtils.ToString(info.StoppedTime);
+				txtTime.Text = Time.ToString(info.Time);
+				txtStopped.Text = Time.ToString(info.StoppedTime);
 				txtCalories.Text = Energy.Convert(activity.TotalCalories, Energy.Units.Calorie, Plugin.Activities.ActivitiesPlugin.Instance.Application.SystemPreferences.EnergyUnits).ToString("N0");
 				txtAvgHR.Text = HeartRatePercent.ToHeartRateText(info.AverageHeartRate, LogbookAthlete, HeartRatePercentType, false, true);
 				txtWeatherConditions.Text = activity.Weather.ConditionsText;
+				selectorEquipment.AvailableItems = Logbook.Equipment;
 				selectorEquipment.Selected = activity.EquipmentUsed;
 				txtName.Text = activity.Name;
 				txtNotes.Text = activity.Notes;
@@ -416,7 +416,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
 			{
 				bIgnoreRefresh = true;
 				
-				time = TextUtils.ParseTimeSpan(txtTime.Text, true);
+				time = Time.ParseTimeSpan(txtTime.Text, true);
 				if (time != activity.TotalTimeEntered)
 					activity.TotalTimeEntered = time;
 			}
@@ -429,7 +429,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
 			// The box is refilled from the computed info rather than from the parsed text, so it
 			// always shows the time actually in effect.
 			ActivityInfo info = ActivityInfoCache.Instance.GetInfo(activity);
-			txtTime.Text = TextUtils.ToString(info.Time);
+			txtTime.Text = Time.ToString(info.Time);
 			RefreshPace();
 		}
 		#endregion
@@ -640,7 +640,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
 			{
 				bIgnoreRefresh = true;
 				
-				temp = TextUtils.ParseTemperatureCelsiusText(txtWeatherTemperature.Text, TemperatureUnits);
+				temp = Temperature.ParseTemperatureCelsiusText(txtWeatherTemperature.Text, TemperatureUnits);
 				if (temp != activity.Weather.TemperatureCelsius)
 					activity.Weather.TemperatureCelsius = temp;
 			}
@@ -833,11 +833,11 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
 				speedUnit = activity.Category.SpeedUnits;
 				distUnit = activity.Category.DistanceUnits;
 				ActivityInfo info = ActivityInfoCache.Instance.GetInfo(activity);
-				txtPace.Text = TextUtils.ToSpeedText(info.DistanceMeters, info.Time, speedUnit, distUnit, false);
+				txtPace.Text = TextUtils.ToSpeedText(info.DistanceMeters, info.Time, speedUnit, new Length(1, distUnit));
 				double speedMetersPerSecond = info.FastestSpeedMetersPerSecond;
 				
 				if (!double.IsNaN(speedMetersPerSecond))
-					txtFastest.Text = TextUtils.ToSpeedText(speedMetersPerSecond, TimeSpan.FromSeconds(1), speedUnit, distUnit, false);
+					txtFastest.Text = TextUtils.ToSpeedText(speedMetersPerSecond, TimeSpan.FromSeconds(1), speedUnit, new Length(1, distUnit));
 				else
 					txtFastest.Text = "-";
 			}
@@ -901,7 +901,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
 		{
 			// This requires the preferences object to be the concrete SystemPreferences type, or
 			// the cast throws.
-			get { return ((Data.Settings.SystemPreferences)Plugin.Activities.ActivitiesPlugin.Instance.Application.SystemPreferences).AnalysisSettings.HeartRatePercentType; }
+			get { return (Data.HeartRatePercent.PercentTypes)((Data.Settings.SystemPreferences)Plugin.Activities.ActivitiesPlugin.Instance.Application.SystemPreferences).AnalysisSettings.HeartRatePercentType; }
 		}
 
 		/// <summary>
@@ -1312,10 +1312,8 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
 			this.selectorEquipment.BackColor = System.Drawing.Color.Transparent;
 			this.selectorEquipment.BorderColor = System.Drawing.Color.FromArgb(123, 114, 108);
 			this.selectorEquipment.ButtonImage = Properties.Resources.Image_12_MenuCascadeArrowDown;
-			this.selectorEquipment.ItemRenderer = null;
 			this.selectorEquipment.Location = new System.Drawing.Point(92, 115);
 			this.selectorEquipment.Name = "selectorEquipment";
-			this.selectorEquipment.PopupItems = null;
 			this.selectorEquipment.ReadOnlyColor = System.Drawing.SystemColors.Control;
 			this.selectorEquipment.SelectedItem = null;
 			this.selectorEquipment.Size = new System.Drawing.Size(300, 48);

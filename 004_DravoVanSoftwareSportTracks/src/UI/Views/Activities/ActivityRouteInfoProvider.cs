@@ -137,7 +137,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
                         movingMetersTrack.StartTime,
                         movingMetersTrack.StartTime.AddSeconds(location.ElapsedSeconds),
                         info.NonMovingTimes);
-                    return TextUtils.ToString(span);
+                    return DravoVanSoftware.Common.Data.Measurement.Time.ToString(span);
                 }
             }
             return "";
@@ -204,7 +204,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
                         Length.Units distanceUnits = activity.Category.DistanceUnits;
                         // The speed is in metres per second, so it is passed with a one-second
                         // span.
-                        return TextUtils.ToSpeedText(mps.Value, TimeSpan.FromSeconds(1), speedUnits, distanceUnits, true);
+                        return TextUtils.ToSpeedText(mps.Value, TimeSpan.FromSeconds(1), speedUnits, new Length(1, distanceUnits));
                     }
                 }
             }
@@ -312,7 +312,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
 
         private static Data.HeartRatePercent.PercentTypes HeartRatePercentType
         {
-            get { return ((Data.Settings.SystemPreferences)ActivitiesPlugin.Instance.Application.SystemPreferences).AnalysisSettings.HeartRatePercentType; }
+            get { return (Data.HeartRatePercent.PercentTypes)((Data.Settings.SystemPreferences)ActivitiesPlugin.Instance.Application.SystemPreferences).AnalysisSettings.HeartRatePercentType; }
         }
 
         private static IAthlete LogbookAthlete

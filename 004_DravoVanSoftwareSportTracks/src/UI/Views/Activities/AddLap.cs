@@ -5,7 +5,6 @@ using DravoVanSoftware.Common.Data.Algorithm;
 using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.SportTracks.Data;
-using DravoVanSoftware.SportTracks.Device;
 using DravoVanSoftware.SportTracks.Util;
 
 namespace DravoVanSoftware.SportTracks.UI.Views.Activities
@@ -123,7 +122,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
 			// from TimeText so it always shows the value in use.
 			try
 			{
-				endTime = TextUtils.ParseTimeSpan(txtTimeSingle.Text, true);
+				endTime = DravoVanSoftware.Common.Data.Measurement.Time.ParseTimeSpan(txtTimeSingle.Text, true);
 			}
 			catch
 			{ }
@@ -165,7 +164,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
 		{
 			try
 			{
-				endTime = TextUtils.ParseTimeSpan(txtTimeRepeating.Text, true);
+				endTime = DravoVanSoftware.Common.Data.Measurement.Time.ParseTimeSpan(txtTimeRepeating.Text, true);
 			}
 			catch
 			{
@@ -223,7 +222,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
 			// rather than throwing while the user types.
 			try
 			{
-				intervalLength = TextUtils.ParseTimeSpan(txtTimeRepeating.Text, true);
+				intervalLength = DravoVanSoftware.Common.Data.Measurement.Time.ParseTimeSpan(txtTimeRepeating.Text, true);
 			}
 			catch
 			{ }

@@ -2,7 +2,6 @@ using System.Drawing;
 using System.Collections.Generic;
 using DravoVanSoftware.SportTracks.Actions;
 using DravoVanSoftware.SportTracks.Data;
-using DravoVanSoftware.SportTracks.Helper;
 using DravoVanSoftware.SportTracks.Properties;
 using DravoVanSoftware.SportTracks.Plugin;
 
@@ -32,7 +31,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
     #region IAction Members
     public override string Title
     {
-      get { return Resources.UI_Views_Activities_EditActivityAction_Text; }
+      get { return CommonResources.Text.ActionEdit; }
     }
 
     public override System.Drawing.Image Image

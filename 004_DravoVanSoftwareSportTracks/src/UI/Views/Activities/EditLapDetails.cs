@@ -553,7 +553,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
 			{
 				// On a parse error, endTime keeps its previous value and the old text is restored
 				// below.
-				endTime = TextUtils.ParseTimeSpan(txtTimeSingle.Text, true);
+				endTime = Time.ParseTimeSpan(txtTimeSingle.Text, true);
 			}
 			catch { }
 
@@ -758,7 +758,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
 				if (endTime.TotalSeconds <= 0)
 					return "";
 
-				return TextUtils.ToString(endTime);
+				return Time.ToString(endTime);
 			}
 		}
 
@@ -804,7 +804,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
 		{
 			get
 			{
-				return ((SystemPreferences)ActivitiesPlugin.Instance.Application.SystemPreferences).AnalysisSettings.HeartRatePercentType;
+				return (HeartRatePercent.PercentTypes)((SystemPreferences)ActivitiesPlugin.Instance.Application.SystemPreferences).AnalysisSettings.HeartRatePercentType;
 			}
 		}
 

@@ -32,7 +32,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
 
         override public String Title
         {
-            get { return Resources.UI_Views_Activities_ExportAction_Text; }
+            get { return CommonResources.Text.ActionExport; }
         }
 
         override public Image Image

@@ -28,6 +28,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView
             // Starts disabled until Refresh sees a non-empty selection, since the toolbar may show
             // the button before any selection exists.
             Enabled = false;
+            selectionProvider.SelectedItemsChanged += delegate { Refresh(); };
         }
 
         override public String Title

@@ -3,6 +3,7 @@ using System.Drawing;
 using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.Common.Visuals.Fitness;
 using DravoVanSoftware.SportTracks.Plugin.Athlete;
+using DravoVanSoftware.SportTracks.Plugin.Athlete.Views.AthleteView.Actions;
 using DravoVanSoftware.SportTracks.Actions;
 using System.Windows.Forms;
 
@@ -11,7 +12,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Athlete
     /// <summary>
     /// Task that adds a dated athlete entry chosen in a dialog.
     /// </summary>
-    class AddAthleteInfoAction : ActionBase
+    class AddAthleteInfoAction : Actions.ActionBase
     {
         #region Ctor
         public AddAthleteInfoAction(IApplication application, ISelectionProvider selectionProvider)
@@ -52,7 +53,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Athlete
                 
                 if (dlg.ShowDialog() == DialogResult.OK && dlg.Date != System.DateTime.MinValue)
                 {
-                    AthletePlugin.Instance.AthleteView.AddItem(dlg.Date);
+                    ((MainView)selectionProvider).AddItem(dlg.Date);
                 }
             }
         }

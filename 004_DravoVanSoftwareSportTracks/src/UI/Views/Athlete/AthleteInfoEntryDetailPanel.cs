@@ -43,7 +43,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Athlete
 		private DravoVanSoftware.Common.Visuals.TextBox txtHeight;
 		private Label labelHeight;
 		private ActionBanner bannerDetail;
-		private Panel panelDetail;
+		private System.Windows.Forms.Panel panelDetail;
 		private DravoVanSoftware.Common.Visuals.TextBox txtWeight;
 		private Label labelWeight;
 		private DravoVanSoftware.Common.Visuals.TextBox txtBodyFatPct;
@@ -1050,7 +1050,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Athlete
 			}
 		}
 
-		private void Athlete_DataChanged(object sender, NotifyDataChangedEventArgs e)
+		private void Athlete_DataChanged(object sender, PropertyChangedEventArgs e)
 		{
 			// Profile fields first, then the entry or group. Both can change after any athlete
 			// data change.
@@ -1107,7 +1107,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Athlete
 			if (logbook == null || logbook.Athlete == null)
 				return;
 
-			logbook.Athlete.DateOfBirth = e.Item.Date;
+			logbook.Athlete.DateOfBirth = ((DateTime)e.Item).Date;
 			txtDateOfBirth.Text = logbook.Athlete.DateOfBirth.ToShortDateString();
 		}
 
@@ -1477,10 +1477,6 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Athlete
 
 				try
 				{
-					// QueueEvents is held on for the whole loop and cleared in finally. It is
-					// therefore reset even if an entry lookup or assignment throws partway
-					// through.
-					logbook.Athlete.QueueEvents = true;
 					for (int i = 0; i < dialog.NumDays; ++i)
 					{
 						IAthleteInfoEntry dayHistoryEntry = logbook.Athlete.InfoEntries.EntryForDate(startDate);
@@ -1494,7 +1490,6 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Athlete
 				}
 				finally
 				{
-					logbook.Athlete.QueueEvents = false;
 				}
 			}
 		}
@@ -1547,7 +1542,6 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Athlete
 
 				try
 				{
-					logbook.Athlete.QueueEvents = true;
 					for (int i = 0; i < dialog.NumDays; ++i)
 					{
 						IAthleteInfoEntry dayHistoryEntry = logbook.Athlete.InfoEntries.EntryForDate(startDate);
@@ -1559,7 +1553,6 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Athlete
 				}
 				finally
 				{
-					logbook.Athlete.QueueEvents = false;
 				}
 			}
 		}
@@ -1612,7 +1605,6 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Athlete
 
 				try
 				{
-					logbook.Athlete.QueueEvents = true;
 					for (int i = 0; i < dialog.NumDays; ++i)
 					{
 						IAthleteInfoEntry dayHistoryEntry = logbook.Athlete.InfoEntries.EntryForDate(startDate);
@@ -1624,7 +1616,6 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Athlete
 				}
 				finally
 				{
-					logbook.Athlete.QueueEvents = false;
 				}
 			}
 		}
@@ -1715,7 +1706,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Athlete
 
 			if (logbook != null && logbook.Athlete != null)
 			{
-				logbook.Athlete.DataChanged += new NotifyDataChangedEventHandler(Athlete_DataChanged);
+				logbook.Athlete.PropertyChanged += new PropertyChangedEventHandler(Athlete_DataChanged);
 			}
 
 			RefreshAthleteInfo();
@@ -1794,7 +1785,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Athlete
 
 					bInjured = (Data.Athlete.TotalInjuredDays(logbook.Athlete, group.StartDate, group.EndDate) > 0);
 
-					bSick = (Data.Athlete.TotaSickDays(logbook.Athlete, group.StartDate, group.EndDate) > 0);
+					bSick = (Data.Athlete.TotalSickDays(logbook.Athlete, group.StartDate, group.EndDate) > 0);
 
 					bMissedWorkout = (Data.Athlete.TotalMissedDays(logbook.Athlete, group.StartDate, group.EndDate) > 0);
 
@@ -1978,7 +1969,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Athlete
 			else if (group != null)
 				entryText = group.GroupName;
 
-			bannerDetail.Text = String.Format(Resources.UI_Views_Athlete_AthleteInfoEntryDetailPanel_bannerDetail_Text, entryText);
+			bannerDetail.Text = CommonResources.Text.LabelDetails + (entryText.Length > 0 ? ": " + entryText : "");
 		}
 
 		private void RefreshCaloriesLabel()

@@ -13,15 +13,11 @@ using DravoVanSoftware.Common.Data.Fitness;
 
 using DravoVanSoftware.SportTracks.Actions;
 using DravoVanSoftware.SportTracks.Data;
-using DravoVanSoftware.SportTracks.Device;
 using DravoVanSoftware.SportTracks.Plugin.Athlete;
-using DravoVanSoftware.SportTracks.Tools;
 using DravoVanSoftware.SportTracks.UI.Comparer;
 using DravoVanSoftware.SportTracks.UI.Content;
 using DravoVanSoftware.SportTracks.UI.Controls;
-using DravoVanSoftware.SportTracks.UI.Extensions;
 using DravoVanSoftware.SportTracks.UI.Forms;
-using DravoVanSoftware.SportTracks.UI.Tools;
 using DravoVanSoftware.SportTracks.UI.Views;
 
 using GroupBy = DravoVanSoftware.SportTracks.Data.GroupedAthleteInfoEntries.GroupBy;
@@ -31,12 +27,50 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Athlete
 {
    internal partial class AthletePage_HistoryList : UserControl, IDialogPage, INotifyPropertyChanged, ISelectionProvider
    {
+      /// <summary>
+      /// Columns, sort, grouping and height of this list, kept for the program's run. The athlete
+      /// plug-in's own list preferences hold another column type.
+      /// </summary>
+      internal static readonly ListOptions ListOptions = CreateListOptions();
+
+      private static ListOptions CreateListOptions()
+      {
+         ListOptions options = new ListOptions(MainView.ColumnIds.Date, GroupBy.None.ToString());
+         AddColumn(options, MainView.ColumnIds.Date, "Common_Label_Date", 100, StringAlignment.Near);
+         AddColumn(options, MainView.ColumnIds.Weight, "Common_Label_Weight", 60, StringAlignment.Far);
+         AddColumn(options, MainView.ColumnIds.BodyFatPct, "Common_Label_BodyFatPct", 80, StringAlignment.Far);
+         AddColumn(options, MainView.ColumnIds.BMI, "Common_Label_BMI", 60, StringAlignment.Far);
+         AddColumn(options, MainView.ColumnIds.Skinfold, "Common_Label_Skinfold", 80, StringAlignment.Far);
+         AddColumn(options, MainView.ColumnIds.RestingHeartRate, "Common_Label_RestingHR", 80, StringAlignment.Far);
+         AddColumn(options, MainView.ColumnIds.MaximumHeartRate, "Common_Label_MaxHR", 80, StringAlignment.Far);
+         AddColumn(options, MainView.ColumnIds.BloodPressure, "Common_Label_BloodPressure", 80, StringAlignment.Center);
+         AddColumn(options, MainView.ColumnIds.CaloriesConsumed, "Common_Label_CaloriesConsumed", 100, StringAlignment.Far);
+         AddColumn(options, MainView.ColumnIds.Mood, "Common_Label_Mood", 120, StringAlignment.Near);
+         AddColumn(options, MainView.ColumnIds.SleepHours, "Common_Label_SleepHours", 100, StringAlignment.Far);
+         AddColumn(options, MainView.ColumnIds.SleepQuality, "Common_Label_SleepQuality", 120, StringAlignment.Near);
+         AddColumn(options, MainView.ColumnIds.Sick, "Common_Label_Sick", 150, StringAlignment.Near);
+         AddColumn(options, MainView.ColumnIds.Injured, "Common_Label_Injured", 150, StringAlignment.Near);
+         AddColumn(options, MainView.ColumnIds.MissedWorkout, "Common_Label_MissedWorkout", 150, StringAlignment.Near);
+         AddColumn(options, MainView.ColumnIds.Diary, "Common_Label_Diary", 150, StringAlignment.Near);
+         AddColumn(options, MainView.ColumnIds.Photo, "Common_Label_Photo", 80, StringAlignment.Center);
+         // The columns shown at first are those the athlete view shows at first.
+         options.Columns = ListItemOptions.NewItems(options.Columns,
+            DravoVanSoftware.SportTracks.Data.Preferences.ListColumnPreferences.ColumnIds(Plugin.Athlete.Views.AthleteView.AthleteHistoryList.DefaultColumnPreferences),
+            options.AllColumns.Values);
+         return options;
+      }
+
+      private static void AddColumn(ListOptions options, string id, string textResourceId, int width, StringAlignment align)
+      {
+         options.AllColumns.Add(id, ListItemInfo.TextFromResource(id, textResourceId, "", width, align));
+      }
+
       public AthletePage_HistoryList()
       {
          InitializeComponent();
          // The sort is restored from saved list options. Create returns null for a column id it
          // cannot sort, so the default comparer takes over.
-         this.comparer = AthleteInfoEntryComparer.Create(AthletePlugin.Instance.ListOptions.SortColumn, AthletePlugin.Instance.ListOptions.SortAscend);
+         this.comparer = AthleteInfoEntryComparer.Create(logbook, ListOptions.SortColumn, ListOptions.SortAscend);
          if (this.comparer == null)
          {
             this.comparer = AthleteInfoEntryComparer.Default();
@@ -52,7 +86,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Athlete
          this.treeHistoryList.ContentProvider = new GroupedItemContentProvider<IAthleteInfoEntry>();
          this.treeHistoryList.LabelProvider = this.treeHistoryLabelProvider;
          this.treeHistoryList.RowDataRenderer = new AthleteHistoryRowDataRenderer(this.treeHistoryList);
-         this.ConfigureTreeColumns(AthletePlugin.Instance.ListOptions.Columns, AthletePlugin.Instance.ListOptions.NumLockedColumns);
+         this.ConfigureTreeColumns(ListOptions.Columns, ListOptions.NumLockedColumns);
          this.treeHistoryList.ColumnClicked += new TreeList.ColumnEventHandler(treeHistoryList_ColumnClicked);
          this.treeHistoryList.ColumnResized += new TreeList.ColumnEventHandler(treeHistoryList_ColumnResized);
          this.treeHistoryList.SelectedChanged += new EventHandler(treeHistoryList_SelectedChanged);
@@ -60,7 +94,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Athlete
          // SetGroupBy does nothing when the parsed value equals the field's current default value.
          // SetLogbook below is what guarantees the first fill of the rows in every case.
          // Enum.Parse throws here if the saved name is not a GroupBy member.
-         this.SetGroupBy((GroupBy)Enum.Parse(typeof(GroupBy), AthletePlugin.Instance.ListOptions.GroupBy));
+         this.SetGroupBy((GroupBy)Enum.Parse(typeof(GroupBy), ListOptions.GroupBy));
          this.SetLogbook(AthletePlugin.Instance.Application.Logbook);
       }
 
@@ -110,6 +144,10 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Athlete
           {
               return this.treeHistoryList.Selected;
           }
+          set
+          {
+              this.treeHistoryList.Selected = value;
+          }
       }
 
       /// <summary>
@@ -131,6 +169,12 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Athlete
 
       public event EventHandler SelectedChanged;
 
+      event EventHandler ISelectionProvider.SelectedItemsChanged
+      {
+          add { SelectedChanged += value; }
+          remove { SelectedChanged -= value; }
+      }
+
       #endregion
 
       /// <summary>
@@ -145,7 +189,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Athlete
 
       void splitContainerMain_SplitterMoved(object sender, SplitterEventArgs e)
       {
-         AthletePlugin.Instance.ListOptions.Height = e.SplitY;
+         ListOptions.Height = e.SplitY;
       }
 
       void Application_PropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -171,11 +215,11 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Athlete
          SelectTreeRowFromCalendarSelection();
       }
 
-      void Athlete_DataChanged(object sender, NotifyDataChangedEventArgs e)
+      void Athlete_DataChanged(object sender, PropertyChangedEventArgs e)
       {
          // Only changes to the info entries rebuild the rows. Other athlete property changes are
          // ignored here.
-         if (e.PropertiesSet.Contains(DravoVanSoftware.SportTracks.Data.Athlete.PropertyName.InfoEntries))
+         if (e.PropertyName == DravoVanSoftware.SportTracks.Data.Athlete.PropertyName.InfoEntries)
          {
             RefreshHistoryListRowData(true);
          }
@@ -183,30 +227,30 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Athlete
 
       void treeHistoryList_ContextMenu_ListSettings(object sender, EventArgs e)
       {
-         ListSettings form = new ListSettings();
+         DravoVanSoftware.Common.Visuals.Forms.ListSettingsDialog form = new DravoVanSoftware.Common.Visuals.Forms.ListSettingsDialog();
          form.ThemeChanged(theme);
 
          form.AllowFixedColumnSelect = true;
 
-         form.GroupByList = GroupByItems;
-         form.SelectedGroupBy = AthletePlugin.Instance.ListOptions.GroupBy.ToString();
+         form.AvailableGroupBy = new List<IListGroupByDefinition>(GroupByItems);
+         form.SelectedGroupBy = ListOptions.GroupBy.ToString();
 
-         form.ColumnsAvailable = AthletePlugin.Instance.ListOptions.AllColumns.Values;
-         form.SelectedColumns = ListItemOptions.ItemIds(AthletePlugin.Instance.ListOptions.Columns);
-         form.NumFixedColumns = AthletePlugin.Instance.ListOptions.NumLockedColumns;
+         form.AvailableColumns = ListOptions.AllColumns.Values;
+         form.SelectedColumns = ListItemOptions.ItemIds(ListOptions.Columns);
+         form.NumFixedColumns = ListOptions.NumLockedColumns;
 
          if (form.ShowDialog() == System.Windows.Forms.DialogResult.OK)
          {
-            AthletePlugin.Instance.ListOptions.Columns = ListItemOptions.NewItems(AthletePlugin.Instance.ListOptions.Columns, form.SelectedColumns, AthletePlugin.Instance.ListOptions.AllColumns.Values);
-            AthletePlugin.Instance.ListOptions.NumLockedColumns = form.NumFixedColumns;
-            ConfigureTreeColumns(AthletePlugin.Instance.ListOptions.Columns, AthletePlugin.Instance.ListOptions.NumLockedColumns);
+            ListOptions.Columns = ListItemOptions.NewItems(ListOptions.Columns, form.SelectedColumns, ListOptions.AllColumns.Values);
+            ListOptions.NumLockedColumns = form.NumFixedColumns;
+            ConfigureTreeColumns(ListOptions.Columns, ListOptions.NumLockedColumns);
 
             try
             {
-               AthletePlugin.Instance.ListOptions.GroupBy = form.SelectedGroupBy;
+               ListOptions.GroupBy = form.SelectedGroupBy;
                // Enum.Parse throws on a name outside GroupBy. The empty catch then keeps the
                // current grouping, even though ListOptions.GroupBy already holds the new string.
-               this.SetGroupBy((GroupBy)Enum.Parse(typeof(GroupBy), AthletePlugin.Instance.ListOptions.GroupBy));
+               this.SetGroupBy((GroupBy)Enum.Parse(typeof(GroupBy), ListOptions.GroupBy));
             }
             catch
             {
@@ -217,9 +261,9 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Athlete
       void treeHistoryList_ContextMenu_GroupBy(object sender, EventArgs e)
       {
           ToolStripMenuItem menu = (ToolStripMenuItem)sender;
-          AthletePlugin.Instance.ListOptions.GroupBy = (string)menu.Tag;
+          ListOptions.GroupBy = (string)menu.Tag;
 
-          SetGroupBy((GroupBy)Enum.Parse(typeof(GroupBy), AthletePlugin.Instance.ListOptions.GroupBy));
+          SetGroupBy((GroupBy)Enum.Parse(typeof(GroupBy), ListOptions.GroupBy));
       }
 
       void treeHistoryList_ColumnClicked(object sender, TreeList.ColumnEventArgs e)
@@ -230,21 +274,21 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Athlete
 
             // Clicking the current sort column flips its direction; choosing another column starts
             // it ascending.
-            if (AthletePlugin.Instance.ListOptions.SortColumn.Equals(e.Column.Id))
+            if (ListOptions.SortColumn.Equals(e.Column.Id))
             {
-               AthletePlugin.Instance.ListOptions.SortAscend = !AthletePlugin.Instance.ListOptions.SortAscend;
+               ListOptions.SortAscend = !ListOptions.SortAscend;
             }
             else
             {
-               AthletePlugin.Instance.ListOptions.SortAscend = true;
+               ListOptions.SortAscend = true;
             }
 
-            newComparer = AthleteInfoEntryComparer.Create(e.Column.Id, AthletePlugin.Instance.ListOptions.SortAscend);
+            newComparer = AthleteInfoEntryComparer.Create(logbook, e.Column.Id, ListOptions.SortAscend);
             // Create returns null for a column it cannot sort. SortColumn and the comparer then
             // keep their previous values.
             if (newComparer != null)
             {
-               AthletePlugin.Instance.ListOptions.SortColumn = e.Column.Id;
+               ListOptions.SortColumn = e.Column.Id;
                this.comparer = newComparer;
 
 
@@ -261,7 +305,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Athlete
          {
             // The new width is saved only to the first options entry with this id, so it survives
             // a rebuild of the columns.
-            foreach (ListItemOptions columnOptions in AthletePlugin.Instance.ListOptions.Columns)
+            foreach (ListItemOptions columnOptions in ListOptions.Columns)
             {
                if (columnOptions.Id == e.Column.Id)
                {
@@ -314,7 +358,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Athlete
 
           if (logbook != null && logbook.Athlete != null)
           {
-              logbook.Athlete.DataChanged += new NotifyDataChangedEventHandler(Athlete_DataChanged);
+              logbook.Athlete.PropertyChanged += new PropertyChangedEventHandler(Athlete_DataChanged);
           }
 
           RefreshHistoryListRowData(true);
@@ -408,7 +452,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Athlete
             this.treeHistoryList.BeginUpdate();
             this.treeHistoryList.Columns.Clear();
 
-            IDictionary<String, IListItem> availableColumns = AthletePlugin.Instance.ListOptions.AllColumns;
+            IDictionary<String, IListColumnDefinition> availableColumns = ListOptions.AllColumns;
 
             bool first = true;
             foreach (ListItemOptions columnOptions in columns)
@@ -423,7 +467,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Athlete
                   TreeList.Column col = new TreeList.Column(availableColumns[columnOptions.Id].Id, availableColumns[columnOptions.Id].Text(columnOptions.Id), columnOptions.Width, align);
                   // Only columns the comparer can sort are clickable. This matches ColumnClicked,
                   // where Create returns null for anything else.
-                  col.CanSelect = AthleteInfoEntryComparer.IsValidColumn(columnOptions.Id);
+                  col.CanSelect = AthleteInfoEntryComparer.IsValidColumn(logbook, columnOptions.Id);
                   this.treeHistoryList.Columns.Add(col);
                   first = false;
                }
@@ -440,9 +484,9 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Athlete
       {
          foreach (TreeList.Column col in this.treeHistoryList.Columns)
          {
-            if (AthletePlugin.Instance.ListOptions.AllColumns.ContainsKey(col.Id))
+            if (ListOptions.AllColumns.ContainsKey(col.Id))
             {
-               col.Text = AthletePlugin.Instance.ListOptions.AllColumns[col.Id].Text(col.Id);
+               col.Text = ListOptions.AllColumns[col.Id].Text(col.Id);
             }
          }
       }
@@ -475,7 +519,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Athlete
          try
          {
             this.treeHistoryList.BeginUpdate();
-            this.treeHistoryList.SetSortIndicator(AthletePlugin.Instance.ListOptions.SortColumn, AthletePlugin.Instance.ListOptions.SortAscend);
+            this.treeHistoryList.SetSortIndicator(ListOptions.SortColumn, ListOptions.SortAscend);
 
             if (logbook != null)
             {
@@ -856,7 +900,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Athlete
                {
                   if (this.athlete != null)
                   {
-                     return DaysText(DravoVanSoftware.SportTracks.Data.Athlete.TotaSickDays(this.athlete, groupedInfoEntries.StartDate, groupedInfoEntries.EndDate));
+                     return DaysText(DravoVanSoftware.SportTracks.Data.Athlete.TotalSickDays(this.athlete, groupedInfoEntries.StartDate, groupedInfoEntries.EndDate));
                   }
                   else
                   {

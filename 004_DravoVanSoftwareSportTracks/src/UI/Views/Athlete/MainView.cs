@@ -57,7 +57,13 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Athlete
           return null;
         return viewControl.SelectedItems;
       }
+      set
+      {
+        if (viewControl != null)
+          viewControl.SelectedItems = value;
+      }
     }
+    public event EventHandler SelectedItemsChanged;
 
     /// <summary>
     /// Ignored until the page control exists.
@@ -183,6 +189,8 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Athlete
     private void viewControl_SelectedChanged(object sender, EventArgs e)
     {
       RefreshActions();
+      if (SelectedItemsChanged != null)
+        SelectedItemsChanged(this, e);
     }
 
     /// <summary>

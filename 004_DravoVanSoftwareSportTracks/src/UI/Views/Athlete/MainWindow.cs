@@ -30,6 +30,10 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Athlete
         private ITheme theme = null;
         private AthletePage_HistoryList pageHistoryList;
         public event EventHandler SelectedChanged;
+        // The chart choice of this older view, kept for the program's run (the athlete plug-in's
+        // chart preferences hold the newer chart's providers).
+        private static IAthleteHistoryChartDataProvider chartType = AthleteHistoryChartDataProviders.DefaultChartType;
+        private static IList<IAthleteHistoryChartDataProvider> secondaryCharts = new List<IAthleteHistoryChartDataProvider>();
         private ActionBanner bannerChart;
         private DravoVanSoftware.Common.Visuals.Button btnViewMaximize;
         private AthleteHistoryChart chart;
@@ -353,10 +357,10 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Athlete
             splitContainerMain.SplitterMoved += new SplitterEventHandler(splitContainerMain_SplitterMoved);
             panelChartTools.Paint += new PaintEventHandler(panelChartTools_Paint);
 
-            chart.Type = AthletePlugin.Instance.ChartType;
-            chart.SecondaryTypes = AthletePlugin.Instance.SecondaryCharts;
+            chart.Type = chartType;
+            chart.SecondaryTypes = secondaryCharts;
             // Secondary chart changes are written back to the plugin settings as they happen.
-            chart.SecondaryTypesChanged += (sender, e) => { AthletePlugin.Instance.SecondaryCharts = chart.SecondaryTypes; };
+            chart.SecondaryTypesChanged += (sender, e) => { secondaryCharts = chart.SecondaryTypes; };
             btnMoreCharts.Click += new EventHandler(btnMoreCharts_Click);
             btnSave.Click += new EventHandler(btnSave_Click);
             btnCenter.Click += new EventHandler(btnCenter_Click);
@@ -368,7 +372,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Athlete
             // beyond the 907x487 designer size is in range when assigned.
             Size = new Size(1600, 1280);
 
-            splitContainerMain.SplitterDistance = AthletePlugin.Instance.ListOptions.Height;
+            splitContainerMain.SplitterDistance = AthletePage_HistoryList.ListOptions.Height;
             PerformLayout();
             
             // finally, sync with current select Logbook
@@ -386,6 +390,10 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Athlete
             get
             {
                 return pageHistoryList.SelectedItems;
+            }
+            set
+            {
+                pageHistoryList.SelectedItems = value;
             }
         }
 
@@ -486,7 +494,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Athlete
             if (Visible)
             {
                 // The stored setting is reapplied each time the control becomes visible.
-                ShowChartTools = AthletePlugin.Instance.ShowChartTools;
+                ShowChartTools = AthletePlugin.Instance.Preferences.AthleteView.ChartPage.ShowChartTools;
             }
         }
 
@@ -498,14 +506,14 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Athlete
             }
         }
 
-        void Athlete_DataChanged(object sender, NotifyDataChangedEventArgs e)
+        void Athlete_DataChanged(object sender, PropertyChangedEventArgs e)
         {
             chart.RefreshData();
         }
 
         void splitContainerMain_SplitterMoved(object sender, SplitterEventArgs e)
         {
-            AthletePlugin.Instance.ListOptions.Height = e.SplitY;
+            AthletePage_HistoryList.ListOptions.Height = e.SplitY;
         }
 
         void panelChartTools_Paint(object sender, PaintEventArgs e)
@@ -530,7 +538,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Athlete
             menu.ShowCheckMargin = false;
             menu.Renderer = new ThemedToolStripRenderer(theme);
 
-            foreach (IAthleteHistoryChartDataProvider provider in AthletePlugin.Instance.AllChartProviders)
+            foreach (IAthleteHistoryChartDataProvider provider in AthleteHistoryChartDataProviders.AllChartProviders)
             {
                 ToolStripMenuItem itemProvider = new ToolStripMenuItem(provider.Name, null, new EventHandler(bannerChartMenu_Select));
                 itemProvider.Tag = provider;
@@ -562,7 +570,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Athlete
                 if (item.Tag is IChartDataProvider)
                 {
                     chart.Type = (IAthleteHistoryChartDataProvider)item.Tag;
-                    AthletePlugin.Instance.ChartType = chart.Type;
+                    chartType = chart.Type;
                 }
                 // Runs even when the tag holds no provider.
                 RefreshBannerText();
@@ -573,7 +581,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Athlete
         {
             ShowChartTools = !ShowChartTools;
             // Persisted after toggling, so the next OnVisibleChanged restores the same state.
-            AthletePlugin.Instance.ShowChartTools = ShowChartTools;
+            AthletePlugin.Instance.Preferences.AthleteView.ChartPage.ShowChartTools = ShowChartTools;
         }
 
         void btnMoreCharts_Click(object sender, EventArgs e)
@@ -612,7 +620,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Athlete
         {
             if (logbook != null && logbook.Athlete != null)
             {
-                logbook.Athlete.DataChanged += new NotifyDataChangedEventHandler(Athlete_DataChanged);
+                logbook.Athlete.PropertyChanged += new PropertyChangedEventHandler(Athlete_DataChanged);
             }
             // The argument is used only to hook DataChanged. The chart reads Athlete from
             // Application, and its selected range is cleared with MinValue for both dates.

@@ -10,6 +10,7 @@ using DravoVanSoftware.Common.Data.Fitness;
 using System.Collections.Generic;
 using DravoVanSoftware.Common.Visuals.Fitness;
 using DravoVanSoftware.SportTracks.UI.Controls;
+using DravoVanSoftware.SportTracks.Plugin.Browser.Preferences;
 
 
 namespace DravoVanSoftware.SportTracks.UI.Views.Browser
@@ -41,7 +42,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Browser
 			{
 				// The home page is parented to the root folder that the Shortcuts read replaces,
 				// so it is matched to a folder entry below.
-				UrlShortcut homePage = new UrlShortcut(rootFolder, "", "");
+				UrlShortcut homePage = new UrlShortcut(null, "", "");
 				if (homePage.ReadXml(xmlDoc, nsmgr, homePageNode as XmlElement))
 				{
 					homepage = homePage;
@@ -92,7 +93,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Browser
 		{
 			if (FindUrl(rootFolder, url) == null)
 			{
-				UrlShortcut us = new UrlShortcut(rootFolder, name, url);
+				UrlShortcut us = new UrlShortcut(null, name, url);
 				rootFolder.Items.Add(us);
 			}
 		}

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Collections;
 using DravoVanSoftware.Common.Visuals;
 using static DravoVanSoftware.Common.Visuals.TreeList;
+using DravoVanSoftware.SportTracks.Plugin.Browser.Preferences;
 
 namespace DravoVanSoftware.SportTracks.UI.Views.Browser
 {
@@ -30,7 +31,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Browser
 			}
 			if (element is UrlShortcut)
 			{
-				return (element as UrlShortcut).Folder;
+				return (element as UrlShortcut).ParentFolder;
 			}
 			return null;
 		}

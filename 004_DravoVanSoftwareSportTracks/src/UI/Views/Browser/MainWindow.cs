@@ -5,6 +5,7 @@ using System.Globalization;
 using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.Common.Visuals.Util;
 using DravoVanSoftware.SportTracks.Plugin.Browser;
+using DravoVanSoftware.SportTracks.Plugin.Browser.Preferences;
 
 namespace DravoVanSoftware.SportTracks.UI.Views.Browser
 {

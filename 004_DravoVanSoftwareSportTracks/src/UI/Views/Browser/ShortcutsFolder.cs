@@ -1,5 +1,6 @@
 using System.Xml;
 using System.Collections;
+using DravoVanSoftware.SportTracks.Plugin.Browser.Preferences;
 
 namespace DravoVanSoftware.SportTracks.UI.Views.Browser;
 
@@ -88,7 +89,7 @@ internal class ShortcutsFolder : INamedChildItem
             urlShortcutNodes = node.SelectNodes("ns:" + xmlTags.Items + "/ns:" + xmlTags.UrlShortcut, nsmgr);
             foreach (XmlElement urlShortcutNode in urlShortcutNodes)
             {
-                UrlShortcut shortcut = new UrlShortcut(this, "", "");
+                UrlShortcut shortcut = new UrlShortcut(null, "", "");
                 if (shortcut.ReadXml(xmlDoc, nsmgr, urlShortcutNode))
                 {
                     items.Add(shortcut);

@@ -11,7 +11,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Equipment
   /// <summary>
   /// Task-pane action that appends a new, blank equipment item to the open logbook.
   /// </summary>
-  class AddEquipmentItemAction : ActionBase
+  class AddEquipmentItemAction : Actions.ActionBase
   {
     IApplication application;
     Plugin.Equipment.EquipmentPlugin plugin = Plugin.Equipment.EquipmentPlugin.Instance;

@@ -29,8 +29,8 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Equipment
             treeHistory.ContentProvider = new UI.Content.GroupedItemContentProvider<IActivity>();
             treeHistory.LabelProvider = new Content.ActivitiesLabelProvider();
             treeHistory.RowDataRenderer = new EquipmentPage_History.HistoryListRowDataRenderer(treeHistory);
-            ConfigureTreeColumns(Plugin.Equipment.EquipmentPlugin.Instance.HistoryPageListOptions.Columns,
-                Plugin.Equipment.EquipmentPlugin.Instance.HistoryPageListOptions.NumLockedColumns);
+            ConfigureTreeColumns(Plugin.Equipment.EquipmentPlugin.Instance.Preferences.EquipmentView.HistoryPage.List.Columns,
+                Plugin.Equipment.EquipmentPlugin.Instance.Preferences.EquipmentView.HistoryPage.List.NumLockedColumns);
             treeHistory.ColumnClicked += new TreeList.ColumnEventHandler(treeHistory_ColumnClicked);
             treeHistory.ColumnResized += new TreeList.ColumnEventHandler(treeHistory_ColumnResized);
             treeHistory.SelectedChanged += new EventHandler(treeHistory_SelectedChanged);
@@ -39,7 +39,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Equipment
             panelChartTools.Paint += new PaintEventHandler(panelChartTools_Paint);
 
             // Initialize the chart
-            chart.Type = Plugin.Equipment.EquipmentPlugin.Instance.HistoryPageChartType;
+            chart.Type = (UI.Controls.EquipmentUseChart.ChartType)Enum.Parse(typeof(UI.Controls.EquipmentUseChart.ChartType), Plugin.Equipment.EquipmentPlugin.Instance.Preferences.EquipmentView.HistoryPage.ChartType.Id);
             chart.SelectedDatesChanged += new UI.Controls.EquipmentUseChart.SelectedDatesChangedHandler(chart_SelectedDatesChanged);
             btnSave.Click += new EventHandler(btnSave_Click);
             btnCenter.Click += new System.EventHandler(btnCenter_Click);
@@ -51,7 +51,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Equipment
             // The control is enlarged before the saved splitter position is applied, so a stored
             // height above the designer size of 279 still fits within the split container's range.
             this.Size = new System.Drawing.Size(1600, 1280);
-            splitContainerMain.SplitterDistance = Plugin.Equipment.EquipmentPlugin.Instance.HistoryPageListOptions.Height;
+            splitContainerMain.SplitterDistance = Plugin.Equipment.EquipmentPlugin.Instance.Preferences.EquipmentView.HistoryPage.List.Height;
             this.PerformLayout();
 
             // equipmentItem is still null here, so the list is empty and the chart buttons are
@@ -206,14 +206,14 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Equipment
             {
                 // Re-applied on every show from the stored preference. The setter does nothing
                 // when the value is unchanged.
-                ShowChartTools = Plugin.Equipment.EquipmentPlugin.Instance.HistoryPageShowChartTools;
+                ShowChartTools = Plugin.Equipment.EquipmentPlugin.Instance.Preferences.EquipmentView.HistoryPage.ShowChartTools;
             }
         }
 
         private void splitContainerMain_SplitterMoved(object sender, SplitterEventArgs e)
         {
             // Stored here and read back in the constructor to restore the list height.
-            Plugin.Equipment.EquipmentPlugin.Instance.HistoryPageListOptions.Height = e.SplitY;
+            Plugin.Equipment.EquipmentPlugin.Instance.Preferences.EquipmentView.HistoryPage.List.Height = e.SplitY;
         }
 
         private void SystemPreferences_PropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -229,23 +229,23 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Equipment
 
         private void treeHistory_ContextMenu_ListSettings(object sender, EventArgs e)
         {
-            UI.Forms.ListSettings dlg = new UI.Forms.ListSettings();
+            Common.Visuals.Forms.ListSettingsDialog dlg = new Common.Visuals.Forms.ListSettingsDialog();
             dlg.ThemeChanged(theme);
             dlg.AllowFixedColumnSelect = true;
-            dlg.SelectedGroupBy = Plugin.Equipment.EquipmentPlugin.Instance.HistoryPageListOptions.GroupBy;
-            dlg.ColumnsAvailable = Plugin.Equipment.EquipmentPlugin.Instance.HistoryPageListOptions.AllColumns.Values;
-            dlg.SelectedColumns = ListItemOptions.ItemIds(Plugin.Equipment.EquipmentPlugin.Instance.HistoryPageListOptions.Columns);
-            dlg.NumFixedColumns = Plugin.Equipment.EquipmentPlugin.Instance.HistoryPageListOptions.NumLockedColumns;
+            dlg.SelectedGroupBy = Plugin.Equipment.EquipmentPlugin.Instance.Preferences.EquipmentView.HistoryPage.List.GroupBy;
+            dlg.AvailableColumns = Plugin.Activities.ActivitiesPlugin.Instance.DailyViewOptions.ListOptions.GetAllColumns(Plugin.Equipment.EquipmentPlugin.Instance.Application.Logbook).Values;
+            dlg.SelectedColumns = Data.Preferences.ListColumnPreferences.ColumnIds(Plugin.Equipment.EquipmentPlugin.Instance.Preferences.EquipmentView.HistoryPage.List.Columns);
+            dlg.NumFixedColumns = Plugin.Equipment.EquipmentPlugin.Instance.Preferences.EquipmentView.HistoryPage.List.NumLockedColumns;
             if (dlg.ShowDialog() == DialogResult.OK)
             {
-                Plugin.Equipment.EquipmentPlugin.Instance.HistoryPageListOptions.Columns =
-                    ListItemOptions.NewItems(
-                        Plugin.Equipment.EquipmentPlugin.Instance.HistoryPageListOptions.Columns,
+                Plugin.Equipment.EquipmentPlugin.Instance.Preferences.EquipmentView.HistoryPage.List.Columns =
+                    ListColumnInfo.NewColumns(
+                        Plugin.Equipment.EquipmentPlugin.Instance.Preferences.EquipmentView.HistoryPage.List.Columns,
                         dlg.SelectedColumns,
-                        Plugin.Equipment.EquipmentPlugin.Instance.HistoryPageListOptions.AllColumns.Values);
-                Plugin.Equipment.EquipmentPlugin.Instance.HistoryPageListOptions.NumLockedColumns = dlg.NumFixedColumns;
+                        Plugin.Activities.ActivitiesPlugin.Instance.DailyViewOptions.ListOptions.GetAllColumns(Plugin.Equipment.EquipmentPlugin.Instance.Application.Logbook).Values);
+                Plugin.Equipment.EquipmentPlugin.Instance.Preferences.EquipmentView.HistoryPage.List.NumLockedColumns = dlg.NumFixedColumns;
                 // Rebuilds all columns from the updated options.
-                ConfigureTreeColumns(Plugin.Equipment.EquipmentPlugin.Instance.HistoryPageListOptions.Columns, Plugin.Equipment.EquipmentPlugin.Instance.HistoryPageListOptions.NumLockedColumns);
+                ConfigureTreeColumns(Plugin.Equipment.EquipmentPlugin.Instance.Preferences.EquipmentView.HistoryPage.List.Columns, Plugin.Equipment.EquipmentPlugin.Instance.Preferences.EquipmentView.HistoryPage.List.NumLockedColumns);
             }
         }
 
@@ -256,21 +256,21 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Equipment
                 UI.Comparer.ActivityComparer newComparer = null;
 
                 // Toggle if clicking the same column
-                if (Plugin.Equipment.EquipmentPlugin.Instance.HistoryPageListOptions.SortColumn.Equals(e.Column.Id))
+                if (Plugin.Equipment.EquipmentPlugin.Instance.Preferences.EquipmentView.HistoryPage.List.SortColumn.Equals(e.Column.Id))
                 {
-                    Plugin.Equipment.EquipmentPlugin.Instance.HistoryPageListOptions.SortAscend = !Plugin.Equipment.EquipmentPlugin.Instance.HistoryPageListOptions.SortAscend;
+                    Plugin.Equipment.EquipmentPlugin.Instance.Preferences.EquipmentView.HistoryPage.List.SortAscend = !Plugin.Equipment.EquipmentPlugin.Instance.Preferences.EquipmentView.HistoryPage.List.SortAscend;
                 }
                 else
                 {
-                    Plugin.Equipment.EquipmentPlugin.Instance.HistoryPageListOptions.SortAscend = true;
+                    Plugin.Equipment.EquipmentPlugin.Instance.Preferences.EquipmentView.HistoryPage.List.SortAscend = true;
                 }
-                newComparer = UI.Comparer.ActivityComparer.Create(e.Column.Id, Plugin.Equipment.EquipmentPlugin.Instance.HistoryPageListOptions.SortAscend);
+                newComparer = UI.Comparer.ActivityComparer.Create(Plugin.Equipment.EquipmentPlugin.Instance.Application.Logbook, e.Column.Id, Plugin.Equipment.EquipmentPlugin.Instance.Preferences.EquipmentView.HistoryPage.List.SortAscend);
 
                 // Sort column and comparer are replaced only when a comparer exists for the
                 // clicked column.
                 if (newComparer != null)
                 {
-                    Plugin.Equipment.EquipmentPlugin.Instance.HistoryPageListOptions.SortColumn = e.Column.Id;
+                    Plugin.Equipment.EquipmentPlugin.Instance.Preferences.EquipmentView.HistoryPage.List.SortColumn = e.Column.Id;
                     comparer = newComparer;
                     RefreshHistoryListRowData();
                 }
@@ -282,7 +282,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Equipment
             // Keep track of are changed column widths
             if (e.Column != null)
             {
-                foreach (ListItemOptions option in Plugin.Equipment.EquipmentPlugin.Instance.HistoryPageListOptions.Columns)
+                foreach (Data.Preferences.ListColumnPreferences option in Plugin.Equipment.EquipmentPlugin.Instance.Preferences.EquipmentView.HistoryPage.List.Columns)
                 {
                     if (option.Id == e.Column.Id)
                     {
@@ -420,7 +420,8 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Equipment
                 {
                     UI.Controls.EquipmentUseChart.ChartType t = (UI.Controls.EquipmentUseChart.ChartType)mi.Tag;
                     chart.Type = t;
-                    Plugin.Equipment.EquipmentPlugin.Instance.HistoryPageChartType = t;
+                    foreach (UI.Controls.Chart.EquipmentUseChart.IEquipmentUseChartDataProvider provider in UI.Controls.Chart.EquipmentUseChart.AllChartProviders)
+                        if (provider.Id == t.ToString()) Plugin.Equipment.EquipmentPlugin.Instance.Preferences.EquipmentView.HistoryPage.ChartType = provider;
                 }
                 // The banner shows the chart's title, so it is refreshed after the type changes.
                 RefreshBannerText();
@@ -431,7 +432,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Equipment
         {
             ShowChartTools = !ShowChartTools;
             // The new visibility is stored so OnVisibleChanged restores it.
-            Plugin.Equipment.EquipmentPlugin.Instance.HistoryPageShowChartTools = ShowChartTools;
+            Plugin.Equipment.EquipmentPlugin.Instance.Preferences.EquipmentView.HistoryPage.ShowChartTools = ShowChartTools;
         }
 
         private void btnSave_Click(object sender, EventArgs e)
@@ -489,7 +490,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Equipment
                 Common.Visuals.CommonResources.Images.Table16, new EventHandler(treeHistory_ContextMenu_ListSettings)));
         }
 
-        private void ConfigureTreeColumns(IList<ListItemOptions> columns, int numLocked)
+        private void ConfigureTreeColumns(IList<Data.Preferences.ListColumnPreferences> columns, int numLocked)
         {
             try
             {
@@ -497,9 +498,9 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Equipment
                 treeHistory.Columns.Clear();
 
                 // Add columns
-                System.Collections.Generic.IDictionary<string, Data.IListItem> all = Plugin.Equipment.EquipmentPlugin.Instance.HistoryPageListOptions.AllColumns;
+                System.Collections.Generic.IDictionary<string, IListColumnDefinition> all = Plugin.Activities.ActivitiesPlugin.Instance.DailyViewOptions.ListOptions.GetAllColumns(Plugin.Equipment.EquipmentPlugin.Instance.Application.Logbook);
                 bool first = true;
-                foreach (ListItemOptions option in columns)
+                foreach (Data.Preferences.ListColumnPreferences option in columns)
                 {
                     // Stored column ids missing from AllColumns are skipped. first clears only
                     // once a column is actually added.
@@ -508,13 +509,13 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Equipment
                         // The first shown column is always left-aligned, whatever alignment its
                         // item declares.
                         StringAlignment align =
-                            (first ? StringAlignment.Near : ((Data.IListItem)(all[option.Id])).Align);
+                            (first ? StringAlignment.Near : ((IListColumnDefinition)(all[option.Id])).Align);
                         Common.Visuals.TreeList.Column c =
                             new Common.Visuals.TreeList.Column(all[option.Id].Id,
                                 all[option.Id].Text(option.Id), option.Width, align);
                         // Only columns that ActivityComparer accepts can be clicked to sort.
                         c.CanSelect =
-                            UI.Comparer.ActivityComparer.IsValidColumn(option.Id);
+                            UI.Comparer.ActivityComparer.IsValidColumn(Plugin.Equipment.EquipmentPlugin.Instance.Application.Logbook, option.Id);
                         treeHistory.Columns.Add(c);
                         first = false;
                     }
@@ -529,7 +530,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Equipment
 
         private void RefreshTreeColumnNames()
         {
-            System.Collections.Generic.IDictionary<string, Data.IListItem> all = Plugin.Equipment.EquipmentPlugin.Instance.HistoryPageListOptions.AllColumns;
+            System.Collections.Generic.IDictionary<string, IListColumnDefinition> all = Plugin.Activities.ActivitiesPlugin.Instance.DailyViewOptions.ListOptions.GetAllColumns(Plugin.Equipment.EquipmentPlugin.Instance.Application.Logbook);
             foreach (Common.Visuals.TreeList.Column c in treeHistory.Columns)
             {
                 if (all.ContainsKey(c.Id))
@@ -562,8 +563,8 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Equipment
                     bWasLocked = treeHistory.BeginUpdate();
 
                     treeHistory.SetSortIndicator(
-                        Plugin.Equipment.EquipmentPlugin.Instance.HistoryPageListOptions.SortColumn,
-                        Plugin.Equipment.EquipmentPlugin.Instance.HistoryPageListOptions.SortAscend);
+                        Plugin.Equipment.EquipmentPlugin.Instance.Preferences.EquipmentView.HistoryPage.List.SortColumn,
+                        Plugin.Equipment.EquipmentPlugin.Instance.Preferences.EquipmentView.HistoryPage.List.SortAscend);
 
                     // SortedList keys on the activity through the comparer, so Add throws if the
                     // comparer reports two activities as equal. The comparer must order every pair

@@ -332,7 +332,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Equipment
 			this.logbook = logbook;
 			if (logbook != null)
 			{
-				logbook.DataChanged += new NotifyDataChangedEventHandler(logbook_DataChanged);
+				((INotifyDataChanged)logbook).DataChanged += new NotifyDataChangedEventHandler(logbook_DataChanged);
 			}
 			RefreshCategoriesListRowData();
 		}

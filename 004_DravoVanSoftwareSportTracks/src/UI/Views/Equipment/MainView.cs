@@ -12,11 +12,9 @@ using DravoVanSoftware.SportTracks.Data;
 using DravoVanSoftware.SportTracks.UI;
 using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.Common.Visuals.Fitness;
-using DravoVanSoftware.SportTracks.Device;
 using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.SportTracks.Plugin.Equipment;
-using DravoVanSoftware.SportTracks.Data.Fitness;
-using DravoVanSoftware.SportTracks.UI.Fitness;
+using DravoVanSoftware.SportTracks.Plugin.Equipment.Views.EquipmentView.Actions;
 
 namespace DravoVanSoftware.SportTracks.UI.Views.Equipment
 {
@@ -52,6 +50,43 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Equipment
             public static string Notes = "Notes";
             public static string InUse = "InUse";
             public static string NumActivities = "NumActivities";
+        }
+
+        /// <summary>
+        /// The list's column definitions by id. Built on each read, so the distance column's
+        /// heading follows the current distance units.
+        /// </summary>
+        public static IDictionary<string, IListColumnDefinition> AllColumns
+        {
+            get
+            {
+                IDictionary<string, IListColumnDefinition> columns = new Dictionary<string, IListColumnDefinition>();
+                AddColumn(columns, ListColumnInfo.TextFromResource(ColumnIds.Name, "Common_Label_Name", "", 200, StringAlignment.Near));
+                AddColumn(columns, ListColumnInfo.TextFromResource(ColumnIds.Type, "Common_Label_Type", "", 140, StringAlignment.Near));
+                AddColumn(columns, ListColumnInfo.TextFromResource(ColumnIds.ExpectedLife, "Common_Label_ExpectedLife", "", 100, StringAlignment.Near));
+                AddColumn(columns, ListColumnInfo.TextFromResource(ColumnIds.LifeRemainingStatus, "Common_Label_Status", "", 30, StringAlignment.Center));
+                AddColumn(columns, ListColumnInfo.TextFromResource(ColumnIds.TotalUse, "Common_Label_TotalUse", "", 100, StringAlignment.Near));
+                AddColumn(columns, ListColumnInfo.TextFromResource(ColumnIds.TotalUseTime, "Common_Label_TotalUseTime", "", 100, StringAlignment.Near));
+                AddColumn(columns, new ListColumnInfo.LengthUnitsColumnInfo(EquipmentPlugin.Instance.Application.SystemPreferences.DistanceUnits,
+                    ColumnIds.TotalUseDistance, "Common_Label_TotalUse", "", 100, StringAlignment.Near));
+                AddColumn(columns, ListColumnInfo.TextFromResource(ColumnIds.LastUsed, "Common_Label_LastUsed", "", 100, StringAlignment.Far));
+                AddColumn(columns, ListColumnInfo.TextFromResource(ColumnIds.Usage, "Common_Label_Usage", "", 130, StringAlignment.Near));
+                AddColumn(columns, ListColumnInfo.TextFromResource(ColumnIds.LifeRemaining, "Common_Label_LifeRemaining", "", 150, StringAlignment.Near));
+                AddColumn(columns, ListColumnInfo.TextFromResource(ColumnIds.ReplacementDate, "Common_Label_ReplacementDate", "", 120, StringAlignment.Near));
+                AddColumn(columns, ListColumnInfo.TextFromResource(ColumnIds.DatePurchased, "Common_Label_DatePurchased", "", 100, StringAlignment.Far));
+                AddColumn(columns, ListColumnInfo.TextFromResource(ColumnIds.PurchasePrice, "Common_Label_PurchasePrice", "", 100, StringAlignment.Far));
+                AddColumn(columns, ListColumnInfo.TextFromResource(ColumnIds.PurchaseLocation, "Common_Label_PurchaseLocation", "", 130, StringAlignment.Near));
+                AddColumn(columns, ListColumnInfo.TextFromResource(ColumnIds.Age, "Common_Label_EquipmentAge", "", 120, StringAlignment.Near));
+                AddColumn(columns, ListColumnInfo.TextFromResource(ColumnIds.Notes, "Common_Label_Notes", "", 200, StringAlignment.Near));
+                AddColumn(columns, ListColumnInfo.TextFromResource(ColumnIds.InUse, "Common_Label_InUse", "", 50, StringAlignment.Near));
+                AddColumn(columns, ListColumnInfo.TextFromResource(ColumnIds.NumActivities, "Common_Label_NumActivities", "", 100, StringAlignment.Center));
+                return columns;
+            }
+        }
+
+        private static void AddColumn(IDictionary<string, IListColumnDefinition> columns, IListColumnDefinition column)
+        {
+            columns.Add(column.Id, column);
         }
 
         /// <summary>
@@ -93,7 +128,16 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Equipment
                 }
                 return null;
             }
+            set
+            {
+                if (viewControl != null)
+                {
+                    viewControl.SelectedItems = value;
+                }
+            }
         }
+
+        public event EventHandler SelectedItemsChanged;
 
         #endregion
    
@@ -146,6 +190,10 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Equipment
         private void viewControl_SelectedChanged(object sender, EventArgs e)
         {
             RefreshActions();
+            if (SelectedItemsChanged != null)
+            {
+                SelectedItemsChanged(this, e);
+            }
         }
 
         public void ShowPage(string bookmark)
@@ -200,7 +248,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Equipment
 
         private void RefreshActions()
         {
-            foreach (IAction action in ((IDialogPage)this).Actions)
+            foreach (IAction action in Actions)
             {
                 action.Refresh();
             }
@@ -211,13 +259,13 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Equipment
         /// <summary>
         /// Null until the page control has been created.
         /// </summary>
-        object ISelectionProvider.Selection
+        public object Selection
         {
             get
             {
                 if (viewControl != null)
                 {
-                    return viewControl.Selection;
+                    return viewControl.SelectedItem;
                 }
                 return null;
             }

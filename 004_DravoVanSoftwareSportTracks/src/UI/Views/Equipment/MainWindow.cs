@@ -7,7 +7,9 @@ using System.Drawing;
 using System.Globalization;
 
 using DravoVanSoftware.SportTracks.Data;
+using DravoVanSoftware.SportTracks.Data.Preferences;
 using DravoVanSoftware.SportTracks.Plugin.Equipment;
+using DravoVanSoftware.SportTracks.Plugin.Equipment.Views.EquipmentView.Actions;
 using DravoVanSoftware.SportTracks.UI.Controls;
 using DravoVanSoftware.SportTracks.UI.Comparer;
 using DravoVanSoftware.SportTracks.UI.Forms;
@@ -38,8 +40,8 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Equipment
             InitializeComponent();
 
             // Set Sort column
-            comparer = EquipmentComparer.Create(EquipmentPlugin.Instance.ListOptions.SortColumn, 
-                                                EquipmentPlugin.Instance.ListOptions.SortAscend);
+            comparer = EquipmentComparer.Create(EquipmentPlugin.Instance.Application.Logbook, EquipmentPlugin.Instance.Preferences.EquipmentView.List.SortColumn, 
+                                                EquipmentPlugin.Instance.Preferences.EquipmentView.List.SortAscend);
             // Create returns null for an id it cannot sort by, so a stored sort column that is no
             // longer valid falls back to the default order.
             if (comparer == null)
@@ -55,15 +57,15 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Equipment
                 new PropertyChangedEventHandler(SystemPreferences_PropertyChanged);
 
             // Init custom tree elements
-            treeEquipmentItemsLabelProvider = new GroupedEquipmentItemsLabelProvider(treeEquipmentList, EquipmentPlugin.Instance.ListImageSize);
-            treeEquipmentListRowDataRenderer = new EquipmentItemListRowDataRenderer(treeEquipmentList, EquipmentPlugin.Instance.ListImageSize);
+            treeEquipmentItemsLabelProvider = new GroupedEquipmentItemsLabelProvider(treeEquipmentList, EquipmentPlugin.Instance.Preferences.EquipmentView.List.ImageSize);
+            treeEquipmentListRowDataRenderer = new EquipmentItemListRowDataRenderer(treeEquipmentList, EquipmentPlugin.Instance.Preferences.EquipmentView.List.ImageSize);
 
             // The label provider must exist before SetGroupBy below, which writes its GroupBy, and
             // both it and the row renderer carry the image size that SetListImageSize updates.
             treeEquipmentList.ContentProvider = new GroupedEquipmentItemContentProvider();
             treeEquipmentList.LabelProvider = treeEquipmentItemsLabelProvider;
             treeEquipmentList.RowDataRenderer = treeEquipmentListRowDataRenderer;
-            ConfigureTreeColumns(EquipmentPlugin.Instance.ListOptions.Columns, EquipmentPlugin.Instance.ListOptions.NumLockedColumns);
+            ConfigureTreeColumns(EquipmentPlugin.Instance.Preferences.EquipmentView.List.Columns, EquipmentPlugin.Instance.Preferences.EquipmentView.List.NumLockedColumns);
             treeEquipmentList.ColumnClicked += new VisualData.TreeList.ColumnEventHandler(treeEquipmentList_ColumnClicked);
             treeEquipmentList.ColumnResized += new VisualData.TreeList.ColumnEventHandler(treeEquipmentList_ColumnResized);
 
@@ -75,12 +77,12 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Equipment
             // The control is enlarged before the stored splitter distance is applied so that a
             // saved height larger than the designer height of 487 fits inside the split container.
             this.Size = new Size(1600, 1280);       // Allow box to grow if user wants it bigger
-            splitContainerMain.SplitterDistance = EquipmentPlugin.Instance.ListOptions.Height;
+            splitContainerMain.SplitterDistance = EquipmentPlugin.Instance.Preferences.EquipmentView.List.Height;
             // SetGroupBy does nothing when the stored value equals the field's default, so the
             // rows are then filled by SetLogbook below. The context menu is built only by
             // SetGroupBy, ThemeChanged, UICultureChanged or SetListImageSize.
-            SetGroupBy((GroupBy)Enum.Parse(typeof(GroupBy), EquipmentPlugin.Instance.ListOptions.GroupBy));
-            panelEquipmentDetail.DetailWidth = EquipmentPlugin.Instance.DetailWidth;
+            SetGroupBy((GroupBy)Enum.Parse(typeof(GroupBy), EquipmentPlugin.Instance.Preferences.EquipmentView.List.GroupBy));
+            panelEquipmentDetail.DetailWidth = EquipmentPlugin.Instance.Preferences.EquipmentView.DetailWidth;
             PerformLayout();
 
             // Set Logbook
@@ -109,6 +111,10 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Equipment
             get
             { 
                 return treeEquipmentList.Selected;
+            }
+            set
+            {
+                treeEquipmentList.Selected = value;
             }
         }
 
@@ -147,6 +153,8 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Equipment
 
         public event EventHandler SelectedChanged;
 
+        public event EventHandler SelectedItemsChanged;
+
         #endregion
 
         #region Event Handlers
@@ -154,12 +162,12 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Equipment
         void splitContainerMain_SplitterMoved(object sender, SplitterEventArgs e)
         {
             // Persists the list height so it is restored by the constructor.
-            EquipmentPlugin.Instance.ListOptions.Height = e.SplitY;
+            EquipmentPlugin.Instance.Preferences.EquipmentView.List.Height = e.SplitY;
         }
 
         void panelEquipmentDetail_DetailSplitterMoved(object sender, SplitterEventArgs e)
         {
-            EquipmentPlugin.Instance.DetailWidth = e.SplitX;
+            EquipmentPlugin.Instance.Preferences.EquipmentView.DetailWidth = e.SplitX;
         }
 
         #region Data Source (Application/Logbook) Handlers
@@ -243,23 +251,23 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Equipment
 
         void treeEquipmentList_ContextMenu_ListSettings(object sender, EventArgs e)
         {
-            ListSettings ls = new ListSettings();
+            VisualData.Forms.ListSettingsDialog ls = new VisualData.Forms.ListSettingsDialog();
             ls.ThemeChanged(theme);
             ls.AllowFixedColumnSelect = true;
-            ls.GroupByList = GroupByItems;
-            ls.SelectedGroupBy = EquipmentPlugin.Instance.ListOptions.GroupBy.ToString();
-            ls.ColumnsAvailable = EquipmentPlugin.Instance.ListOptions.AllColumns.Values;
-            ls.SelectedColumns = ListItemOptions.ItemIds(EquipmentPlugin.Instance.ListOptions.Columns);
-            ls.NumFixedColumns = EquipmentPlugin.Instance.ListOptions.NumLockedColumns;
+            ls.AvailableGroupBy = new List<VisualData.IListGroupByDefinition>(GroupByItems);
+            ls.SelectedGroupBy = EquipmentPlugin.Instance.Preferences.EquipmentView.List.GroupBy.ToString();
+            ls.AvailableColumns = MainView.AllColumns.Values;
+            ls.SelectedColumns = ListColumnPreferences.ColumnIds(EquipmentPlugin.Instance.Preferences.EquipmentView.List.Columns);
+            ls.NumFixedColumns = EquipmentPlugin.Instance.Preferences.EquipmentView.List.NumLockedColumns;
             if (ls.ShowDialog() == DialogResult.OK)
             {
                 // Update to new columns
-                EquipmentPlugin.Instance.ListOptions.Columns = ListItemOptions.NewItems(EquipmentPlugin.Instance.ListOptions.Columns, ls.SelectedColumns,
-                    EquipmentPlugin.Instance.ListOptions.AllColumns.Values);
+                EquipmentPlugin.Instance.Preferences.EquipmentView.List.Columns = ListColumnInfo.NewColumns(EquipmentPlugin.Instance.Preferences.EquipmentView.List.Columns, ls.SelectedColumns,
+                    MainView.AllColumns.Values);
                 // Columns are applied before grouping so the regrouped rows are built against the
                 // new column set.
-                EquipmentPlugin.Instance.ListOptions.NumLockedColumns = ls.NumFixedColumns;
-                ConfigureTreeColumns(EquipmentPlugin.Instance.ListOptions.Columns, EquipmentPlugin.Instance.ListOptions.NumLockedColumns);
+                EquipmentPlugin.Instance.Preferences.EquipmentView.List.NumLockedColumns = ls.NumFixedColumns;
+                ConfigureTreeColumns(EquipmentPlugin.Instance.Preferences.EquipmentView.List.Columns, EquipmentPlugin.Instance.Preferences.EquipmentView.List.NumLockedColumns);
 
                 // Update Group By now
                 try
@@ -267,8 +275,8 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Equipment
                     // The choice is stored before it is parsed. Any exception from parsing or
                     // applying it is discarded, and the column changes above have already taken
                     // effect by then.
-                    EquipmentPlugin.Instance.ListOptions.GroupBy = ls.SelectedGroupBy;
-                    SetGroupBy((GroupBy)Enum.Parse(typeof(GroupBy), EquipmentPlugin.Instance.ListOptions.GroupBy));
+                    EquipmentPlugin.Instance.Preferences.EquipmentView.List.GroupBy = ls.SelectedGroupBy;
+                    SetGroupBy((GroupBy)Enum.Parse(typeof(GroupBy), EquipmentPlugin.Instance.Preferences.EquipmentView.List.GroupBy));
                 }
                 catch { };
             }
@@ -279,15 +287,15 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Equipment
             // The Tag holds a GroupBy name as set in RefreshTreeContextMenu, so Enum.Parse can
             // read it back.
             ToolStripMenuItem i = (ToolStripMenuItem)sender;
-            EquipmentPlugin.Instance.ListOptions.GroupBy = (string)i.Tag;
-            SetGroupBy((GroupBy)Enum.Parse(typeof(GroupBy), EquipmentPlugin.Instance.ListOptions.GroupBy));
+            EquipmentPlugin.Instance.Preferences.EquipmentView.List.GroupBy = (string)i.Tag;
+            SetGroupBy((GroupBy)Enum.Parse(typeof(GroupBy), EquipmentPlugin.Instance.Preferences.EquipmentView.List.GroupBy));
         }
 
         void treeEquipmentList_ContextMenu_PhotoSize(object sender, EventArgs e)
         {
             // The Tag holds the boxed ListImageSizeType set in RefreshTreeContextMenu.
             ToolStripMenuItem i = (ToolStripMenuItem)sender;
-            SetListImageSize((EquipmentPlugin.ListImageSizeType)i.Tag);
+            SetListImageSize((ImageThumbnailSize)i.Tag);
         }
 
         void treeEquipmentList_ColumnClicked(object sender, VisualData.TreeList.ColumnEventArgs e)
@@ -298,22 +306,22 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Equipment
                 // Clicking the current sort column flips the direction, and clicking a new column
                 // starts ascending. SortAscend is stored before Create is checked; SortColumn and
                 // the comparer change only when Create accepts the id.
-                if (EquipmentPlugin.Instance.ListOptions.SortColumn.Equals(e.Column.Id))
+                if (EquipmentPlugin.Instance.Preferences.EquipmentView.List.SortColumn.Equals(e.Column.Id))
                 {
                     // Toggle Ascend
-                    EquipmentPlugin.Instance.ListOptions.SortAscend = !EquipmentPlugin.Instance.ListOptions.SortAscend;
+                    EquipmentPlugin.Instance.Preferences.EquipmentView.List.SortAscend = !EquipmentPlugin.Instance.Preferences.EquipmentView.List.SortAscend;
                 }
                 else
                 {
-                    EquipmentPlugin.Instance.ListOptions.SortAscend = true;
+                    EquipmentPlugin.Instance.Preferences.EquipmentView.List.SortAscend = true;
                 }
-                newSort = EquipmentComparer.Create(e.Column.Id, EquipmentPlugin.Instance.ListOptions.SortAscend);
+                newSort = EquipmentComparer.Create(logbook, e.Column.Id, EquipmentPlugin.Instance.Preferences.EquipmentView.List.SortAscend);
                 // Create returns null for columns it cannot sort, leaving the current order
                 // unchanged.
                 if (newSort != null)
                 {
                     // Apply new sort
-                    EquipmentPlugin.Instance.ListOptions.SortColumn = e.Column.Id;
+                    EquipmentPlugin.Instance.Preferences.EquipmentView.List.SortColumn = e.Column.Id;
                     comparer = newSort;
                     RefreshEquipmentItemsListRowData();
                 }
@@ -324,7 +332,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Equipment
         {
             if (e.Column != null)
             {
-                foreach (ListItemOptions option in EquipmentPlugin.Instance.ListOptions.Columns)
+                foreach (ListColumnPreferences option in EquipmentPlugin.Instance.Preferences.EquipmentView.List.Columns)
                 {
                     // The width is saved to the first option with the same id, so it persists with
                     // the list options.
@@ -340,6 +348,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Equipment
             RefreshSelectedEquipmentItemDetails();
             // Raised after the details panel is updated so listeners see a consistent view.
             if (SelectedChanged != null) SelectedChanged(this, e);
+            if (SelectedItemsChanged != null) SelectedItemsChanged(this, e);
         }
 
         void treeEquipmentList_KeyDown(object sender, KeyEventArgs e)
@@ -370,7 +379,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Equipment
             if (logbook != null)
             {
                 // Register for Logbook changes
-                logbook.DataChanged +=
+                ((CommonData.INotifyDataChanged)logbook).DataChanged +=
                     new DravoVanSoftware.Common.Data.NotifyDataChangedEventHandler(logbook_DataChanged);
             }
 
@@ -441,14 +450,14 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Equipment
                 new ToolStripMenuItem(VisualData.CommonResources.Text.LabelMedium, null, new EventHandler(treeEquipmentList_ContextMenu_PhotoSize)),
                 new ToolStripMenuItem(VisualData.CommonResources.Text.LabelLarge, null, new EventHandler(treeEquipmentList_ContextMenu_PhotoSize))
             };
-            photoSizes[0].Tag = EquipmentPlugin.ListImageSizeType.None;
-            photoSizes[1].Tag = EquipmentPlugin.ListImageSizeType.Small;
-            photoSizes[2].Tag = EquipmentPlugin.ListImageSizeType.Medium;
-            photoSizes[3].Tag = EquipmentPlugin.ListImageSizeType.Large;
+            photoSizes[0].Tag = ImageThumbnailSize.None;
+            photoSizes[1].Tag = ImageThumbnailSize.Small;
+            photoSizes[2].Tag = ImageThumbnailSize.Medium;
+            photoSizes[3].Tag = ImageThumbnailSize.Large;
             // The boxed enum Equals compares by value, so exactly the current size gets the check
             // mark.
             foreach (ToolStripMenuItem i in photoSizes)
-                if (i.Tag.Equals(EquipmentPlugin.Instance.ListImageSize))
+                if (i.Tag.Equals(EquipmentPlugin.Instance.Preferences.EquipmentView.List.ImageSize))
                     i.Checked = true;
 
             treeEquipmentList.ContextMenuStrip.Items.Add(new
@@ -476,7 +485,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Equipment
                                       new EventHandler(treeEquipmentList_ContextMenu_ListSettings)));
         }
 
-        private void ConfigureTreeColumns(IList<ListItemOptions> columns, int numLocked)
+        private void ConfigureTreeColumns(IList<ListColumnPreferences> columns, int numLocked)
         {
             try
             {
@@ -484,9 +493,9 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Equipment
                 // Columns are rebuilt from the options list in its order.
                 treeEquipmentList.Columns.Clear();
 
-                IDictionary<string, IListItem> allColumns = EquipmentPlugin.Instance.ListOptions.AllColumns;
+                IDictionary<string, VisualData.IListColumnDefinition> allColumns = MainView.AllColumns;
                 bool first = true;
-                foreach (ListItemOptions option in columns)
+                foreach (ListColumnPreferences option in columns)
                 {
                     // Ids missing from AllColumns are skipped without error.
                     if (allColumns.ContainsKey(option.Id))
@@ -496,7 +505,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Equipment
                         VisualData.TreeList.Column column = new VisualData.TreeList.Column(allColumns[option.Id].Id,
                             allColumns[option.Id].Text(option.Id), option.Width, align);
                         // Only columns the comparer can sort by respond to header clicks.
-                        column.CanSelect = EquipmentComparer.IsValidColumn(option.Id);
+                        column.CanSelect = EquipmentComparer.IsValidColumn(logbook, option.Id);
                         treeEquipmentList.Columns.Add(column);
                         first = false;
                     }
@@ -517,8 +526,8 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Equipment
             foreach (VisualData.TreeList.Column column in treeEquipmentList.Columns)
             {
                 // Only header text is refreshed; widths and order stay as configured.
-                if (EquipmentPlugin.Instance.ListOptions.AllColumns.ContainsKey(column.Id))
-                    column.Text = EquipmentPlugin.Instance.ListOptions.AllColumns[column.Id].Text(column.Id);
+                if (MainView.AllColumns.ContainsKey(column.Id))
+                    column.Text = MainView.AllColumns[column.Id].Text(column.Id);
             }
         }
 
@@ -539,8 +548,8 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Equipment
             try
             {
                 treeEquipmentList.BeginUpdate();
-                treeEquipmentList.SetSortIndicator(EquipmentPlugin.Instance.ListOptions.SortColumn,
-                                            EquipmentPlugin.Instance.ListOptions.SortAscend);
+                treeEquipmentList.SetSortIndicator(EquipmentPlugin.Instance.Preferences.EquipmentView.List.SortColumn,
+                                            EquipmentPlugin.Instance.Preferences.EquipmentView.List.SortAscend);
 
                 // EquipmentInfo values are cached per item, so the cache is dropped on every
                 // rebuild to keep usage and life figures current.
@@ -605,7 +614,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Equipment
                 new Dictionary<CommonData.Fitness.IEquipmentItem, CommonData.Fitness.EquipmentInfo>();
 
             public GroupedEquipmentItemsLabelProvider(VisualData.TreeList tree, 
-                EquipmentPlugin.ListImageSizeType imageSize)
+                ImageThumbnailSize imageSize)
                 : base(tree, imageSize)
 			{
 			}
@@ -669,7 +678,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Equipment
                     if (element is CommonData.Fitness.IEquipmentItem)
                     {
                         CommonData.Fitness.EquipmentInfo info = GetInfo((CommonData.Fitness.IEquipmentItem)element);
-						return TextUtils.ToString(info.CurrentUseTime);
+						return DataMeasurement.Time.ToString(info.CurrentUseTime);
                     }
                 }
                 else if (column.Id == MainView.ColumnIds.TotalUseDistance)
@@ -798,11 +807,11 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Equipment
                         CommonData.Fitness.EquipmentInfo info = new CommonData.Fitness.EquipmentInfo(item);
                         switch (info.LifeRemainingStatus)
                         {
-                            case CommonData.Fitness.EquipmentInfo.LifeRemainingStatusType.InUse:
+                            case CommonData.Fitness.EquipmentInfo.LifeRemainingStatusType.GREEN:
                                 return Properties.Resources.Image_16_GreenLight;
-                            case CommonData.Fitness.EquipmentInfo.LifeRemainingStatusType.Caution:
+                            case CommonData.Fitness.EquipmentInfo.LifeRemainingStatusType.YELLOW:
                                 return VisualData.CommonResources.Images.Yeild16;
-                            case CommonData.Fitness.EquipmentInfo.LifeRemainingStatusType.Warning:
+                            case CommonData.Fitness.EquipmentInfo.LifeRemainingStatusType.RED:
                                 return VisualData.CommonResources.Images.Error16;
                         }
                     }
@@ -845,12 +854,12 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Equipment
         }
         #endregion
 
-        private void SetListImageSize(EquipmentPlugin.ListImageSizeType imageSize)
+        private void SetListImageSize(ImageThumbnailSize imageSize)
         {
             // The size is persisted first, then the menu is rebuilt so the check mark moves. Both
             // the renderer and the label provider must receive it. Invalidate repaints without
             // rebuilding the rows.
-            EquipmentPlugin.Instance.ListImageSize = imageSize;
+            EquipmentPlugin.Instance.Preferences.EquipmentView.List.ImageSize = imageSize;
             RefreshTreeContextMenu();
             treeEquipmentListRowDataRenderer.ImageSize = imageSize;
             treeEquipmentItemsLabelProvider.ImageSize = imageSize;

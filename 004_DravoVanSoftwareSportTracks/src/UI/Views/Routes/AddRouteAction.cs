@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.Common.Visuals.Fitness;
 using DravoVanSoftware.SportTracks.Plugin.Routes;
+using DravoVanSoftware.SportTracks.Plugin.Routes.Views.RoutesView.Actions;
 using DravoVanSoftware.SportTracks.Properties;
 using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.SportTracks.Actions;
@@ -15,7 +16,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Routes;
 /// <summary>
 /// Action to add route
 /// </summary>
-internal class AddRouteAction : ActionBase
+internal class AddRouteAction : DravoVanSoftware.SportTracks.Actions.ActionBase
 {
     /// <summary>
     /// Creates a new route, optionally from an activity's GPS track, and files it under the

@@ -32,7 +32,7 @@ internal class EditRouteAction : ActionMenuAction
     {
         get
         {
-            return Resources.UI_Views_Routes_EditRouteAction_Text;
+            return CommonResources.Text.ActionEdit;
         }
     }
     public override Image Image

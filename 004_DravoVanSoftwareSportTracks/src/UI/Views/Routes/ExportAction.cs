@@ -32,7 +32,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Routes
     {
       get
       {
-        return Resources.UI_Views_Routes_ExportAction_Text;
+        return CommonResources.Text.ActionExport;
       }
     }
 

@@ -7,6 +7,7 @@ using System.Globalization;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using DravoVanSoftware.SportTracks.Plugin.Routes;
+using DravoVanSoftware.SportTracks.Plugin.Routes.Views.RoutesView.Actions;
 using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.SportTracks.Actions;
 
@@ -56,7 +57,13 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Routes
                 }
                 return null;
             }
+            set
+            {
+                if (viewControl != null)
+                    viewControl.SelectedItems = value;
+            }
         }
+        public event EventHandler SelectedItemsChanged;
 
         #region IView Members
 
@@ -188,6 +195,8 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Routes
         private void viewControl_SelectedChanged(object sender, EventArgs e)
         {
             RefreshActions();
+            if (SelectedItemsChanged != null)
+                SelectedItemsChanged(this, e);
         }
 
 

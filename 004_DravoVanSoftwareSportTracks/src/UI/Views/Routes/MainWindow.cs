@@ -13,12 +13,13 @@ using DravoVanSoftware.Common.Data.Measurement;
 using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.Common.Visuals.Fitness;
 using DravoVanSoftware.Common.Visuals.Fitness.GPS;
-using DravoVanSoftware.Common.Visuals.GPS.MapControlLayer.GPSMarkers;
+using static DravoVanSoftware.Common.Visuals.GPS.MapControlLayer.GPSMarkers;
 
 using DravoVanSoftware.SportTracks.Actions;
 using DravoVanSoftware.SportTracks.Data;
 using DravoVanSoftware.SportTracks.Data.Settings;
 using DravoVanSoftware.SportTracks.Plugin.Routes;
+using DravoVanSoftware.SportTracks.Plugin.Routes.Views.RoutesView.Actions;
 using DravoVanSoftware.SportTracks.UI.Comparer;
 using DravoVanSoftware.SportTracks.UI.Content;
 using DravoVanSoftware.SportTracks.UI.Controls;
@@ -78,7 +79,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Routes
     {
       InitializeComponent();
 
-      comparer = RouteComparer.Create(
+      comparer = RouteComparer.Create(logbook,
         RoutesPlugin.Instance.ListOptions.SortColumn,
         RoutesPlugin.Instance.ListOptions.SortAscend);
       // The saved sort column may not be sortable; fall back to the default order.
@@ -151,6 +152,10 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Routes
       {
         return treeRoutesList.Selected;
       }
+      set
+      {
+        treeRoutesList.Selected = value;
+      }
     }
 
     public object SelectedItem
@@ -180,6 +185,12 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Routes
           this.selectedChanged -= value;
         }
       }
+    }
+
+    event EventHandler ISelectionProvider.SelectedItemsChanged
+    {
+      add { SelectedChanged += value; }
+      remove { SelectedChanged -= value; }
     }
 
     #endregion
@@ -366,12 +377,12 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Routes
     private void treeRoutesList_ContextMenu_ListSettings(object sender, EventArgs e)
     {
       // Launch modal dialog with list settings
-      ListSettings dialog = new ListSettings();
+      Common.Visuals.Forms.ListSettingsDialog dialog = new Common.Visuals.Forms.ListSettingsDialog();
       dialog.ThemeChanged(theme);
       dialog.AllowFixedColumnSelect = true;
-      dialog.GroupByList = GroupByItems;
+      dialog.AvailableGroupBy = new List<IListGroupByDefinition>(GroupByItems);
       dialog.SelectedGroupBy = RoutesPlugin.Instance.ListOptions.GroupBy.ToString();
-      dialog.ColumnsAvailable = RoutesPlugin.Instance.ListOptions.AllColumns.Values;
+      dialog.AvailableColumns = RoutesPlugin.Instance.ListOptions.AllColumns.Values;
       dialog.SelectedColumns = ListItemOptions.ItemIds(RoutesPlugin.Instance.ListOptions.Columns);
       dialog.NumFixedColumns = RoutesPlugin.Instance.ListOptions.NumLockedColumns;
 
@@ -416,7 +427,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Routes
         {
           RoutesPlugin.Instance.ListOptions.SortAscend = true;
         }
-        newComparer = RouteComparer.Create(e.Column.Id, RoutesPlugin.Instance.ListOptions.SortAscend);
+        newComparer = RouteComparer.Create(logbook, e.Column.Id, RoutesPlugin.Instance.ListOptions.SortAscend);
         // Create returns null for a column it cannot sort. The comparer and saved column are then
         // left as they were.
         if (newComparer != null)
@@ -691,7 +702,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Routes
       if (route.Photo != null)
       {
         // Opens the photo's source Url in the Browser view.
-        RoutesPlugin.Instance.Application.ShowView(Browser.MainView.ViewId, route.Photo.Url);
+        RoutesPlugin.Instance.Application.ShowView(StandardViewIds.Browser, route.Photo.Url);
       }
     }
 
@@ -751,8 +762,8 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Routes
     private void SetLogbook(ILogbook logbook)
     {
       this.logbook = logbook;
-      if (logbook != null) {
-        logbook.DataChanged += new NotifyDataChangedEventHandler(logbook_DataChanged);
+      if (logbook is INotifyDataChanged) {
+        ((INotifyDataChanged)logbook).DataChanged += new NotifyDataChangedEventHandler(logbook_DataChanged);
       }
       RefreshRoutesListRowData();
     }
@@ -827,7 +838,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Routes
         treeRoutesList.BeginUpdate();
         treeRoutesList.Columns.Clear();
 
-        IDictionary<string, IListItem> columnMap = RoutesPlugin.Instance.ListOptions.AllColumns;
+        IDictionary<string, IListColumnDefinition> columnMap = RoutesPlugin.Instance.ListOptions.AllColumns;
         bool isFirstColumn = true;
         foreach (ListItemOptions col in columns)
         {
@@ -839,7 +850,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Routes
             StringAlignment align = isFirstColumn ? StringAlignment.Near : columnMap[col.Id].Align;
             TreeList.Column newColumn = new TreeList.Column(columnMap[col.Id].Id, columnMap[col.Id].Text(col.Id), col.Width, align);
             // Only columns RouteComparer can sort accept header clicks.
-            newColumn.CanSelect = RouteComparer.IsValidColumn(col.Id);
+            newColumn.CanSelect = RouteComparer.IsValidColumn(logbook, col.Id);
             treeRoutesList.Columns.Add(newColumn);
             isFirstColumn = false;
           }

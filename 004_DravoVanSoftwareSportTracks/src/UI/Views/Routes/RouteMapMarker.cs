@@ -11,6 +11,7 @@ using DravoVanSoftware.SportTracks.Properties;
 using DravoVanSoftware.Common.Visuals.GPS;
 using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.Common.Visuals.Chart;
+using MapControlLayer = DravoVanSoftware.Common.Visuals.GPS.MapControlLayer;
 
 namespace DravoVanSoftware.SportTracks.UI.Views.Routes
 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.SportTracks.Plugin.Activities;
+using DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView.Actions;
 using System.Globalization;
 using DravoVanSoftware.Common.Visuals.Fitness;
 using DravoVanSoftware.SportTracks.Data;
@@ -62,7 +63,17 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities.Daily
                 // Returns a new empty list rather than null when no page control has been created.
                 return new ArrayList();
             }
+            set
+            {
+                // Ignored until the page control exists.
+                if (viewControl != null)
+                {
+                    viewControl.SelectedItems = value;
+                }
+            }
         }
+
+        public event EventHandler SelectedItemsChanged;
 
         #endregion
 
@@ -258,6 +269,8 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities.Daily
         private void viewControl_SelectedChanged(object sender, EventArgs e)
         {
             RefreshActions();
+            if (SelectedItemsChanged != null)
+                SelectedItemsChanged(this, e);
         }
 
         #endregion

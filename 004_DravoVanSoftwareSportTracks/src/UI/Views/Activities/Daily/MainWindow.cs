@@ -14,11 +14,10 @@ using DravoVanSoftware.Common.Data.GPS;
 using DravoVanSoftware.Common.Data.Measurement;
 using DravoVanSoftware.SportTracks.Data;
 using DravoVanSoftware.SportTracks.UI.Comparer;
-using DravoVanSoftware.SportTracks.Helper;
 using DravoVanSoftware.SportTracks.UI.Content;
 using DravoVanSoftware.SportTracks.Plugin.Activities;
-using DravoVanSoftware.SportTracks.Actions.TreeListActions;
-using DravoVanSoftware.SportTracks.Tool;
+using DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView.Actions;
+using static DravoVanSoftware.SportTracks.Actions.TreeListActions;
 using DravoVanSoftware.SportTracks.UI.Controls;
 using DravoVanSoftware.SportTracks.UI.Forms;
 
@@ -245,16 +244,17 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities.Daily
         panelActivityDetail.DetailWidth = ActivitiesPlugin.Instance.DailyViewOptions.DetailPageWidth;
         this.PerformLayout();
 
-        SetLogbook(ActivitiesPlugin.Instance.Application.Logbook);
-
+        // The week is set first: filling the rows for a logbook needs it.
         SetViewDates(DateTime.Today);
+
+        SetLogbook(ActivitiesPlugin.Instance.Application.Logbook);
         // Set after the first layout, so the route is fitted on the next resize, once the real
         // size is known.
         bRecenterMap = true;
       }
     #region Public members
 
-      public IList SelectedItems { get { return treeActivitiesList.Selected; } }
+      public IList SelectedItems { get { return treeActivitiesList.Selected; } set { treeActivitiesList.Selected = value; } }
       /// <summary>
       /// Returns the first selected row, or null; the list allows only one selection.
       /// </summary>
@@ -273,6 +273,11 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities.Daily
       }
 
       public event System.EventHandler SelectedChanged;
+      event System.EventHandler DravoVanSoftware.Common.Visuals.ISelectionProvider.SelectedItemsChanged
+      {
+        add { SelectedChanged += value; }
+        remove { SelectedChanged -= value; }
+      }
       public event System.EventHandler FilterChanged;
 
       public void ThemeChanged(ITheme visualTheme)
@@ -412,7 +417,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities.Daily
         // Any change notice carrying an activity sets refreshRows. Change actions still return at
         // the check below, leaving rows and calendar marks alone. Edits to the selected activity
         // arrive through currentSelected_DataChanged instead.
-        if (e.Action == NotifyDataChangedAction.Change)
+        if (e.Action == NotifyDataChangedAction.PropertySet)
         {
           foreach (object obj in e.NewItems)
           {
@@ -429,7 +434,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities.Daily
           return;
         }
 
-        if (e.Action == NotifyDataChangedAction.Change)
+        if (e.Action == NotifyDataChangedAction.PropertySet)
         {
           return;
         }
@@ -503,10 +508,10 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities.Daily
 
       private void treeActivitiesList_ContextMenu_ListSettings(object sender, EventArgs e)
       {
-        ListSettings dialog = new ListSettings();
+        DravoVanSoftware.Common.Visuals.Forms.ListSettingsDialog dialog = new DravoVanSoftware.Common.Visuals.Forms.ListSettingsDialog();
         dialog.ThemeChanged(theme);
         dialog.AllowFixedColumnSelect = true;
-        dialog.ColumnsAvailable = ActivitiesPlugin.Instance.DailyViewOptions.ListOptions.GetAvailableColumns(logbook);
+        dialog.AvailableColumns = ActivitiesPlugin.Instance.DailyViewOptions.ListOptions.GetAvailableColumns(logbook);
         dialog.SelectedColumns = ListItemOptions.ItemIds(ActivitiesPlugin.Instance.DailyViewOptions.ListOptions.GetSelectedOptions());
         dialog.NumFixedColumns = ActivitiesPlugin.Instance.DailyViewOptions.ListOptions.NumLockedColumns;
         if (dialog.ShowDialog() == DialogResult.OK)
@@ -657,7 +662,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities.Daily
 
       private void currentSelected_DataChanged(object sender, NotifyDataChangedEventArgs e)
       {
-        if (e.Action == NotifyDataChangedAction.Change)
+        if (e.Action == NotifyDataChangedAction.PropertySet)
         {
           if (this.Visible)
           {
@@ -835,7 +840,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities.Daily
         this.logbook = logbook;
         if (logbook != null)
         {
-          logbook.DataChanged += new NotifyDataChangedEventHandler(logbook_DataChanged);
+          if (logbook is INotifyDataChanged) ((INotifyDataChanged)logbook).DataChanged += new NotifyDataChangedEventHandler(logbook_DataChanged);
         }
 
         ConfigureTreeColumns();
@@ -876,7 +881,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities.Daily
 
           // Get all available columns
           treeActivitiesList.Columns.Clear();
-          IDictionary<string, IListItem> availColumns = ActivitiesPlugin.Instance.DailyViewOptions.ListOptions.GetAllColumns(logbook);
+          IDictionary<string, IListColumnDefinition> availColumns = ActivitiesPlugin.Instance.DailyViewOptions.ListOptions.GetAllColumns(logbook);
           bool bFirstColumn = true;
           foreach (ListItemOptions opt in currentColumns)
           {
@@ -908,7 +913,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities.Daily
       }
       private void RefreshTreeColumnNames()
       {
-        IDictionary<string, IListItem> availColumns = ActivitiesPlugin.Instance.DailyViewOptions.ListOptions.GetAllColumns(logbook);
+        IDictionary<string, IListColumnDefinition> availColumns = ActivitiesPlugin.Instance.DailyViewOptions.ListOptions.GetAllColumns(logbook);
         foreach (TreeList.Column column in treeActivitiesList.Columns)
         {
           string name = column.Id.Split('.')[0]; // Make sure to trim off any sorting information or its won't be associated with the right column
@@ -1001,7 +1006,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities.Daily
         {
           GroupedActivities group = new GroupedActivities(
             date.ToShortDateString(), date, DateText(date),
-            ActivityComparer.Create(ActivityComparer.Columns.StartTime.ToString(), true));
+            ActivityComparer.Create(logbook, ActivityComparer.Columns.StartTime.ToString(), true));
           dateToGroup.Add(date, group);
           groups.Add(group);
         }
@@ -1122,7 +1127,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities.Daily
 
           // Picks the first activity on the date, or the day group when the date has none. Null
           // clears the selection when the date is not among the shown rows.
-          currentSelected = FindFirstByDate(treeActivitiesList.RowData, selected);
+          currentSelected = FindFirstByDate((IEnumerable)treeActivitiesList.RowData, selected);
           if (currentSelected != null)
           {
             treeActivitiesList.Selected = new object[] { currentSelected };
@@ -1299,7 +1304,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities.Daily
         object selectedItem = SelectedItem;
         if (currentSelected != null)
         {
-          currentSelected.DataChanged -= new NotifyDataChangedEventHandler(currentSelected_DataChanged);
+          if (currentSelected is INotifyDataChanged) ((INotifyDataChanged)currentSelected).DataChanged -= new NotifyDataChangedEventHandler(currentSelected_DataChanged);
           currentSelected = null;
         }
 
@@ -1310,7 +1315,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities.Daily
         else if (selectedItem is IActivity)
         {
           currentSelected = (IActivity)selectedItem;
-          currentSelected.DataChanged += new NotifyDataChangedEventHandler(currentSelected_DataChanged);
+          if (currentSelected is INotifyDataChanged) ((INotifyDataChanged)currentSelected).DataChanged += new NotifyDataChangedEventHandler(currentSelected_DataChanged);
           panelActivityDetail.ShowActivity(currentSelected);
         }
         else if (selectedItem is GroupedActivities)

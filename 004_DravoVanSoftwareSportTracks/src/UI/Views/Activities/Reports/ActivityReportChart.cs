@@ -318,7 +318,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities.Reports
                 {
                     // Falls back to percent of maximum when no application is set.
                     if (ActivitiesPlugin.Instance.Application != null)
-                        return ((SystemPreferences)ActivitiesPlugin.Instance.Application.SystemPreferences).AnalysisSettings.HeartRatePercentType;
+                        return (HeartRatePercent.PercentTypes)((SystemPreferences)ActivitiesPlugin.Instance.Application.SystemPreferences).AnalysisSettings.HeartRatePercentType;
 
                     return HeartRatePercent.PercentTypes.PercentOfMax;
                 }
@@ -992,7 +992,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities.Reports
             foreach (IChartVariable var in CompatibleSecondaryChartVariables)
                 selectedSecondaryVars.Add(var.Id);
 
-            IList<IListItem> availableColumns = AllSecondaryColumns;
+            IList<IListColumnDefinition> availableColumns = AllSecondaryColumns;
             if (SelectMoreCharts(availableColumns, ref selectedSecondaryVars))
             {
                 IList<IChartVariable> secondaryVars = new List<IChartVariable>();
@@ -1138,15 +1138,15 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities.Reports
                         ArrayList list = new ArrayList();
                         foreach (IActivity activity in activities)
                             list.Add(activity);
-                        list.Sort(ActivityComparer.Create(ActivityComparer.Columns.StartTime.ToString(), true));
+                        list.Sort(ActivityComparer.Create(ActivitiesPlugin.Instance.Application.Logbook, ActivityComparer.Columns.StartTime.ToString(), true));
                         // A trailing row built from an empty activity array. Plotting and
                         // labelling both stop before the last entry, so it only keeps the list
                         // shape that FillDataSeries expects.
-                        list.Add(GroupedActivities.CreateTotalsRow(null, new IActivity[0]));
+                        list.Add(GroupedActivities.CreateTotalsRow((IActivityCategory)null, new IActivity[0]));
                         groups = list;
                         break;
                     default:
-                        groups = (IList)GroupedActivities.GroupItems(new ActivityFilter(), activities, ((DiscreteVariable)byVariable).ActivityGroupBy, ActivityComparer.Default());
+                        groups = (IList)GroupedActivities.GroupItems((IActivityCategory)null, activities, ((DiscreteVariable)byVariable).ActivityGroupBy, ActivityComparer.Default());
                         break;
                 }
 
@@ -1415,11 +1415,11 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities.Reports
             }
             else if (valueVariable.Id == Variable.AvgHRPercent.Id)
             {
-                y = HeartRatePercent.ToPercent(group.AverageHeartRate, ActivityChartBase.LogbookAthlete, ActivityChartBase.HeartRatePercentType);
+                y = HeartRate.ToPercent(group.AverageHeartRate, ActivityChartBase.LogbookAthlete, ActivityChartBase.HeartRatePercentType);
             }
             else if (valueVariable.Id == Variable.MaxAvgHRPercent.Id)
             {
-                y = HeartRatePercent.ToPercent(group.MaximumAverageHeartRate, ActivityChartBase.LogbookAthlete, ActivityChartBase.HeartRatePercentType);
+                y = HeartRate.ToPercent(group.MaximumAverageHeartRate, ActivityChartBase.LogbookAthlete, ActivityChartBase.HeartRatePercentType);
             }
             else if (valueVariable.Id == Variable.ActivityAvgDistance.Id)
             {
@@ -1593,12 +1593,12 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities.Reports
 			}
 			else if (valueVariable.Id == Variable.AvgHRPercent.Id)
 			{
-				y = HeartRatePercent.ToPercent(info.AverageHeartRate, ActivityChartBase.LogbookAthlete, ActivityChartBase.HeartRatePercentType);
+				y = HeartRate.ToPercent(info.AverageHeartRate, ActivityChartBase.LogbookAthlete, ActivityChartBase.HeartRatePercentType);
 			}
 			else if (valueVariable.Id == Variable.MaxAvgHRPercent.Id ||
 					 valueVariable.Id == Variable.MaxHRPercent.Id)
 			{
-				y = HeartRatePercent.ToPercent(info.MaximumHeartRate, ActivityChartBase.LogbookAthlete, ActivityChartBase.HeartRatePercentType);
+				y = HeartRate.ToPercent(info.MaximumHeartRate, ActivityChartBase.LogbookAthlete, ActivityChartBase.HeartRatePercentType);
 			}
             return y;
         }
@@ -1696,11 +1696,11 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities.Reports
         }
 
         /// <summary>Get the list of columns the user can choose to display.</summary>
-        IList<IListItem> AllSecondaryColumns
+        IList<IListColumnDefinition> AllSecondaryColumns
         {
             get
             {
-                IList<IListItem> columns = new List<IListItem>();
+                IList<IListColumnDefinition> columns = new List<IListColumnDefinition>();
                 foreach (IChartVariable variable in AllSecondaryVariables)
                     columns.Add(new ListItemInfo(
                         variable.Id,
@@ -1716,9 +1716,9 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities.Reports
         /// <param name="secondaryColumnsAvailable">All columns available for display</param>
         /// <param name="selectedIds">Active columns, ordered by user preference. Return selected columns.</param>
         /// <returns>If user accepted the changes</returns>
-        protected bool SelectMoreCharts(ICollection<IListItem> secondaryColumnsAvailable, ref IList<String> selectedIds)
+        protected bool SelectMoreCharts(ICollection<IListColumnDefinition> secondaryColumnsAvailable, ref IList<String> selectedIds)
         {
-            ListSettings lc = new ListSettings();
+            Common.Visuals.Forms.ListSettingsDialog lc = new Common.Visuals.Forms.ListSettingsDialog();
             lc.Text = Properties.Resources.Common_Label_ChartDetails;
             lc.ThemeChanged(theme);
             lc.AllowFixedColumnSelect = false;
@@ -1727,7 +1727,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities.Reports
             lc.SelectedItemListLabel = Properties.Resources.UI_Controls_Chart_SelectMoreCharts_SelectedItems_Text;
             lc.AddButtonLabel = Properties.Resources.UI_Controls_Chart_SelectMoreCharts_AddButton_Text;
             lc.Icon = Properties.Resources.Icon_16_Chart;
-            lc.ColumnsAvailable = secondaryColumnsAvailable;
+            lc.AvailableColumns = secondaryColumnsAvailable;
             lc.SelectedColumns = selectedIds;
 
             if (lc.ShowDialog() == DialogResult.OK)

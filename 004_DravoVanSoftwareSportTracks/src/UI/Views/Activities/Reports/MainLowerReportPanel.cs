@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using DravoVanSoftware.Common.Visuals.GPS.MapControlLayer.GPSMarkers;
+using static DravoVanSoftware.Common.Visuals.GPS.MapControlLayer.GPSMarkers;
 using DravoVanSoftware.SportTracks.UI.Controls;
 
 namespace DravoVanSoftware.SportTracks.UI.Views.Activities.Reports

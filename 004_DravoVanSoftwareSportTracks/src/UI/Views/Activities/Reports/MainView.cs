@@ -41,7 +41,10 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities.Reports
 
         public IList SelectedItems {
             get { if (viewControl != null) return viewControl.SelectedItems; else return new ArrayList(); }
+            set { if (viewControl != null) viewControl.SelectedItems = value; }
         }
+
+        public event EventHandler SelectedItemsChanged;
 
         /// <summary>
         /// Gets the unique ID for this view.
@@ -203,6 +206,8 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities.Reports
 
         private void viewControl_SelectedChanged(object sender, EventArgs e) {
             RefreshActions();
+            if (SelectedItemsChanged != null)
+                SelectedItemsChanged(this, EventArgs.Empty);
         }
 
         private void popupCategory_ItemSelected(object sender, TreeListPopup.ItemSelectedEventArgs e) {

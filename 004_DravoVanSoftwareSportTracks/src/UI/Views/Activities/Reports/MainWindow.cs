@@ -59,7 +59,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities.Reports
         {
             InitializeComponent();
 
-            comparer = ActivityComparer.Create(
+            comparer = ActivityComparer.Create(ActivitiesPlugin.Instance.Application.Logbook,
                         ActivitiesPlugin.Instance.ReportsViewOptions.ListOptions.SortColumn,
                         ActivitiesPlugin.Instance.ReportsViewOptions.ListOptions.SortAscend);
             // Create returns null for a stored sort column it does not know, so the default order
@@ -143,7 +143,13 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities.Reports
 
         #region ISelectionProvider Members
 
-        public IList SelectedItems { get { return treeActivitiesList.Selected; } }
+        public IList SelectedItems { get { return treeActivitiesList.Selected; } set { treeActivitiesList.Selected = value; } }
+
+        public event EventHandler SelectedItemsChanged
+        {
+            add { SelectedChangedEvent += value; }
+            remove { SelectedChangedEvent -= value; }
+        }
 
         public event EventHandler SelectedChanged
         {
@@ -297,7 +303,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities.Reports
 
         private void Application_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == D.Application.PropertyName.Logbook)
+            if (e.PropertyName == Application.PropertyName.Logbook)
                 SetLogbook(ActivitiesPlugin.Instance.Application.Logbook);
         }
 
@@ -350,12 +356,12 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities.Reports
 
         private void treeActivitiesList_ContextMenu_ListSettings(object sender, EventArgs e)
         {
-            UI.Forms.ListSettings form = new ListSettings();
+            Common.Visuals.Forms.ListSettingsDialog form = new Common.Visuals.Forms.ListSettingsDialog();
             form.ThemeChanged(theme);
             form.AllowFixedColumnSelect = true;
-            form.GroupByList = this.GroupByItems;
+            form.AvailableGroupBy = new List<IListGroupByDefinition>(this.GroupByItems);
             form.SelectedGroupBy = ActivitiesPlugin.Instance.ReportsViewOptions.ListOptions.GroupBy;
-            form.ColumnsAvailable = ActivitiesPlugin.Instance.ReportsViewOptions.ListOptions.GetAvailableColumns(logbook);
+            form.AvailableColumns = ActivitiesPlugin.Instance.ReportsViewOptions.ListOptions.GetAvailableColumns(logbook);
             form.SelectedColumns = D.ListItemOptions.ItemIds(ActivitiesPlugin.Instance.ReportsViewOptions.ListOptions.GetSelectedOptions());
             form.NumFixedColumns = ActivitiesPlugin.Instance.ReportsViewOptions.ListOptions.NumLockedColumns;
             if (form.ShowDialog() == DialogResult.OK)
@@ -398,7 +404,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities.Reports
                 else
                     ActivitiesPlugin.Instance.ReportsViewOptions.ListOptions.SortAscend = true;
 
-                comp = ActivityComparer.Create(e.Column.Id, ActivitiesPlugin.Instance.ReportsViewOptions.ListOptions.SortAscend);
+                comp = ActivityComparer.Create(logbook, e.Column.Id, ActivitiesPlugin.Instance.ReportsViewOptions.ListOptions.SortAscend);
 
                 // The comparer and the stored sort column change only when Create accepts the
                 // column id. Columns it rejects leave the current order.
@@ -446,7 +452,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities.Reports
             if (e.KeyCode == Keys.Delete)
             {
                 // The action reads the selection from this view as its selection provider.
-                RemoveActivityAction removeAction = new RemoveActivityAction(ActivitiesPlugin.Instance.Application, this);
+                Plugin.Activities.Views.DailyActivityView.Actions.RemoveActivityAction removeAction = new Plugin.Activities.Views.DailyActivityView.Actions.RemoveActivityAction(ActivitiesPlugin.Instance.Application, this);
                 removeAction.Run(Rectangle.Empty);
             }
         }
@@ -615,7 +621,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities.Reports
                 this.treeActivitiesList.BeginUpdate();
                 this.treeActivitiesList.Columns.Clear();
 
-                IDictionary<string, D.IListItem> allCols = ActivitiesPlugin.Instance.ReportsViewOptions.ListOptions.GetAllColumns(logbook);
+                IDictionary<string, IListColumnDefinition> allCols = ActivitiesPlugin.Instance.ReportsViewOptions.ListOptions.GetAllColumns(logbook);
 
                 bool firstCol = true;
                 foreach (D.ListItemOptions dlio in columns)
@@ -632,7 +638,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities.Reports
                         StringAlignment align = (firstCol) ? StringAlignment.Near : allCols[id].Align;
                         TLC listColumn = new TLC(dlio.Id, allCols[id].Text(dlio.Id), dlio.Width, align);
                         // Only columns that ActivityComparer can sort by respond to header clicks.
-                        listColumn.CanSelect = ActivityComparer.IsValidColumn(dlio.Id);
+                        listColumn.CanSelect = ActivityComparer.IsValidColumn(logbook, dlio.Id);
                         this.treeActivitiesList.Columns.Add(listColumn);
                         firstCol = false;
                     }
@@ -645,7 +651,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities.Reports
 
         private void RefreshTreeColumnNames()
         {
-            IDictionary<string, D.IListItem> allCols = ActivitiesPlugin.Instance.ReportsViewOptions.ListOptions.GetAllColumns(logbook);
+            IDictionary<string, IListColumnDefinition> allCols = ActivitiesPlugin.Instance.ReportsViewOptions.ListOptions.GetAllColumns(logbook);
             foreach (TLC column in treeActivitiesList.Columns)
             {
                 string id = column.Id.Split(new char[] { '.' })[0]; // Pace.MetricPerHour - column stored as "Pace" to keep units.
@@ -696,14 +702,18 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities.Reports
                         // The totals row is appended last. RefreshLowerPanel and GetRowDecoration
                         // both read the final top-level element as the totals row.
                         ArrayList totalsList = new ArrayList();
-                        totalsList.AddRange(list.Values);
-                        totalsRow = D.GroupedActivities.CreateTotalsRow(filter, list.Values);
+                        totalsList.AddRange(new List<IActivity>(list.Values));
+                        totalsRow = D.GroupedActivities.CreateTotalsRow((IActivityCategory)null, list.Values);
                         totalsList.Add(totalsRow);
                         treeActivitiesList.RowData = totalsList;
                     }
                     else
                     {
-                        D.GroupedActivities group = D.GroupedActivities.GroupItems(filter, logbook.Activities, this.groupBy, this.comparer);
+                        List<IActivity> matching = new List<IActivity>();
+                        foreach (IActivity activity in logbook.Activities)
+                            if (filter.MatchesFilter(activity))
+                                matching.Add(activity);
+                        IList<D.GroupedItem<IActivity>> group = D.GroupedActivities.GroupItems((IActivityCategory)null, matching, this.groupBy, this.comparer);
                         treeActivitiesList.RowData = group;
                     }
 

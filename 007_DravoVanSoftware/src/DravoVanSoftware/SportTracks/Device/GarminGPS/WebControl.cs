@@ -100,6 +100,8 @@ namespace DravoVanSoftware.SportTracks.Device.GarminGPS
 		private static string WebScript_readHistoryFromFitnessDevice = "readHistoryFromFitnessDevice";
 		private static string WebScript_readUserProfileFromFitnessDevice = "readUserProfileFromFitnessDevice";
 		private static string WebScript_readWorkoutsFromFitnessDevice = "readWorkoutsFromFitnessDevice";
+		private static string WebScript_readFitDirectoryFromFitnessDevice = "readFitDirectoryFromFitnessDevice";
+		private static string WebScript_readFitFileFromFitnessDevice = "readFitFileFromFitnessDevice";
 		private static string WebScript_cancelReadFromDevice = "cancelReadFromDevice";
 		private static string WebScript_writeFitnessToDevice = "writeFitnessToDevice";
 		private static string WebScript_writeUserProfileToFitnessDevice = "writeUserProfileToFitnessDevice";
@@ -168,6 +170,20 @@ namespace DravoVanSoftware.SportTracks.Device.GarminGPS
 		{
 			InvokeScript(WebScript_setDeviceNumber, device.Number);
 			InvokeScript(WebScript_readWorkoutsFromFitnessDevice);
+		}
+
+		/// <summary>Reads the device's listing of FIT files (XML).</summary>
+		public void ReadFitnessDirectoryFit(Device device)
+		{
+			InvokeScript(WebScript_setDeviceNumber, device.Number);
+			InvokeScript(WebScript_readFitDirectoryFromFitnessDevice);
+		}
+
+		/// <summary>Reads one FIT file of the listing, by its path, as base64 text.</summary>
+		public void ReadFitHistory(Device device, string path)
+		{
+			InvokeScript(WebScript_setDeviceNumber, device.Number);
+			InvokeScript(WebScript_readFitFileFromFitnessDevice, path);
 		}
 
 		public void CancelReadFromDevice()

@@ -430,7 +430,7 @@ namespace DravoVanSoftware.Common.Visuals.GPS.MapControlLayer
             protected string TotalTimeString(IMapDrawContext drawContext,
                 ITimeValueEntry<IGPSPoint> location)
             {
-                return TextUtils.ToString(TimeSpan.FromSeconds(location.ElapsedSeconds));
+                return Time.ToString(TimeSpan.FromSeconds(location.ElapsedSeconds));
             }
             /// <summary>
             /// Override to change the display and units of the GPSPoint

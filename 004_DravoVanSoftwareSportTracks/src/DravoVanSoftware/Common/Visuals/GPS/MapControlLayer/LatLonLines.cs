@@ -11,7 +11,6 @@ using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.Common.Visuals.Fitness;
 using DravoVanSoftware.Common.Visuals.Fitness.GPS;
 using DravoVanSoftware.Common.Visuals.GPS.MapControlLayer;
-using DravoVanSoftware.SportTracks.Device;
 
 
 namespace DravoVanSoftware.Common.Visuals.GPS.MapControlLayer

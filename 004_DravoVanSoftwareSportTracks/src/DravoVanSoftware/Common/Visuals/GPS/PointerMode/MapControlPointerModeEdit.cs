@@ -1,14 +1,16 @@
 using System;
 using System.Collections.Generic;
 using DravoVanSoftware.Common.Data.GPS;
+using DravoVanSoftware.Common.Data;
 using DravoVanSoftware.Common.Visuals.Fitness.GPS;
 using System.Drawing;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
-using DravoVanSoftware.Common.Visuals.GPS.MapControlLayer.GPSRoutes;
+using static DravoVanSoftware.Common.Visuals.GPS.MapControlLayer.GPSRoutes;
 using DravoVanSoftware.Common.Visuals.Drawing;
 using DravoVanSoftware.SportTracks.Util;
 using DravoVanSoftware.SportTracks;
+using GPSRoutes = DravoVanSoftware.Common.Visuals.GPS.MapControlLayer.GPSRoutes;
 
 namespace DravoVanSoftware.Common.Visuals.GPS.PointerMode
 {

@@ -62,10 +62,10 @@ namespace DravoVanSoftware.Common.Visuals.GPS.PointerMode
          if (hit != null) return false;
 
          //Only allow the selection from normal mouse clicking:
-         if ((ModifierKeys & Keys.Shift) == 0)
+         if ((Control.ModifierKeys & Keys.Shift) == 0)
          {
             //Clear all selection if we are not in the selection mode:
-            if ((ModifierKeys & Keys.Control) == 0)
+            if ((Control.ModifierKeys & Keys.Control) == 0)
             {
                // The old selection is copied before it is cleared so those objects can still be
                // redrawn as unselected.
@@ -81,7 +81,7 @@ namespace DravoVanSoftware.Common.Visuals.GPS.PointerMode
                control.Invalidate();
             }
 
-            Point pt = MousePosition;
+            Point pt = Control.MousePosition;
             selectRangeInfo = new SelectRangeInfo(control.PointToClient(pt), control.ClientRectangle, control.MapProvider, drawContext.Center, drawContext.ZoomLevel);
             // Whatever is selected at this point is kept through the drag. With Control held it is
             // the earlier selection; otherwise it was just cleared and this is empty.
@@ -131,7 +131,7 @@ namespace DravoVanSoftware.Common.Visuals.GPS.PointerMode
             try
             {
                //Start with an area cleared:
-               Point pt = MousePosition;
+               Point pt = Control.MousePosition;
                // The old rectangle is invalidated before SelectTo so its area is repainted when
                // the drag shrinks.
                Rectangle rect = selectRangeInfo.PixelRect(control.ClientRectangle, control.MapProvider, drawContext.Center, drawContext.ZoomLevel);
