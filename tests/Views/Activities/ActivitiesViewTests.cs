@@ -238,47 +238,5 @@ namespace DravoVanSoftware.Tests.Views.Activities
                 get { return calendar; }
             }
         }
-
-        private class TestCalendar : ICalendar
-        {
-            private DateTime selected = DateTime.Today;
-
-            public DateTime Selected
-            {
-                get { return selected; }
-                set
-                {
-                    selected = value;
-                    if (SelectedChanged != null) SelectedChanged(this, EventArgs.Empty);
-                }
-            }
-
-            public event EventHandler SelectedChanged;
-
-            public void SetHighlightedDates(IList<DateTime> dates)
-            {
-            }
-
-            public void SetMarkedDates(IList<DateTime> dates)
-            {
-            }
-        }
-
-        private class TestSelection : ISelectionProvider
-        {
-            private IList selected = new object[0];
-
-            public IList SelectedItems
-            {
-                get { return selected; }
-                set
-                {
-                    selected = value;
-                    if (SelectedItemsChanged != null) SelectedItemsChanged(this, EventArgs.Empty);
-                }
-            }
-
-            public event EventHandler SelectedItemsChanged;
-        }
     }
 }

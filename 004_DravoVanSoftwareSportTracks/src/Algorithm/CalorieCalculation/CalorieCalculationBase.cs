@@ -34,11 +34,20 @@ namespace DravoVanSoftware.SportTracks.Algorithm.CalorieCalculation
         }
 
         /// <summary>
-        /// Energy of an activity from its metabolic equivalent: kcal = MET x kg x hours.
+        /// Energy of an activity from the metabolic equivalent of its average speed band: kcal =
+        /// MET x kg x hours, where mets[i] holds for speeds (km/h) below speedBands[i] and the last
+        /// MET above them all. 0 when the weight, distance or time is missing.
         /// </summary>
-        protected static int MetCalories(double met, double weightKilograms, double hours)
+        protected static int MetCaloriesBySpeed(IAthlete athlete, IActivity activity, double[] speedBands, double[] mets)
         {
-            return (int)(met * weightKilograms * hours);
+            double kg, km, hours;
+            if (!GetWeightDistanceTime(athlete, activity, out kg, out km, out hours))
+                return 0;
+            double speed = km / hours;
+            int band = 0;
+            while (band < speedBands.Length && speed >= speedBands[band])
+                band++;
+            return (int)(mets[band] * kg * hours);
         }
     }
 }

@@ -20,18 +20,7 @@ namespace DravoVanSoftware.SportTracks.Algorithm.CalorieCalculation
         /// </summary>
         public int CalculateCaloriesExpended(IAthlete athlete, IActivity activity, string configurationOptions)
         {
-            double kg, km, hours;
-            if (!GetWeightDistanceTime(athlete, activity, out kg, out km, out hours))
-                return 0;
-            double speed = km / hours;
-            double met;
-            if (speed < 16) met = 4;
-            else if (speed < 19) met = 6;
-            else if (speed < 22.5) met = 8;
-            else if (speed < 25.7) met = 10;
-            else if (speed < 30.6) met = 12;
-            else met = 16;
-            return MetCalories(met, kg, hours);
+            return MetCaloriesBySpeed(athlete, activity, new double[] { 16, 19, 22.5, 25.7, 30.6 }, new double[] { 4, 6, 8, 10, 12, 16 });
         }
 
         public string Name

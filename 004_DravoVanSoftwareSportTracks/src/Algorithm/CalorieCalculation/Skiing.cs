@@ -20,16 +20,7 @@ namespace DravoVanSoftware.SportTracks.Algorithm.CalorieCalculation
         /// </summary>
         public int CalculateCaloriesExpended(IAthlete athlete, IActivity activity, string configurationOptions)
         {
-            double kg, km, hours;
-            if (!GetWeightDistanceTime(athlete, activity, out kg, out km, out hours))
-                return 0;
-            double speed = km / hours;
-            double met;
-            if (speed < 4) met = 6.8;
-            else if (speed < 6.5) met = 9;
-            else if (speed < 9) met = 12.5;
-            else met = 15;
-            return MetCalories(met, kg, hours);
+            return MetCaloriesBySpeed(athlete, activity, new double[] { 4, 6.5, 9 }, new double[] { 6.8, 9, 12.5, 15 });
         }
 
         public string Name

@@ -20,16 +20,7 @@ namespace DravoVanSoftware.SportTracks.Algorithm.CalorieCalculation
         /// </summary>
         public int CalculateCaloriesExpended(IAthlete athlete, IActivity activity, string configurationOptions)
         {
-            double kg, km, hours;
-            if (!GetWeightDistanceTime(athlete, activity, out kg, out km, out hours))
-                return 0;
-            double speed = km / hours;
-            double met;
-            if (speed < 2) met = 6;
-            else if (speed < 3) met = 8.3;
-            else if (speed < 4) met = 10;
-            else met = 11;
-            return MetCalories(met, kg, hours);
+            return MetCaloriesBySpeed(athlete, activity, new double[] { 2, 3, 4 }, new double[] { 6, 8.3, 10, 11 });
         }
 
         public string Name
