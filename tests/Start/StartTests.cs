@@ -88,10 +88,17 @@ namespace DravoVanSoftware.Tests.Start
             Assert.Equal(ViewManager.Instance.DefaultViewId, activeViewId);
             Assert.False(STApplication.Instance.IsLicensed);
 
-            // No logbook yet: the wizard queued at start makes one.
-            Click(OpenForm<CreateNewLogbookWizard>(), "btnOk");
+            // No logbook yet: the wizard queued at start makes one, named after its athlete.
+            CreateNewLogbookWizard wizard = OpenForm<CreateNewLogbookWizard>();
+            wizard.Invoke(new MethodInvoker(delegate
+            {
+                ((Control)wizard.GetType().GetField("txtAthleteName", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(wizard)).Text = "Ann Lee";
+                wizard.GetType().GetMethod("txtAthleteName_Validated", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(wizard, new object[] { null, EventArgs.Empty });
+            }));
+            Click(wizard, "btnOk");
             WaitFor(delegate { return STApplication.Instance.STLogbook; });
             Assert.True(STApplication.Instance.STLogbook.Unsaved);
+            string fileName = System.IO.Path.GetFileName(STApplication.Instance.STLogbook.FileLocation);
 
             // The new logbook action asks about the unsaved logbook first; No drops it.
             window.BeginInvoke(new MethodInvoker(delegate { new NewLogbookAction().Run(System.Drawing.Rectangle.Empty); }));
@@ -105,6 +112,7 @@ namespace DravoVanSoftware.Tests.Start
             ask = OpenForm<DravoVanSoftware.Common.Visuals.MessageDialog>();
             ask.Invoke(new MethodInvoker(delegate { ask.DialogResult = DialogResult.No; }));
             Assert.True(ui.Join(WaitMs));
+            Assert.Equal("Ann Lee.logbook3", fileName);
         }
     }
 }
