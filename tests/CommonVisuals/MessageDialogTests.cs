@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Windows.Forms;
 using DravoVanSoftware.Common.Visuals;
 using Xunit;
@@ -52,6 +53,25 @@ namespace DravoVanSoftware.Tests.CommonVisuals
             Assert.Equal(DialogResult.Cancel, Answer(MessageBoxButtons.YesNoCancel, DialogResult.None));
             Assert.Equal(DialogResult.No, Answer(MessageBoxButtons.YesNo, DialogResult.None));
             Assert.Equal(DialogResult.OK, Answer(MessageBoxButtons.OK, DialogResult.None));
+        }
+
+        [Fact]
+        public void TextOfADialogWithNoIconIsNotCoveredByAnotherControl()
+        {
+            using (MessageDialog dialog = new MessageDialog())
+            {
+                dialog.LabelText = "Save changes to the logbook before closing?";
+                dialog.Buttons = MessageBoxButtons.YesNoCancel;
+                bool covered = true;
+                dialog.Shown += delegate
+                {
+                    Label label = dialog.Controls.OfType<Label>().Single();
+                    covered = dialog.Controls.Cast<Control>().Any(c => c != label && c.Visible && c.Bounds.IntersectsWith(label.Bounds));
+                    dialog.Close();
+                };
+                dialog.ShowDialog();
+                Assert.False(covered);
+            }
         }
     }
 }

@@ -247,6 +247,8 @@ namespace DravoVanSoftware.Common.Visuals
                 return;
             }
             int left = Spacing;
+            // With no image the picture box would keep its default size over the text.
+            pictureBox.Visible = pictureBox.Image != null;
             if (pictureBox.Image != null)
             {
                 left += pictureBox.Image.Width + Spacing;

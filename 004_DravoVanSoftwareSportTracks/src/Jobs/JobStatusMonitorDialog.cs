@@ -301,6 +301,8 @@ namespace DravoVanSoftware.SportTracks.Jobs
                 MinimumSize = new Size(collapsedSize.Width, 250);
                 MaximumSize = new Size(0, 0);
                 Size = expandedSize;
+                // Mono does not lay out the hidden details box, so it would reach over the buttons.
+                txtDetails.Height = btnClose.Top - txtDetails.Top - 6;
                 bDetailExpanded = true;
             }
             else

@@ -45,6 +45,8 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Categories.Page
         {
             table = new TableLayoutPanel();
             table.Dock = DockStyle.Fill;
+            // Ten rows are taller than the categories page's detail area: the last ones scroll into view.
+            table.AutoScroll = true;
             table.ColumnCount = 3;
             table.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 130));
             table.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 180));

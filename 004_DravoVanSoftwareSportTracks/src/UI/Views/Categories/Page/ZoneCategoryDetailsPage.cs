@@ -329,9 +329,9 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Categories.Page
 				IZoneCategory category = this.SelectedZoneCategory;
 				IList<INamedLowHighZone> ranges = ((category != null) ? category.Zones : new List<INamedLowHighZone>());
 				zoneRangesTreeList.RowData = ranges;
-				// Selects the first range when the tree has no selection, so the edit boxes always
-				// have a range after a refresh.
-				if ((zoneRangesTreeList.Selected == null) || ((zoneRangesTreeList.Selected.Count == 0) && (ranges != null) && (ranges.Count > 0)))
+				// Selects the first range when the tree has no selection, or keeps one from another
+				// category, so the edit boxes always have a range of this category after a refresh.
+				if ((zoneRangesTreeList.Selected == null) || ((ranges != null) && (ranges.Count > 0) && ((zoneRangesTreeList.Selected.Count == 0) || !ranges.Contains(SelectedZoneRange))))
 				{
 					zoneRangesTreeList.Selected = new object[] { ranges[0] };
 				}
