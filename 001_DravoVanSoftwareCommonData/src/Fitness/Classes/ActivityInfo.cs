@@ -853,7 +853,7 @@ namespace DravoVanSoftware.Common.Data.Fitness
 			List<TimeRange> all = values.Count > 1
 				? TrackMath.Subtract(values[0].Time, values[values.Count - 1].Time, nonMoving)
 				: new List<TimeRange>();
-			ZoneInfo total = new ZoneInfo(null, "Total", all, this);
+			ZoneInfo total = new ZoneInfo(new TotalZone(), "Total", all, this);
 			foreach (ZoneInfo zone in zones)
 				zone.totalInfo = total;
 			zones.Add(total);
@@ -1032,5 +1032,16 @@ namespace DravoVanSoftware.Common.Data.Fitness
 		}
 
 		#endregion
+
+		/// <summary>
+		/// The zone of the total row, spanning all values: zones are looked up by it like any other.
+		/// </summary>
+		private class TotalZone : INamedLowHighZone
+		{
+			public string Name { get; set; } = "Total";
+			public float Low { get; set; } = float.NegativeInfinity;
+			public float High { get; set; } = float.PositiveInfinity;
+			public System.Drawing.Color Color { get; set; }
+		}
 	}
 }

@@ -6,7 +6,7 @@ namespace DravoVanSoftware.Common.Data.Fitness
 	/// <summary>
 	/// What an activity did inside one zone of a zone category: when it was there, for how long
 	/// and how far, and its heart rate, cadence and power meanwhile. The category's total row is
-	/// a ZoneInfo too, with no zone, whose TotalInfo is itself.
+	/// a ZoneInfo too, with a zone spanning all values, whose TotalInfo is itself.
 	/// </summary>
 	public class ZoneInfo
 	{
@@ -43,7 +43,7 @@ namespace DravoVanSoftware.Common.Data.Fitness
 		}
 
 		/// <summary>
-		/// The zone, or null for the total row.
+		/// The zone; for the total row one spanning all values.
 		/// </summary>
 		public INamedLowHighZone Zone
 		{

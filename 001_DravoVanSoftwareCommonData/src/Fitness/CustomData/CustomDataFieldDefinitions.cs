@@ -83,6 +83,14 @@ namespace DravoVanSoftware.Common.Data.Fitness.CustomData
 				get { return type; }
 			}
 
+			/// <summary>
+			/// Shown as the group of the type's fields, e.g. in the logbook's custom fields list.
+			/// </summary>
+			public string Name
+			{
+				get { return type == typeof(IActivity) ? "Activities" : type == typeof(IEquipmentItem) ? "Equipment" : type == typeof(IAthleteInfoEntry) ? "Athlete history" : "Routes"; }
+			}
+
 			public override string ToString()
 			{
 				return type.Name;

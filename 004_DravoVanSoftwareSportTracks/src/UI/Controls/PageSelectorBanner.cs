@@ -62,6 +62,8 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
             set
             {
                 pages = value != null ? value : new List<IDialogPage>();
+                // More than one page: the title offers the menu to choose among them.
+                if (pages.Count > 1) HasMenuButton = true;
                 if (currentPage == null || !pages.Contains(currentPage))
                 {
                     foreach (IDialogPage page in pages)

@@ -513,8 +513,10 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
                 IValueRange<double> range = GetDataRange(pane, axis, 0.08, 1.6);
                 if (range != null)
                 {
-                    axis.Scale.Min = range.Lower;
-                    axis.Scale.Max = range.Upper;
+                    // A spread within float rounding of the values is a flat curve: widened so the ticks differ.
+                    double grace = range.Upper - range.Lower > Math.Abs(range.Upper) * 1e-5 ? 0 : Math.Abs(range.Upper) * 0.05 + 1;
+                    axis.Scale.Min = range.Lower - grace;
+                    axis.Scale.Max = range.Upper + grace;
                     // PickScale runs after Min and Max are set so that tick spacing is chosen for
                     // the trimmed range.
                     axis.Scale.PickScale((GraphPane)this.GraphPane, graphics, 1.0f);

@@ -434,7 +434,8 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
                     }
                 default:
                     {
-                        LineItem line = new LineItem("", points, color, SymbolType.None);
+                        // A lone point makes no line: it gets a dot.
+                        LineItem line = new LineItem("", points, color, points.Count == 1 ? SymbolType.Circle : SymbolType.None);
                         line.Line.Width = 1.5f;
                         line.Line.IsAntiAlias = true;
                         line.Line.StepType = (chartType == ChartDataSeriesType.Step || chartType == ChartDataSeriesType.StepFill)
