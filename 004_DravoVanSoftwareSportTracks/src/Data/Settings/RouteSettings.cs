@@ -25,8 +25,8 @@ namespace DravoVanSoftware.SportTracks.Data.Settings
         private Color markerColor = Color.FromArgb(255, 0, 0);
         private bool showGPSPoints;
         private bool showStoppedMarkers;
-        private string[] markerDetails = new string[0];
-        private string[] lapMarkerDetails = new string[0];
+        private string[] markerDetails = new string[] { "Distance", "TimeElapsed", "Elevation" };
+        private string[] lapMarkerDetails = new string[] { "LapNumber", "TimeElapsed", "TotalDistance" };
         private bool showLatLonLines;
         private Color latLonLineColor = Color.FromArgb(128, 128, 128);
         private int latLonLineWidth = 1;

@@ -54,12 +54,18 @@ namespace DravoVanSoftware.SportTracks.Plugin.Mapping
 
         public Point GPSToPixel(IGPSLocation origin, double zoomLevel, IGPSLocation gps)
         {
-            return provider.GPSToPixel(origin, zoomLevel, gps);
+            return provider.GPSToPixel(origin, ClampZoom(zoomLevel), gps);
         }
 
         public IGPSLocation PixelToGPS(IGPSLocation origin, double zoomLevel, Point pixel)
         {
-            return provider.PixelToGPS(origin, zoomLevel, pixel);
+            return provider.PixelToGPS(origin, ClampZoom(zoomLevel), pixel);
+        }
+
+        // The provider knows only its own zoom levels; the route arrows also project a few levels finer.
+        private double ClampZoom(double zoomLevel)
+        {
+            return Math.Max(provider.MinZoomLevel, Math.Min(provider.MaxZoomLevel, zoomLevel));
         }
 
         private class ReadyListener : OldReadyListener

@@ -343,16 +343,16 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
                   Length.Units units = ElevationUnits;
                   foreach (ITimeValueEntry<IGPSPoint> pair in item.GPSRoute)
                   {
+                     // Distance is added before recording the point, so each key is the distance
+                     // travelled up to that point.
+                     if (lastPoint != null)
+                        totalDistance += lastPoint.DistanceMetersToPoint(pair.Value);
                      // Keys are cumulative meters up to this point. The first point is at 0, and a
                      // point 100 m further on is at 100. A zero-length step repeats a key, so only
                      // the first elevation at that distance is kept. Points without elevation are
                      // dropped, but their distance still counts.
                      if (!float.IsNaN(pair.Value.ElevationMeters) && !detailChartDataValues.ContainsKey(totalDistance))
                         detailChartDataValues.Add(totalDistance, (float)Length.Convert(pair.Value.ElevationMeters, Length.Units.Meter, units));
-                     // Distance is added after recording the point, so each key is the distance
-                     // travelled up to that point, not past it.
-                     if (lastPoint != null)
-                        totalDistance += lastPoint.DistanceMetersToPoint(pair.Value);
                      lastPoint = pair.Value;
                   }
                }

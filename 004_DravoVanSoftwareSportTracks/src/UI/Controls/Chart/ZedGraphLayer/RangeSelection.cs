@@ -107,6 +107,9 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
         /// </summary>
         public static void AddSelectedRange(this CurveItem curve, double lower, double upper, GraphPane pane)
         {
+            // A NaN start means nothing is selected (the route chart passes it when no range is chosen).
+            if (double.IsNaN(lower))
+                return;
             if (upper < lower)
             {
                 double t = lower; lower = upper; upper = t;
