@@ -68,6 +68,11 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
         /// </summary>
         public void SetCurrentView(IView view)
         {
+            // The heading follows the view's title (a report's name, ...) while it is shown.
+            if (currentView is INotifyPropertyChanged)
+                ((INotifyPropertyChanged)currentView).PropertyChanged -= OnCurrentViewPropertyChanged;
+            if (view is INotifyPropertyChanged)
+                ((INotifyPropertyChanged)view).PropertyChanged += OnCurrentViewPropertyChanged;
             currentView = view;
             IList<IAction> actions = view != null ? view.Actions : null;
             viewTasksPanel.Actions = actions != null ? actions : new List<IAction>();
@@ -75,6 +80,12 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
             viewTasksPanel.Visible = actions != null && actions.Count > 0;
             foreach (IAction action in viewTasksPanel.Visible ? actions : new List<IAction>())
                 action.Refresh();
+        }
+
+        private void OnCurrentViewPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == "Title" && currentView != null)
+                viewTasksPanel.Heading = currentView.TasksHeading;
         }
 
         public void ThemeChanged(ITheme visualTheme)
