@@ -212,7 +212,7 @@ namespace DravoVanSoftware.Tests.Model
             var expected = new Dictionary<ICalorieCalculationMethod, int>
             {
                 { new Running(), 1211 }, { new Kayaking(), 741 }, { new RowingMachine(), 524 },
-                { new StairStep(), 493 }, { new Skating(), 63 }, { new Cycling(), 280 },
+                { new StairStep(), 493 }, { new Skating(), 140 }, { new Cycling(), 280 },
                 { new Swimming(), 770 }, { new Skiing(), 1050 },
             };
             foreach (var pair in expected)

@@ -824,20 +824,32 @@ namespace DravoVanSoftware.SportTracks.Data
 
         private static void Trim(IActivity activity, DateTime time, bool after)
         {
+            // A point interpolated at the cut is added where none was recorded, so the data between
+            // the two points around it stays on both sides.
             foreach (INumericTimeDataSeries track in NumericTracks(activity))
+            {
+                ITimeValueEntry<float> cut = track.GetInterpolatedValue(time);
                 for (int i = track.Count - 1; i >= 0; i--)
                 {
                     DateTime t = track.EntryDateTime(track[i]);
                     if (after ? t > time : t < time)
                         track.RemoveAt(i);
                 }
+                if (cut != null && (track.Count == 0 || track.EntryDateTime(track[after ? track.Count - 1 : 0]) != time))
+                    track.Add(time, cut.Value);
+            }
             if (activity.GPSRoute != null)
+            {
+                ITimeValueEntry<IGPSPoint> cut = activity.GPSRoute.GetInterpolatedValue(time);
                 for (int i = activity.GPSRoute.Count - 1; i >= 0; i--)
                 {
                     DateTime t = activity.GPSRoute.EntryDateTime(activity.GPSRoute[i]);
                     if (after ? t > time : t < time)
                         activity.GPSRoute.RemoveAt(i);
                 }
+                if (cut != null && (activity.GPSRoute.Count == 0 || activity.GPSRoute.EntryDateTime(activity.GPSRoute[after ? activity.GPSRoute.Count - 1 : 0]) != time))
+                    activity.GPSRoute.Add(time, cut.Value);
+            }
             List<ILapInfo> laps = new List<ILapInfo>(activity.Laps);
             foreach (ILapInfo lap in laps)
                 if (after ? lap.StartTime > time : lap.StartTime + lap.TotalTime < time)

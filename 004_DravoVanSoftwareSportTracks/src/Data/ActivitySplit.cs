@@ -67,13 +67,13 @@ namespace DravoVanSoftware.SportTracks.Data
         }
         public static SplitTypes GetSplitType(ActivityLapsType type)
         {
-            // Recorded and Distance kinds map straight to custom types; any other kind is matched
+            // Recorded and Custom kinds map straight to custom types; any other kind is matched
             // by distance.
             switch (type.Kind)
             {
                 case ActivityLapsType.LapKind.Recorded:
                     return SplitTypes.CustomTime;
-                case ActivityLapsType.LapKind.Distance:
+                case ActivityLapsType.LapKind.Custom:
                     return SplitTypes.CustomDistance;
                 default:
                     // The list runs from longest to shortest, so the first entry that fits is the

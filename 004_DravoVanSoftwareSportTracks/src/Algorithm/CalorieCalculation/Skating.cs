@@ -39,14 +39,13 @@ namespace DravoVanSoftware.SportTracks.Algorithm.CalorieCalculation
                 return 0;
             }
 
-            // Weight in currentWeightUnit -> convert to Kilograms for calculation.
+            // The weight is already in kilograms.
             double miles = Length.Convert(ai.DistanceMeters, Length.Units.Meter, Length.Units.Mile);
-            double kg = Weight.Convert(currentWeight, Weight.Units.Pound, Weight.Units.Kilogram);
+            double kg = currentWeight;
             double hours = ai.Time.TotalHours;
 
-            // Example: 10 miles in 1 hour with currentWeight 150 gives kg ≈ 68.04, kcalbyWeight ≈
-            // 136.1, and kcalbySpeed ≈ 58.9 + 236.3 = 295.2. The cast drops the fraction, so 295
-            // is returned.
+            // Example: 10 miles in 1 hour at 68.04 kg gives kcalbyWeight ≈ 136.1, and kcalbySpeed
+            // ≈ 58.9 + 236.3 = 295.2. The cast drops the fraction, so 295 is returned.
             double metersPerHour = miles / hours;
             double kcalbyWeight = kg * 2.0 * hours;
             double kcalbySpeed = (kg - 47.0) * 2.8 + (metersPerHour - 7.5) * 94.5;

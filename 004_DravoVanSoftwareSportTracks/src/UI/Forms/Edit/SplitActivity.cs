@@ -554,7 +554,7 @@ namespace DravoVanSoftware.SportTracks.UI.Forms.Edit
             if (ignoreControlChange)
                 return;
             TimeSpan v, newValue;
-            v = DravoVanSoftware.Common.Data.Measurement.Time.ParseTimeSpan(txtTime.Text, true);
+            try { v = DravoVanSoftware.Common.Data.Measurement.Time.ParseTimeSpan(txtTime.Text, true); } catch (Exception) { return; }
             // The time is capped at the activity's total time. Example: typing 2:00:00 into a
             // 1:30:00 activity gives 1:30:00.
             newValue = TimeSpan.FromSeconds(Math.Min(v.TotalSeconds, ActivityInfoCache.Instance.GetInfo(activity).Time.TotalSeconds));
@@ -586,7 +586,8 @@ namespace DravoVanSoftware.SportTracks.UI.Forms.Edit
             Length.Units unit;
             double v, newValue;
             unit = activity.Category.DistanceUnits;
-            v = Length.ParseDistanceMeters(txtDistance.Text, ref unit);
+            try { v = Length.ParseDistanceMeters(txtDistance.Text, ref unit); } catch (Exception) { return; }
+            if (double.IsNaN(v)) return;
             // The distance is held between 0 and the activity's total distance.
             newValue = Math.Max(0, Math.Min(v, ActivityInfoCache.Instance.GetInfo(activity).DistanceMeters));
             if (newValue != splitMeters)
@@ -645,7 +646,7 @@ namespace DravoVanSoftware.SportTracks.UI.Forms.Edit
             if (ignoreControlChange)
                 return;
             TimeSpan v, newValue;
-            v = DravoVanSoftware.Common.Data.Measurement.Time.ParseTimeSpan(txtRemoveTime.Text, true);
+            try { v = DravoVanSoftware.Common.Data.Measurement.Time.ParseTimeSpan(txtRemoveTime.Text, true); } catch (Exception) { return; }
             // The typed gap is capped at the time remaining after the split point.
             newValue = TimeSpan.FromSeconds(Math.Min(v.TotalSeconds, ActivityInfoCache.Instance.GetInfo(activity).Time.TotalSeconds - splitTime.TotalSeconds));
             if (newValue != removeTime)

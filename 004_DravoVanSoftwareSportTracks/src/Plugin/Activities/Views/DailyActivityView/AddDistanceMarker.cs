@@ -347,7 +347,9 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView
                 // Negative input is clamped to 0, which ProcessOkButton rejects as empty. If
                 // parsing throws, enteredMeters keeps its last value, so the next line puts the
                 // previous good distance back into the box.
+                float kept = enteredMeters;
                 enteredMeters = (float)Math.Max(0, Length.ParseDistanceMeters(txtDistanceSingle.Text, ref enteredUnits));
+                if (float.IsNaN(enteredMeters)) enteredMeters = kept; // an empty box reads as NaN
             }
             catch { }
             // Setting the text fires TextChanged, which checks the single radio whenever the text
@@ -386,7 +388,9 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView
             try
             {
                 enteredUnits = activity.Category.DistanceUnits;
+                float kept = enteredMeters;
                 enteredMeters = (float)Math.Max(0, Length.ParseDistanceMeters(txtDistanceRepeating.Text, ref enteredUnits));
+                if (float.IsNaN(enteredMeters)) enteredMeters = kept; // an empty box reads as NaN
             }
             catch { }
             // Setting the text fires TextChanged, which also refreshes the interval count in the

@@ -308,13 +308,13 @@ namespace DravoVanSoftware.SportTracks.UI.Forms.Edit.DataTracks
 
 		private void txtDuration_TextChanged(object sender, EventArgs e)
 		{
-			duration = Time.ParseTimeSpan(txtDuration.Text, true);
+			try { duration = Time.ParseTimeSpan(txtDuration.Text, true); } catch (Exception) { }
 			RefreshOkButton();
 		}
 
 		private void txtDuration_Validated(object sender, EventArgs e)
 		{
-			duration = Time.ParseTimeSpan(txtDuration.Text, true);
+			try { duration = Time.ParseTimeSpan(txtDuration.Text, true); } catch (Exception) { }
 			RefreshDuration();
 			RefreshOkButton();
 		}

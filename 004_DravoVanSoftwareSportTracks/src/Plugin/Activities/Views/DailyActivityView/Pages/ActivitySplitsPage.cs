@@ -560,6 +560,9 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView
             // or route.
             if (!lapList.IsRefreshingRows) {
                OnListSelectedItemsChanged();
+            } else {
+               // The row the refresh selects enables the edit and remove buttons all the same.
+               RefreshListButtons();
             }
          };
          lapList.CheckedChanged += new TreeList.ItemEventHandler(OnListCheckedChanged);
