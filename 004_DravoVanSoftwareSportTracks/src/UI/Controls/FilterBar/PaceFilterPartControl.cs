@@ -13,7 +13,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.FilterBar
 		/// <summary>
 		/// The typed time is stored as whole seconds per distance unit, so "5:30" becomes 330.
 		/// </summary>
-		protected override double ParseText(string text) { if (text.Length == 0) return double.NaN; return Math.Round(DravoVanSoftware.Common.Data.Measurement.Time.ParseTimeSpan(text, true).TotalSeconds); }
+		protected override double ParseText(string text) { return Math.Round(DravoVanSoftware.Common.Data.Measurement.Time.ParseTimeSpan(text, true).TotalSeconds); }
 		protected override string ValueText(double value)
 		{
 			// NaN stands for an unset bound and shows as an empty box.
