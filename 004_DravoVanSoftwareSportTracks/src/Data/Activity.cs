@@ -132,6 +132,7 @@ namespace DravoVanSoftware.SportTracks.Data
                 base.InsertItem(index, item);
                 if (!item.ActivitiesUsedWith.Contains(owner))
                     item.ActivitiesUsedWith.Add(owner);
+                UseChanged(item);
                 owner.OnPropertyChanged(PropertyName.EquipmentUsed);
             }
 
@@ -140,6 +141,7 @@ namespace DravoVanSoftware.SportTracks.Data
                 IEquipmentItem item = this[index];
                 base.RemoveItem(index);
                 item.ActivitiesUsedWith.Remove(owner);
+                UseChanged(item);
                 owner.OnPropertyChanged(PropertyName.EquipmentUsed);
             }
 
@@ -150,6 +152,8 @@ namespace DravoVanSoftware.SportTracks.Data
                 old.ActivitiesUsedWith.Remove(owner);
                 if (!item.ActivitiesUsedWith.Contains(owner))
                     item.ActivitiesUsedWith.Add(owner);
+                UseChanged(old);
+                UseChanged(item);
                 owner.OnPropertyChanged(PropertyName.EquipmentUsed);
             }
 
@@ -158,8 +162,18 @@ namespace DravoVanSoftware.SportTracks.Data
                 List<IEquipmentItem> old = new List<IEquipmentItem>(this);
                 base.ClearItems();
                 foreach (IEquipmentItem item in old)
+                {
                     item.ActivitiesUsedWith.Remove(owner);
+                    UseChanged(item);
+                }
                 owner.OnPropertyChanged(PropertyName.EquipmentUsed);
+            }
+
+            // The item's lists and views refresh their totals on its ActivitiesUsedWith change.
+            private static void UseChanged(IEquipmentItem item)
+            {
+                IFirePropertyChanged fire = item as IFirePropertyChanged;
+                if (fire != null) fire.OnPropertyChanged("ActivitiesUsedWith");
             }
         }
 

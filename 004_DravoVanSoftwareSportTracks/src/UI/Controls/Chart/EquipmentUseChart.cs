@@ -72,11 +72,19 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
             {
                 if (equipmentItem == value)
                     return;
+                if (equipmentItem != null) equipmentItem.PropertyChanged -= OnEquipmentItemPropertyChanged;
                 equipmentItem = value;
+                if (equipmentItem != null) equipmentItem.PropertyChanged += OnEquipmentItemPropertyChanged;
                 selectedDate = DateTime.MinValue;
                 RefreshData(true);
                 RefreshChartContextMenu();
             }
+        }
+
+        // The curve follows the item's use as activities gain or lose it.
+        private void OnEquipmentItemPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == "ActivitiesUsedWith") RefreshData(true);
         }
 
         /// <summary>
