@@ -57,16 +57,25 @@ namespace DravoVanSoftware.SportTracks.Controller
          // Read-only or disabled boxes never write to the model, so text put into them by code,
          // such as a blank placeholder, cannot overwrite the stored value.
          if (textBox.ReadOnly || !textBox.Enabled) return;
+         if (!IsUpdatingControl) textEdited = true;
 
          if (updateStyle == UpdateStyleType.TextChanged)
             OnControlValueChanged();
+      }
+
+      public override void UpdateControl()
+      {
+         base.UpdateControl();
+         textEdited = false;
       }
 
       private void OnTextBoxValidated(object sender, EventArgs e)
       {
          if (textBox.ReadOnly || !textBox.Enabled) return;
 
-         if (updateStyle == UpdateStyleType.Validated)
+         // Only text typed since the box was filled is written: a form closing under Mono
+         // validates every box, and an untouched one must leave the model as it is.
+         if (updateStyle == UpdateStyleType.Validated && textEdited)
             OnControlValueChanged();
 
          // Rewrites the text after validation so clamped input shows as kept, e.g. 0.1 turns into
@@ -76,6 +85,7 @@ namespace DravoVanSoftware.SportTracks.Controller
 
       private DravoVanSoftware.Common.Visuals.TextBox textBox;
       private UpdateStyleType updateStyle = UpdateStyleType.TextChanged;
+      private bool textEdited;
    }
    #endregion
    
