@@ -151,14 +151,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Routes
                 if (listOptions == null)
                 {
                     listOptions = new ListOptions(Views.RoutesView.RoutesList.DefaultSortColumn, Views.RoutesView.RoutesList.DefaultGroupBy.ToString());
-                    AddListColumn(Views.RoutesView.RoutesList.ColumnIds.Name, "Common_Label_Name", System.Drawing.StringAlignment.Near);
-                    AddListColumn(Views.RoutesView.RoutesList.ColumnIds.Location, "Common_Label_Location", System.Drawing.StringAlignment.Near);
-                    AddListColumn(Views.RoutesView.RoutesList.ColumnIds.Category, "Common_Label_Category", System.Drawing.StringAlignment.Near);
-                    AddListColumn(Views.RoutesView.RoutesList.ColumnIds.TotalDistance, "Common_Label_Distance", System.Drawing.StringAlignment.Far);
-                    AddListColumn(Views.RoutesView.RoutesList.ColumnIds.NumItems, "UI_Views_Routes_treeRoutesList_Column_NumRoutes_Text", System.Drawing.StringAlignment.Center);
-                    AddListColumn(Views.RoutesView.RoutesList.ColumnIds.Description, "Common_Label_Description", System.Drawing.StringAlignment.Near);
-                    AddListColumn(Views.RoutesView.RoutesList.ColumnIds.TotalTime, "Common_Label_Time", System.Drawing.StringAlignment.Near);
-                    AddListColumn(Views.RoutesView.RoutesList.ColumnIds.StartLocation, "Common_Label_Start", System.Drawing.StringAlignment.Near);
+                    Views.RoutesView.RoutesList.AddDefaultColumns(listOptions.AllColumns, Application.SystemPreferences.DistanceUnits);
                     foreach (Data.Preferences.ListColumnPreferences column in Views.RoutesView.RoutesList.DefaultColumnPreferences)
                     {
                         listOptions.Columns.Add(new ListItemOptions(column.Id, column.Width));
@@ -166,22 +159,6 @@ namespace DravoVanSoftware.SportTracks.Plugin.Routes
                 }
                 return listOptions;
             }
-        }
-
-        /// <summary>
-        /// Adds a column of the older routes screen with the routes list's width for that id.
-        /// </summary>
-        private void AddListColumn(string id, string textResourceId, System.Drawing.StringAlignment align)
-        {
-            int width = 100;
-            foreach (Data.Preferences.ListColumnPreferences column in Views.RoutesView.RoutesList.AllColumnPreferences)
-            {
-                if (column.Id == id)
-                {
-                    width = column.Width;
-                }
-            }
-            listOptions.AllColumns.Add(id, ListItemInfo.TextFromResource(id, textResourceId, "", width, align));
         }
 
         /// <summary>

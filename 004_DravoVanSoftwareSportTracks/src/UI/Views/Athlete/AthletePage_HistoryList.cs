@@ -36,33 +36,12 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Athlete
       private static ListOptions CreateListOptions()
       {
          ListOptions options = new ListOptions(MainView.ColumnIds.Date, GroupBy.None.ToString());
-         AddColumn(options, MainView.ColumnIds.Date, "Common_Label_Date", 100, StringAlignment.Near);
-         AddColumn(options, MainView.ColumnIds.Weight, "Common_Label_Weight", 60, StringAlignment.Far);
-         AddColumn(options, MainView.ColumnIds.BodyFatPct, "Common_Label_BodyFatPct", 80, StringAlignment.Far);
-         AddColumn(options, MainView.ColumnIds.BMI, "Common_Label_BMI", 60, StringAlignment.Far);
-         AddColumn(options, MainView.ColumnIds.Skinfold, "Common_Label_Skinfold", 80, StringAlignment.Far);
-         AddColumn(options, MainView.ColumnIds.RestingHeartRate, "Common_Label_RestingHR", 80, StringAlignment.Far);
-         AddColumn(options, MainView.ColumnIds.MaximumHeartRate, "Common_Label_MaxHR", 80, StringAlignment.Far);
-         AddColumn(options, MainView.ColumnIds.BloodPressure, "Common_Label_BloodPressure", 80, StringAlignment.Center);
-         AddColumn(options, MainView.ColumnIds.CaloriesConsumed, "Common_Label_CaloriesConsumed", 100, StringAlignment.Far);
-         AddColumn(options, MainView.ColumnIds.Mood, "Common_Label_Mood", 120, StringAlignment.Near);
-         AddColumn(options, MainView.ColumnIds.SleepHours, "Common_Label_SleepHours", 100, StringAlignment.Far);
-         AddColumn(options, MainView.ColumnIds.SleepQuality, "Common_Label_SleepQuality", 120, StringAlignment.Near);
-         AddColumn(options, MainView.ColumnIds.Sick, "Common_Label_Sick", 150, StringAlignment.Near);
-         AddColumn(options, MainView.ColumnIds.Injured, "Common_Label_Injured", 150, StringAlignment.Near);
-         AddColumn(options, MainView.ColumnIds.MissedWorkout, "Common_Label_MissedWorkout", 150, StringAlignment.Near);
-         AddColumn(options, MainView.ColumnIds.Diary, "Common_Label_Diary", 150, StringAlignment.Near);
-         AddColumn(options, MainView.ColumnIds.Photo, "Common_Label_Photo", 80, StringAlignment.Center);
+         Plugin.Athlete.Views.AthleteView.AthleteHistoryList.AddDefaultColumns(options.AllColumns, DravoVanSoftware.Common.Data.Measurement.Energy.Units.Calories);
          // The columns shown at first are those the athlete view shows at first.
          options.Columns = ListItemOptions.NewItems(options.Columns,
             DravoVanSoftware.SportTracks.Data.Preferences.ListColumnPreferences.ColumnIds(Plugin.Athlete.Views.AthleteView.AthleteHistoryList.DefaultColumnPreferences),
             options.AllColumns.Values);
          return options;
-      }
-
-      private static void AddColumn(ListOptions options, string id, string textResourceId, int width, StringAlignment align)
-      {
-         options.AllColumns.Add(id, ListItemInfo.TextFromResource(id, textResourceId, "", width, align));
       }
 
       public AthletePage_HistoryList()

@@ -61,32 +61,9 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Equipment
             get
             {
                 IDictionary<string, IListColumnDefinition> columns = new Dictionary<string, IListColumnDefinition>();
-                AddColumn(columns, ListColumnInfo.TextFromResource(ColumnIds.Name, "Common_Label_Name", "", 200, StringAlignment.Near));
-                AddColumn(columns, ListColumnInfo.TextFromResource(ColumnIds.Type, "Common_Label_Type", "", 140, StringAlignment.Near));
-                AddColumn(columns, ListColumnInfo.TextFromResource(ColumnIds.ExpectedLife, "Common_Label_ExpectedLife", "", 100, StringAlignment.Near));
-                AddColumn(columns, ListColumnInfo.TextFromResource(ColumnIds.LifeRemainingStatus, "Common_Label_Status", "", 30, StringAlignment.Center));
-                AddColumn(columns, ListColumnInfo.TextFromResource(ColumnIds.TotalUse, "Common_Label_TotalUse", "", 100, StringAlignment.Near));
-                AddColumn(columns, ListColumnInfo.TextFromResource(ColumnIds.TotalUseTime, "Common_Label_TotalUseTime", "", 100, StringAlignment.Near));
-                AddColumn(columns, new ListColumnInfo.LengthUnitsColumnInfo(EquipmentPlugin.Instance.Application.SystemPreferences.DistanceUnits,
-                    ColumnIds.TotalUseDistance, "Common_Label_TotalUse", "", 100, StringAlignment.Near));
-                AddColumn(columns, ListColumnInfo.TextFromResource(ColumnIds.LastUsed, "Common_Label_LastUsed", "", 100, StringAlignment.Far));
-                AddColumn(columns, ListColumnInfo.TextFromResource(ColumnIds.Usage, "Common_Label_Usage", "", 130, StringAlignment.Near));
-                AddColumn(columns, ListColumnInfo.TextFromResource(ColumnIds.LifeRemaining, "Common_Label_LifeRemaining", "", 150, StringAlignment.Near));
-                AddColumn(columns, ListColumnInfo.TextFromResource(ColumnIds.ReplacementDate, "Common_Label_ReplacementDate", "", 120, StringAlignment.Near));
-                AddColumn(columns, ListColumnInfo.TextFromResource(ColumnIds.DatePurchased, "Common_Label_DatePurchased", "", 100, StringAlignment.Far));
-                AddColumn(columns, ListColumnInfo.TextFromResource(ColumnIds.PurchasePrice, "Common_Label_PurchasePrice", "", 100, StringAlignment.Far));
-                AddColumn(columns, ListColumnInfo.TextFromResource(ColumnIds.PurchaseLocation, "Common_Label_PurchaseLocation", "", 130, StringAlignment.Near));
-                AddColumn(columns, ListColumnInfo.TextFromResource(ColumnIds.Age, "Common_Label_EquipmentAge", "", 120, StringAlignment.Near));
-                AddColumn(columns, ListColumnInfo.TextFromResource(ColumnIds.Notes, "Common_Label_Notes", "", 200, StringAlignment.Near));
-                AddColumn(columns, ListColumnInfo.TextFromResource(ColumnIds.InUse, "Common_Label_InUse", "", 50, StringAlignment.Near));
-                AddColumn(columns, ListColumnInfo.TextFromResource(ColumnIds.NumActivities, "Common_Label_NumActivities", "", 100, StringAlignment.Center));
+                Plugin.Equipment.Views.EquipmentView.EquipmentList.AddDefaultColumns(columns, EquipmentPlugin.Instance.Application.SystemPreferences.DistanceUnits);
                 return columns;
             }
-        }
-
-        private static void AddColumn(IDictionary<string, IListColumnDefinition> columns, IListColumnDefinition column)
-        {
-            columns.Add(column.Id, column);
         }
 
         /// <summary>

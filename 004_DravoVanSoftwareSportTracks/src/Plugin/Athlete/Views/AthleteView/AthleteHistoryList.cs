@@ -446,7 +446,14 @@ namespace DravoVanSoftware.SportTracks.Plugin.Athlete.Views.AthleteView {
       /// header between calories and kilojoules without rebuilding the column set.
       /// </summary>
       private void CreateDefaultColumns() {
-         energyConsumedColumnInfo = new EnergyUnitsColumnInfo(energyUnits,
+         energyConsumedColumnInfo = AddDefaultColumns(defaultColumns, energyUnits);
+      }
+
+      /// <summary>
+      /// Adds the list's own columns to defaultColumns and returns the Calories Consumed column.
+      /// </summary>
+      internal static EnergyUnitsColumnInfo AddDefaultColumns(IDictionary<string, IListColumnDefinition> defaultColumns, Energy.Units energyUnits) {
+         EnergyUnitsColumnInfo energyConsumedColumnInfo = new EnergyUnitsColumnInfo(energyUnits,
                     ColumnIds.CaloriesConsumed,
                     "Common_Label_CaloriesConsumed",
                     "", 100, System.Drawing.StringAlignment.Far);
@@ -518,12 +525,13 @@ namespace DravoVanSoftware.SportTracks.Plugin.Athlete.Views.AthleteView {
              TextFromResource(ColumnIds.Photo,
              "Common_Label_Photo", "",
              80, System.Drawing.StringAlignment.Center));
+         return energyConsumedColumnInfo;
       }
 
       /// <summary>
       /// Dictionary.Add throws on a duplicate id, so each column id may be registered only once.
       /// </summary>
-      private void AddColumn(IDictionary<string, IListColumnDefinition>
+      private static void AddColumn(IDictionary<string, IListColumnDefinition>
             columns, IListColumnDefinition column) {
          columns.Add(column.Id, column);
       }

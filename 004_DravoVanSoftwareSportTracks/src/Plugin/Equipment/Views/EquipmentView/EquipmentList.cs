@@ -458,7 +458,16 @@ namespace DravoVanSoftware.SportTracks.Plugin.Equipment.Views.EquipmentView
     {
       // Kept in a field so DistanceUnits can change its units later without rebuilding the
       // columns.
-      totalUseDistanceColumnInfo = new ListColumnInfo.LengthUnitsColumnInfo(distanceUnits, ColumnIds.TotalUseDistance, "Common_Label_TotalUse", "", 100, StringAlignment.Near);
+      totalUseDistanceColumnInfo = AddDefaultColumns(defaultColumns, distanceUnits);
+    }
+
+    /// <summary>
+    /// Adds the list's own columns to defaultColumns and returns the total-use distance column,
+    /// whose heading carries the distance units.
+    /// </summary>
+    internal static ListColumnInfo.LengthUnitsColumnInfo AddDefaultColumns(IDictionary<string, IListColumnDefinition> defaultColumns, Length.Units distanceUnits)
+    {
+      ListColumnInfo.LengthUnitsColumnInfo totalUseDistanceColumnInfo = new ListColumnInfo.LengthUnitsColumnInfo(distanceUnits, ColumnIds.TotalUseDistance, "Common_Label_TotalUse", "", 100, StringAlignment.Near);
       AddColumn(defaultColumns, ListColumnInfo.TextFromResource(ColumnIds.Name, "Common_Label_Name", "", 200, StringAlignment.Near));
       AddColumn(defaultColumns, ListColumnInfo.TextFromResource(ColumnIds.Type, "Common_Label_Type", "", 140, StringAlignment.Near));
       AddColumn(defaultColumns, ListColumnInfo.TextFromResource(ColumnIds.ExpectedLife, "Common_Label_ExpectedLife", "", 100, StringAlignment.Near));
@@ -477,8 +486,9 @@ namespace DravoVanSoftware.SportTracks.Plugin.Equipment.Views.EquipmentView
       AddColumn(defaultColumns, ListColumnInfo.TextFromResource(ColumnIds.Notes, "Common_Label_Notes", "", 200, StringAlignment.Near));
       AddColumn(defaultColumns, ListColumnInfo.TextFromResource(ColumnIds.InUse, "Common_Label_InUse", "", 50, StringAlignment.Near));
       AddColumn(defaultColumns, ListColumnInfo.TextFromResource(ColumnIds.NumActivities, "Common_Label_NumActivities", "", 100, StringAlignment.Center));
+      return totalUseDistanceColumnInfo;
     }
-    private void AddColumn(IDictionary<string, IListColumnDefinition> columns, IListColumnDefinition column)
+    private static void AddColumn(IDictionary<string, IListColumnDefinition> columns, IListColumnDefinition column)
     {
       // Dictionary.Add throws on a duplicate Id, so each column id may be registered only once.
       columns.Add(column.Id, column);

@@ -604,7 +604,16 @@ namespace DravoVanSoftware.SportTracks.Plugin.Routes.Views.RoutesView
 
     private void CreateDefaultColumns()
     {
-      totalUseDistanceColumnInfo = new ListColumnInfo.LengthUnitsColumnInfo(distanceUnits,
+      totalUseDistanceColumnInfo = AddDefaultColumns(defaultColumns, distanceUnits);
+    }
+
+    /// <summary>
+    /// Adds the list's own columns to defaultColumns and returns the distance column, whose
+    /// heading carries the distance units.
+    /// </summary>
+    internal static ListColumnInfo.LengthUnitsColumnInfo AddDefaultColumns(IDictionary<string, IListColumnDefinition> defaultColumns, Length.Units distanceUnits)
+    {
+      ListColumnInfo.LengthUnitsColumnInfo totalUseDistanceColumnInfo = new ListColumnInfo.LengthUnitsColumnInfo(distanceUnits,
         ColumnIds.TotalDistance,
         "Common_Label_Distance", "",
         90, StringAlignment.Far);
@@ -631,9 +640,10 @@ namespace DravoVanSoftware.SportTracks.Plugin.Routes.Views.RoutesView
 
       AddColumn(defaultColumns, ListColumnInfo.TextFromResource(ColumnIds.StartLocation,
         "Common_Label_Start", "", 120, StringAlignment.Near));
+      return totalUseDistanceColumnInfo;
     }
 
-    private void AddColumn(IDictionary<string, IListColumnDefinition> columns, IListColumnDefinition column) {
+    private static void AddColumn(IDictionary<string, IListColumnDefinition> columns, IListColumnDefinition column) {
       columns.Add(column.Id, column);
     }
 
