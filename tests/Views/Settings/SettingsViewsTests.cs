@@ -178,6 +178,19 @@ namespace DravoVanSoftware.Tests.Views.Settings
         }
 
         [Fact]
+        public void CategoryOptionsOkTurnsOnAdvancedSpeedOptions()
+        {
+            ActivityCategoriesPage categories = new ActivityCategoriesPage();
+            IActivityCategory category = logbook.ActivityCategories.First();
+            Assert.False(category.UseAdvancedSpeedOptions);
+            Field<TreeList>(categories, "categoriesTreeList").Selected = new object[] { category };
+            ActivityCategoryDetailsPage details = Field<ActivityCategoryDetailsPage>(categories, "activityCategoryDetailsPage");
+
+            Assert.Equal(1, AnsweringDialogs(delegate { Invoke(details, "OnOptionsButtonClick", details, EventArgs.Empty); }));
+            Assert.True(category.UseAdvancedSpeedOptions);
+        }
+
+        [Fact]
         public void PluginsPageFindsAnUpdateInTheCatalogAndInstallsItsPackage()
         {
             string source = SourceFile();

@@ -13,7 +13,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
 {
     /// <summary>
     /// The side bar's command area: the views to go to, the current view's tasks under its
-    /// TasksHeading, and the other tasks (select view, logbook, import).
+    /// TasksHeading, and the other tasks (select view, logbook, import, settings).
     /// </summary>
     internal class SideBarCommandPanels : UserControl
     {
@@ -39,7 +39,8 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
             otherTasksPanel.Actions = new IAction[] {
                 new SelectView(),
                 new LogbookMenuAction(),
-                new ImportAction() };
+                new ImportAction(),
+                new OpenSettingsViewAction() };
             UICultureChanged(CultureInfo.CurrentUICulture);
         }
 

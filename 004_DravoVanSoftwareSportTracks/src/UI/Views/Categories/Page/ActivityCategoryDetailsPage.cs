@@ -142,6 +142,11 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Categories.Page
             RefreshControls();
         }
 
+        public override string PageName
+        {
+            get { return Properties.Resources.UI_Views_Categories_Page_ActivityCategoriesPage_bannerDetail_Text; }
+        }
+
         public override IPageStatus Status
         {
             get
@@ -354,9 +359,9 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Categories.Page
                 dialog.SpeedDistance = category.SpeedDistance;
                 if (dialog.ShowDialog(this) == DialogResult.OK)
                 {
+                    category.UseAdvancedSpeedOptions = true;
                     category.PaceDistance = dialog.PaceDistance;
                     category.SpeedDistance = dialog.SpeedDistance;
-                    category.UseAdvancedSpeedOptions = true;
                     RefreshControls();
                 }
             }
