@@ -114,5 +114,26 @@ namespace DravoVanSoftware.Tests.Start
             Assert.True(ui.Join(WaitMs));
             Assert.Equal("Ann Lee.logbook3", fileName);
         }
+
+        /// <summary>The wizard's height box, checked again, keeps the height typed in centimetres.</summary>
+        [Fact]
+        public void WizardKeepsTheHeightAtEachCheck()
+        {
+            STApplication program = new STApplication();
+            ApplicationConfiguration.LoadConfiguration();
+            DravoVanSoftware.SportTracks.Data.Settings.SystemPreferences preferences = new DravoVanSoftware.SportTracks.Data.Settings.SystemPreferences(ApplicationConfiguration.Instance);
+            preferences.ElevationUnits = DravoVanSoftware.Common.Data.Measurement.Length.Units.Meter;
+            typeof(STApplication).GetField("preferences", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(program, preferences);
+            typeof(STApplication).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, program);
+
+            using (CreateNewLogbookWizard wizard = new CreateNewLogbookWizard())
+            {
+                ((Control)wizard.GetType().GetField("txtHeight", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(wizard)).Text = "178";
+                MethodInfo check = wizard.GetType().GetMethod("txtHeight_Validated", BindingFlags.NonPublic | BindingFlags.Instance);
+                check.Invoke(wizard, new object[] { null, EventArgs.Empty });
+                check.Invoke(wizard, new object[] { null, EventArgs.Empty });
+                Assert.Equal(178f, wizard.Logbook.Athlete.HeightCentimeters);
+            }
+        }
     }
 }

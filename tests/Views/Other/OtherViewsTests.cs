@@ -150,6 +150,28 @@ namespace DravoVanSoftware.Tests.Views.Other
             Assert.Equal(new[] { dates[1] }, logbook.Athlete.InfoEntries.EntryDates.ToArray());
         }
 
+        /// <summary>
+        /// Another logbook opened: the details page shows the selected date's values from that
+        /// logbook, not the previous one's.
+        /// </summary>
+        [Fact]
+        public void AthleteDetailsFollowTheOpenedLogbook()
+        {
+            TestSelection selection = new TestSelection();
+            AthleteHistoryEntryDetailPage page = new AthleteHistoryEntryDetailPage();
+            page.Application = application;
+            page.SelectionProvider = selection;
+            logbook.Athlete.InfoEntries.EntryForDate(DateTime.Today).WeightKilograms = 70;
+            selection.SelectedItems = new object[] { DateTime.Today };
+            IList<DravoVanSoftware.Common.Visuals.TextBox> textBoxes = (IList<DravoVanSoftware.Common.Visuals.TextBox>)typeof(AthleteHistoryEntryDetailPage)
+                .GetField("allTextControls", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(page);
+            Assert.NotEqual("", textBoxes[0].Text);
+
+            SetField("logbook", new Logbook());
+            application.OnPropertyChanged("Logbook");
+            Assert.Equal("", textBoxes[0].Text);
+        }
+
         [Fact]
         public void TrialAddsTwoEquipmentItemsAndRefusesTheThird()
         {

@@ -436,18 +436,12 @@ namespace DravoVanSoftware.SportTracks.UI.Forms.Application
         Length.Units heightunits = HeightUnits;
         SD.DistanceType heighttype = SD.DefaultType(heightunits);
         float height = logbook.Athlete.HeightCentimeters;
-        // For the centimeter type the stored value is converted to millimeters before formatting,
-        // for example 180 cm is passed as 1800.
-        if (heighttype == SD.DistanceType.Centimeters)
+        if (heighttype == SD.DistanceType.Inches)
         {
           height = (float)Length.Convert(height,
-                      Length.Units.Centimeter, Length.Units.Millimeter);
-          txtHeight.Text = SD.ToString(height, heighttype);
+                      Length.Units.Centimeter, Length.Units.Inch);
         }
-        else
-        {
-          txtHeight.Text = height.ToString();
-        }
+        txtHeight.Text = SD.ToString(height, heighttype);
       }
       else
       {

@@ -225,6 +225,14 @@ namespace DravoVanSoftware.SportTracks.Plugin.Athlete.Views.AthleteView.Pages
             base.OnSelectedItemsChanged();
         }
 
+        protected override void OnLogbookChanged()
+        {
+            // The selected date stays, but its entry is now the new logbook's.
+            ControlModelAccessors.SetModel(SelectedEntry, modelAccessors);
+            RefreshControls();
+            base.OnLogbookChanged();
+        }
+
         protected override void OnSelectionProviderChanged()
         {
             ControlModelAccessors.SetModel(SelectedEntry, modelAccessors);
