@@ -19,6 +19,7 @@ using DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView;
 using DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView.Actions;
 using DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView.Pages;
 using DravoVanSoftware.SportTracks.Plugin.Activities.Views.ReportsView;
+using DravoVanSoftware.SportTracks.UI.Controls.Chart;
 using DravoVanSoftware.SportTracks.Util;
 using Xunit;
 
@@ -110,15 +111,18 @@ namespace DravoVanSoftware.Tests.Views.Activities
 
             AddActivityAction add = new AddActivityAction(application, selection);
             int added = 0;
-            add.ItemAdded += delegate { added++; };
+            IList selectedOnAdd = null;
+            add.ItemAdded += delegate { added++; selectedOnAdd = selection.SelectedItems; };
             add.Run(Rectangle.Empty);
 
             IActivity activity = Assert.Single(logbook.Activities);
             Assert.Equal(1, added);
+            Assert.Same(activity, Assert.Single(selectedOnAdd));
             Assert.Equal(new DateTime(2026, 3, 14), activity.StartTime.ToLocalTime().Date);
             Assert.False(activity.HasStartTime);
 
             RemoveActivityAction remove = new RemoveActivityAction(application, selection);
+            selection.SelectedItems = new object[0];
             remove.Refresh();
             Assert.False(remove.Enabled);
 
@@ -133,11 +137,11 @@ namespace DravoVanSoftware.Tests.Views.Activities
             Assert.Empty(logbook.Activities);
         }
 
-        [Fact]
-        public void SplitsPageAddsALapEndingAtTheChosenTime()
+        /// <summary>The splits page showing an activity of 30 minutes at 3 m/s (5.4 km).</summary>
+        private ActivitySplitsPage SplitsPageOnNewActivity(out IActivity activity)
         {
             DateTime start = LocalNoon(2026, 3, 14);
-            IActivity activity = logbook.Activities.Add(start);
+            activity = logbook.Activities.Add(start);
             activity.Category = ActivityCategory.FindCategoryById(logbook.ActivityCategories, ActivityCategory.MyCategories_ID);
             activity.DistanceMetersTrack = new DravoVanSoftware.Common.Data.DistanceDataTrack2();
             for (int second = 0; second <= 1800; second += 10)
@@ -149,8 +153,29 @@ namespace DravoVanSoftware.Tests.Views.Activities
             page.Application = application;
             page.ThemeChanged(application.VisualTheme);
             TestSelection selection = new TestSelection();
-            selection.SelectedItems = new object[] { activity };
             page.SelectionProvider = selection;
+            selection.SelectedItems = new object[] { activity };
+            return page;
+        }
+
+        [Fact]
+        public void SplitsChartPlotsTheSplitsOfTheChosenType()
+        {
+            IActivity activity;
+            ActivitySplitsPage page = SplitsPageOnNewActivity(out activity);
+            ActivitySplitsChart chart = (ActivitySplitsChart)typeof(ActivitySplitsPage).GetField("chart", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(page);
+
+            page.SplitType = ActivitySplit.SplitTypes.Kilometer;
+            Assert.Equal(6, chart.GraphPane.XAxis.Scale.TextLabels.Length);
+            page.SplitType = ActivitySplit.SplitTypes.TwoKilometer;
+            Assert.Equal(3, chart.GraphPane.XAxis.Scale.TextLabels.Length);
+        }
+
+        [Fact]
+        public void SplitsPageAddsALapEndingAtTheChosenTime()
+        {
+            IActivity activity;
+            ActivitySplitsPage page = SplitsPageOnNewActivity(out activity);
             page.SplitType = ActivitySplit.SplitTypes.CustomTime;
 
             // The page's add button opens the add-lap dialog; the lap ends 10 minutes in.
@@ -180,7 +205,7 @@ namespace DravoVanSoftware.Tests.Views.Activities
             }
 
             ILapInfo lap = Assert.Single(activity.Laps);
-            Assert.Equal(start, lap.StartTime);
+            Assert.Equal(activity.StartTime, lap.StartTime);
             Assert.Equal(TimeSpan.FromMinutes(10), lap.TotalTime);
         }
 

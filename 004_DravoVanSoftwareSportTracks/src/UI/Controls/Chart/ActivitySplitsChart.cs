@@ -108,17 +108,16 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
 
 		public void SetLaps(IList<LapDetailInfo> laps, ActivityCharts.SplitsChartXAxisLabelType xAxisLabelType)
 		{
+			IList<LapDetailInfo> oldLaps = this.laps;
+			this.laps = laps;
+			this.xAxisLabelType = xAxisLabelType;
+
 			// if laps have changed, clear the selection
-			if (LapsChanged(this.laps, laps))
+			if (LapsChanged(oldLaps, laps))
 			{
 				this.selectedLapIndexes.Clear();
 				this.RefreshData(true);
 			}
-
-			// The new laps are stored only after the refresh, so that refresh still plots the old
-			// laps; the next refresh draws the new ones.
-			this.laps = laps;
-			this.xAxisLabelType = xAxisLabelType;
 		}
 
 		public void SetActivity(IActivity activity, LapDetailInfo lap)

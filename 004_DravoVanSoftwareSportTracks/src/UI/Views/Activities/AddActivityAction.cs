@@ -83,6 +83,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView
          	
          	//Add to logbook
             logbook.Activities.Add(newActivity);
+            selectionProvider.SelectedItems = new object[] { newActivity };
             if (ItemAdded != null) ItemAdded(this, EventArgs.Empty);
          }
       }
