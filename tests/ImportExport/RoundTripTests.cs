@@ -131,6 +131,7 @@ namespace DravoVanSoftware.Tests.ImportExport
             string[] last = points[points.Length - 1].Split(',');
             Assert.Equal(run.GPSRoute[run.GPSRoute.Count - 1].Value.LongitudeDegrees, XmlConvert.ToSingle(last[0]), 5);
             Assert.Equal(run.GPSRoute[run.GPSRoute.Count - 1].Value.LatitudeDegrees, XmlConvert.ToSingle(last[1]), 5);
+            Assert.Contains("Created by SportTracks", kml.SelectSingleNode("//*[local-name()='description']").InnerText);
         }
     }
 }

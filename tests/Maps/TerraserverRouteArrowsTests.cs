@@ -48,7 +48,7 @@ namespace DravoVanSoftware.Tests.Maps
             ImportFixture fixture = new ImportFixture();
             IActivity run = Assert.Single(fixture.Import(FileImporterTests.Importer("gpx"), RunGpx()));
             TiledImageMapControl map = new TiledImageMapControl(new MapProviderTileProvider(new AerialMapProvider()));
-            map.Size = new Size(600, 600);
+            map.Size = new Size(1000, 1000);
             Control control = new Control
             {
                 MapControl = map,

@@ -8,8 +8,10 @@ using DravoVanSoftware.Common.Data;
 using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.Common.Visuals.Fitness;
+using DravoVanSoftware.SportTracks.Data;
 using DravoVanSoftware.SportTracks.Device.GarminAPI;
 using DravoVanSoftware.SportTracks.Device.GarminGPS;
+using DravoVanSoftware.SportTracks.Util;
 using Xunit;
 
 namespace DravoVanSoftware.Tests.Plugins
@@ -54,6 +56,7 @@ namespace DravoVanSoftware.Tests.Plugins
             AppDomain.CurrentDomain.AssemblyResolve -= resolve;
             Environment.SetEnvironmentVariable("MONO_BROWSER_ENGINE", null);
             Environment.SetEnvironmentVariable("COMMUNICATOR_DEVICES", null);
+            SportTracks.Device.GarminGPS.Plugin.Instance.Application = null;
             Directory.Delete(devices, true);
         }
 
@@ -81,11 +84,15 @@ namespace DravoVanSoftware.Tests.Plugins
         /// <summary>
         /// A listed device imports in two calls (the second on the UI thread): it finds the
         /// device, reads its TCX history and makes one activity per run with its route, laps and
-        /// notes, then signals completion (-2).
+        /// notes in the logbook's category for its sport, then signals completion (-2).
         /// </summary>
         [Fact]
         public void DeviceImportsHistoryIntoActivities()
         {
+            ApplicationConfiguration.LoadConfiguration();
+            Recorder<IApplication> application = new Recorder<IApplication>();
+            application.Values["Logbook"] = new Logbook();
+            SportTracks.Device.GarminGPS.Plugin.Instance.Application = application.Object;
             List<Recorder<IActivity>> activities = new List<Recorder<IActivity>>();
             Recorder<IImportResults> results = new Recorder<IImportResults>();
             results.Methods["AddActivity"] = delegate (object[] args)
@@ -117,6 +124,7 @@ namespace DravoVanSoftware.Tests.Plugins
             Assert.Equal(188, first.GPSRoute.Count);
             Assert.Equal(188, first.HeartRatePerMinuteTrack.Count);
             Assert.Equal("Morning loop", first.Notes);
+            Assert.Equal("Running", first.Category.Name);
             Assert.Equal(3, ((List<DateTime>)activities[0].Values["LapStarts"]).Count);
             Assert.Equal(3, ((List<DateTime>)activities[1].Values["LapStarts"]).Count);
         }

@@ -117,7 +117,7 @@ namespace DravoVanSoftware.SportTracks.Util
     /// <summary>
     /// Formatted with {0} as the culture name and {1} as the product name.
     /// </summary>
-    private string kmlConvertDescriptionFooterHtml = "<p><a href='http://www.vendor.example/sporttracks/google-earth'><img src='http://www.vendor.example/sporttracks/images/SportTracksIcon32.png'><strong>Created by {0}</a>";
+    private string kmlConvertDescriptionFooterHtml = "<p><a href='http://www.vendor.example/sporttracks/google-earth'><img src='http://www.vendor.example/sporttracks/images/SportTracksIcon32.png'><strong>Created by {1}</a>";
 
     private string defaultImportFolder = Environment.SpecialFolder.Personal.ToString();
 

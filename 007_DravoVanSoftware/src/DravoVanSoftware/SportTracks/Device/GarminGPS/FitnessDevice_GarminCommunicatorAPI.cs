@@ -63,6 +63,9 @@ namespace DravoVanSoftware.SportTracks.Device.GarminGPS
          id    = guid;
          this.name  = name;
          this.image = image;
+         sportCategoryLookup.Add ( Sport_t.Running, new String [] { "Running", "Run" } );
+         sportCategoryLookup.Add ( Sport_t.Biking, new String [] { "Cycling", "Biking", "Bike" } );
+         sportCategoryLookup.Add ( Sport_t.Other, new String [] { "Other", "Misc" } );
       }
 
       //============================================================
@@ -709,8 +712,6 @@ namespace DravoVanSoftware.SportTracks.Device.GarminGPS
       //============================================================
       bool SetActivityCategory ( IList<IActivityCategory> categories, Sport_t sport, IActivity activity )
       {
-         // With an empty lookup table this always returns false, and the category is left as it
-         // was.
          if ( !sportCategoryLookup.ContainsKey(sport) )
             return false;
 
