@@ -58,5 +58,26 @@ namespace DravoVanSoftware.Tests.Maps
             foreach (ZedGraph.CurveItem curve in chart.GraphPane.CurveList)
                 Assert.Empty(curve.Selection().RangeSelection);
         }
+
+        [Fact]
+        public void OnePointSelectedShowsNoChangeAsItsSpan()
+        {
+            ImportFixture fixture = new ImportFixture();
+            RoutesPlugin.Instance.Application = (IApplication)Application.Instance;
+            DateTime start = new DateTime(2024, 5, 1, 8, 0, 0, DateTimeKind.Utc);
+            GPSRoute track = new GPSRoute();
+            track.Add(start, new GPSPoint(40.000f, -105f, 400));
+            track.Add(start.AddSeconds(60), new GPSPoint(40.001f, -105f, 402));
+            IRoute route = fixture.Logbook.Routes.Add();
+            route.GPSRoute = track;
+
+            RouteDetailChart chart = new RouteDetailChart();
+            chart.Route = route;
+            chart.SetSelectedDistanceMeters(50, 50);
+
+            ZedGraph.CurveItem curve = chart.GraphPane.CurveList[0];
+            Assert.Equal(curve.Selection().RangeSelection[0].Min, curve.Selection().RangeSelection[0].Max);
+            Assert.DoesNotContain("NaN", curve.CalculateSpanLabel(chart.GraphPane));
+        }
     }
 }

@@ -266,6 +266,25 @@ namespace DravoVanSoftware.Tests.TreeList
         }
 
         [Fact]
+        public void NewRowDataDropsSelectedElementsNoLongerAmongItsRows()
+        {
+            TreeList.TreeListNode group = Node(null, "g", "x");
+            TreeList.TreeListNode removed = Node(null, "h");
+            TestList list = new TestList();
+            list.MultiSelect = true;
+            list.RowData = new List<TreeList.TreeListNode> { group, removed };
+            list.Selected = new object[] { removed, group.Children[0] };
+            int changed = 0;
+            list.SelectedChanged += delegate { changed++; };
+
+            // The kept child sits inside a collapsed row.
+            list.RowData = new List<TreeList.TreeListNode> { group };
+
+            Assert.Equal(new object[] { group.Children[0] }, list.Selected);
+            Assert.Equal(1, changed);
+        }
+
+        [Fact]
         public void NestedBeginUpdateLeavesEndUpdateToTheOuterCaller()
         {
             TestList list = new TestList();

@@ -162,6 +162,21 @@ namespace DravoVanSoftware.Common.Visuals
                     contentProvider.InputChanged(old, value);
                 }
                 RowsChanged();
+                if (selected.Count > 0)
+                {
+                    // Elements that are no longer among the rows (removed from the input) leave the selection.
+                    Hashtable content = new Hashtable();
+                    AddContent(value != null ? contentProvider.GetElements(value) : null, content);
+                    ArrayList kept = new ArrayList();
+                    foreach (object element in selected)
+                    {
+                        if (content.ContainsKey(element))
+                        {
+                            kept.Add(element);
+                        }
+                    }
+                    SetSelected(kept);
+                }
             }
         }
 
@@ -996,6 +1011,28 @@ namespace DravoVanSoftware.Common.Visuals
             if (topRow >= rows.Count)
             {
                 topRow = Math.Max(0, rows.Count - 1);
+            }
+        }
+
+        /// <summary>
+        /// Adds the elements and all their descendants, shown or inside collapsed rows.
+        /// </summary>
+        private void AddContent(IList elements, Hashtable content)
+        {
+            if (elements == null)
+            {
+                return;
+            }
+            foreach (object element in elements)
+            {
+                if (element != null && !content.ContainsKey(element))
+                {
+                    content.Add(element, null);
+                    if (contentProvider.HasChildren(element))
+                    {
+                        AddContent(contentProvider.GetChildren(element), content);
+                    }
+                }
             }
         }
 

@@ -107,9 +107,12 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
         /// </summary>
         public static void AddSelectedRange(this CurveItem curve, double lower, double upper, GraphPane pane)
         {
-            // A NaN start means nothing is selected (the route chart passes it when no range is chosen).
+            // A NaN start means nothing is selected (the route chart passes it when no range is chosen);
+            // a NaN end means the single point at the start (its one-point selection).
             if (double.IsNaN(lower))
                 return;
+            if (double.IsNaN(upper))
+                upper = lower;
             if (upper < lower)
             {
                 double t = lower; lower = upper; upper = t;
