@@ -48,8 +48,8 @@ namespace DravoVanSoftware.Tests.Edit
             page.Application = Application.Instance;
             page.ThemeChanged(Application.Instance.VisualTheme);
             Selection selection = new Selection();
-            selection.SelectedItems = new object[] { activity };
             page.SelectionProvider = selection;
+            selection.SelectedItems = new object[] { activity };
             page.SplitType = ActivitySplit.SplitTypes.CustomTime;
 
             Timer timer = new Timer();
