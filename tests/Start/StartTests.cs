@@ -115,7 +115,7 @@ namespace DravoVanSoftware.Tests.Start
             Assert.Equal("Ann Lee.logbook3", fileName);
         }
 
-        /// <summary>The wizard's height box, checked again, keeps the height typed in centimetres.</summary>
+        /// <summary>The wizard's height box, checked again, keeps the height typed in centimetres; an empty weight box stays empty.</summary>
         [Fact]
         public void WizardKeepsTheHeightAtEachCheck()
         {
@@ -133,6 +133,14 @@ namespace DravoVanSoftware.Tests.Start
                 check.Invoke(wizard, new object[] { null, EventArgs.Empty });
                 check.Invoke(wizard, new object[] { null, EventArgs.Empty });
                 Assert.Equal(178f, wizard.Logbook.Athlete.HeightCentimeters);
+
+                // An empty weight box, checked again, stays empty: no weight or BMI of 0 is stored.
+                Control weight = (Control)wizard.GetType().GetField("txtWeight", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(wizard);
+                check = wizard.GetType().GetMethod("txtWeight_Validated", BindingFlags.NonPublic | BindingFlags.Instance);
+                check.Invoke(wizard, new object[] { null, EventArgs.Empty });
+                check.Invoke(wizard, new object[] { null, EventArgs.Empty });
+                Assert.Equal("", weight.Text);
+                Assert.True(float.IsNaN(wizard.Logbook.Athlete.InfoEntries.EntryForDate(DateTime.Today).BMI));
             }
         }
     }

@@ -451,7 +451,7 @@ namespace DravoVanSoftware.SportTracks.UI.Forms.Application
 
     private void RefreshWeight()
     {
-      float weight = logbook.Athlete.WeightKilograms;
+      float weight = HistoryEntry.WeightKilograms;
       if (!float.IsNaN(weight))
       {
         txtWeight.Text = Weight.ToString(Weight.Convert(weight,
