@@ -38,8 +38,8 @@ namespace DravoVanSoftware.Tests.Maps
             Assert.Equal(track.TotalDistanceMeters, values.Keys.Max(), 1);
         }
 
-        [Fact]
-        public void ChartOfARouteWithNothingSelectedShowsNoSelectedSpan()
+        /// <summary>The elevation chart of a route of two points 111 m apart.</summary>
+        private static RouteDetailChart ChartOfATwoPointRoute()
         {
             ImportFixture fixture = new ImportFixture();
             RoutesPlugin.Instance.Application = (IApplication)Application.Instance;
@@ -52,6 +52,13 @@ namespace DravoVanSoftware.Tests.Maps
 
             RouteDetailChart chart = new RouteDetailChart();
             chart.Route = route;
+            return chart;
+        }
+
+        [Fact]
+        public void ChartOfARouteWithNothingSelectedShowsNoSelectedSpan()
+        {
+            RouteDetailChart chart = ChartOfATwoPointRoute();
             chart.SetSelectedDistanceMeters(float.NaN, float.NaN);
 
             Assert.NotEmpty(chart.GraphPane.CurveList);
@@ -62,17 +69,7 @@ namespace DravoVanSoftware.Tests.Maps
         [Fact]
         public void OnePointSelectedShowsNoChangeAsItsSpan()
         {
-            ImportFixture fixture = new ImportFixture();
-            RoutesPlugin.Instance.Application = (IApplication)Application.Instance;
-            DateTime start = new DateTime(2024, 5, 1, 8, 0, 0, DateTimeKind.Utc);
-            GPSRoute track = new GPSRoute();
-            track.Add(start, new GPSPoint(40.000f, -105f, 400));
-            track.Add(start.AddSeconds(60), new GPSPoint(40.001f, -105f, 402));
-            IRoute route = fixture.Logbook.Routes.Add();
-            route.GPSRoute = track;
-
-            RouteDetailChart chart = new RouteDetailChart();
-            chart.Route = route;
+            RouteDetailChart chart = ChartOfATwoPointRoute();
             chart.SetSelectedDistanceMeters(50, 50);
 
             ZedGraph.CurveItem curve = chart.GraphPane.CurveList[0];
