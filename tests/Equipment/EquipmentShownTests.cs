@@ -1,17 +1,12 @@
 using System;
-using System.Reflection;
-using System.Runtime.Serialization;
 using System.Windows.Forms;
 
 using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.SportTracks;
 using DravoVanSoftware.SportTracks.Data;
 using DravoVanSoftware.SportTracks.Plugin.Equipment.Views.EquipmentView.Pages;
-using DravoVanSoftware.SportTracks.Util;
 using DravoVanSoftware.Tests.Views;
 using Xunit;
-
-using Application = DravoVanSoftware.SportTracks.Application;
 
 namespace DravoVanSoftware.Tests.Equipment
 {
@@ -20,27 +15,8 @@ namespace DravoVanSoftware.Tests.Equipment
     /// text box under Mono, and a box nobody typed into writes nothing back.
     /// </summary>
     [Collection("Application instance")]
-    public class EquipmentShownTests : IDisposable
+    public class EquipmentShownTests : TrialApplicationScope
     {
-        private static readonly FieldInfo InstanceField = typeof(Application).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic);
-        private readonly object previousApplication = InstanceField.GetValue(null);
-
-        public EquipmentShownTests()
-        {
-            ApplicationConfiguration.LoadConfiguration();
-            Application app = (Application)FormatterServices.GetUninitializedObject(typeof(Application));
-            typeof(Application).GetField("licenseStatus", BindingFlags.Instance | BindingFlags.NonPublic)
-                .SetValue(app, new Licensing.LicenseInfo());
-            typeof(Application).GetField("logbookEvents", BindingFlags.Instance | BindingFlags.NonPublic)
-                .SetValue(app, new DravoVanSoftware.SportTracks.Events.ApplicationLogbookPropertyChangeEvents(app));
-            InstanceField.SetValue(null, app);
-        }
-
-        public void Dispose()
-        {
-            InstanceField.SetValue(null, previousApplication);
-        }
-
         [Fact]
         public void ShowingAnItemAndClosingLeavesTheLogbookUnchanged()
         {

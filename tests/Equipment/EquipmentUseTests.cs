@@ -1,6 +1,5 @@
 using System;
 using System.Reflection;
-using System.Runtime.Serialization;
 using System.Windows.Forms;
 
 using DravoVanSoftware.Common.Data.Fitness;
@@ -10,10 +9,7 @@ using DravoVanSoftware.SportTracks.Data;
 using DravoVanSoftware.SportTracks.Plugin.Equipment.Preferences;
 using DravoVanSoftware.SportTracks.Plugin.Equipment.Views.EquipmentView.Pages;
 using DravoVanSoftware.SportTracks.UI.Controls.Chart;
-using DravoVanSoftware.SportTracks.Util;
 using Xunit;
-
-using Application = DravoVanSoftware.SportTracks.Application;
 
 namespace DravoVanSoftware.Tests.Equipment
 {
@@ -22,27 +18,8 @@ namespace DravoVanSoftware.Tests.Equipment
     /// and the history page shows its activity list above the chart.
     /// </summary>
     [Collection("Application instance")]
-    public class EquipmentUseTests : IDisposable
+    public class EquipmentUseTests : TrialApplicationScope
     {
-        private static readonly FieldInfo InstanceField = typeof(Application).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic);
-        private readonly object previousApplication = InstanceField.GetValue(null);
-
-        public EquipmentUseTests()
-        {
-            ApplicationConfiguration.LoadConfiguration();
-            Application app = (Application)FormatterServices.GetUninitializedObject(typeof(Application));
-            typeof(Application).GetField("licenseStatus", BindingFlags.Instance | BindingFlags.NonPublic)
-                .SetValue(app, new Licensing.LicenseInfo());
-            typeof(Application).GetField("logbookEvents", BindingFlags.Instance | BindingFlags.NonPublic)
-                .SetValue(app, new DravoVanSoftware.SportTracks.Events.ApplicationLogbookPropertyChangeEvents(app));
-            InstanceField.SetValue(null, app);
-        }
-
-        public void Dispose()
-        {
-            InstanceField.SetValue(null, previousApplication);
-        }
-
         private static IActivity Run(Logbook logbook, int daysAgo)
         {
             DateTime start = DateTime.SpecifyKind(DateTime.UtcNow.Date.AddDays(-daysAgo).AddHours(8), DateTimeKind.Utc);
