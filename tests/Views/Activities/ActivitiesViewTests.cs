@@ -207,6 +207,9 @@ namespace DravoVanSoftware.Tests.Views.Activities
             ILapInfo lap = Assert.Single(activity.Laps);
             Assert.Equal(activity.StartTime, lap.StartTime);
             Assert.Equal(TimeSpan.FromMinutes(10), lap.TotalTime);
+            // The lap just added can be edited.
+            Control edit = (Control)typeof(ActivitySplitsPage).GetField("editSplitButton", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(page);
+            Assert.True(edit.Enabled);
         }
 
         [Fact]
