@@ -1,4 +1,3 @@
-using System;
 using System.Reflection;
 using System.Runtime.Serialization;
 
@@ -12,11 +11,8 @@ namespace DravoVanSoftware.Tests.Equipment
     /// Puts a bare trial application, with its logbook events, in place as the program's instance
     /// for each test, and the previous one back after it.
     /// </summary>
-    public abstract class TrialApplicationScope : IDisposable
+    public abstract class TrialApplicationScope : ApplicationInstanceScope
     {
-        private static readonly FieldInfo InstanceField = typeof(Application).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic);
-        private readonly object previousApplication = InstanceField.GetValue(null);
-
         protected TrialApplicationScope()
         {
             ApplicationConfiguration.LoadConfiguration();
@@ -25,12 +21,7 @@ namespace DravoVanSoftware.Tests.Equipment
                 .SetValue(app, new Licensing.LicenseInfo());
             typeof(Application).GetField("logbookEvents", BindingFlags.Instance | BindingFlags.NonPublic)
                 .SetValue(app, new DravoVanSoftware.SportTracks.Events.ApplicationLogbookPropertyChangeEvents(app));
-            InstanceField.SetValue(null, app);
-        }
-
-        public void Dispose()
-        {
-            InstanceField.SetValue(null, previousApplication);
+            SetInstance(app);
         }
     }
 }

@@ -26,11 +26,9 @@ namespace DravoVanSoftware.Tests.Model
     /// job manager, without the main window: the application object is one in its trial state.
     /// </summary>
     [Collection("Application instance")]
-    public class ModelTests : IDisposable
+    public class ModelTests : ApplicationInstanceScope
     {
-        private static readonly FieldInfo InstanceField = typeof(Application).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic);
         private readonly string folder = Path.Combine(Path.GetTempPath(), "model-tests-" + Guid.NewGuid().ToString("N"));
-        private readonly object previousApplication = InstanceField.GetValue(null);
 
         public ModelTests()
         {
@@ -39,12 +37,12 @@ namespace DravoVanSoftware.Tests.Model
             Application app = (Application)FormatterServices.GetUninitializedObject(typeof(Application));
             typeof(Application).GetField("licenseStatus", BindingFlags.Instance | BindingFlags.NonPublic)
                 .SetValue(app, new Licensing.LicenseInfo());
-            InstanceField.SetValue(null, app);
+            SetInstance(app);
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
-            InstanceField.SetValue(null, previousApplication);
+            base.Dispose();
             foreach (string file in Directory.GetFiles(folder))
                 File.SetAttributes(file, FileAttributes.Normal);
             Directory.Delete(folder, true);

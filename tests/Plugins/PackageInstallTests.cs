@@ -19,10 +19,8 @@ namespace DravoVanSoftware.Tests.Plugins
     /// program's own installer into a plugins folder made here.
     /// </summary>
     [Collection("Application instance")]
-    public class PackageInstallTests : IDisposable
+    public class PackageInstallTests : ApplicationInstanceScope
     {
-        private static readonly FieldInfo InstanceField = typeof(Application).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic);
-        private readonly object previousApplication = InstanceField.GetValue(null);
         private readonly string folder = Path.Combine(Path.GetTempPath(), "package-install-" + Guid.NewGuid().ToString("N"));
 
         public PackageInstallTests()
@@ -30,12 +28,12 @@ namespace DravoVanSoftware.Tests.Plugins
             Application application = (Application)FormatterServices.GetUninitializedObject(typeof(Application));
             GC.SuppressFinalize(application);
             typeof(Application).GetField("config", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(application, new TestConfiguration(folder));
-            InstanceField.SetValue(null, application);
+            SetInstance(application);
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
-            InstanceField.SetValue(null, previousApplication);
+            base.Dispose();
             if (Directory.Exists(folder))
                 Directory.Delete(folder, true);
         }

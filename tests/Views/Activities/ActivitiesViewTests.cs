@@ -34,10 +34,8 @@ namespace DravoVanSoftware.Tests.Views.Activities
     /// the program's own in its trial state, with a calendar of its own instead of the main window.
     /// </summary>
     [Collection("Application instance")]
-    public class ActivitiesViewTests : IDisposable
+    public class ActivitiesViewTests : ApplicationInstanceScope
     {
-        private static readonly FieldInfo InstanceField = typeof(Application).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic);
-        private readonly object previousApplication = InstanceField.GetValue(null);
         private readonly TestApplication application;
         private readonly Logbook logbook;
 
@@ -53,13 +51,8 @@ namespace DravoVanSoftware.Tests.Views.Activities
             SetField("displayOptions", new DravoVanSoftware.SportTracks.Data.Options.DisplayOptions());
             SetField("logbook", logbook);
             SetField("logbookEvents", new DravoVanSoftware.SportTracks.Events.ApplicationLogbookPropertyChangeEvents(application));
-            InstanceField.SetValue(null, application);
+            SetInstance(application);
             ActivitiesPlugin.Instance.Application = application;
-        }
-
-        public void Dispose()
-        {
-            InstanceField.SetValue(null, previousApplication);
         }
 
         private void SetField(string name, object value)

@@ -40,10 +40,8 @@ namespace DravoVanSoftware.Tests.Views.Other
     /// answered by a timer.
     /// </summary>
     [Collection("Application instance")]
-    public class OtherViewsTests : IDisposable
+    public class OtherViewsTests : ApplicationInstanceScope
     {
-        private static readonly FieldInfo InstanceField = typeof(Application).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic);
-        private readonly object previousApplication = InstanceField.GetValue(null);
         private readonly TestApplication application;
         private readonly Logbook logbook;
 
@@ -58,16 +56,11 @@ namespace DravoVanSoftware.Tests.Views.Other
             SetField("licenseStatus", new Licensing.LicenseInfo());
             SetField("preferences", new SystemPreferences(ApplicationConfiguration.Instance));
             SetField("logbook", logbook);
-            InstanceField.SetValue(null, application);
+            SetInstance(application);
             AthletePlugin.Instance.Application = application;
             EquipmentPlugin.Instance.Application = application;
             RoutesPlugin.Instance.Application = application;
             BrowserPlugin.Instance.Application = application;
-        }
-
-        public void Dispose()
-        {
-            InstanceField.SetValue(null, previousApplication);
         }
 
         private void SetField(string name, object value)

@@ -19,10 +19,8 @@ namespace DravoVanSoftware.Tests.Views.Settings
     /// The categories view's pages on a logbook made here, through the pages' own code.
     /// </summary>
     [Collection("Application instance")]
-    public class CategoriesPagesTests : IDisposable
+    public class CategoriesPagesTests : ApplicationInstanceScope
     {
-        private static readonly FieldInfo InstanceField = typeof(Application).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic);
-        private readonly object previousApplication = InstanceField.GetValue(null);
         private readonly Logbook logbook;
 
         public CategoriesPagesTests()
@@ -34,12 +32,7 @@ namespace DravoVanSoftware.Tests.Views.Settings
             SetField(application, "licenseStatus", new Licensing.LicenseInfo());
             SetField(application, "preferences", new SystemPreferences(ApplicationConfiguration.Instance));
             SetField(application, "logbook", logbook);
-            InstanceField.SetValue(null, application);
-        }
-
-        public void Dispose()
-        {
-            InstanceField.SetValue(null, previousApplication);
+            SetInstance(application);
         }
 
         private static FieldInfo FindField(Type type, string name)

@@ -38,10 +38,8 @@ namespace DravoVanSoftware.Tests.Views.Settings
     /// pages' own code, with the program's application in its trial state.
     /// </summary>
     [Collection("Application instance")]
-    public class SettingsViewsTests : IDisposable
+    public class SettingsViewsTests : ApplicationInstanceScope
     {
-        private static readonly FieldInfo InstanceField = typeof(Application).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic);
-        private readonly object previousApplication = InstanceField.GetValue(null);
         private readonly Application application;
         private readonly Logbook logbook;
         private readonly string folder = Path.Combine(Path.GetTempPath(), "settings-views-" + Guid.NewGuid().ToString("N"));
@@ -57,12 +55,12 @@ namespace DravoVanSoftware.Tests.Views.Settings
             SetField(application, "preferences", new SystemPreferences(ApplicationConfiguration.Instance));
             SetField(application, "logbook", logbook);
             SetField(application, "config", new TestConfiguration(folder));
-            InstanceField.SetValue(null, application);
+            SetInstance(application);
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
-            InstanceField.SetValue(null, previousApplication);
+            base.Dispose();
             if (Directory.Exists(folder))
                 Directory.Delete(folder, true);
         }
