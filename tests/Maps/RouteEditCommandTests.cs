@@ -26,26 +26,6 @@ namespace DravoVanSoftware.Tests.Maps
             public Color LineColor { get { return Color.Red; } }
         }
 
-        private class Control : IRouteControl
-        {
-            public IList<IRouteControlSelection> Selection = new List<IRouteControlSelection>();
-            public IMapControl MapControl { get { return null; } }
-            public IList<IRouteControlItem> Items { get; set; }
-            public IList<IRouteControlSelection> SelectedItems { get { return Selection; } set { Selection = value; } }
-            public IRouteControlPointerMode PointerMode { get; set; }
-            public bool HasDraggedMouse { get { return false; } }
-            public bool Visible { get; set; }
-            public void OnItemClick(IRouteControlItem item) { }
-            public void OnItemDoubleClick(IRouteControlItem item) { }
-            public event EventHandler MapControlChanged;
-            public event EventHandler PointerModeChanged;
-            public event EventHandler ItemsChanged;
-            public event EventHandler SelectedItemsChanged;
-            public event EventHandler Resize;
-            public event EventHandler VisibleChanged;
-            public event EventHandler Disposed;
-        }
-
         private static readonly DateTime Start = new DateTime(2024, 5, 1, 8, 0, 0, DateTimeKind.Utc);
 
         private static IGPSPoint P(double lat, double lon)
@@ -73,7 +53,7 @@ namespace DravoVanSoftware.Tests.Maps
             route.Add(Start.AddSeconds(60), P(47.6010, -122.3000));
             route.Add(Start.AddSeconds(120), P(47.6020, -122.3000));
             RouteItem item = new RouteItem { Route = route };
-            Control control = new Control { Items = new IRouteControlItem[] { item } };
+            TestRouteControl control = new TestRouteControl { Items = new IRouteControlItem[] { item } };
             string original = Dump(route);
 
             List<IEditCommand> done = new List<IEditCommand>();

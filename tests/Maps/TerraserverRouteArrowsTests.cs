@@ -23,25 +23,6 @@ namespace DravoVanSoftware.Tests.Maps
     [Collection("Application instance")]
     public class TerraserverRouteArrowsTests
     {
-        private class Control : IRouteControl
-        {
-            public IMapControl MapControl { get; set; }
-            public IList<IRouteControlItem> Items { get; set; }
-            public IList<IRouteControlSelection> SelectedItems { get; set; }
-            public IRouteControlPointerMode PointerMode { get; set; }
-            public bool HasDraggedMouse { get { return false; } }
-            public bool Visible { get; set; }
-            public void OnItemClick(IRouteControlItem item) { }
-            public void OnItemDoubleClick(IRouteControlItem item) { }
-            public event EventHandler MapControlChanged;
-            public event EventHandler PointerModeChanged;
-            public event EventHandler ItemsChanged;
-            public event EventHandler SelectedItemsChanged;
-            public event EventHandler Resize;
-            public event EventHandler VisibleChanged;
-            public event EventHandler Disposed;
-        }
-
         [Fact]
         public void FittingAShortRouteOnTerraserverMapDrawsItsArrows()
         {
@@ -49,7 +30,7 @@ namespace DravoVanSoftware.Tests.Maps
             IActivity run = Assert.Single(fixture.Import(FileImporterTests.Importer("gpx"), RunGpx()));
             TiledImageMapControl map = new TiledImageMapControl(new MapProviderTileProvider(new AerialMapProvider()));
             map.Size = new Size(1000, 1000);
-            Control control = new Control
+            TestRouteControl control = new TestRouteControl
             {
                 MapControl = map,
                 Items = new IRouteControlItem[] { new RouteControlItem(true, run) },
