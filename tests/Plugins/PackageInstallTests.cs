@@ -83,24 +83,5 @@ namespace DravoVanSoftware.Tests.Plugins
         {
             return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(path), "..", ".."));
         }
-
-        private class TestConfiguration : IApplicationConfigurationInfo
-        {
-            private readonly string folder;
-
-            public TestConfiguration(string folder)
-            {
-                this.folder = folder;
-            }
-
-            public string CommonDataFolder { get { return folder; } }
-            public string CommonPluginsFolder { get { return Path.Combine(folder, "Plugins"); } }
-            public string CommonPluginsDataFolder { get { return Path.Combine(CommonPluginsFolder, "Data"); } }
-            public string CommonPluginsInstalledFolder { get { return Path.Combine(CommonPluginsFolder, "Installed"); } }
-            public string CommonWebFilesFolder { get { return Path.Combine(folder, "Web"); } }
-            public string UserDataFolder { get { return folder; } }
-            public string UserPluginsFolder { get { return Path.Combine(folder, "UserPlugins"); } }
-            public string UserPluginsDataFolder { get { return Path.Combine(UserPluginsFolder, "Data"); } }
-        }
     }
 }

@@ -277,25 +277,6 @@ namespace DravoVanSoftware.Tests.Views.Settings
             Assert.Equal(85.5, activity.GetCustomDataValue(number));
             Assert.Equal("Trail shoes", activity.GetCustomDataValue(text));
         }
-
-        private class TestConfiguration : IApplicationConfigurationInfo
-        {
-            private readonly string folder;
-
-            public TestConfiguration(string folder)
-            {
-                this.folder = folder;
-            }
-
-            public string CommonDataFolder { get { return folder; } }
-            public string CommonPluginsFolder { get { return Path.Combine(folder, "Plugins"); } }
-            public string CommonPluginsDataFolder { get { return Path.Combine(CommonPluginsFolder, "Data"); } }
-            public string CommonPluginsInstalledFolder { get { return Path.Combine(CommonPluginsFolder, "Installed"); } }
-            public string CommonWebFilesFolder { get { return Path.Combine(folder, "Web"); } }
-            public string UserDataFolder { get { return folder; } }
-            public string UserPluginsFolder { get { return Path.Combine(folder, "UserPlugins"); } }
-            public string UserPluginsDataFolder { get { return Path.Combine(UserPluginsFolder, "Data"); } }
-        }
     
         private static string SourceFile([CallerFilePath] string source = "")
         {
