@@ -41,23 +41,12 @@ namespace DravoVanSoftware.Tests.Views.Activities
 
         public ActivitiesViewTests()
         {
-            ApplicationConfiguration.LoadConfiguration();
             logbook = new Logbook();
-            application = (TestApplication)FormatterServices.GetUninitializedObject(typeof(TestApplication));
-            GC.SuppressFinalize(application);
-            application.calendar = new TestCalendar();
-            SetField("licenseStatus", new Licensing.LicenseInfo());
-            SetField("preferences", new SystemPreferences(ApplicationConfiguration.Instance));
-            SetField("displayOptions", new DravoVanSoftware.SportTracks.Data.Options.DisplayOptions());
-            SetField("logbook", logbook);
-            SetField("logbookEvents", new DravoVanSoftware.SportTracks.Events.ApplicationLogbookPropertyChangeEvents(application));
+            application = TestApplication.Create(logbook);
+            application.SetField("displayOptions", new DravoVanSoftware.SportTracks.Data.Options.DisplayOptions());
+            application.SetField("logbookEvents", new DravoVanSoftware.SportTracks.Events.ApplicationLogbookPropertyChangeEvents(application));
             SetInstance(application);
             ActivitiesPlugin.Instance.Application = application;
-        }
-
-        private void SetField(string name, object value)
-        {
-            typeof(Application).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(application, value);
         }
 
         /// <summary>Noon of a local day, as the logbook keeps it (UTC).</summary>
@@ -230,7 +219,7 @@ namespace DravoVanSoftware.Tests.Views.Activities
             GC.SuppressFinalize(window);
             sideBar.GetType().GetField("calendar", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(sideBar, new Calendar());
             window.GetType().GetField("sideBar", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(window, sideBar);
-            SetField("mainWindow", window);
+            application.SetField("mainWindow", window);
             ReportsActivityList list = new ReportsActivityList();
             list.Logbook = logbook;
             list.DistanceUnits = Length.Units.Kilometer;
@@ -247,17 +236,6 @@ namespace DravoVanSoftware.Tests.Views.Activities
             Column distance = list.Columns.Single(column => column.Id == DravoVanSoftware.SportTracks.Plugin.Activities.Controls.ActivityList.ColumnIds.TotalDistance);
             Assert.Equal(12.0, double.Parse(list.LabelProvider.GetText(march, distance)), 1);
             Assert.Equal(10.0, double.Parse(list.LabelProvider.GetText(april, distance)), 1);
-        }
-
-        /// <summary>The application with a calendar of its own.</summary>
-        private class TestApplication : Application, IApplication
-        {
-            public TestCalendar calendar;
-
-            ICalendar IApplication.Calendar
-            {
-                get { return calendar; }
-            }
         }
     }
 }

@@ -47,25 +47,13 @@ namespace DravoVanSoftware.Tests.Views.Other
 
         public OtherViewsTests()
         {
-            ApplicationConfiguration.LoadConfiguration();
             logbook = new Logbook();
-            application = (TestApplication)FormatterServices.GetUninitializedObject(typeof(TestApplication));
-            GC.SuppressFinalize(application);
-            application.calendar = new TestCalendar();
-            application.shownViews = new List<KeyValuePair<Guid, string>>();
-            SetField("licenseStatus", new Licensing.LicenseInfo());
-            SetField("preferences", new SystemPreferences(ApplicationConfiguration.Instance));
-            SetField("logbook", logbook);
+            application = TestApplication.Create(logbook);
             SetInstance(application);
             AthletePlugin.Instance.Application = application;
             EquipmentPlugin.Instance.Application = application;
             RoutesPlugin.Instance.Application = application;
             BrowserPlugin.Instance.Application = application;
-        }
-
-        private void SetField(string name, object value)
-        {
-            typeof(Application).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(application, value);
         }
 
         /// <summary>
@@ -160,7 +148,7 @@ namespace DravoVanSoftware.Tests.Views.Other
                 .GetField("allTextControls", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(page);
             Assert.NotEqual("", textBoxes[0].Text);
 
-            SetField("logbook", new Logbook());
+            application.SetField("logbook", new Logbook());
             application.OnPropertyChanged("Logbook");
             Assert.Equal("", textBoxes[0].Text);
         }
@@ -248,23 +236,6 @@ namespace DravoVanSoftware.Tests.Views.Other
             nsmgr.AddNamespace("ns", "");
             BrowserPlugin.Instance.ReadOptions(xmlDoc, nsmgr, node);
             Assert.Contains(BrowserPlugin.Instance.Favorites.RootFolder.Items.OfType<UrlShortcut>(), s => s.Url == "http://127.0.0.1/trails");
-        }
-
-        /// <summary>The application with a calendar of its own, recording the views it is asked to show.</summary>
-        private class TestApplication : Application, IApplication
-        {
-            public TestCalendar calendar;
-            public List<KeyValuePair<Guid, string>> shownViews;
-
-            ICalendar IApplication.Calendar
-            {
-                get { return calendar; }
-            }
-
-            void IApplication.ShowView(Guid viewId, string bookmark)
-            {
-                shownViews.Add(new KeyValuePair<Guid, string>(viewId, bookmark));
-            }
         }
     }
 }
