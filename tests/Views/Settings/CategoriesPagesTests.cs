@@ -11,6 +11,7 @@ using DravoVanSoftware.SportTracks.Util;
 using Xunit;
 
 using Application = DravoVanSoftware.SportTracks.Application;
+using static DravoVanSoftware.Tests.Views.Settings.PrivateMembers;
 namespace DravoVanSoftware.Tests.Views.Settings
 {
     using TreeList = DravoVanSoftware.Common.Visuals.TreeList;
@@ -33,27 +34,6 @@ namespace DravoVanSoftware.Tests.Views.Settings
             SetField(application, "preferences", new SystemPreferences(ApplicationConfiguration.Instance));
             SetField(application, "logbook", logbook);
             SetInstance(application);
-        }
-
-        private static FieldInfo FindField(Type type, string name)
-        {
-            for (; type != null; type = type.BaseType)
-            {
-                FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-                if (field != null)
-                    return field;
-            }
-            throw new MissingFieldException(name);
-        }
-
-        private static void SetField(object target, string name, object value)
-        {
-            FindField(target.GetType(), name).SetValue(target, value);
-        }
-
-        private static T Field<T>(object target, string name)
-        {
-            return (T)FindField(target.GetType(), name).GetValue(target);
         }
 
         [Fact]

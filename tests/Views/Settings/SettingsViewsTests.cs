@@ -28,6 +28,7 @@ using DravoVanSoftware.SportTracks.Util;
 using Xunit;
 
 using Application = DravoVanSoftware.SportTracks.Application;
+using static DravoVanSoftware.Tests.Views.Settings.PrivateMembers;
 
 namespace DravoVanSoftware.Tests.Views.Settings
 {
@@ -63,38 +64,6 @@ namespace DravoVanSoftware.Tests.Views.Settings
             base.Dispose();
             if (Directory.Exists(folder))
                 Directory.Delete(folder, true);
-        }
-
-        private static void SetField(object target, string name, object value)
-        {
-            FindField(target.GetType(), name).SetValue(target, value);
-        }
-
-        private static T Field<T>(object target, string name)
-        {
-            return (T)FindField(target.GetType(), name).GetValue(target);
-        }
-
-        private static FieldInfo FindField(Type type, string name)
-        {
-            for (; type != null; type = type.BaseType)
-            {
-                FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static);
-                if (field != null)
-                    return field;
-            }
-            throw new MissingFieldException(name);
-        }
-
-        private static object Invoke(object target, string name, params object[] args)
-        {
-            for (Type type = target.GetType(); type != null; type = type.BaseType)
-            {
-                MethodInfo method = type.GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-                if (method != null)
-                    return method.Invoke(target, args);
-            }
-            throw new MissingMethodException(name);
         }
 
         /// <summary>
