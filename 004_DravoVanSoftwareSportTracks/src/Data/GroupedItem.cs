@@ -203,6 +203,22 @@ namespace DravoVanSoftware.SportTracks.Data
             return GroupName;
         }
 
+        /// <summary>
+        /// Groups are equal when they are of the same class, on the same path, with equal keys, so
+        /// a list keeps its open and selected groups when it is refreshed with new group objects.
+        /// </summary>
+        public override bool Equals(object obj)
+        {
+            GroupedItem<T> other = obj as GroupedItem<T>;
+            return other != null && other.GetType() == GetType() && other.groupHierarchy == groupHierarchy
+                && object.Equals(other.groupItem, groupItem);
+        }
+
+        public override int GetHashCode()
+        {
+            return (groupHierarchy ?? "").GetHashCode() ^ (groupItem != null ? groupItem.GetHashCode() : 0);
+        }
+
         protected static IList<GroupedItem<U>> GroupItemsByPartsField<U>(IEnumerable<U> items, GroupItemFactory<U> factory,
             ItemFieldValueProvider<U> valueProvider, IComparer<U> comparer)
         {

@@ -153,6 +153,25 @@ namespace DravoVanSoftware.Tests.Views.Other
             Assert.Equal("", textBoxes[0].Text);
         }
 
+        /// <summary>
+        /// The weight chart's span: none for a date before the first entry, the signed change
+        /// over the part of a range that lies on the curve.
+        /// </summary>
+        [Fact]
+        public void WeightChartSpanCoversOnlyTheDatesOnItsCurve()
+        {
+            ((SystemPreferences)application.SystemPreferences).WeightUnits = DravoVanSoftware.Common.Data.Measurement.Weight.Units.Kilogram;
+            logbook.Athlete.InfoEntries.EntryForDate(DateTime.Today.AddDays(-2)).WeightKilograms = 75;
+            logbook.Athlete.InfoEntries.EntryForDate(DateTime.Today).WeightKilograms = 74;
+            DravoVanSoftware.SportTracks.UI.Controls.Chart.AthleteHistoryChart chart = new DravoVanSoftware.SportTracks.UI.Controls.Chart.AthleteHistoryChart();
+            chart.SetAthlete(logbook.Athlete, DateTime.Today.AddDays(-4), DateTime.MinValue);
+            ZedGraph.CurveItem curve = chart.GraphPane.CurveList[0];
+            Assert.Empty(DravoVanSoftware.SportTracks.UI.Controls.Chart.CurveItemSelectionExtensions.Selection(curve).RangeSelection);
+
+            chart.SetSelectedDates(DateTime.Today.AddDays(-4), DateTime.Today.AddDays(1));
+            Assert.Equal("-1.0", DravoVanSoftware.SportTracks.UI.Controls.Chart.CurveItemSelectionExtensions.CalculateSpanLabel(curve, chart.GraphPane));
+        }
+
         [Fact]
         public void TrialAddsTwoEquipmentItemsAndRefusesTheThird()
         {

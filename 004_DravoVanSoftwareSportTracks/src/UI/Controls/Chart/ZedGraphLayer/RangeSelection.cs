@@ -117,6 +117,23 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
             {
                 double t = lower; lower = upper; upper = t;
             }
+            // A range wholly outside the curve's points selects nothing; one that overlaps them
+            // keeps the part that lies on the curve.
+            double first = double.NaN, last = double.NaN;
+            IPointList points = curve.Points;
+            for (int i = 0; points != null && i < points.Count; i++)
+            {
+                if (points[i].IsInvalid)
+                    continue;
+                if (double.IsNaN(first) || points[i].X < first)
+                    first = points[i].X;
+                if (double.IsNaN(last) || points[i].X > last)
+                    last = points[i].X;
+            }
+            if (double.IsNaN(first) || upper < first || lower > last)
+                return;
+            lower = Math.Max(lower, first);
+            upper = Math.Min(upper, last);
             curve.Selection().RangeSelection.Add(new RangeSelection(
                 new PointF((float)lower, (float)YAt(curve, lower)),
                 new PointF((float)upper, (float)YAt(curve, upper))));
