@@ -158,6 +158,8 @@ namespace DravoVanSoftware.SportTracks.MapServer.Terraserver.Services
                     // Removing the finished entry first frees its slot, so the count check below
                     // can start a replacement.
                     downloading.Remove(downloadInfo.TileKey);
+                    if (!bSuccessful)
+                        TerraserverMapsServer.Instance.AddNoTile(downloadInfo.TileInfo);
                     //if we aren't downloading enough threads, start the next one up
                     if (downloadQueue.Count > 0 && downloading.Count < maxThreads)
                     {
