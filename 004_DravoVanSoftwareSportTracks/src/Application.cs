@@ -779,10 +779,12 @@ namespace DravoVanSoftware.SportTracks
         private void DoSetLogbook(DravoVanSoftware.SportTracks.Data.Logbook logbook)
         {
             this.logbook = logbook;
-            logbookEvents.SetLogbookEvents(this.logbook.Events);
+            logbookEvents.SetLogbookEvents(this.logbook != null ? this.logbook.Events : null);
 
             foreach (ISharingServiceConnector connector in SharingServiceConnectorManager.Instance.AllSharingServiceConnectors)
             {
+                if (logbook == null)
+                    break;
                 // Each sharing connector is enabled or disabled according to the flag stored in
                 // the new logbook.
                 connector.SetEnabled(logbook, ((DravoVanSoftware.SportTracks.Data.Logbook)logbook).GetSharingEnabled(connector.Id));
@@ -798,10 +800,13 @@ namespace DravoVanSoftware.SportTracks
             List<IActivity> activities = new List<IActivity>();
             // The activity list is copied under the lock, so the warm-up loop below works on a
             // snapshot rather than the live collection.
-            lock (logbook)
+            DravoVanSoftware.SportTracks.Data.Logbook current = logbook;
+            if (current != null)
             {
-                if (logbook != null)
-                    activities.AddRange(logbook.Activities);
+                lock (current)
+                {
+                    activities.AddRange(current.Activities);
+                }
             }
 
             ActivityInfoCache.Instance.ClearAllInfo();
