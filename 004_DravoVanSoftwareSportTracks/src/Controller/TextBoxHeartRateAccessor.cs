@@ -72,9 +72,9 @@ namespace DravoVanSoftware.SportTracks.Controller
             string text = TextBox.Text.Trim();
             if (text.Length > 0)
             {
-                // Negative input is clamped to zero; text that float.Parse rejects throws here
-                // instead of being caught.
-                newBpm = Math.Max(0, float.Parse(text));
+                // Negative input is clamped to zero; text that cannot be parsed keeps the model value.
+                float parsedBpm;
+                newBpm = float.TryParse(text, out parsedBpm) ? Math.Max(0, parsedBpm) : ModelValue;
             }
 
             return newBpm;
