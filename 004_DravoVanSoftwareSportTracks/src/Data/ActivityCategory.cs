@@ -665,7 +665,10 @@ namespace DravoVanSoftware.SportTracks.Data
                 IActivityCategory category = new ActivityCategory(logbook);
                 // Setting Parent here copies the owner's effective settings into the new category.
                 category.Parent = owner;
-                base.Add(category);
+                if (!Contains(category))
+                {
+                    base.Add(category);
+                }
                 return category;
             }
         }
@@ -800,9 +803,9 @@ namespace DravoVanSoftware.SportTracks.Data
 
         /// <summary>
         /// The first pass looks for an exact, case-insensitive name. With no exact match, a
-        /// category whose name occurs inside the search text is returned. When an exact match
-        /// exists, the result comes from a pass where any name containing the search text
-        /// qualifies. In tree order, that pass can return a different category from the exact one.
+        /// category whose name occurs inside the search text is returned. If that also fails, a
+        /// category whose name contains the search text is returned. An exact match is returned
+        /// as found.
         /// </summary>
         public static IActivityCategory FindCategoryByName(IEnumerable<IActivityCategory> categories, string name, bool bExact)
         {
@@ -811,7 +814,7 @@ namespace DravoVanSoftware.SportTracks.Data
             {
                 res = FindCategoryByName(categories, name, FindStyle.SubstringOfCategory);
             }
-            else
+            if (res == null)
             {
                 res = FindCategoryByName(categories, name, FindStyle.SubstringOfFind);
             }
