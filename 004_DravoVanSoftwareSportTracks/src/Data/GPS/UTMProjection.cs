@@ -127,8 +127,23 @@ namespace DravoVanSoftware.SportTracks.Data.GPS
             // 32.
             int ZoneNumber = (int)(Long + 180.0f) / 6 + 1;
 
-            // Passes the raw longitude. The callee normalises it again and may replace this zone
-            // for Norway or Svalbard.
+            float latitude = point.LatitudeDegrees;
+
+            //special zones for southern Norway and Svalbard
+            if ((latitude >= 56.0 && latitude < 64.0) && (Long >= 3.0 && Long < 12.0))
+                ZoneNumber = 32;
+
+            // Above 72 degrees only odd zones 31 to 37 are used between 0 and 42 east, and each is
+            // widened to cover the even zone next to it.
+            if ((latitude >= 72.0 && latitude < 84.0))
+            {
+                if      (Long >= 0.0 && Long <  9.0)  ZoneNumber = 31;
+                else if (Long >= 9.0 && Long < 21.0)  ZoneNumber = 33;
+                else if (Long >= 21.0 && Long < 33.0) ZoneNumber = 35;
+                else if (Long >= 33.0 && Long < 42.0) ZoneNumber = 37;
+            }
+
+            // Passes the raw longitude. The callee normalises it again and keeps this zone.
             return ToUTM(refEllip, point.LatitudeDegrees, point.LongitudeDegrees, ZoneNumber);
         }
 
@@ -213,29 +228,13 @@ namespace DravoVanSoftware.SportTracks.Data.GPS
             float Esquared = eccentricitySquared / (1.0f - eccentricitySquared);
 
             float Long = longitude;
-            // The wrapped Long feeds the zone exceptions and A. The raw latitude, in degrees, is
-            // kept for the band tests.
+            // The wrapped Long feeds A. The raw latitude, in degrees, is kept for the band tests.
             Long = Long + 180.0f - (int)(Long + 180.0f) / 360 * 360 - 180.0f;
 
-            // Trigonometry needs radians. The degree value is still used for the zone and letter
-            // checks.
+            // Trigonometry needs radians. The degree value is still used for the letter checks.
             float Lat = latitude * ConvertUTM.deg2rad;
 
-            //special zones for southern Norway and Svalbard
-            if ((latitude >= 56.0 && latitude < 64.0) && (Long >= 3.0 && Long < 12.0))
-                ZoneNumber = 32;
-
-            // Above 72 degrees only odd zones 31 to 37 are used between 0 and 42 east, and each is
-            // widened to cover the even zone next to it.
-            if ((latitude >= 72.0 && latitude < 84.0))
-            {
-                if      (Long >= 0.0 && Long <  9.0)  ZoneNumber = 31;
-                else if (Long >= 9.0 && Long < 21.0)  ZoneNumber = 33;
-                else if (Long >= 21.0 && Long < 33.0) ZoneNumber = 35;
-                else if (Long >= 33.0 && Long < 42.0) ZoneNumber = 37;
-            }
-
-            // Computed after the overrides, so the central meridian matches the final zone.
+            // Computed from the zone passed in, so the central meridian matches that zone.
             float LongOrigin = (ZoneNumber - 1) * 6 - 180 + 3;
 
             float LongOriginRad = LongOrigin * ConvertUTM.deg2rad;
