@@ -1526,8 +1526,8 @@ namespace DravoVanSoftware.SportTracks.Data
 			{
 				GroupedItem<IActivity> group = groupedItems[i];
 				int year = (group.GroupItem as YearGroup).Year;
-				DateTime lower = new DateTime(year, 1, 1);
-				DateTime upper = new DateTime(year, 12, 1);
+				DateTime lower = new DateTime(year, ascending ? 1 : 12, 1);
+				DateTime upper = new DateTime(year, ascending ? 12 : 1, 1);
 				// Only the first and last years are trimmed to their first and last existing
 				// months. Every year in between is filled from January to December.
 				if (i == 0 && group.ChildSubGroups.Count > 0)
@@ -1541,10 +1541,9 @@ namespace DravoVanSoftware.SportTracks.Data
                 int addDateTicks = ascending ? 1 : -1;
                 int index = 0;
                 DateTime nextDate = lower;
-                // The loop runs while nextDate is at or before upper and steps by addDateTicks, so
-                // it only terminates when ascending. For a descending list, lower and upper would
-                // need to be swapped.
-                while (nextDate <= upper)
+                // The loop runs while nextDate has not passed upper in the walking direction and
+                // steps by addDateTicks.
+                while (ascending ? nextDate <= upper : nextDate >= upper)
                 {
                     if (index < group.ChildSubGroups.Count)
                     {
