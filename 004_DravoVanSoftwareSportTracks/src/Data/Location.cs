@@ -25,7 +25,7 @@ namespace DravoVanSoftware.SportTracks.Data
             // for the life of the object.
             this.parent = parent;
             this.name = name;
-            hash = FullPath.GetHashCode();
+            hash = StringComparer.CurrentCultureIgnoreCase.GetHashCode(FullPath);
         }
 
         /// <summary>
