@@ -721,6 +721,7 @@ namespace DravoVanSoftware.SportTracks.Data.Preferences
             {
                 base.ReadXml(xmlDoc, nsmgr, node);
 
+                this.Precision = 1; // precision is different than distance filter
                 speed = XmlUtils.ReadAttrib(node, "spd", speed);
 
             }
