@@ -191,6 +191,8 @@ namespace DravoVanSoftware.Common.Visuals.GPS.MapControlLayer
             {
                 // The point test uses the plain bounds, not the grown ones. When bounds overlap,
                 // the first marker in list order wins.
+                if (m.MarkerImage == null)
+                    continue;
                 rectMarker = m.CalculateBounds(drawContext, false, false);
                 if (rectMarker.Contains(ptClient))
                 {
@@ -224,7 +226,7 @@ namespace DravoVanSoftware.Common.Visuals.GPS.MapControlLayer
             foreach( MapMarker m in markers)
             {
                 IGPSLocation location = m.GPSLocation;
-                if( location != null)
+                if( location != null && m.MarkerImage != null)
                 {
                     Point ptLocation = drawContext.Projection.GPSToPixel(
                         drawContext.Center, drawContext.ZoomLevel, location);
