@@ -170,10 +170,10 @@ namespace DravoVanSoftware.Common.Visuals.GPS.MapControlLayer
                 {
                     if (obj is SelectedGPSRoutePoint)
                     {
-                        if (foundOurselves)
+                        if (!Equals(obj))
                             return Size.Empty;
                         else
-                            foundOurselves = true;
+                            break;
                     }
                 }
 
