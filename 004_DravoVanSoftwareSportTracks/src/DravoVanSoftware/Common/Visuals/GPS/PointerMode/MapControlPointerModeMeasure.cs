@@ -59,6 +59,7 @@ namespace DravoVanSoftware.Common.Visuals.GPS.PointerMode
 		{
 			start = null;
 			end = null;
+			bTrackMouseMove = false;
 			control.Selected = null;
 		}
 
