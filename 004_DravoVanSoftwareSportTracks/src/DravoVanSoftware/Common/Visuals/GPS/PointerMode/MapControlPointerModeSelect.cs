@@ -103,12 +103,15 @@ namespace DravoVanSoftware.Common.Visuals.GPS.PointerMode
             // directions counts as a click and keeps this mode active.
             bool empty = selectRangeInfo.IsEmpty;
 
-            Rectangle rect = selectRangeInfo.PixelRect(control.ClientRectangle, control.MapProvider, drawContext.Center, drawContext.ZoomLevel);
-            // Grown by a pixel on each side so the 2-pixel outline drawn on the edge is also
-            // erased.
-            rect.Inflate(1, 1);
+            if (selectRangeInfo.Start != null)
+            {
+               Rectangle rect = selectRangeInfo.PixelRect(control.ClientRectangle, control.MapProvider, drawContext.Center, drawContext.ZoomLevel);
+               // Grown by a pixel on each side so the 2-pixel outline drawn on the edge is also
+               // erased.
+               rect.Inflate(1, 1);
+               control.Invalidate(rect);
+            }
             selectRangeInfo = null;
-            control.Invalidate(rect);
             
             //If a region was dragged, return to the prior pointer mode:
             if (!empty) control.RestorePriorPointerMode();
