@@ -280,8 +280,11 @@ namespace DravoVanSoftware.SportTracks.IO.Import {
 
 							//Only import laps with distance values
 							if (!float.IsNaN(distance)) {
-								// This uses activity without a null check, so a file with laps but
-								// no track, samples or summary start cannot be imported this way.
+								// A file with laps but no track, samples or summary start gets its
+								// activity from the first lap start.
+								if (activity == null) {
+									activity = CreateActivity(importResults, time);
+								}
 								ILapInfo lapInfo = activity.Laps.Add(time, time2);
 
 								if (!float.IsNaN(distance)) {
