@@ -103,6 +103,7 @@ namespace DravoVanSoftware.SportTracks.IO.Import
 								if(fileVersion==105 && values[1].Length > 1)
 								{
 									hasCadence    = (values[1][0]=='0');
+									hasAltitude   = (values[1][0]=='1');
 									hasSpeed      = (values[1][1]=='1');
 								}
 								break;
