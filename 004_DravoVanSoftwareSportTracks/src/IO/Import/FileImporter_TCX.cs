@@ -204,8 +204,8 @@ namespace DravoVanSoftware.SportTracks.IO.Import
 									IActivity newActivity = this.ReadActivity(nextSport.Activity);
 									if (newActivity != null)
 									{
-										// Pass in the FirstSport - for some reason the Next sport activities don't seem to have the Sport value set.
-										this.SetActivityCategory(this.categories, msSession.FirstSport.Activity.Sport, newActivity);
+										// Pass in the FirstSport when present - for some reason the Next sport activities don't seem to have the Sport value set.
+										this.SetActivityCategory(this.categories, ((msSession.FirstSport != null) && (msSession.FirstSport.Activity != null)) ? msSession.FirstSport.Activity.Sport : nextSport.Activity.Sport, newActivity);
 									}
 									++this.currentActivity;
 									this.monitor.PercentComplete = (float)this.currentActivity / (float)this.totalActivities;
