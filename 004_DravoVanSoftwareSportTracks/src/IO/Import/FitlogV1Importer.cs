@@ -137,7 +137,7 @@ namespace DravoVanSoftware.SportTracks.IO.Import
             {
                 try
                 {
-                    activity.Intensity = Math.Max(0, Math.Min(10, (int)double.Parse(inActivity.Intensity.Value)));
+                    activity.Intensity = Math.Max(0, Math.Min(10, (int)double.Parse(inActivity.Intensity.Value, System.Globalization.CultureInfo.InvariantCulture)));
                 }
                 catch { } // Ignore bad import data. N.b. don't use anything but target compatible parsers.
             }
