@@ -204,6 +204,7 @@ namespace DravoVanSoftware.SportTracks.IO.Import
         act.PowerWattsTrack = new NumericTimeDataSeries2();
 
         DateTime actualStartTime = inActivity.Track.StartTime;
+        if (inActivity.Track.pt != null)
         foreach (pt p1 in inActivity.Track.pt)
         {
           DateTime t = actualStartTime.AddSeconds(p1.tm);
