@@ -247,7 +247,7 @@ namespace DravoVanSoftware.SportTracks.IO.Import
             activity.TotalHemoglobinConcentrationTrack = new NumericTimeDataSeries2();
             activity.SaturatedHemoglobinPercentTrack = new NumericTimeDataSeries2();
             DateTime curTime = inActivity.Track.StartTime;
-            foreach (pt pt in inActivity.Track.pt)
+            foreach (pt pt in inActivity.Track.pt ?? new pt[0])
             {
                // Each point's time is its offset in seconds from the track start, so tm = 90 on a
                // 10:00:00 start gives 10:01:30.
