@@ -111,7 +111,13 @@ namespace DravoVanSoftware.SportTracks.Jobs
 
         public void RunScheduledJobs()
         {
-            foreach (QueuedJob queuedJob in this.jobQueue)
+            List<QueuedJob> jobs;
+            lock (this.jobQueue)
+            {
+                jobs = new List<QueuedJob>(this.jobQueue);
+                this.jobQueue.Clear();
+            }
+            foreach (QueuedJob queuedJob in jobs)
             {
                 this.RunJob(queuedJob);
             }
