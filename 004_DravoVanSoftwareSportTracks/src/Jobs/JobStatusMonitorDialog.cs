@@ -272,12 +272,12 @@ namespace DravoVanSoftware.SportTracks.Jobs
             // Seven ticks at 200 ms is about 1.4 s. A finished job shows the dialog only for a
             // non-Ok result, and JobCompleted runs first because SetCompleted invokes it only once
             // the dialog is visible. An unfinished job shows the dialog only while it is under
-            // half done.
+            // half done; otherwise the timer keeps running until the job finishes.
             if (delayShowTickCount > 6 || bCompleted)
             {
-                timer.Enabled = false;
                 if (bCompleted)
                 {
+                    timer.Enabled = false;
                     if (GetJobResults().FinishStatus != JobResults.FinishStatusType.Ok)
                     {
                         JobCompleted();
@@ -286,6 +286,7 @@ namespace DravoVanSoftware.SportTracks.Jobs
                 }
                 else if (percentComplete < 0.5)
                 {
+                    timer.Enabled = false;
                     ShowDialog();
                 }
             }
