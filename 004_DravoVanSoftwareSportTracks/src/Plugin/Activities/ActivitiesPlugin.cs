@@ -287,13 +287,13 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities
                 if (this.logbook != null)
                 {
                     // Detach from logbook events
-                    this.Application.Logbook.SpeedZones.CollectionChanged -=
+                    this.logbook.SpeedZones.CollectionChanged -=
                         new DravoVanSoftware.Common.Data.NotifyCollectionChangedEventHandler<IZoneCategory>(OnLogbookSpeedZonesCollectionChanged);
-                    this.Application.Logbook.HeartRateZones.CollectionChanged -=
+                    this.logbook.HeartRateZones.CollectionChanged -=
                         new DravoVanSoftware.Common.Data.NotifyCollectionChangedEventHandler<IZoneCategory>(OnLogbookHeartRateZonesCollectionChanged);
-                    this.Application.Logbook.CadenceZones.CollectionChanged -=
+                    this.logbook.CadenceZones.CollectionChanged -=
                         new DravoVanSoftware.Common.Data.NotifyCollectionChangedEventHandler<IZoneCategory>(OnLogbookCadenceZonesCollectionChanged);
-                    this.Application.Logbook.PowerZones.CollectionChanged -=
+                    this.logbook.PowerZones.CollectionChanged -=
                         new DravoVanSoftware.Common.Data.NotifyCollectionChangedEventHandler<IZoneCategory>(OnLogbookPowerZonesCollectionChanged);
                 }
 
