@@ -1732,11 +1732,12 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities.Controls
     void OnLogbookActivitiesCollectionChanged(object sender,
       NotifyCollectionChangedEventArgs<IActivity> e)
     {
-      // Reset and Replace only invalidate; the listener set and rows are rebuilt only on Add, Move
-      // and Remove.
+      // The listener set and rows are rebuilt on Add, Move, Remove, Replace and Reset.
       if (e.Action == NotifyCollectionChangedAction.Add ||
           e.Action == NotifyCollectionChangedAction.Move ||
-          e.Action == NotifyCollectionChangedAction.Remove)
+          e.Action == NotifyCollectionChangedAction.Remove ||
+          e.Action == NotifyCollectionChangedAction.Replace ||
+          e.Action == NotifyCollectionChangedAction.Reset)
       {
         AddActivityListeners();
         RefreshRowData();
