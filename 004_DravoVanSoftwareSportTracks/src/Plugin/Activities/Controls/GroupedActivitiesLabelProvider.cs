@@ -1402,13 +1402,13 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities.Controls
 
 		private string TextOrYes(string text, bool value)
 		{
-			// A null note always shows "Yes". An empty note shows "Yes" only when the flag is set.
+			// A null or empty note shows "Yes" only when the flag is set.
 			// Otherwise the note's own text is shown.
-			if (text == null || (text.Length == 0 && value))
+			if ((text == null || text.Length == 0) && value)
 			{
 				return CommonResources.Text.LabelYes;
 			}
-			return text;
+			return text == null ? "" : text;
 		}
 
 		private string DaysText(int total)
