@@ -171,6 +171,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities.Preferences
       }
 
       {
+        allReports.Clear();
         XmlNodeList reportsList = node.SelectNodes("ns:Reports/ns:Report", nsmgr);
         foreach (XmlElement reportNode in reportsList)
         {
