@@ -209,7 +209,8 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView
             foreach (IActivity activity in items)
             {
                 // Category filter only; the date tests below use local start time.
-                if (!ActivityCategory.IsDecendant(ActivityCategoryFilter, activity.Category))
+                if (ActivityCategoryFilter != null && activity.Category != ActivityCategoryFilter &&
+                    !ActivityCategory.IsDecendant(ActivityCategoryFilter, activity.Category))
                 {
                     continue;
                 }
