@@ -757,8 +757,8 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView
                // new category lies under that root, so the activity stays visible in the list.
                if (!ActivityCategory.IsDecendant(filter, activity.Category))
                {
-                  IActivityCategory selectedCategory = ActivityCategory.FindCategoryById(logbook.ActivityCategories, ActivityCategory.MyCategories_ID);
-                  IActivityCategory friendsCategory = ActivityCategory.FindCategoryById(logbook.ActivityCategories, ActivityCategory.MyFriendsCategories_ID);
+                  IActivityCategory selectedCategory = ActivityCategory.FindCategoryById(application.Logbook.ActivityCategories, ActivityCategory.MyCategories_ID);
+                  IActivityCategory friendsCategory = ActivityCategory.FindCategoryById(application.Logbook.ActivityCategories, ActivityCategory.MyFriendsCategories_ID);
                   if (ActivityCategory.IsDecendant(friendsCategory, activity.Category))
                      selectedCategory = friendsCategory;
                   application.DisplayOptions.SelectedCategoryFilter = selectedCategory;
