@@ -279,8 +279,8 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView
             {
                GroupedActivities allActivities = GroupedActivities.CreateTotalsRow((IActivityCategory)null, actList);
                avgPowerTextBox.Text = TextUtils.ToString(allActivities.AveragePower, "0.0");
-               // The max box takes the totals row's MaximumAveragePower value.
-               maxPowerTextBox.Text = TextUtils.ToString(allActivities.MaximumAveragePower, "0.0");
+               // The max box takes the totals row's MaximumPower value.
+               maxPowerTextBox.Text = TextUtils.ToString(allActivities.MaximumPower, "0.0");
             }
          }
       }
