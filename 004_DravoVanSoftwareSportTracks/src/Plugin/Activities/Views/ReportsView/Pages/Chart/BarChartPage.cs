@@ -191,7 +191,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities.Views.ReportsView.Pages
 
 		private IList<IActivityReportChartDataProvider> GetAvailableSecondaryTypes(ILogbook logbook)
 		{
-			return GetAvailableDataTypes(logbook, ChartDataSeriesType.Bar);
+			return GetAvailableDataTypes(logbook, ChartDataSeriesType.Line);
 		}
 
 		/// <summary>
