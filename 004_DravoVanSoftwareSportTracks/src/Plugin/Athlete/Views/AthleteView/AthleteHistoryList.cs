@@ -863,14 +863,14 @@ namespace DravoVanSoftware.SportTracks.Plugin.Athlete.Views.AthleteView {
          }
 
          /// <summary>
-         /// A null note always shows "Yes", even when the flag is false. An empty note shows "Yes"
-         /// only when flagged; otherwise the note itself is shown.
+         /// A null or empty note shows "Yes" only when flagged; otherwise the note itself is shown,
+         /// or "" for a null note.
          /// </summary>
          private string TextOrYes(string text, bool value) {
-            if (text == null || (text.Length == 0 && value)) {
+            if ((text == null || text.Length == 0) && value) {
                return CommonResources.Text.LabelYes;
             }
-            return text;
+            return text ?? "";
          }
 
          private bool ElementHasPhoto(object element) {
