@@ -264,9 +264,9 @@ namespace DravoVanSoftware.SportTracks.Plugin.Athlete.Views.AthleteView.Pages
                 field.PropertyChanged -= OnCustomDataFieldDefinitionPropertyChanged;
             }
 
-            // The tracked list is rebuilt from the event's new items, filtered to athlete-entry
-            // definitions. With no logbook, the list is empty.
-            fields = Logbook == null ? new List<ICustomDataFieldDefinition>() : CustomDataFieldDefinition.FieldDefinitionsForObjectType(e.NewItems, typeof(IAthleteInfoEntry));
+            // The tracked list is rebuilt from all of the logbook's definitions, filtered to
+            // athlete-entry definitions. With no logbook, the list is empty.
+            fields = Logbook == null ? new List<ICustomDataFieldDefinition>() : CustomDataFieldDefinition.FieldDefinitionsForObjectType(Logbook.CustomDataFieldDefinitions, typeof(IAthleteInfoEntry));
 
             foreach (ICustomDataFieldDefinition field in fields)
             {
