@@ -503,6 +503,8 @@ namespace DravoVanSoftware.SportTracks.Plugin.Routes.Views.RoutesView.Pages
     {
       selectedDistance = null;
       IRoute route = SelectedRoute;
+      if (route == null)
+        return;
 
       // Only the first entry whose reference id matches the route counts. A match on a route
       // without a GPS route is treated as no selection, leaving selectedDistance null.
