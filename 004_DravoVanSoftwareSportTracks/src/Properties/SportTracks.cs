@@ -615,7 +615,7 @@ namespace DravoVanSoftware.SportTracks.Util {
                         // The document path is passed as the command-line argument, so the viewer
                         // opens it on start-up. A failed launch is swallowed by the empty catch
                         // that follows.
-                        System.Diagnostics.Process.Start(executabelPath, tempFileName);
+                        System.Diagnostics.Process.Start(executabelPath, "\"" + tempFileName + "\"");
 
                         // Here the wait is applied even if a viewer was already running, and it is
                         // measured from the clock set at the start of the method. This gives a
