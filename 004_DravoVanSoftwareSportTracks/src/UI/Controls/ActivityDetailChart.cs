@@ -996,6 +996,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
             case ChartType.PowerBalanceTime:
             case ChartType.PowerBalanceDataTrack:
                label = CommonResources.Text.LabelPowerBalance;
+               formatter = new PowerBalanceFormatter();
                break;
             case ChartType.TotalHemoglobinConcentrationDistance:
             case ChartType.TotalHemoglobinConcentrationTime:
@@ -1142,7 +1143,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
                track = activity.VerticalOscillationMillimetersTrack;
                if (track != null && track.Count > 0)
                {
-                  FillChartDataSeries(activity, xAxisOrigin, dataSeries, track, xType, 0.1);
+                  FillChartDataSeries(activity, xAxisOrigin, dataSeries, track, xType, 1.0);
                }
                break;
             case ChartType.GroundContactTimeDistance:
@@ -1230,7 +1231,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
                track = activity.VerticalOscillationMillimetersTrack;
                if (track != null && track.Count > 0)
                {
-                  FillChartDataSeries(activity, xAxisOrigin, dataSeries, track, xType, 0.1);
+                  FillChartDataSeries(activity, xAxisOrigin, dataSeries, track, xType, 1.0);
                }
                break;
             case ChartType.GroundContactTimeDataTrack:
@@ -1764,10 +1765,11 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
                case ChartType.ZoneSpeed:
                case ChartType.ZoneSpeedVsAverage:
                {
-                  // Pads the lower bound by a quarter of the value range and never goes below 0.
+                  // Pads the lower bound by a quarter of the value range. It never goes below 0,
+                  // except for the vs-average chart, whose values can be negative.
                   // Example: zone speeds from 10 to 14 give adjust 1 and YMin 9.
                   float adjust = (maxYValue - previousY) * 0.25f;
-                  previousY = Math.Max(0, previousY - adjust);
+                  previousY = (type == ChartType.ZoneSpeedVsAverage) ? previousY - adjust : Math.Max(0, previousY - adjust);
                   break;
                }
             }
