@@ -54,10 +54,8 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
     /// <param name="end"></param>
     public void SetAthlete(IAthlete athlete, DateTime start, DateTime end)
     {
-      // xAxisOrigin comes from the previous athlete's data. It is reset when the new athlete's
-      // series are built.
-      if (start < xAxisOrigin)
-        start = xAxisOrigin;
+      // xAxisOrigin is reset when the new athlete's series are built, so the start is clamped
+      // after the athlete is assigned.
       this.selectedDateStart = start;
 
       // The chart never extends past today, which matches the last point being carried forward to
@@ -66,6 +64,12 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
         end = DateTime.Today;
       this.selectedDateEnd = end;
       Athlete = athlete;
+      // DateTime.MinValue means no selection and is not clamped.
+      if (start != DateTime.MinValue && start < xAxisOrigin)
+      {
+        this.selectedDateStart = xAxisOrigin;
+        RefreshSelectedRanges();
+      }
     }
 
     /// <summary>
