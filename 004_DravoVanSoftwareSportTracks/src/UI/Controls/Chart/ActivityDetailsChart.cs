@@ -71,13 +71,14 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
                 if (this.activity != null)
                     this.activity.PropertyChanged -= new PropertyChangedEventHandler(OnActivityPropertyChanged);
 
-                // The zone is set before the new activity is stored. The time and distance ranges
-                // derived here use the activity that is still current.
-                SelectedZone = selectedZone;
                 if (activity != null)
                     activity.PropertyChanged += new PropertyChangedEventHandler(OnActivityPropertyChanged);
                 
                 this.activity = activity;
+
+                // The zone is set after the new activity is stored. The time and distance ranges
+                // derived here use the new activity.
+                SelectedZone = selectedZone;
 
                 // Data is rebuilt before selected ranges are redrawn, because
                 // RefreshSelectedRanges adds ranges to the curves that now exist.
@@ -137,12 +138,13 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
                     // selection.
                     if (CategoriesChanged(zoneCategory, value))
                     {
+                        zoneCategory = value;
                         selection.Clear();                            
                         RefreshData(true);
                     }
                     
-                    // This is assigned after RefreshData, so the refresh triggered by a category
-                    // change still runs with the previous zoneCategory.
+                    // This is assigned before RefreshData, so the refresh triggered by a category
+                    // change runs with the new zoneCategory.
                     zoneCategory = value;
                 }
             }
