@@ -212,6 +212,11 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
                     }
                 }
 
+                // A zone grouping without a resolved category has no labels and no values.
+                else if ((zoneGroupByType != GroupedActivities.ZoneGroupBy.None) && (zoneGroupByCategory == null))
+                {
+                }
+
                 // INamedLowHighZone related high/low values.
                 else if (zoneGroupByType != GroupedActivities.ZoneGroupBy.None)
                 {
