@@ -197,7 +197,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
 					}
 
 					IList<ChartDataSeriesInfo<GroupedActivities>> cdsStacks = chartDataProvider.GetGroupedData(gsStack);
-					if ((cdsStacks.Count == 1) && (cdsStacks[0].Values.Count > 0))
+					if (cdsStacks.Count == 1)
 					{
 						ChartDataSeriesInfo<GroupedActivities> cdsStack = cdsStacks[0];
 						Dictionary<string, float> stackValues = new Dictionary<string, float>();
@@ -217,13 +217,13 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
 							if (stackValues.ContainsKey(stackName))
 								value = stackValues[stackName];
 
-							// Each series is created by the first period that returns data and
-							// takes that provider's colour; periods whose provider returns nothing
-							// add no point to any series.
+							// Each series is created by the first period and takes that provider's
+							// colour; a period whose provider returns no values adds zero points,
+							// so the bars stay under their period labels.
 							if (stackData.Count <= i)
 								stackData.Add(new ChartDataSeriesInfo<float>(ChartDataSeriesType.StackedBar, cdsStack.Color));
 							// Missing or NaN values are drawn as zero height so every series keeps
-							// one point per period that returned data and the stacks stay aligned.
+							// one point per period and the stacks stay aligned.
 							if (float.IsNaN(value))
 								value = 0;
 							if (value != 0f)
@@ -236,20 +236,20 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
 				{
 					// Binned zone category list
 					IList<ChartDataSeriesInfo<INamedLowHighZone>> cdsZones = chartDataProvider.GetZoneData(ga.AllContainedItems, zoneGroupByType, zoneCategory);
-					if ((cdsZones.Count == 1) && (cdsZones[0].Values.Count > 0))
+					if (zoneCategory != null)
 					{
-						ChartDataSeriesInfo<INamedLowHighZone> cdsZone = cdsZones[0];
-						// zoneCategory is known to be non-null here, because with no zone category
-						// the provider returns no series and this branch is skipped.
+						ChartDataSeriesInfo<INamedLowHighZone> cdsZone = ((cdsZones.Count == 1) && (cdsZones[0].Values.Count > 0)) ? cdsZones[0] : null;
+						// A period whose provider returns no zone data still adds a zero point to
+						// every zone, so the bars stay under their period labels.
 						for (int i = 0; i < zoneCategory.Zones.Count; ++i)
 						{
 							INamedLowHighZone zone = zoneCategory.Zones[i];
 							float value = float.NaN;
-							if (cdsZone.Values.ContainsKey(zone))
+							if ((cdsZone != null) && cdsZone.Values.ContainsKey(zone))
 								value = cdsZone.Values[zone];
 
 							if (stackData.Count <= i)
-								stackData.Add(new ChartDataSeriesInfo<float>(ChartDataSeriesType.StackedBar, cdsZone.Color));
+								stackData.Add(new ChartDataSeriesInfo<float>(ChartDataSeriesType.StackedBar, (cdsZone != null) ? cdsZone.Color : Color.Empty));
 							if (float.IsNaN(value))
 								value = 0;
 							if (value != 0f)
