@@ -44,10 +44,11 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
          {
             // Any preference change redraws the chart, because units are read from preferences
             // each time data is added.
-            RoutesPlugin.Instance.Application.SystemPreferences.PropertyChanged += delegate(object sender, PropertyChangedEventArgs e)
+            systemPreferencesChanged = delegate(object sender, PropertyChangedEventArgs e)
             {
                RefreshData(true);
             };
+            RoutesPlugin.Instance.Application.SystemPreferences.PropertyChanged += systemPreferencesChanged;
          }
 
          // Live dragging and a finished selection both report through the same handler.
@@ -395,5 +396,16 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
       private static IDictionary<string, IRouteDetailChartDataProvider> standardCharts;
 
       private IRoute route = null;
+      private PropertyChangedEventHandler systemPreferencesChanged = null;
+
+      protected override void Dispose(bool disposing)
+      {
+         if (disposing && systemPreferencesChanged != null && RoutesPlugin.Instance.Application != null)
+         {
+            RoutesPlugin.Instance.Application.SystemPreferences.PropertyChanged -= systemPreferencesChanged;
+            systemPreferencesChanged = null;
+         }
+         base.Dispose(disposing);
+      }
    }
 }
