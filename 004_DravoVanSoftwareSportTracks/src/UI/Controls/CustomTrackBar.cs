@@ -115,11 +115,11 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
 
         int CurrentTickXCoordinate()
         {
-            // Value is used without subtracting Minimum, so the mapping is only linear from the
-            // left edge when Minimum is 0. Example: track width 100, thumb 8, Value 5, range 0..10
+            // Value is offset by Minimum, so the mapping is linear from the left edge of the
+            // track. Example: track width 100, thumb 8, Value 5, range 0..10
             // gives X + 93 * 5 / 10 = X + 46. Maximum equal to Minimum divides by zero and yields
             // infinity or NaN before the cast.
-            return (int)(trackRectangle.X + (double)(trackRectangle.Width - thumbRectangle.Width + 1) * Value / (Maximum - Minimum));
+            return (int)(trackRectangle.X + (double)(trackRectangle.Width - thumbRectangle.Width + 1) * (Value - Minimum) / (Maximum - Minimum));
         }
 
         protected override void OnPaint(System.Windows.Forms.PaintEventArgs e)
@@ -246,6 +246,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
 
         protected override void OnMouseDown(MouseEventArgs e)
         {
+            base.OnMouseDown(e);
             // Only a press on the thumb itself starts a thumb drag; other presses just repaint.
             if (thumbRectangle.Contains(e.Location))
             {
@@ -257,6 +258,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
 
         protected override void OnMouseUp(MouseEventArgs e)
         {
+            base.OnMouseUp(e);
             if (thumbClicked)
             {
                 Point p = e.Location;
@@ -277,6 +279,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
 
         protected override void OnMouseMove(MouseEventArgs e)
         {
+            base.OnMouseMove(e);
             // While the thumb is held, hover tracking is skipped so the pressed look stays.
             if (!thumbClicked)
             {
