@@ -647,7 +647,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
                         prevX = float.NaN;
                         // The running total starts from the item's ExtraKilometersUsed rather than
                         // zero, so the first point already includes it.
-                        float distance = equipmentItem.ExtraKilometersUsed;
+                        float distance = equipmentItem.ExtraKilometersUsed * 1000.0f;
                         #region Get data
                         foreach (KeyValuePair<DateTime, IActivity> kvp in activities)
                         {
