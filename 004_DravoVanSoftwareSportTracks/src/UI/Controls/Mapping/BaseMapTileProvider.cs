@@ -116,10 +116,10 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Mapping
                 if (fraction > 0)
                     tileSize += 1;
 
-                // The tile count per row is 2^(17 - zoomLevel); at zoom 15 that gives 4 rows. Rows
-                // outside this range lie past the poles and are skipped, while columns are left to
-                // the derived provider to wrap.
-                int xLimit = (int)Math.Pow (2.0, 17 - zoomLevel);
+                // The tile count per row is 2^(17 - ceiling(zoomLevel + zoomFactor)); at zoom 15 that
+                // gives 4 rows. Rows outside this range lie past the poles and are skipped, while
+                // columns are left to the derived provider to wrap.
+                int xLimit = (int)Math.Pow (2.0, 17 - Math.Ceiling (zoomLevel + zoomFactor));
                 for (int i = xStart; i <= xEnd; i++)
                 {
                     ptTile.Y = imageStart.Y;
@@ -176,9 +176,9 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Mapping
                 if (fraction > 0)
                     tileSize += 1;
 
-                // Rows are limited by the same 2^(17 - zoomLevel) range used in HasMissing, so
-                // both methods walk the same set of tiles.
-                int xLimit = (int)Math.Pow (2.0, 17 - zoomLevel);
+                // Rows are limited by the same 2^(17 - ceiling(zoomLevel + zoomFactor)) range used
+                // in HasMissing, so both methods walk the same set of tiles.
+                int xLimit = (int)Math.Pow (2.0, 17 - Math.Ceiling (zoomLevel + zoomFactor));
                 for (int i = xStart; i <= xEnd; i++)
                 {
                     ptTile.Y = imageStart.Y;
