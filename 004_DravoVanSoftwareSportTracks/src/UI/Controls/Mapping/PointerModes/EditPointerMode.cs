@@ -993,7 +993,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Mapping.PointerModes {
             // No insert when no entry lies on or before the distance; the route must then also
             // have an entry after that index for the overlay.
             editInsertIndexBefore = GPSUtils.EntryIndexOnOrBeforeDistance(distanceTrack, distanceMeters);
-            if (editInsertIndexBefore == -1 || editInsertIndexBefore >= gpsRoute.Count) {
+            if (editInsertIndexBefore == -1 || editInsertIndexBefore >= gpsRoute.Count - 1) {
                return;
             }
 
@@ -1166,9 +1166,9 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Mapping.PointerModes {
                               deltaAngle -= 360;
                            double blendedAngle = lastOffsetAngle + deltaAngle / 2;
                            offsetRouteSegment.Add(GetOffsetPoint(fromPoint, blendedAngle, routeSettings.AutorouteRoadSide, offsetDistance));
-                           if (i == routeSegment.Count - 1) {
-                              offsetRouteSegment.Add(GetOffsetPoint(toPoint, offsetAngle, routeSettings.AutorouteRoadSide, offsetDistance));
-                           }
+                        }
+                        if (i == routeSegment.Count - 1) {
+                           offsetRouteSegment.Add(GetOffsetPoint(toPoint, offsetAngle, routeSettings.AutorouteRoadSide, offsetDistance));
                         }
                         lastOffsetAngle = offsetAngle;
                      }
