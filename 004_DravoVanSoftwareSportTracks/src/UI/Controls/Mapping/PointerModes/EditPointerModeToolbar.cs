@@ -255,6 +255,10 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Mapping.PointerModes
 			// at dispose time, including one swapped in by routeControl_MapControlChanged.
 			this.Disposed += delegate(object sender, EventArgs e)
 			{
+				if (Application.Instance != null)
+				{
+					Application.Instance.SystemPreferences.PropertyChanged -= new System.ComponentModel.PropertyChangedEventHandler(SystemPreferences_PropertyChanged);
+				}
 				pointerMode.RefreshToolbar -= new EventHandler(pointerMode_RefreshToolbar);
 				routeControl.ItemsChanged -= new EventHandler(routeControl_ItemsChanged);
 				routeControl.SelectedItemsChanged -= new EventHandler(routeControl_SelectedItemsChanged);
