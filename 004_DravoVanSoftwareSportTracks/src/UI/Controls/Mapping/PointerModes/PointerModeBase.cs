@@ -62,9 +62,9 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Mapping.PointerModes
       public bool IsMouseInControlBounds(IMapControl mapControl)
       {
         // Check whether the mouse is inside the bounds of the map.
-        System.Drawing.Rectangle rect = mapControl.Control.Bounds;
+        System.Drawing.Rectangle rect = mapControl.Control.ClientRectangle;
         System.Drawing.Point pt = mousePixelLocation;
-        pt.Offset(rect.Width / 2, rect.Height / 2);
+        pt.Offset(mapControl.Control.Width / 2, mapControl.Control.Height / 2);
         return rect.Contains(pt);
       }
 
