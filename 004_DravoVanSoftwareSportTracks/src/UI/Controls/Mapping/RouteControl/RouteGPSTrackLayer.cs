@@ -133,6 +133,8 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Mapping.RouteControl
             {
                 if (RouteControl.Visible)
                 {
+                    ClearOverlays();
+                    ClearInfoBoxOverlay();
                     RefreshOverlays();
                 }
                 else
