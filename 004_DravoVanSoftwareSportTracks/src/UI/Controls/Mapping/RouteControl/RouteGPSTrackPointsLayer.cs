@@ -100,6 +100,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Mapping.RouteControl
                 }
                 if (RouteControl.Visible)
                 {
+                    ClearOverlays();
                     RefreshOverlays();
                 }
                 else
