@@ -213,6 +213,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Mapping.RouteControl
       }
       protected override void OnRouteControlItemsChanged(object sender, EventArgs e)
       {
+         cachedInfo = null;
          RefreshOverlays();
       }
       protected override void OnRouteControlSelectedItemsChanged(object sender, EventArgs e)
@@ -484,16 +485,18 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Mapping.RouteControl
                bool isSelected = true;
                foreach (IRouteControlItem item in cluster.Items)
                {
-                  if (itemsToSelect.ContainsKey(item))
-                     itemsToSelect.Remove(item);
-                  else
+                  if (!itemsToSelect.ContainsKey(item))
                   {
                      isSelected = false;
                      break;
                   }
                }
                if (isSelected)
+               {
+                  foreach (IRouteControlItem item in cluster.Items)
+                     itemsToSelect.Remove(item);
                   selectedClusters.Add(cluster);
+               }
             }
 
             // Build new list of selected items
