@@ -136,8 +136,8 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Mapping
         /// and Upper at each index, so order matters.
         /// </summary>
         private bool Equals<T>(
-            IValueRangeSeries<T> lhs,
-            IValueRangeSeries<T> rhs)
+            IList<IValueRange<T>> lhs,
+            IList<IValueRange<T>> rhs)
         {
             if ((lhs == null) && (rhs == null))
                 return true;
