@@ -312,7 +312,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
                         if (item.Item.GPSRoute != null)
                             routeSelections.Add(selection);
                     }
-                    else if (item.Item.GPSRoute.Count > 0)
+                    else if (item.Item.GPSRoute != null && item.Item.GPSRoute.Count > 0)
                     {
                         points.Add(item.Item.GPSRoute[0].Value);
                     }
@@ -729,6 +729,8 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
 
         protected override void Dispose(bool disposing)
         {
+            if (disposing && Application.Instance != null)
+                ((System.ComponentModel.INotifyPropertyChanged)Application.Instance.SystemPreferences).PropertyChanged -= SystemPreferences_PropertyChanged;
             if (disposing && (components != null))
             {
                 components.Dispose();
