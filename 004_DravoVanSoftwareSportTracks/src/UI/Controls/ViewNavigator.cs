@@ -274,8 +274,9 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
 		protected override void ScaleControl(SizeF factor, BoundsSpecified specified)
 		{
 			base.ScaleControl(factor, specified);
-			// The banner is scaled explicitly as well so its heading font follows the new scale.
-			panelHeading.Scale(factor);
+			// The banner is scaled with the other child controls; the subtitle is placed again
+			// beside the scaled title.
+			PositionControls();
 		}
 
 		///<summary>
