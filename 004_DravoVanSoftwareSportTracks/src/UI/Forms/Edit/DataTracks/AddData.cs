@@ -190,6 +190,7 @@ namespace DravoVanSoftware.SportTracks.UI.Forms.Edit.DataTracks
 					value = (float)Math.Round(entry.Value, 1);
 				initialFocus = txtValueStartTime;
 
+				RefreshAll();
 				return;
 			}
 
