@@ -919,13 +919,9 @@ namespace DravoVanSoftware.SportTracks.UI.Forms.Edit.DataTracks
             dataSeries[currentDataTrack] = newData;
 
          // Reset track start time
-         if ( trackStartTime == DateTime.MinValue )
+         if ( !trackChanged[currentDataTrack] || trackStartTime == DateTime.MinValue || SelectedDataSeries.Count == 0 )
          {
-            trackStartTime = SelectedDataSeries.StartTime;
-         }
-         else if ( SelectedDataSeries.Count == 0 )
-         {
-            trackStartTime = DateTime.MinValue;
+            ResetStartTime();
          }
          else
             // An edit that moved the series' first point moves the start with it, keeping any
@@ -997,6 +993,7 @@ namespace DravoVanSoftware.SportTracks.UI.Forms.Edit.DataTracks
 
                // Replace the selected data set
                dataSeries[currentDataTrack] = newDataTrack;
+               SetDataSeries( newDataTrack );
             }
          }
          else
