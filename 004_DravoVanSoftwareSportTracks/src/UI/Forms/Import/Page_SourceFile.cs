@@ -677,7 +677,10 @@ namespace DravoVanSoftware.SportTracks.UI.Forms.Import
                }
             }
 
-            files.Add( filename );
+            if ( extensionImporters.ContainsKey( extension ) )
+            {
+               files.Add( filename );
+            }
          }
 
          wizard.ImportTask = new MultifileImporter( files, extensionImporters );
