@@ -179,7 +179,7 @@ namespace DravoVanSoftware.SportTracks.UI
             ((INotifyPropertyChanged)currentView).PropertyChanged -= viewPropertyChangedHandler;
             ((INotifyPropertyChanged)currentView).PropertyChanged += viewPropertyChangedHandler;
             // Showing the already visible view does nothing else.
-            if (currentView != currentVisibleView)
+            if (currentView != currentVisibleView || (viewControls.ContainsKey(currentView) && !viewControls[currentView].Visible))
             {
                 // Created once per view. A view whose creation failed keeps its error panel and is
                 // not retried.
@@ -228,7 +228,7 @@ namespace DravoVanSoftware.SportTracks.UI
                     control.Visible = true;
                     // The panel scrolls when it is smaller than the control's MinimumSize.
                     viewContentPanel.AutoScrollMinSize = control.MinimumSize;
-                    if (currentVisibleView != null && viewControls.ContainsKey(currentVisibleView))
+                    if (currentVisibleView != null && currentVisibleView != currentView && viewControls.ContainsKey(currentVisibleView))
                     {
                         //remove the currentVisibleView
                         viewControls[currentVisibleView].Visible = false;
