@@ -1663,6 +1663,10 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
                                             }
                                         }
                                     }
+                                    else
+                                    {
+                                        cd = meters - detail.StartDistanceMeters;
+                                    }
                                     existingLap.TotalDistanceMeters -= cd;
                                 }
 
