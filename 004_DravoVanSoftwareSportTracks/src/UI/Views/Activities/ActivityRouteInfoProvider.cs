@@ -135,7 +135,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
                     // start with one 120 s pause inside gives 8:00.
                     TimeSpan span = Common.Data.Algorithm.DateTimeRangeSeries.TimeNotPaused(
                         movingMetersTrack.StartTime,
-                        movingMetersTrack.StartTime.AddSeconds(location.ElapsedSeconds),
+                        route.StartTime.AddSeconds(location.ElapsedSeconds),
                         info.NonMovingTimes);
                     return DravoVanSoftware.Common.Data.Measurement.Time.ToString(span);
                 }
