@@ -1029,17 +1029,17 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Athlete
          }
 
          /// <summary>
-         /// An empty text becomes Yes when the flag is set, and so does a null text. Any other text
+         /// An empty or null text becomes Yes when the flag is set. Any other text
          /// is shown as is.
          /// </summary>
          private string TextOrYes(string text, bool value)
          {
-            if (text == null || (text.Length == 0 && value == true))
+            if ((text == null || text.Length == 0) && value == true)
             {
                return DravoVanSoftware.Common.Visuals.CommonResources.Text.LabelYes;
             }
 
-            return text;
+            return text ?? "";
          }
 
          IAthlete athlete;
