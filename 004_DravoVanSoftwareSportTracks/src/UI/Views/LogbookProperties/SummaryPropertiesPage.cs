@@ -308,7 +308,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.LogbookProperties
          this.tableLayoutPanel.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Absolute, 157F));
          this.tableLayoutPanel.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 100F));
          this.tableLayoutPanel.Controls.Add(this.folderValueLabel, 1, 1);
-         this.tableLayoutPanel.Controls.Add(this.folderLabel, 1, 0);
+         this.tableLayoutPanel.Controls.Add(this.folderLabel, 0, 1);
          this.tableLayoutPanel.Controls.Add(this.statisticsLabel, 0, 4);
          this.tableLayoutPanel.Controls.Add(this.createdValueLabel, 1, 2);
          this.tableLayoutPanel.Controls.Add(this.createdLabel, 0, 2);
