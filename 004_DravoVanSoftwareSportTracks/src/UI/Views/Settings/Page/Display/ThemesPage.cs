@@ -390,6 +390,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Settings.Page.Display
 
         private void OnExportButtonClick(object sender, EventArgs e)
         {
+            if (SelectedTheme == null) return;
             FileDialog fileDialog = new SaveFileDialog();
             fileDialog.Filter = "All files|*.*";
             string name = PathUtils.ReplaceIllegalChars(SelectedTheme.Name, '-');
