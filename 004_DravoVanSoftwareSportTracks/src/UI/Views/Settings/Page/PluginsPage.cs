@@ -442,27 +442,38 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Settings.Page
                         info.PluginInfoText = "";
                     }
 
-                    // Redraw list
-                    this.Invoke(new ThreadStart(delegate
+                    try
                     {
-                        if (this.pluginsList != null && !this.pluginsList.IsDisposed)
-                        {
-                            this.pluginsList.Invalidate();
-                        }
-                    }));
-                    
-                    // If selected, update display
-                    if (Selected == info)
-                    {
-                        // Only the details pane of the plugin currently selected is refreshed;
-                        // other rows pick up their new state the next time they are selected.
+                        // Redraw list
                         this.Invoke(new ThreadStart(delegate
                         {
-                            if (this.detailsPage != null && !this.detailsPage.IsDisposed)
+                            if (this.pluginsList != null && !this.pluginsList.IsDisposed)
                             {
-                                this.detailsPage.RefreshControls();
+                                this.pluginsList.Invalidate();
                             }
                         }));
+
+                        // If selected, update display
+                        if (Selected == info)
+                        {
+                            // Only the details pane of the plugin currently selected is refreshed;
+                            // other rows pick up their new state the next time they are selected.
+                            this.Invoke(new ThreadStart(delegate
+                            {
+                                if (this.detailsPage != null && !this.detailsPage.IsDisposed)
+                                {
+                                    this.detailsPage.RefreshControls();
+                                }
+                            }));
+                        }
+                    }
+                    catch (ObjectDisposedException)
+                    {   // The page was closed while the query ran
+                        return;
+                    }
+                    catch (InvalidOperationException)
+                    {   // The page's handle is gone
+                        return;
                     }
                 }
             }
