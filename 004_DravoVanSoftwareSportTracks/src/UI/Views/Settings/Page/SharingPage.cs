@@ -264,7 +264,14 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Settings.Page
         enabled = checkbox.Checked;
         Application.Instance.STLogbook.SetSharingEnabled(connector.Id, enabled);
         RefreshEnabled();
-        connector.SetEnabled(Application.Instance.Logbook, enabled);
+        try
+        {
+          connector.SetEnabled(Application.Instance.Logbook, enabled);
+        }
+        catch (Exception ex)
+        {
+          Logger.GetLogger(GetType()).Error(ex);
+        }
       }
     }
   }
