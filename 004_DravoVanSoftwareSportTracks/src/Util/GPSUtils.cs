@@ -283,13 +283,13 @@ namespace DravoVanSoftware.SportTracks.Util
          for (int index = 0; index < distanceMeters.Count; index++)
          {
             // The first value past the target gives the previous index, and -1 if even entry 0 is
-            // past it. A target beyond the last value also returns -1, not the last index.
+            // past it. A target beyond the last value returns the last index.
             if (distanceMeters[index] > meters)
                return index - 1;
             if (distanceMeters[index] == meters)
                return index;
          }
-         return -1;
+         return distanceMeters.Count - 1;
       }
       public static IValueRange<int> EntryIndexesInsideTimeRange(IGPSRoute route, 
          IValueRange<DateTime> rangeTime)
