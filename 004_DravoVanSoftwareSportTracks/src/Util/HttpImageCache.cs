@@ -188,7 +188,10 @@ namespace DravoVanSoftware.SportTracks.Util
           }
           stream.Close();
           memStream.Position = 0;
-          return new Bitmap(memStream);
+          using (Bitmap bitmap = new Bitmap(memStream))
+          {
+            return new Bitmap(bitmap);
+          }
         }
       }
       catch
