@@ -113,9 +113,19 @@ namespace DravoVanSoftware.SportTracks.Util
 
             //Windows / NT
             StringBuilder longpath = new StringBuilder(256);
-            // The buffer size passed to the API is the builder's capacity in characters, 256 here.
+            // The buffer size passed to the API is the builder's capacity in characters, 256 at first.
             uint retval = (uint)longpath.Capacity;
-            GetLongPathName(filename, longpath, retval);
+            uint needed = GetLongPathName(filename, longpath, retval);
+            if (needed == 0)
+                return filename;
+            if (needed > retval)
+            {
+                longpath = new StringBuilder((int)needed);
+                retval = (uint)longpath.Capacity;
+                needed = GetLongPathName(filename, longpath, retval);
+                if (needed == 0 || needed > retval)
+                    return filename;
+            }
             return (longpath.ToString());
         }
     }
