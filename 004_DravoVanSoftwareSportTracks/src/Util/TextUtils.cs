@@ -314,7 +314,7 @@ namespace DravoVanSoftware.SportTracks.Util
             {
                 isAm = true;
             }
-            text = text.Trim("apm".ToCharArray());
+            text = text.Trim("apm".ToCharArray()).Trim();
 
             // handle other locale delimiters
             text = text.Replace(".", ":");
