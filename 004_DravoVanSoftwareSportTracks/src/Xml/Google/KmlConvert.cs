@@ -161,7 +161,7 @@ namespace DravoVanSoftware.SportTracks.Xml.Google
                 {
                     double diff = maxHeight - minHeight;
                     if (diff != 0.0)
-                        heightScale = (int)(200.0 / diff);
+                        heightScale = Math.Max(1, (int)(200.0 / diff));
                     else
                         heightScale = 1;
                 }
