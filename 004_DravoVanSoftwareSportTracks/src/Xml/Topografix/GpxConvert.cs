@@ -1012,9 +1012,9 @@ namespace DravoVanSoftware.SportTracks.Xml.Topografix
                 for (int i = 0; i < track.trkseg.Length; ++i)
                 {
                   Gpx10Xml.gpxTrkseg segment = track.trkseg[i];
-                  if (segment != null)
+                  if (segment != null && segment.trkpt != null)
                   {
-                    // A segment with a null point list makes foreach throw.
+                    // A segment with a null point list is skipped.
                     foreach (Gpx10Xml.gpxTrkTrksegTrkpt point in segment.trkpt)
                     {
                       AddActivityPoint(activity, point.time, point.timeSpecified,
