@@ -76,7 +76,9 @@ using DravoVanSoftware.Common.Visuals;
                 return port.IsOpen;
             }
             catch {
-                port.Close();
+                if (port != null) {
+                    port.Close();
+                }
                 return false;
             }
         }
@@ -138,7 +140,7 @@ using DravoVanSoftware.Common.Visuals;
         /// </summary>
         public int Timeout {
             get {
-                return protocol.Timeout;
+                return timeout;
             }
             set {
                 // Stored even with no protocol, so the next OpenSerial or OpenUSB applies it.
