@@ -9,7 +9,7 @@ namespace DravoVanSoftware.SportTracks.Device.Garmin
     /// <summary>
     /// Device times count seconds from this epoch; one second is 10,000,000 ticks.
     /// </summary>
-    private static DateTime trackPointEpoch = DateTime.Parse("1989-12-31T00:00:00Z");
+    private static DateTime trackPointEpoch = new DateTime(1989, 12, 31, 0, 0, 0, DateTimeKind.Utc);
     /// <summary>
     /// Positions are in semicircles, where 2^31 equals 180 degrees. For example, 2^30 decodes to
     /// 90.0.
@@ -204,7 +204,7 @@ namespace DravoVanSoftware.SportTracks.Device.Garmin
           ascii += (char)this.data[i];
         rCount++;
       }
-      System.Diagnostics.Trace.WriteLine("    " + hex.Substring(0, hex.Length-2) + "   '" + ascii + "'");
+      System.Diagnostics.Trace.WriteLine("    " + hex.Substring(0, Math.Max(0, hex.Length-2)) + "   '" + ascii + "'");
       System.Diagnostics.Trace.WriteLine("--------------------------------------------------");
     }
 
