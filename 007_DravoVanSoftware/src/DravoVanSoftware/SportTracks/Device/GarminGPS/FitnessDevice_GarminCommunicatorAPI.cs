@@ -156,8 +156,8 @@ namespace DravoVanSoftware.SportTracks.Device.GarminGPS
                }
             }
 
-            // If the device offers neither readable format, no read is started and no flag is set
-            // here.
+            // If the device offers neither readable format, no read is started and the import is
+            // reported as failed.
             if ( deviceDetected != null )
             {
                bool foundTcxHistory = false;
@@ -190,6 +190,13 @@ namespace DravoVanSoftware.SportTracks.Device.GarminGPS
                {
                   xmlDataType = XmlDataTypes.Gpx;
                   control.ReadGpxHistory ( deviceDetected );
+               }
+               else
+               {
+                  monitor.StatusText = CommonResources.Text.Devices.ImportJob_Status_ImportComplete;
+                  monitor.ErrorText  = CommonResources.Text.Devices.ImportJob_Status_ImportError;
+                  SetAsyncImportFailedFlag ( monitor );
+                  return;
                }
 
                // A new read always starts at step 1 with no earlier percent, so the first drop in
@@ -505,7 +512,8 @@ namespace DravoVanSoftware.SportTracks.Device.GarminGPS
 
 			activity.Notes = inActivity.Notes;
          // The device notes use "\n", which is changed to the platform line break for display.
-         activity.Notes = activity.Notes.Replace ( "\n", Environment.NewLine );
+         if ( activity.Notes != null )
+            activity.Notes = activity.Notes.Replace ( "\n", Environment.NewLine );
 
          bool pausedPrev = false;
 			DateTime prevTime = DateTime.MinValue;
