@@ -4,10 +4,15 @@ using DravoVanSoftware.SportTracks.MapServer.Terraserver.MapProvider;
 using DravoVanSoftware.SportTracks.Plugin.Mapping;
 using DravoVanSoftware.SportTracks.Services.GoogleMaps;
 using DravoVanSoftware.SportTracks.UI.Controls.Mapping;
+using DravoVanSoftware.Common.Data.Fitness;
+using DravoVanSoftware.Common.Visuals.Mapping;
+using DravoVanSoftware.SportTracks.UI.Controls;
+using DravoVanSoftware.Tests.ImportExport;
 using Xunit;
 
 namespace DravoVanSoftware.Tests.Maps
 {
+    [Collection("Application instance")]
     public class ZoomToFitTests
     {
         /// <summary>
@@ -32,6 +37,22 @@ namespace DravoVanSoftware.Tests.Maps
                 Assert.InRange(se.X, 0, 210);
                 Assert.InRange(se.X - nw.X, 200, 420);
                 map.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// Fit to window with a selected activity that has no GPS track and whose route is not
+        /// displayed leaves the map alone instead of failing.
+        /// </summary>
+        [Fact]
+        public void FitToWindowSkipsSelectedActivityWithoutTrack()
+        {
+            ImportFixture fixture = new ImportFixture();
+            IActivity noTrack = fixture.Logbook.Activities.Add(new System.DateTime(2026, 3, 14, 12, 0, 0, System.DateTimeKind.Utc));
+            using (RouteControl control = new RouteControl())
+            {
+                control.SelectedItems = new IRouteControlSelection[] { new RouteControlSelection(new RouteControlItem(false, noTrack)) };
+                control.FitToWindow();
             }
         }
     }
