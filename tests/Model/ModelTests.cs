@@ -65,6 +65,7 @@ namespace DravoVanSoftware.Tests.Model
 
             ActivityCategory intervals = new ActivityCategory(logbook, "Intervals");
             intervals.Parent = logbook.ActivityCategories[0];
+            logbook.ActivityCategories[0].SubCategories.Add().Name = "Hills";
 
             IZoneCategory zones = logbook.HeartRateZones.Add();
             zones.Name = "Mine";
@@ -109,6 +110,7 @@ namespace DravoVanSoftware.Tests.Model
             Assert.Equal("Kim", loaded.Athlete.Name);
             Assert.Equal(71.5f, loaded.Athlete.InfoEntries.LastEntryAsOfDate(start).WeightKilograms);
             Assert.Equal(logbook.HeartRateZones.Select(z => z.Name), loaded.HeartRateZones.Select(z => z.Name));
+            Assert.Single(loaded.ActivityCategories[0].SubCategories, c => c.Name == "Hills");
 
             IActivity back = Assert.Single(loaded.Activities);
             Assert.Equal(activity.ReferenceId, back.ReferenceId);
