@@ -84,6 +84,17 @@ namespace DravoVanSoftware.Tests.ImportExport
             Assert.Empty(import.Logbook.Activities);
         }
 
+        [Fact]
+        public void CategoryNamedInTheFileIsTheOneOfThatExactName()
+        {
+            ImportFixture import = new ImportFixture();
+            IActivityCategory root = import.Logbook.ActivityCategories[0];
+            new DravoVanSoftware.SportTracks.Data.ActivityCategory(import.Logbook, "Short hill repeats").Parent = root;
+            IActivityCategory hills = new DravoVanSoftware.SportTracks.Data.ActivityCategory(import.Logbook, "Hill repeats");
+            hills.Parent = root;
+            Assert.Same(hills, DravoVanSoftware.SportTracks.Data.ActivityCategory.FindCategoryByName(import.Logbook.ActivityCategories, "Hill repeats", false));
+        }
+
         /// <summary>The importer the host offers to the wizard for the extension.</summary>
         internal static IFileImporter Importer(string extension)
         {
