@@ -195,6 +195,12 @@ namespace DravoVanSoftware.Tests.Views.Activities
         }
 
         [Fact]
+        public void StartTimeTypedAsAnHourThenPmIsThatHourOfTheAfternoon()
+        {
+            Assert.Equal(new TimeSpan(19, 0, 0), TextUtils.ParseTimeOfDayText("7 pm"));
+        }
+
+        [Fact]
         public void ReportListTotalsTheActivitiesOfEachMonth()
         {
             IActivity[] activities = new IActivity[]
