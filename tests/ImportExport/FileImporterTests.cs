@@ -95,6 +95,16 @@ namespace DravoVanSoftware.Tests.ImportExport
             Assert.Same(hills, DravoVanSoftware.SportTracks.Data.ActivityCategory.FindCategoryByName(import.Logbook.ActivityCategories, "Hill repeats", false));
         }
 
+        [Fact]
+        public void BdxWithOnlyLapsImportsTheLap()
+        {
+            ImportFixture import = new ImportFixture();
+            IActivity activity = Assert.Single(import.Import(Importer("bdx"), ImportFixture.Sample("laps.bdx")));
+            ILapInfo lap = Assert.Single(activity.Laps);
+            Assert.Equal(StartUtc, lap.StartTime.ToUniversalTime());
+            Assert.Equal(333.6, lap.TotalDistanceMeters, 1);
+        }
+
         /// <summary>The importer the host offers to the wizard for the extension.</summary>
         internal static IFileImporter Importer(string extension)
         {
