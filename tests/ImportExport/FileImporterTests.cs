@@ -105,6 +105,15 @@ namespace DravoVanSoftware.Tests.ImportExport
             Assert.Equal(333.6, lap.TotalDistanceMeters, 1);
         }
 
+        [Fact]
+        public void Hrm105WithAltitudeModeImportsElevation()
+        {
+            ImportFixture import = new ImportFixture();
+            IActivity activity = Assert.Single(import.Import(Importer("hrm"), ImportFixture.Sample("run105.hrm")));
+            Assert.Equal(4, activity.ElevationMetersTrack.Count);
+            Assert.Equal(304.8, activity.ElevationMetersTrack[0].Value, 1);
+        }
+
         /// <summary>The importer the host offers to the wizard for the extension.</summary>
         internal static IFileImporter Importer(string extension)
         {
