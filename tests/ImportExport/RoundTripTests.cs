@@ -95,6 +95,8 @@ namespace DravoVanSoftware.Tests.ImportExport
         {
             ImportFixture fixture = new ImportFixture();
             IActivity run = Run(fixture);
+            run.Laps[0].ElevationChangeMeters = 15;
+            run.Laps[1].ElevationChangeMeters = -20;
             string file = Export(new ExportToFitlog(new Selection(run)), "run.fitlog");
 
             IActivity back = Assert.Single(fixture.Import(FileImporterTests.Importer("fitlog"), file));
@@ -111,6 +113,8 @@ namespace DravoVanSoftware.Tests.ImportExport
             Assert.Equal(T0.AddSeconds(150), back.Laps[1].StartTime.ToUniversalTime());
             Assert.Equal(TimeSpan.FromSeconds(150), back.Laps[1].TotalTime);
             Assert.Equal(340, back.Laps[1].TotalDistanceMeters, 1);
+            Assert.Equal(15, back.Laps[0].ElevationChangeMeters, 1);
+            Assert.Equal(-20, back.Laps[1].ElevationChangeMeters, 1);
             Assert.Equal(new float[] { 500 }, back.DistanceMarkersMeters);
             IValueRange<DateTime> pause = Assert.Single(back.TimerPauses);
             Assert.Equal(T0.AddSeconds(120), pause.Lower.ToUniversalTime());
