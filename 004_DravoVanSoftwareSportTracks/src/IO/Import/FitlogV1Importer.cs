@@ -209,7 +209,7 @@ namespace DravoVanSoftware.SportTracks.IO.Import
                 activity.PowerWattsTrack = new NumericTimeDataSeries2();
 
                 DateTime trackStartTime = inActivity.Track.StartTime;
-                foreach (pt pt in inActivity.Track.pt)
+                foreach (pt pt in inActivity.Track.pt ?? new pt[0])
                 {
                     // Point times are offsets in seconds from the track start. For example, tm 90
                     // on a track starting at 10:00:00 gives 10:01:30.
