@@ -132,7 +132,7 @@ namespace DravoVanSoftware.SportTracks.IO.Import
       {
         try
         {
-          act.Intensity = Math.Max(0, Math.Min(10, (int)double.Parse(inActivity.Intensity.Value)));
+          act.Intensity = Math.Max(0, Math.Min(10, (int)double.Parse(inActivity.Intensity.Value, System.Globalization.CultureInfo.InvariantCulture)));
         }
         catch
         {
