@@ -161,7 +161,7 @@ namespace DravoVanSoftware.SportTracks.IO.Import
                // Intensity is read as a decimal, cut toward zero and clamped to 0..10, so "7.8"
                // gives 7 and "15" gives 10. Text that fails to parse is swallowed and the activity
                // keeps its intensity unchanged.
-               activity.Intensity = Math.Max(0, Math.Min(10, (int)double.Parse(inActivity.Intensity.Value)));
+               activity.Intensity = Math.Max(0, Math.Min(10, (int)double.Parse(inActivity.Intensity.Value, System.Globalization.CultureInfo.InvariantCulture)));
             }
             catch
             { }
