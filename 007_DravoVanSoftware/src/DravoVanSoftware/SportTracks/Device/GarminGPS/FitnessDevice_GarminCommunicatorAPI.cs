@@ -474,8 +474,8 @@ namespace DravoVanSoftware.SportTracks.Device.GarminGPS
                         if ( multisportActivity != null )
                         {
                            // Each next sport is categorized with the first sport's Sport value,
-                           // not its own.
-                           SetActivityCategory ( categories, multisportT.FirstSport.Activity.Sport, multisportActivity );
+                           // not its own, when the session has a first sport.
+                           SetActivityCategory ( categories, ( multisportT.FirstSport != null && multisportT.FirstSport.Activity != null ) ? multisportT.FirstSport.Activity.Sport : nextsportT.Activity.Sport, multisportActivity );
                         }
 
                         // update progress
