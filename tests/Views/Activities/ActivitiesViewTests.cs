@@ -119,6 +119,15 @@ namespace DravoVanSoftware.Tests.Views.Activities
             Assert.Empty(logbook.Activities);
         }
 
+        [Fact]
+        public void ClosingTheLogbookClearsTheZoneSelections()
+        {
+            application.OnPropertyChanged("Logbook");
+            application.SetField("logbook", null);
+            application.OnPropertyChanged("Logbook");
+            Assert.Null(application.DisplayOptions.SelectedSpeedZone);
+        }
+
         /// <summary>The splits page showing an activity of 30 minutes at 3 m/s (5.4 km).</summary>
         private ActivitySplitsPage SplitsPageOnNewActivity(out IActivity activity)
         {
