@@ -71,5 +71,24 @@ namespace DravoVanSoftware.Tests.Charts
             chart.SetActivities(import.Logbook, new List<IActivity> { activity }, "Month", GroupedActivities.ZoneGroupBy.HeartRate + ".0");
             Assert.NotEmpty(chart.GraphPane.CurveList);
         }
+
+        [Fact]
+        public void StackedBarChartKeepsAMonthWithoutHeartRateUnderItsLabel()
+        {
+            ImportFixture import = new ImportFixture();
+            IActivity run = Assert.Single(import.Import(FileImporterTests.Importer("gpx"), Sample("run.gpx")));
+            run.Category = import.Logbook.ActivityCategories[0];
+            IActivity earlier = import.AddActivity(run.StartTime.AddMonths(-1));
+            earlier.Category = run.Category;
+            ActivityReportStackedBarChart chart = new ActivityReportStackedBarChart();
+            chart.Size = new Size(400, 300);
+
+            // The earlier month has no heart rate; the run's zones must still sit under the run's month.
+            chart.SetActivities(import.Logbook, new List<IActivity> { earlier, run }, "Month", GroupedActivities.ZoneGroupBy.HeartRate + ".0");
+            Assert.Equal(2, chart.GraphPane.XAxis.Scale.TextLabels.Length);
+            Assert.NotEmpty(chart.GraphPane.CurveList);
+            foreach (CurveItem curve in chart.GraphPane.CurveList)
+                Assert.Equal(2, curve.Points.Count);
+        }
     }
 }
