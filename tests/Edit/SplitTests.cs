@@ -79,6 +79,26 @@ namespace DravoVanSoftware.Tests.Edit
             add.Dispose();
         }
 
+        /// <summary>
+        /// A press on the time slider's track, right of the thumb, moves the split point.
+        /// </summary>
+        [Fact]
+        public void PressOnTheTimeSliderMovesTheSplitPoint()
+        {
+            ImportFixture fixture = new ImportFixture();
+            IActivity ride = Ride(fixture);
+
+            SplitActivityForm split = new SplitActivityForm();
+            split.SetActivity(fixture.Logbook, ride);
+            TrackBar bar = (TrackBar)Field(split, "trackBarTime");
+            bar.Value = 0;
+            MouseEventArgs press = new MouseEventArgs(MouseButtons.Left, 1, bar.Width - 10, bar.Height / 2, 0);
+            typeof(Control).GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(bar, new object[] { press });
+            typeof(Control).GetMethod("OnMouseUp", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(bar, new object[] { press });
+            Assert.True(bar.Value > 0);
+            split.Dispose();
+        }
+
         private static Control Field(Control form, string name)
         {
             return (Control)form.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
