@@ -141,6 +141,73 @@ namespace DravoVanSoftware.Tests.ImportExport
             Assert.Equal(11, ride.GPSRoute.Count);
         }
 
+        /// <summary>
+        /// The start moved 5 s later is undone by Reset, so OK leaves the track where it was; a
+        /// start moved before a trim stays moved.
+        /// </summary>
+        [Fact]
+        public void ResetUndoesAMovedStartAndTrimKeepsIt()
+        {
+            ImportFixture fixture = new ImportFixture();
+            IActivity reset = Ride(fixture, T0, 10, "");
+            IActivity trimmed = Ride(fixture, T0.AddHours(1), 10, "");
+            Exception failure = null;
+            Thread ui = new Thread(delegate()
+            {
+                try
+                {
+                    EditDataTracksForm form = new EditDataTracksForm();
+                    form.ThemeChanged(Application.Instance.VisualTheme);
+                    form.Activity = reset;
+                    form.CreateControl();
+                    form.GetType().GetMethod("MoveStartTime", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { 5 });
+                    Invoke(form, "btnReset_Click");
+                    Invoke(form, "btnOk_Click");
+                    form.Dispose();
+
+                    form = new EditDataTracksForm();
+                    form.ThemeChanged(Application.Instance.VisualTheme);
+                    form.Activity = trimmed;
+                    form.CreateControl();
+                    form.GetType().GetMethod("MoveStartTime", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { 5 });
+                    SetStatic(typeof(TrimData), "trimUpper", true);
+                    SetStatic(typeof(TrimData), "upperValue", 165f);
+                    SetStatic(typeof(TrimData), "trimLower", false);
+                    bool answered = false;
+                    EventHandler answer = delegate
+                    {
+                        foreach (Form open in System.Windows.Forms.Application.OpenForms)
+                        {
+                            TrimData trim = open as TrimData;
+                            if (trim == null || answered)
+                                continue;
+                            answered = true;
+                            Invoke(trim, "btnOk_Click");
+                            break;
+                        }
+                    };
+                    System.Windows.Forms.Application.Idle += answer;
+                    Invoke(form, "btnTrim_Click");
+                    System.Windows.Forms.Application.Idle -= answer;
+                    Invoke(form, "btnOk_Click");
+                    form.Dispose();
+                }
+                catch (Exception e)
+                {
+                    failure = e;
+                }
+            });
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.Start();
+            Assert.True(ui.Join(TimeSpan.FromSeconds(60)));
+            Assert.Null(failure);
+
+            Assert.Equal(T0, reset.HeartRatePerMinuteTrack.StartTime);
+            Assert.Equal(11, reset.HeartRatePerMinuteTrack.Count);
+            Assert.Equal(T0.AddHours(1).AddSeconds(5), trimmed.HeartRatePerMinuteTrack.StartTime);
+            Assert.Equal(7, trimmed.HeartRatePerMinuteTrack.Count);
+        }
+
         private static void SetStatic(Type type, string field, object value)
         {
             type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, value);
