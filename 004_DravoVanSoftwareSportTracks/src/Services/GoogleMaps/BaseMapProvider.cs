@@ -177,9 +177,9 @@ namespace DravoVanSoftware.SportTracks.Services.GoogleMaps
 				if (fractionalZoomFactor > 0)
 					size++;
 
-				// Rows outside 0..2^(17 - zoomLevel) - 1 have no tiles and are skipped; columns go
-				// on unchecked.
-				int maxIndicies = (int)Math.Pow(2, 17.0 - zoomLevel);
+				// Rows outside 0..2^(17 - ceiling(zoomLevel + zoomFactor)) - 1 have no tiles and are
+				// skipped; columns go on unchecked.
+				int maxIndicies = (int)Math.Pow(2, 17.0 - Math.Ceiling(zoomLevel + zoomFactor));
 				for (int x = startTileX; x <= endTileX; x++)
 				{
 					ptTile.Y = imageStart.Y;
@@ -232,7 +232,7 @@ namespace DravoVanSoftware.SportTracks.Services.GoogleMaps
 				if (fractionalZoomFactor > 0)
 					size++;
 
-				int maxIndicies = (int)Math.Pow(2, 17.0 - zoomLevel);
+				int maxIndicies = (int)Math.Pow(2, 17.0 - Math.Ceiling(zoomLevel + zoomFactor));
 				for (int x = startTileX; x <= endTileX; x++)
 				{
 					ptTile.Y = imageStart.Y;
