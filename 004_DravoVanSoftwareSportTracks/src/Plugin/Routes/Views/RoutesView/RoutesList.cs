@@ -514,9 +514,10 @@ namespace DravoVanSoftware.SportTracks.Plugin.Routes.Views.RoutesView
     {
       if ((e.Action == NotifyCollectionChangedAction.Add) ||
           (e.Action == NotifyCollectionChangedAction.Remove) ||
+          (e.Action == NotifyCollectionChangedAction.Replace) ||
           (e.Action == NotifyCollectionChangedAction.Reset))
       {
-        // Adds, removes and resets change which routes exist, so route subscriptions are rebuilt
+        // Adds, removes, replaces and resets change which routes exist, so route subscriptions are rebuilt
         // before the rows are.
         AddRouteListeners();
         RefreshRowData();
