@@ -343,7 +343,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Equipment.Views.EquipmentView
     private void OnLogbookEquipmentCollectionChanged(object sender, NotifyCollectionChangedEventArgs<IEquipmentItem> e)
     {
       // Only membership changes rebuild item listeners and rows; any other action just repaints.
-      if (e.Action == NotifyCollectionChangedAction.Add || e.Action == NotifyCollectionChangedAction.Remove || e.Action == NotifyCollectionChangedAction.Clear)
+      if (e.Action == NotifyCollectionChangedAction.Add || e.Action == NotifyCollectionChangedAction.Remove || e.Action == NotifyCollectionChangedAction.Replace || e.Action == NotifyCollectionChangedAction.Clear)
       {
         // Re-subscribes to every item, detaching all earlier ones first, so added items are
         // observed and removed ones are released.
