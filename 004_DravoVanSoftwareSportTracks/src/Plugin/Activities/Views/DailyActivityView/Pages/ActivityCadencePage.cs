@@ -164,7 +164,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView
         /// <summary>
         /// Runs only when no single activity is selected. The boxes are then filled from a totals
         /// row over all selected activities. With nothing selected at all, the boxes keep whatever
-        /// the base refresh left. The max box shows the totals row's MaximumAverageCadence.
+        /// the base refresh left. The max box shows the totals row's MaximumCadence.
         /// </summary>
         protected override void RefreshControls() {
             base.RefreshControls();
@@ -174,7 +174,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView
                 if (selectedActivities.Count > 0) {
                     GroupedActivities totalsRow = GroupedActivities.CreateTotalsRow((IActivityCategory)null, selectedActivities);
                     this.avgCadenceTextBox.Text = TextUtils.ToString(totalsRow.AverageCadence, "0.0");
-                    this.maxCadenceTextBox.Text = TextUtils.ToString(totalsRow.MaximumAverageCadence, "0.0");
+                    this.maxCadenceTextBox.Text = TextUtils.ToString(totalsRow.MaximumCadence, "0.0");
                 }
             }
         }
