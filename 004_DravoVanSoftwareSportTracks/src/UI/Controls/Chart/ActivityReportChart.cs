@@ -312,6 +312,8 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
                     {
                         includesValues = true;
                         CurveItem c = AddGraphCurveItem(yAxis, info.ChartType, points, info.Color);
+                        // Positions with no value add no point, so each point is drawn at its own x value.
+                        c.IsOverrideOrdinal = true;
                         chartDataProvider.AddCalculateSpanHandler(c);
                     }
                 }
