@@ -90,5 +90,25 @@ namespace DravoVanSoftware.Tests.Charts
             foreach (CurveItem curve in chart.GraphPane.CurveList)
                 Assert.Equal(2, curve.Points.Count);
         }
+
+        [Fact]
+        public void ReportBarChartDrawsARunUnderItsOwnMonthAfterAMonthWithoutHeartRate()
+        {
+            ImportFixture import = new ImportFixture();
+            IActivity run = Assert.Single(import.Import(FileImporterTests.Importer("gpx"), Sample("run.gpx")));
+            IActivity earlier = import.AddActivity(run.StartTime.AddMonths(-1));
+            ActivityReportBarChart chart = new ActivityReportBarChart();
+            chart.Size = new Size(400, 300);
+            chart.Type = new ActivityReportChartDataProviders.AvgHR(ChartDataSeriesType.Bar);
+
+            chart.SetActivities(import.Logbook, new List<IActivity> { earlier, run }, "Month");
+            CurveItem bar = Assert.Single(chart.GraphPane.CurveList);
+            Assert.Equal(1, bar.Points.Count);
+            using (Bitmap image = new Bitmap(400, 300))
+            using (Graphics graphics = Graphics.FromImage(image))
+                chart.GraphPane.Draw(graphics);
+            Scale scale = chart.GraphPane.XAxis.Scale;
+            Assert.Equal(scale.Transform(2.0), scale.Transform(bar.IsOverrideOrdinal, 0, bar.Points[0].X));
+        }
     }
 }
