@@ -81,8 +81,8 @@ namespace DravoVanSoftware.SportTracks.MapServer.Terraserver.MapProvider
                 int mapNorthwestXOffset, mapNorthwestYOffset;
 
                 // get the rectangle
-                int tileMapPixelHeight = (int)(200 * imagePixelsPerMeter[(int)projection.GetTileScale(mapTheme, zoomLevel)] / projection.MetersPerPixel(zoomLevel));
-                int aerialMapPixelWidth = (int)Math.Ceiling(200 * imagePixelsPerMeter[(int)projection.GetTileScale(mapTheme, zoomLevel)] / projection.MetersPerPixel(zoomLevel));
+                int tileMapPixelHeight = (int)(200 * imageMetersPerPixel[(int)projection.GetTileScale(mapTheme, zoomLevel)] / projection.MetersPerPixel(zoomLevel));
+                int aerialMapPixelWidth = (int)Math.Ceiling(200 * imageMetersPerPixel[(int)projection.GetTileScale(mapTheme, zoomLevel)] / projection.MetersPerPixel(zoomLevel));
 
                 GetTileInfo(drawRectangle, center, zoomLevel, out scene, out mapNorthwestX, out mapNorthwestY, out mapSoutheastX, out mapSoutheastY, out mapNorthwestXOffset, out mapNorthwestYOffset);
 
@@ -105,8 +105,8 @@ namespace DravoVanSoftware.SportTracks.MapServer.Terraserver.MapProvider
                         // pixels. With 1 m per tile pixel and 2 m per screen pixel, a 50-pixel
                         // offset becomes 25 screen pixels.
                         Point tileOrigin = new Point(
-                            (int)((tileX - mapNorthwestX) * tileMapPixelHeight - mapNorthwestXOffset * imagePixelsPerMeter[(int)projection.GetTileScale(tileId.Theme, zoomLevel)] / projection.MetersPerPixel(zoomLevel)),
-                            (int)((mapNorthwestY - tileY) * tileMapPixelHeight - mapNorthwestYOffset * imagePixelsPerMeter[(int)projection.GetTileScale(tileId.Theme, zoomLevel)] / projection.MetersPerPixel(zoomLevel))
+                            (int)((tileX - mapNorthwestX) * tileMapPixelHeight - mapNorthwestXOffset * imageMetersPerPixel[(int)projection.GetTileScale(tileId.Theme, zoomLevel)] / projection.MetersPerPixel(zoomLevel)),
+                            (int)((mapNorthwestY - tileY) * tileMapPixelHeight - mapNorthwestYOffset * imageMetersPerPixel[(int)projection.GetTileScale(tileId.Theme, zoomLevel)] / projection.MetersPerPixel(zoomLevel))
                         );
                         Rectangle rect = new Rectangle(tileOrigin, tileSize);
                         if (rect.IntersectsWith(clipRectangle))
@@ -173,7 +173,7 @@ namespace DravoVanSoftware.SportTracks.MapServer.Terraserver.MapProvider
                 worldTileId.Theme = mapTheme;
                 worldTileId.Scale = projection.GetTileScale(worldTileId.Theme, zoomLevel);
 
-                int aerialMapPixelWidth = (int)(200 * imagePixelsPerMeter[(int)projection.GetTileScale(worldTileId.Theme, zoomLevel)] / projection.MetersPerPixel(zoomLevel));
+                int aerialMapPixelWidth = (int)(200 * imageMetersPerPixel[(int)projection.GetTileScale(worldTileId.Theme, zoomLevel)] / projection.MetersPerPixel(zoomLevel));
 
                 for (int tileX = mapNorthwestX; tileX <= mapSoutheastX; tileX++)
                 {
@@ -187,8 +187,8 @@ namespace DravoVanSoftware.SportTracks.MapServer.Terraserver.MapProvider
                             // Calculate tile rect
                             double tileMapPixelHeight = (aerialMapPixelWidth);
                             return new Rectangle( 
-                                (int)((tileX - mapNorthwestX) * tileMapPixelHeight - mapNorthwestXOffset * imagePixelsPerMeter[(int)projection.GetTileScale(worldTileId.Theme, zoomLevel)] / projection.MetersPerPixel(zoomLevel)),
-                                (int)((mapNorthwestY - tileY) * tileMapPixelHeight - mapNorthwestYOffset * imagePixelsPerMeter[(int)projection.GetTileScale(worldTileId.Theme, zoomLevel)] / projection.MetersPerPixel(zoomLevel)),
+                                (int)((tileX - mapNorthwestX) * tileMapPixelHeight - mapNorthwestXOffset * imageMetersPerPixel[(int)projection.GetTileScale(worldTileId.Theme, zoomLevel)] / projection.MetersPerPixel(zoomLevel)),
+                                (int)((mapNorthwestY - tileY) * tileMapPixelHeight - mapNorthwestYOffset * imageMetersPerPixel[(int)projection.GetTileScale(worldTileId.Theme, zoomLevel)] / projection.MetersPerPixel(zoomLevel)),
                                 aerialMapPixelWidth,
                                 aerialMapPixelWidth
                             );
@@ -217,10 +217,10 @@ namespace DravoVanSoftware.SportTracks.MapServer.Terraserver.MapProvider
 
             // Set the characteristics of the map data to be displayed
             scene = int.Parse(utmCenter.UTMZone.Substring(0, utmCenter.UTMZone.Length - 1));
-            int aerialMapPixelWidth = (int)(200 * imagePixelsPerMeter[(int)projection.GetTileScale(mapTheme, zoomLevel)] / projection.MetersPerPixel(zoomLevel));
+            int aerialMapPixelWidth = (int)(200 * imageMetersPerPixel[(int)projection.GetTileScale(mapTheme, zoomLevel)] / projection.MetersPerPixel(zoomLevel));
 
             // determine the UTM boundaries
-            double imageResMPP = (double)imagePixelsPerMeter[(int)projection.GetTileScale(mapTheme, zoomLevel)];  // m/pixel
+            double imageResMPP = (double)imageMetersPerPixel[(int)projection.GetTileScale(mapTheme, zoomLevel)];  // m/pixel
             double pictureCenterX = utmCenter.Easting;
             double pictureCenterY = utmCenter.Northing;
             double northwestX = pictureCenterX - (s.Width / 2 * projection.MetersPerPixel(zoomLevel));
@@ -257,7 +257,7 @@ namespace DravoVanSoftware.SportTracks.MapServer.Terraserver.MapProvider
         /// Indexed by the tile scale from GetTileScale. Used as meters per tile-image pixel, and
         /// each step doubles.
         /// </summary>
-        static double[] imagePixelsPerMeter =
+        static double[] imageMetersPerPixel =
         {
             0.001,
             0.002,
