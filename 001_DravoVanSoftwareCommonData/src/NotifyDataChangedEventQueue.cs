@@ -66,8 +66,8 @@ namespace DravoVanSoftware.Common.Data
 						// the queue is not empty here. The incoming property names are merged into
 						// that event.
 						foreach (string propertyName in e.PropertiesSet)
-							if (!((NotifyDataChangedEventArgs)eventQueue[eventQueue.Count - 1]).PropertiesSet.Contains(propertyName))
-								((NotifyDataChangedEventArgs)eventQueue[eventQueue.Count - 1]).PropertiesSet.Add(propertyName);
+							if (!eventQueue[eventQueue.Count - 1].PropertiesSet.Contains(propertyName))
+								eventQueue[eventQueue.Count - 1].PropertiesSet.Add(propertyName);
 						FlushEventQueue(dataChanged);
 					}
 					return;
@@ -79,8 +79,8 @@ namespace DravoVanSoftware.Common.Data
 						// items.
 						InternalDataItemsRemoved(e.OldItems);						
 						foreach (string propertyName in e.PropertiesSet)
-							if (!((NotifyDataChangedEventArgs)eventQueue[eventQueue.Count - 1]).PropertiesSet.Contains(propertyName))
-								((NotifyDataChangedEventArgs)eventQueue[eventQueue.Count - 1]).PropertiesSet.Add(propertyName);
+							if (!eventQueue[eventQueue.Count - 1].PropertiesSet.Contains(propertyName))
+								eventQueue[eventQueue.Count - 1].PropertiesSet.Add(propertyName);
 						FlushEventQueue(dataChanged);
 					}
 					return;
@@ -102,11 +102,11 @@ namespace DravoVanSoftware.Common.Data
 				// For example, setting A.X and then A.Y queues a single event with properties [X,
 				// Y]. Any other event in between starts a new one.
 				if ((eventQueue.Count > 0) &&
-					(((NotifyDataChangedEventArgs)eventQueue[eventQueue.Count - 1]).Action == NotifyDataChangedAction.PropertySet) &&
-					(((NotifyDataChangedEventArgs)eventQueue[eventQueue.Count - 1]).NewItems.Count == 1) &&
-					(((NotifyDataChangedEventArgs)eventQueue[eventQueue.Count - 1]).NewItems[0] == item))
+					(eventQueue[eventQueue.Count - 1].Action == NotifyDataChangedAction.PropertySet) &&
+					(eventQueue[eventQueue.Count - 1].NewItems.Count == 1) &&
+					(eventQueue[eventQueue.Count - 1].NewItems[0] == item))
 				{										
-					eventArgs = (NotifyDataChangedEventArgs)eventQueue[eventQueue.Count - 1];
+					eventArgs = eventQueue[eventQueue.Count - 1];
 				}
 				else
 				{
@@ -134,11 +134,11 @@ namespace DravoVanSoftware.Common.Data
 			lock (eventQueue)
 			{
 				if ((eventQueue.Count > 0) &&
-					(((NotifyDataChangedEventArgs)eventQueue[eventQueue.Count - 1]).Action == NotifyDataChangedAction.PropertySet) &&
-					(((NotifyDataChangedEventArgs)eventQueue[eventQueue.Count - 1]).NewItems.Count == 1) &&
-					(((NotifyDataChangedEventArgs)eventQueue[eventQueue.Count - 1]).NewItems[0] == item))
+					(eventQueue[eventQueue.Count - 1].Action == NotifyDataChangedAction.PropertySet) &&
+					(eventQueue[eventQueue.Count - 1].NewItems.Count == 1) &&
+					(eventQueue[eventQueue.Count - 1].NewItems[0] == item))
 				{										
-					eventArgs = (NotifyDataChangedEventArgs)eventQueue[eventQueue.Count - 1];
+					eventArgs = eventQueue[eventQueue.Count - 1];
 				}
 				else
 				{
@@ -168,8 +168,8 @@ namespace DravoVanSoftware.Common.Data
 				// Only a trailing Add can be extended. An Add, Remove, Add sequence stays as three
 				// events, so listeners still see the changes in their real order.
 				if ((eventQueue.Count > 0) &&
-					(((NotifyDataChangedEventArgs)eventQueue[eventQueue.Count - 1]).Action == NotifyDataChangedAction.Add))										
-					eventArgs = (NotifyDataChangedEventArgs)eventQueue[eventQueue.Count - 1];
+					(eventQueue[eventQueue.Count - 1].Action == NotifyDataChangedAction.Add))										
+					eventArgs = eventQueue[eventQueue.Count - 1];
 				else
 				{
 					eventArgs = new NotifyDataChangedEventArgs(NotifyDataChangedAction.Add);
@@ -206,8 +206,8 @@ namespace DravoVanSoftware.Common.Data
 			lock (eventQueue)
 			{
 				if ((eventQueue.Count > 0) &&
-					(((NotifyDataChangedEventArgs)eventQueue[eventQueue.Count - 1]).Action == NotifyDataChangedAction.Remove))										
-					eventArgs = (NotifyDataChangedEventArgs)eventQueue[eventQueue.Count - 1];
+					(eventQueue[eventQueue.Count - 1].Action == NotifyDataChangedAction.Remove))										
+					eventArgs = eventQueue[eventQueue.Count - 1];
 				else
 				{
 					eventArgs = new NotifyDataChangedEventArgs(NotifyDataChangedAction.Remove);
@@ -278,8 +278,8 @@ namespace DravoVanSoftware.Common.Data
 			lock (eventQueue)
 			{
 				if ((eventQueue.Count > 0) &&
-					(((NotifyDataChangedEventArgs)eventQueue[eventQueue.Count - 1]).Action == NotifyDataChangedAction.Add))										
-					eventArgs = (NotifyDataChangedEventArgs)eventQueue[eventQueue.Count - 1];
+					(eventQueue[eventQueue.Count - 1].Action == NotifyDataChangedAction.Add))										
+					eventArgs = eventQueue[eventQueue.Count - 1];
 				else
 				{
 					eventArgs = new NotifyDataChangedEventArgs(NotifyDataChangedAction.Add);
@@ -305,8 +305,8 @@ namespace DravoVanSoftware.Common.Data
 			lock (eventQueue)
 			{
 				if ((eventQueue.Count > 0) &&
-					(((NotifyDataChangedEventArgs)eventQueue[eventQueue.Count - 1]).Action == NotifyDataChangedAction.Remove))										
-					eventArgs = (NotifyDataChangedEventArgs)eventQueue[eventQueue.Count - 1];
+					(eventQueue[eventQueue.Count - 1].Action == NotifyDataChangedAction.Remove))										
+					eventArgs = eventQueue[eventQueue.Count - 1];
 				else
 				{
 					eventArgs = new NotifyDataChangedEventArgs(NotifyDataChangedAction.Remove);

@@ -295,7 +295,7 @@ namespace DravoVanSoftware.SportTracks.Device.Garmin
 						float altitude = Single.NaN;
 						if (trackPoint.Altitude != 1.0E+25f)
 						{
-							altitude = (float)trackPoint.Altitude;
+							altitude = trackPoint.Altitude;
 						}
 						GPSPoint locationPoint = new GPSPoint((float)(trackPoint.Latitude), (float)(trackPoint.Longitude), altitude);
 

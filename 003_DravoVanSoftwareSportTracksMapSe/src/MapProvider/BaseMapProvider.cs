@@ -220,7 +220,7 @@ namespace DravoVanSoftware.SportTracks.MapServer.Terraserver.MapProvider
             int aerialMapPixelWidth = (int)(200 * imageMetersPerPixel[(int)projection.GetTileScale(mapTheme, zoomLevel)] / projection.MetersPerPixel(zoomLevel));
 
             // determine the UTM boundaries
-            double imageResMPP = (double)imageMetersPerPixel[(int)projection.GetTileScale(mapTheme, zoomLevel)];  // m/pixel
+            double imageResMPP = imageMetersPerPixel[(int)projection.GetTileScale(mapTheme, zoomLevel)];  // m/pixel
             double pictureCenterX = utmCenter.Easting;
             double pictureCenterY = utmCenter.Northing;
             double northwestX = pictureCenterX - (s.Width / 2 * projection.MetersPerPixel(zoomLevel));

@@ -902,7 +902,7 @@ namespace DravoVanSoftware.SportTracks.Device.GarminGPS
                {
 					   // lat, lon and ele pass through decimal before double, so ele is converted
 					   // even when eleSpecified is false; elevation then becomes NaN.
-					   DateTime time = AddActivityPoint ( ref gpsRoute, wptType.time, wptType.timeSpecified, (double)(Decimal) wptType.ele, wptType.eleSpecified, (double)(Decimal) wptType.lat, (double)(Decimal) wptType.lon );
+					   DateTime time = AddActivityPoint ( ref gpsRoute, wptType.time, wptType.timeSpecified, (double) wptType.ele, wptType.eleSpecified, (double) wptType.lat, (double) wptType.lon );
 
                   # region extract data from extensions
                   if ( wptType.extensions != null && wptType.extensions.Any != null )
