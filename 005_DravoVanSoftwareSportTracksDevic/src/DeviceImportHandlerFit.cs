@@ -89,8 +89,7 @@ namespace DravoVanSoftware.SportTracks.Device.GarminAPI
         {
           // Fraction done, counting the file about to be read; with 4 files, starting the first
           // gives (4 - 3) / 4 = 0.25.
-          float pct = (float)(totalActivitiesToRead - activitiesToReadDetail.Count) / (float)totalActivitiesToRead;
-          monitor.PercentComplete = pct;
+          monitor.PercentComplete = (float)(totalActivitiesToRead - activitiesToReadDetail.Count) / (float)totalActivitiesToRead;
           string parms = "(" + activityBeingRead + ")";
           monitor.StatusText = string.Format(CommonResources.Text.Devices.ImportJob_Status_Reading, parms);
         }

@@ -1296,8 +1296,7 @@ namespace DravoVanSoftware.Common.Visuals
             base.OnPaint(e);
             EnsureRows();
             Graphics g = e.Graphics;
-            Color fill = BackColor;
-            ControlBorder.DrawBorder(g, ClientRectangle, border, borderColor, fill);
+            ControlBorder.DrawBorder(g, ClientRectangle, border, borderColor, BackColor);
 
             Rectangle header = HeaderRectangle;
             if (header.Height > 0 && header.IntersectsWith(e.ClipRectangle))

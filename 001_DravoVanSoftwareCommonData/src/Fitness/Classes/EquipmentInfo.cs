@@ -103,8 +103,7 @@ namespace DravoVanSoftware.Common.Data.Fitness
 				int count = item.ActivitiesUsedWith.Count;
 				if (count == 0)
 					return 0;
-				DateTime from = StartDate;
-				double weeks = Math.Max(1, (DateTime.Today - from.Date).TotalDays / 7);
+				double weeks = Math.Max(1, (DateTime.Today - StartDate.Date).TotalDays / 7);
 				return count / weeks;
 			}
 		}
