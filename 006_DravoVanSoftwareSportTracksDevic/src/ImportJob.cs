@@ -693,17 +693,17 @@ namespace DravoVanSoftware.SportTracks.Device.Garmin
 				// entry. The calories and distance marker for that lap have already been added.
 				try
 				{
-					DateTime lapStar = lapInfo.LocationStart.Time;
+					DateTime lapStart = lapInfo.LocationStart.Time;
 
 					//Adjust the lap start time for daylight savings
 					if (adjustDaylightSavings &&
 						this.configInfo.AdjustForDaylightSavings &&
-						TimeZone.CurrentTimeZone.IsDaylightSavingTime(lapStar.ToLocalTime()))
+						TimeZone.CurrentTimeZone.IsDaylightSavingTime(lapStart.ToLocalTime()))
 					{
-						lapStar = lapStar.AddHours(1);
+						lapStart = lapStart.AddHours(1);
 					}
 
-					lapStar = lapStar.AddHours(configInfo.HoursAdjustment);  // adjust for timezone 
+					lapStart = lapStart.AddHours(configInfo.HoursAdjustment);  // adjust for timezone 
 
 					TimeSpan lapDuration = lapInfo.Duration;
 					lapTime = lapTime.Add(lapDuration);
@@ -711,7 +711,7 @@ namespace DravoVanSoftware.SportTracks.Device.Garmin
 					double lapSeconds = lapTime.TotalSeconds;
 					if (lapSeconds != 0)
 					{
-						ILapInfo lap = activity.Laps.Add(lapStar, lapDuration);
+						ILapInfo lap = activity.Laps.Add(lapStart, lapDuration);
 						if (lapInfo.Calories != 0)
 						{
 							lap.TotalCalories = lapInfo.Calories;
@@ -722,7 +722,7 @@ namespace DravoVanSoftware.SportTracks.Device.Garmin
 					if (index == 0)
 					{
 						// Make the activity start time the time of the first lap.
-						activity.StartTime = lapStar;
+						activity.StartTime = lapStart;
 					}
 				}
 				catch { }
