@@ -179,7 +179,7 @@ namespace DravoVanSoftware.SportTracks.IO
             // ReadXml code looks up elements with the "ns:" prefix, so this mapping must be
             // registered before reading.
             nsmgr.AddNamespace("ns", "urn:uuid:D0EB2ED5-49B6-44e3-B13C-CF15BE7DD7DD");
-            Logbook logbook = Logbook.ReadXml(xmlDoc, nsmgr, (XmlElement)root);
+            Logbook logbook = Logbook.ReadXml(xmlDoc, nsmgr, root);
             if (logbook != null)
             {
                logbook.FileLocation = filename;

@@ -50,7 +50,7 @@ namespace DravoVanSoftware.SportTracks.IO.Import
 
 		public bool Import(string configuration, IJobMonitor monitor, IImportResults importResults)
 		{
-			string fileName = (string)configuration;
+			string fileName = configuration;
 
 			IList<IActivity> importActivities = new List<IActivity>();
 
