@@ -952,8 +952,7 @@ namespace DravoVanSoftware.SportTracks.Data
 				}
 
 			{
-				string propertyName = nameof(Activities);
-				OnPropertyChanged(propertyName);
+				OnPropertyChanged(nameof(Activities));
 
 				if (e.Action == NotifyCollectionChangedAction.Remove || e.Action == NotifyCollectionChangedAction.Replace)
 					foreach (IActivity removedActivity in e.OldItems)
