@@ -75,7 +75,7 @@ namespace DravoVanSoftware.SportTracks.Controller
          {
             double tmpValue = Energy.Convert(value, ModelValueUnits, DisplayUnits);
             // A precision of -1 means the converted value is shown unrounded.
-            if (DisplayRoudingPrecision != -1)
+            if (DisplayRoudingPrecision != NoRounding)
             {
                tmpValue = Math.Round(tmpValue, DisplayRoudingPrecision);
             }

@@ -64,7 +64,7 @@ namespace DravoVanSoftware.SportTracks.Controller
             
             // A precision of -1 means no rounding; otherwise 1609.344 meters becomes 1.0 mile
             // before formatting.
-            if (DisplayRoudingPrecision != -1)
+            if (DisplayRoudingPrecision != NoRounding)
             {
                 userValue = Math.Round(userValue, DisplayRoudingPrecision);
             }

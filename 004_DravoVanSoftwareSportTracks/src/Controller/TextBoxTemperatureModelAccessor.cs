@@ -95,7 +95,7 @@ namespace DravoVanSoftware.SportTracks.Controller
 					
 			// Convert the value from the field units to the displayed units.
 			double convertedValue = Temperature.Convert(value, this.ModelValueUnits, this.DisplayUnits);
-			if (DisplayRoudingPrecision != -1)
+			if (DisplayRoudingPrecision != NoRounding)
 				convertedValue = Math.Round(convertedValue, DisplayRoudingPrecision);
 			this.TextBox.Text = Temperature.ToString(convertedValue, DisplayUnits, FormatString);
 		}
