@@ -19,8 +19,8 @@ namespace DravoVanSoftware.SportTracks.Actions
             /// click runs the copy.
             /// </summary>
             public static ToolStripMenuItem MenuItem(TreeList list) {
-                CopyTextToClipboard a = new CopyTextToClipboard(list);
-                return new ToolStripMenuItem(a.Title, a.Image, new EventHandler(a.InvokeRun));
+                CopyTextToClipboard action = new CopyTextToClipboard(list);
+                return new ToolStripMenuItem(action.Title, action.Image, new EventHandler(action.InvokeRun));
             }
 
             /// <summary>
