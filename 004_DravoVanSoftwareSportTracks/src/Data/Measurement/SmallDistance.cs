@@ -121,21 +121,21 @@ namespace DravoVanSoftware.SportTracks.Data.Measurement
                         if (idxNonInt == strVal.Length - 1)
                         {   // all numeric, validate # and inferred units
                             // Parsing uses the current culture's number format.
-                            double dummy = double.Parse(strVal);
+                            double bareNumber = double.Parse(strVal);
                             if ( units == DistanceType.Inches)
                             {
                                 // Bare numbers below 10 are read as the larger unit. In Inches, 6
                                 // becomes 72 in; in Centimeters, 1.8 becomes 180 cm. Values of 10
                                 // and above are taken as given.
-                                if (dummy < 10)
-                                    dummy *= 12;
-                                return (float)Length.Convert(dummy, Length.Units.Inch, Length.Units.Centimeter);
+                                if (bareNumber < 10)
+                                    bareNumber *= 12;
+                                return (float)Length.Convert(bareNumber, Length.Units.Inch, Length.Units.Centimeter);
                             }
                             else
                             {
-                                if (dummy < 10)
-                                    dummy *= 100;
-                                return (float)dummy;
+                                if (bareNumber < 10)
+                                    bareNumber *= 100;
+                                return (float)bareNumber;
                             }
                         }
 
