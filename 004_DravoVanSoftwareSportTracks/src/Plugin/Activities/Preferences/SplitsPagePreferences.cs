@@ -13,7 +13,7 @@ using DravoVanSoftware.SportTracks.Plugin.Activities;
 using DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView;
 using DravoVanSoftware.SportTracks.UI.Controls.Chart;
 using DravoVanSoftware.SportTracks.Util;
-using AppGraphia=DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView.LapDetailList;
+using LapDetailList=DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView.LapDetailList;
 
 
 namespace DravoVanSoftware.SportTracks.Plugin.Activities.Preferences
@@ -60,7 +60,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities.Preferences
         #region Members
 
         private ListPreferences listPreferences;
-        private AppGraphia.RowFilterType listFilterType;
+        private LapDetailList.RowFilterType listFilterType;
         /// <summary>
         /// The default chart provider comes from the plugin instance when the object is built.
         /// </summary>
@@ -91,7 +91,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities.Preferences
             }
         }
 
-        public AppGraphia.RowFilterType ListFilterType
+        public LapDetailList.RowFilterType ListFilterType
         {
             get
             {
@@ -161,7 +161,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities.Preferences
         public bool ReadXml(XmlDocument xmlDoc, XmlNamespaceManager nsmgr, XmlElement node)
         {
             // The current value is passed as the fallback, so a missing attribute keeps it.
-            listFilterType = XmlUtils.ReadEnumAttrib<AppGraphia.RowFilterType>(node, xmlTags.listFilterType, listFilterType);
+            listFilterType = XmlUtils.ReadEnumAttrib<LapDetailList.RowFilterType>(node, xmlTags.listFilterType, listFilterType);
             XmlNode listNode = node.SelectSingleNode("ns:" + xmlTags.ListOptions, nsmgr);
             if (listNode != null)
             {
