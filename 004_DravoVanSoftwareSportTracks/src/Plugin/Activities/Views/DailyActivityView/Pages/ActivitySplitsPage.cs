@@ -874,18 +874,18 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView
                   IList<LapDetailInfo> laps = lapList.LapDetailInfoRows;
                   // Stops before the final row, which is left out of the marked ranges.
                   for (int i = 0; i < laps.Count - 1; i++) {
-                     ValueRange<double> markTimes = GetLapStartEndDistances(actualDistanceTrack, laps[i]);
-                     if (markTimes != null) {
-                        markedDistances.Add(markTimes);
+                     ValueRange<double> lapDistances = GetLapStartEndDistances(actualDistanceTrack, laps[i]);
+                     if (lapDistances != null) {
+                        markedDistances.Add(lapDistances);
                      }
                   }
                   if (markedDistances.Count > 0) {
                      itemsInfo.Add(new GPSRouteItemSelectionInfo(activity, null, (IValueRangeSeries<double>)markedDistances));
                   }
                } else {
-                  ValueRange<double> selectedTimes = GetLapStartEndDistances(actualDistanceTrack, selected);
-                  if (selectedTimes != null) {
-                     itemsInfo.Add(new GPSRouteItemSelectionInfo(activity, (IValueRange<double>)selectedTimes, null));
+                  ValueRange<double> selectedDistances = GetLapStartEndDistances(actualDistanceTrack, selected);
+                  if (selectedDistances != null) {
+                     itemsInfo.Add(new GPSRouteItemSelectionInfo(activity, (IValueRange<double>)selectedDistances, null));
                   }
                }
             }
