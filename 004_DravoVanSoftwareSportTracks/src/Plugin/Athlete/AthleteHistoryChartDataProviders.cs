@@ -78,18 +78,18 @@ namespace DravoVanSoftware.SportTracks.Plugin.Athlete
 
                 foreach (DateTime date in athlete.InfoEntries.EntryDates)
                 {
-                    float weightKilograms = athlete.InfoEntries.EntryForDate(date).WeightKilograms;
+                    float weight = athlete.InfoEntries.EntryForDate(date).WeightKilograms;
                     // NaN marks an entry with no weight recorded. Skipping it keeps the point off
                     // the chart instead of plotting a gap value.
-                    if (float.IsNaN(weightKilograms))
+                    if (float.IsNaN(weight))
                         continue;
 
                     // Weights are stored in kilograms and converted to the user's unit on every
                     // call. For example, 80 kg gives about 176.4 when the preference is pounds.
-                    weightKilograms = (float)Common.Data.Measurement.Weight.Convert(weightKilograms, Common.Data.Measurement.Weight.Units.Kilograms, AthletePlugin.Instance.Application.SystemPreferences.WeightUnits);
+                    weight = (float)Common.Data.Measurement.Weight.Convert(weight, Common.Data.Measurement.Weight.Units.Kilograms, AthletePlugin.Instance.Application.SystemPreferences.WeightUnits);
                     // Add throws on a duplicate key, so this relies on EntryDates holding each
                     // date only once.
-                    values.Add(date, weightKilograms);
+                    values.Add(date, weight);
                 }
 
                 IList<IAthleteHistoryChartDataSeries> series = new IAthleteHistoryChartDataSeries[] {
