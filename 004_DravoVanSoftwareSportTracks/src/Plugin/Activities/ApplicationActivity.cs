@@ -183,7 +183,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities {
 				// An unknown or malformed chart type is ignored and the previous chart type is
 				// kept.
 				try {
-					chartType = (ActivityChartBase.ChartType)XmlUtils.ReadEnumAttrib((XmlElement)chartNode, xmlTags.type, chartType);
+					chartType = XmlUtils.ReadEnumAttrib((XmlElement)chartNode, xmlTags.type, chartType);
 				} catch { }
 
 				XmlNodeList secondaryNodes = chartNode.SelectNodes("ns:" + xmlTags.Secondary, nsmgr);
@@ -192,7 +192,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities {
 				foreach (XmlElement secNode in secondaryNodes) {
 					try {
 						ActivityDetailChart.SecondaryChartType type;
-						type = (ActivityDetailChart.SecondaryChartType)XmlUtils.ReadEnumAttrib((XmlElement)secNode, xmlTags.type, ActivityDetailChart.SecondaryChartType.None);
+						type = XmlUtils.ReadEnumAttrib(secNode, xmlTags.type, ActivityDetailChart.SecondaryChartType.None);
 						secondaryCharts.Add(type);
 					} catch { }	// Don't crash if this is unconfigured
 				}
@@ -210,11 +210,11 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities {
 			node.AppendChild(el);
 
 			XmlElement chartNode = xmlDoc.CreateElement(xmlTags.Chart);
-			chartNode.SetAttribute(xmlTags.type, ((ActivityChartBase.ChartType)chartType).ToString());
+			chartNode.SetAttribute(xmlTags.type, chartType.ToString());
 
 			foreach (ActivityDetailChart.SecondaryChartType type in secondaryCharts) {
 				XmlElement secNode = xmlDoc.CreateElement(xmlTags.Secondary);
-				secNode.SetAttribute(xmlTags.type, ((ActivityDetailChart.SecondaryChartType)type).ToString());
+				secNode.SetAttribute(xmlTags.type, type.ToString());
 				chartNode.AppendChild(secNode);
 			}
 

@@ -22,7 +22,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Browser.Preferences
         private ShortcutsFolder rootFolder = new ShortcutsFolder(null,null);
         public System.Collections.IList Items
         {
-            get { return rootFolder.Items as System.Collections.IList; }
+            get { return rootFolder.Items; }
         }
         
         /// <summary>

@@ -733,7 +733,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView
 				}
 				else
 				{
-					enteredAverageHeartRate = (float)Math.Max(0, float.Parse(avgHeartRateTextBox.Text));
+					enteredAverageHeartRate = Math.Max(0, float.Parse(avgHeartRateTextBox.Text));
 				}
 			}
 			catch { }

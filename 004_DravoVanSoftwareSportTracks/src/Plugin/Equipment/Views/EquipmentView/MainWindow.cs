@@ -152,7 +152,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Equipment.Views.EquipmentView
 
         if (queryParams.HasParam("mode"))
         {
-          string mode = (string)queryParams.ParamValue("mode");
+          string mode = queryParams.ParamValue("mode");
           if (mode == "add")
           {
             ItemAdded();
@@ -295,7 +295,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Equipment.Views.EquipmentView
         if (bookmarkParams.HasParam("id"))
         {
           // find id "builtin:xxx"
-          string matchstr = (string)bookmarkParams.ParamValue("id");
+          string matchstr = bookmarkParams.ParamValue("id");
           foreach (IEquipmentItem item in application.Logbook.Equipment)
           {
             if (item.ReferenceId.Equals(matchstr, StringComparison.InvariantCultureIgnoreCase))
@@ -313,7 +313,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Equipment.Views.EquipmentView
 
       if (bookmarkParams.HasParam("pageid"))
       {
-        string matchstr = (string)bookmarkParams.ParamValue("pageid");
+        string matchstr = bookmarkParams.ParamValue("pageid");
         foreach (IDialogPage obj in pages)
         {
           // Separators and other non-detail entries are skipped.

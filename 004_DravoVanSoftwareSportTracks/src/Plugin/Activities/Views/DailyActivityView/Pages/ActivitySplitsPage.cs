@@ -880,7 +880,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities.Views.DailyActivityView
                      }
                   }
                   if (markedDistances.Count > 0) {
-                     itemsInfo.Add(new GPSRouteItemSelectionInfo(activity, null, (IValueRangeSeries<double>)markedDistances));
+                     itemsInfo.Add(new GPSRouteItemSelectionInfo(activity, null, markedDistances));
                   }
                } else {
                   ValueRange<double> selectedDistances = GetLapStartEndDistances(actualDistanceTrack, selected);

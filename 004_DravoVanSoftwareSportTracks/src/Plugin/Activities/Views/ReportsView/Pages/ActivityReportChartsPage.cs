@@ -278,7 +278,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities.Views.ReportsView.Pages
             chartPanel.Dock = DockStyle.Fill;
             panel.AutoScroll = true;
             // The host panel scrolls instead of shrinking the chart below its minimum size.
-            panel.AutoScrollMinSize = new Size(chartPanel.MinimumSize.Width, (int)(chartPanel.MinimumSize.Height));
+            panel.AutoScrollMinSize = new Size(chartPanel.MinimumSize.Width, chartPanel.MinimumSize.Height);
             panel.Controls.Add(chartPanel);
             chartPanels.Add(chartPanel);
          }

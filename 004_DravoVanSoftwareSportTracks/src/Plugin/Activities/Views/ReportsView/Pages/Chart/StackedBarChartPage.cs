@@ -94,7 +94,7 @@ namespace DravoVanSoftware.SportTracks.Plugin.Activities.Views.ReportsView.Pages
                 {
                     controlPanel = new StackedBarChartControls();
                     if (uiCulture != null)
-                        controlPanel.UICultureChanged((System.Globalization.CultureInfo)uiCulture);
+                        controlPanel.UICultureChanged(uiCulture);
                     if (theme != null)
                         controlPanel.ThemeChanged(theme);
                     controlPanel.Logbook = logbook;
