@@ -600,15 +600,15 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Mapping.RouteControl
       {
         ActivityInfo info = ActivityInfoCache.Instance.GetInfo(activity);
 
-        INumericTimeDataSeries actualTrackSpeedKPH = info.SmoothedSpeedTrack;
-        if ((actualTrackSpeedKPH != null) && (actualTrackSpeedKPH.Count > 0))
+        INumericTimeDataSeries actualTrackSpeedMetersPerSecond = info.SmoothedSpeedTrack;
+        if ((actualTrackSpeedMetersPerSecond != null) && (actualTrackSpeedMetersPerSecond.Count > 0))
         {
-          ITimeValueEntry<float> timeValueSpeedKPH = actualTrackSpeedKPH.GetInterpolatedValue(MovingTime(info, time));
-          if ((timeValueSpeedKPH != null) && !float.IsNaN(timeValueSpeedKPH.Value))
+          ITimeValueEntry<float> timeValueSpeedMetersPerSecond = actualTrackSpeedMetersPerSecond.GetInterpolatedValue(MovingTime(info, time));
+          if ((timeValueSpeedMetersPerSecond != null) && !float.IsNaN(timeValueSpeedMetersPerSecond.Value))
           {
-            // The speed track is in km/h, so it is passed to the distance and time formatter as a
+            // The speed track is in m/s, so it is passed to the distance and time formatter as a
             // distance per one second. The unit handling is left to ToSpeedText.
-            return PaceOrSpeedText(activity.Category, timeValueSpeedKPH.Value, TimeSpan.FromSeconds(1));
+            return PaceOrSpeedText(activity.Category, timeValueSpeedMetersPerSecond.Value, TimeSpan.FromSeconds(1));
           }
         }
       }
