@@ -952,12 +952,12 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
       }
       else
       {
-        double metersPerMinute = 0;
+        double minPerUnit = 0;
         if (priorMetersPerSecond != 0)
-          metersPerMinute = -1 / (Length.Convert(priorMetersPerSecond, DravoVanSoftware.Common.Data.Measurement.Length.Units.Meter, destSpeedDistanceUnits) * 60);
+          minPerUnit = -1 / (Length.Convert(priorMetersPerSecond, DravoVanSoftware.Common.Data.Measurement.Length.Units.Meter, destSpeedDistanceUnits) * 60);
         if (metersPerSecond != 0)
-          metersPerMinute += 1 / (Length.Convert(metersPerSecond, DravoVanSoftware.Common.Data.Measurement.Length.Units.Meter, destSpeedDistanceUnits) * 60);
-        float dataPointY = (float)(TimeSpan.FromMinutes(metersPerMinute).TotalSeconds);
+          minPerUnit += 1 / (Length.Convert(metersPerSecond, DravoVanSoftware.Common.Data.Measurement.Length.Units.Meter, destSpeedDistanceUnits) * 60);
+        float dataPointY = (float)(TimeSpan.FromMinutes(minPerUnit).TotalSeconds);
         return dataPointY;
       }
     }
