@@ -515,28 +515,27 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
                 curveItem.Selection().CalculateSpanLabel += delegate(GraphPane pane, CurveItem curve){
                     // The running sum holds value × weight until the division below, and only then
                     // becomes the average.
-                    double seconds = 0, metersPerSecond = 0;
+                    double totalWeight = 0, average = 0;
                     bool overMeters = dataProvider.AverageOverZoneDistance(activity, zoneCategory);
                     foreach (ZoneInfo zone in ZonesForSelection(curve.Selection().RangeSelection, zoneCategory))
                     {
-                        double secondsInZone = zone.TotalTime.TotalSeconds;
+                        double zoneWeight = zone.TotalTime.TotalSeconds;
                         // Pace has to be averaged per distance, not per time, to come out as
-                        // overall time over overall distance. Despite its name, the variable holds
-                        // meters in that case.
-                        if (overMeters) secondsInZone = zone.TotalDistanceMeters;
+                        // overall time over overall distance.
+                        if (overMeters) zoneWeight = zone.TotalDistanceMeters;
                         float zoneVal = dataProvider.GetZoneValue(activity, zoneCategory, zone);
                         if (!float.IsNaN(zoneVal))
                         {
-                            metersPerSecond += zoneVal * secondsInZone;
-                            seconds += secondsInZone;
+                            average += zoneVal * zoneWeight;
+                            totalWeight += zoneWeight;
                         }
                     }
                     // If every selected zone gave NaN, or none was selected, the total stays 0 and
                     // the label shows 0 rather than a division by zero.
-                    if (seconds != 0)
-                        metersPerSecond /= seconds;
+                    if (totalWeight != 0)
+                        average /= totalWeight;
                     
-                    return curve.ValueAxis(pane).Scale.MakeLabel(pane, 0, metersPerSecond, 1);
+                    return curve.ValueAxis(pane).Scale.MakeLabel(pane, 0, average, 1);
                 };
             }
 
