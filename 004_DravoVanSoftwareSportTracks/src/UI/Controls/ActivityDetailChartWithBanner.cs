@@ -110,7 +110,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
          set
          {
             viewState = value;
-            btnViewMaximize.CenterImage = (Image) ViewPanel.ImageForPanelState(viewState);
+            btnViewMaximize.CenterImage = ViewPanel.ImageForPanelState(viewState);
          }
       }
 

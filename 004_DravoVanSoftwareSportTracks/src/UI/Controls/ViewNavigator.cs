@@ -182,7 +182,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
 						// The arrow sits 6 px past the measured end of the text: text 100 px wide
 						// gives x = 106, or Width - 106 in right-to-left layout.
 						int nLinkAreaWidth = (int)(size.Width + 6);
-						int nHorSpot = (int)(RightToLeft == RightToLeft.No ? nLinkAreaWidth : labelSubtitle.Width - nLinkAreaWidth);
+						int nHorSpot = RightToLeft == RightToLeft.No ? nLinkAreaWidth : labelSubtitle.Width - nLinkAreaWidth;
 						// Half-height of the arrow is 30% of the font height, at least 4. A font
 						// height of 20 gives 6: a triangle 12 px tall, centred on the font's
 						// midline, with its tip 5 px out toward the reading direction.
@@ -196,7 +196,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
 					// A 5 px dot at the left edge, or the right edge in right-to-left layout,
 					// inside the padding spaces.
 					int nRadius = 5;
-					int nHor = (int)(RightToLeft == RightToLeft.No ? 0 : labelSubtitle.Width - nRadius);
+					int nHor = RightToLeft == RightToLeft.No ? 0 : labelSubtitle.Width - nRadius;
 					e.Graphics.FillEllipse(brush, new Rectangle(nHor, 4, nRadius, nRadius));
 
 					e.Graphics.SmoothingMode = cSmoothing;
@@ -295,7 +295,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
 
 				// In right-to-left layout the subtitle starts at 0 and the title takes the right
 				// side.
-				int nHorSpot = (int)(RightToLeft == RightToLeft.No ? nTitleWidth : 0);
+				int nHorSpot = RightToLeft == RightToLeft.No ? nTitleWidth : 0;
 				// Centres the label, which is 16 px high in the designer, in the banner: a banner
 				// height of 36 gives y = 10.
 				int nVertSpot = panelHeading.Height / 2 - 8;

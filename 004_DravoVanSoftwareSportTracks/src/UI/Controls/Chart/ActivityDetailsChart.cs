@@ -521,7 +521,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
                     axis.Scale.Max = range.Upper + grace;
                     // PickScale runs after Min and Max are set so that tick spacing is chosen for
                     // the trimmed range.
-                    axis.Scale.PickScale((GraphPane)this.GraphPane, graphics, 1.0f);
+                    axis.Scale.PickScale(this.GraphPane, graphics, 1.0f);
                 }
                 else
                 {

@@ -26,7 +26,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
             if (AthletePlugin.Instance.Application != null) // may be null at design time
             {
                 //subscribe for unit changes
-                ISystemPreferences sp = AthletePlugin.Instance.Application.SystemPreferences as ISystemPreferences;
+                ISystemPreferences sp = AthletePlugin.Instance.Application.SystemPreferences;
                 sp.PropertyChanged += delegate(Object sender, PropertyChangedEventArgs e)
                 {
                     if (e.PropertyName == "DistanceUnits" || e.PropertyName == "EnergyUnits" || e.PropertyName == "WeightUnits" || e.PropertyName == "EnergyUnits")

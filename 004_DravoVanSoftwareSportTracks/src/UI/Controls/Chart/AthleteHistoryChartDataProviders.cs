@@ -85,7 +85,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
           // Change is the value difference across the selected range. Positive values get an
           // explicit "+", and negative values keep their own minus sign, so 1.5 shows as "+1.5".
           double change = curve.Selection().RangeSelection.Change(pane);
-          return (change > 0 ? "+" : "") + curve.ValueAxis(pane).Scale.MakeLabel(pane, (int)0, (double)change, (int)1);
+          return (change > 0 ? "+" : "") + curve.ValueAxis(pane).Scale.MakeLabel(pane, 0, change, 1);
         };
       }
       #endregion

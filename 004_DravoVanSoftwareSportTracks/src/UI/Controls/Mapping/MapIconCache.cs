@@ -181,7 +181,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Mapping
 					// Continue...
 				}
 
-				gpsSelectedMarkerIcons.Add(markerSize, new MapIcon(new Uri(iconUri).AbsoluteUri, iconImage.Size, new Point((int)(iconImage.Width / 2), (int)(iconImage.Height / 2))));
+				gpsSelectedMarkerIcons.Add(markerSize, new MapIcon(new Uri(iconUri).AbsoluteUri, iconImage.Size, new Point(iconImage.Width / 2, iconImage.Height / 2)));
 			}
 
 			return gpsSelectedMarkerIcons[markerSize];
@@ -203,7 +203,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Mapping
 				imageOffset += 2;			// an additional 2 for the border
 
 			Image image = new Bitmap(size + imageOffset, size + imageOffset);
-			Point imageCenter = new Point((int)image.Width / 2, (int)image.Height / 2);
+			Point imageCenter = new Point(image.Width / 2, image.Height / 2);
 
 			using (Graphics graphics = Graphics.FromImage(image))
 			{
@@ -322,7 +322,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Mapping
 						// Continue...
 					}
 
-					MapIcon icon = new MapIcon(new Uri(iconFilename).AbsoluteUri, iconImage.Size, new Point((int)(iconImage.Width / 2), (int)(iconImage.Height / 2)));
+					MapIcon icon = new MapIcon(new Uri(iconFilename).AbsoluteUri, iconImage.Size, new Point(iconImage.Width / 2, iconImage.Height / 2));
 					arrowIcons.Add(quantizedDirection, icon);
 				}
 
@@ -385,7 +385,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Mapping
 				// Continue...
 			}
 
-			return new MapIcon(new Uri(iconFilename).AbsoluteUri, image.Size, new Point((int)(image.Width / 2), (int)(image.Height / 2)));
+			return new MapIcon(new Uri(iconFilename).AbsoluteUri, image.Size, new Point(image.Width / 2, image.Height / 2));
 		}
 		#region Image Uri Utilities
 
