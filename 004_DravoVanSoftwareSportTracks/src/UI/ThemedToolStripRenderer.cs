@@ -161,7 +161,7 @@ namespace DravoVanSoftware.SportTracks.UI
             if (theme != null)
             {
                 // Integer division: an item 7 pixels tall gets its line at y 3.
-                int midpoint = (int)(e.Item.Height / 2);
+                int midpoint = e.Item.Height / 2;
                 using(Pen drawPen = new Pen(theme.Border))
                 {
                     e.Graphics.DrawLine(drawPen, 2, midpoint, e.Item.Width - 2, midpoint);

@@ -174,7 +174,7 @@ namespace DravoVanSoftware.SportTracks.UI
         {
             if (currentPosition >= historyViews.Count || currentPosition < 0) return;    //protect against invalid position.
 
-            IView currentView = (IView)(historyViews[currentPosition]);
+            IView currentView = historyViews[currentPosition];
 
             ((INotifyPropertyChanged)currentView).PropertyChanged -= viewPropertyChangedHandler;
             ((INotifyPropertyChanged)currentView).PropertyChanged += viewPropertyChangedHandler;

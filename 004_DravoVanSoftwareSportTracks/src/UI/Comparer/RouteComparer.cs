@@ -81,7 +81,7 @@ namespace DravoVanSoftware.SportTracks.UI.Comparer
          if (customField!=null)
             return CustomFieldComparerUtils.CompareCustomValues(customField, activity1, activity2, compareResult);
 
-         switch ((Columns) column)
+         switch (column)
          {
             case Columns.Category:
                compareResult = activity1.Category.ToLower().CompareTo(activity2.Category.ToLower());

@@ -662,7 +662,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
                     dist.ThemeChanged(theme);
                     dist.Activity = activity;
                     // NaN when no route point is selected.
-                    dist.DistanceMeters = (float)routeDistanceSelected;
+                    dist.DistanceMeters = routeDistanceSelected;
                     if (dist.ShowDialog() == DialogResult.OK)
                     {
                         AddDistanceSplit(dist.DistanceMeters, dist.Repeating);

@@ -611,7 +611,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
 				if (txtAvgHeartRate.Text.Trim().Length == 0)
 					enteredAverageHeartRate = 0;
 				else
-					enteredAverageHeartRate = (float)Math.Max(0, Single.Parse(txtAvgHeartRate.Text));
+					enteredAverageHeartRate = Math.Max(0, Single.Parse(txtAvgHeartRate.Text));
 			}
 			catch { }
 

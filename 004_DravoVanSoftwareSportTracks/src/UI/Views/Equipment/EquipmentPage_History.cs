@@ -509,7 +509,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Equipment
                         // The first shown column is always left-aligned, whatever alignment its
                         // item declares.
                         StringAlignment align =
-                            (first ? StringAlignment.Near : ((IListColumnDefinition)(all[option.Id])).Align);
+                            (first ? StringAlignment.Near : all[option.Id].Align);
                         Common.Visuals.TreeList.Column c =
                             new Common.Visuals.TreeList.Column(all[option.Id].Id,
                                 all[option.Id].Text(option.Id), option.Width, align);
