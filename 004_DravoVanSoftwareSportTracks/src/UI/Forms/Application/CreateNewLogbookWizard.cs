@@ -14,7 +14,7 @@ using DravoVanSoftware.SportTracks.Data;
 using DravoVanSoftware.SportTracks.Data.Settings;
 using DravoVanSoftware.SportTracks.Util;
 using DravoVanSoftware.SportTracks.UI.Content;
-using ZO = DravoVanSoftware.Common.Visuals.CommonResources.Text;
+using CommonText = DravoVanSoftware.Common.Visuals.CommonResources.Text;
 using SD = DravoVanSoftware.SportTracks.Data.Measurement.SmallDistance;
 
 namespace DravoVanSoftware.SportTracks.UI.Forms.Application
@@ -42,15 +42,15 @@ namespace DravoVanSoftware.SportTracks.UI.Forms.Application
 
       this.Text = Properties.Resources.UI_Forms_CreateNewLogbook_Title;
 
-      labelAthleteName.Text = ZO.LabelAthleteName + ":";
-      labelDateOfBirth.Text = ZO.LabelDateOfBirth + ":";
-      sexLabel.Text = ZO.LabelSex + ":";
-      labelHeight.Text = ZO.LabelHeight + ":";
-      labelWeight.Text = ZO.LabelWeight + ":";
+      labelAthleteName.Text = CommonText.LabelAthleteName + ":";
+      labelDateOfBirth.Text = CommonText.LabelDateOfBirth + ":";
+      sexLabel.Text = CommonText.LabelSex + ":";
+      labelHeight.Text = CommonText.LabelHeight + ":";
+      labelWeight.Text = CommonText.LabelWeight + ":";
       labelActivityCategories.Text =
         Properties.Resources.Common_Label_ActivityCategories + ":";
-      btnOk.Text = ZO.ActionOk;
-      btnCancel.Text = ZO.ActionCancel;
+      btnOk.Text = CommonText.ActionOk;
+      btnCancel.Text = CommonText.ActionCancel;
 
       txtAthleteName.Validated += new EventHandler(txtAthleteName_Validated);
       txtDateOfBirth.Validated += new EventHandler(txtDateOfBirth_Validated);
@@ -425,7 +425,7 @@ namespace DravoVanSoftware.SportTracks.UI.Forms.Application
         // Unknown shows as an empty box; the popup offers only Male and Female.
         case AthleteSex.Unknown: sexTextBox.Text = ""; break;
         case AthleteSex.Male: sexTextBox.Text = CommonResources.Text.LabelSexMale; break;
-        case AthleteSex.Female: sexTextBox.Text = ZO.LabelSexFemale; break;
+        case AthleteSex.Female: sexTextBox.Text = CommonText.LabelSexFemale; break;
       }
     }
 
