@@ -663,8 +663,8 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Athlete
             }
             else if (sel is IAthleteInfoEntry)
             {
-                IAthleteInfoEntry ahey = (IAthleteInfoEntry)sel;
-                panelHistoryEntryDetail.ShowHistoryEntry(ahey);
+                IAthleteInfoEntry historyEntry = (IAthleteInfoEntry)sel;
+                panelHistoryEntryDetail.ShowHistoryEntry(historyEntry);
             }
             else if (sel is GroupedAthleteInfoEntries)
             {
@@ -708,8 +708,8 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Athlete
             
             if (selectedItem is IAthleteInfoEntry)
             {
-                IAthleteInfoEntry ahey = (IAthleteInfoEntry)selectedItem;
-                start = ahey.Date;
+                IAthleteInfoEntry historyEntry = (IAthleteInfoEntry)selectedItem;
+                start = historyEntry.Date;
                 end = DateTime.MinValue;
             }
             else if (selectedItem is GroupedAthleteInfoEntries)
