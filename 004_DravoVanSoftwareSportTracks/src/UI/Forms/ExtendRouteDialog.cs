@@ -345,30 +345,30 @@ namespace DravoVanSoftware.SportTracks.UI.Forms
             {
                 case Common.Data.Measurement.Speed.Units.Speed:
                     {
-                        float hours = 0;
+                        float speedPerHour = 0;
                         // Empty text means a speed of zero. float.Parse follows the current
                         // culture and throws on bad text.
                         if (value.Length > 0)
-                            hours = float.Parse(value);
-                        double metersPerHour = hours / 3600.0f;
+                            speedPerHour = float.Parse(value);
+                        double speedPerSecond = speedPerHour / 3600.0f;
                         // Scales the per-second figure to a whole speedLength, so 10 per hour over
                         // a 2 km speedLength counts as 20 km per hour.
                         if (speedLength.Value != 1) // If not X meters/hour, scale speedLength.Value to equal 1
-                            metersPerHour = metersPerHour * speedLength.Value;
-                        return (float)Length.Convert(metersPerHour, speedLength.ValueUnits, Length.Units.Meter);
+                            speedPerSecond = speedPerSecond * speedLength.Value;
+                        return (float)Length.Convert(speedPerSecond, speedLength.ValueUnits, Length.Units.Meter);
                     }
                 default:
                     {
-                        TimeSpan seconds = Time.ParseTimeSpan(value, true);
+                        TimeSpan pace = Time.ParseTimeSpan(value, true);
                         // A pace under one second, which includes an empty or zero pace, gives a
                         // speed of zero. This also avoids dividing by zero below.
-                        if (seconds.TotalSeconds < 1)
+                        if (pace.TotalSeconds < 1)
                             return 0;
                         // Holds speedLength units per second, which is the reciprocal of the pace.
-                        double hours = 1.0f / seconds.TotalSeconds;
+                        double speedPerSecond = 1.0f / pace.TotalSeconds;
                         if (speedLength.Value != 1) // If not X minutes/mile, scale speedLength.Value to equal 1
-                            hours = hours * speedLength.Value;
-                        return (float)Length.Convert(hours, speedLength.ValueUnits, Length.Units.Meter);
+                            speedPerSecond = speedPerSecond * speedLength.Value;
+                        return (float)Length.Convert(speedPerSecond, speedLength.ValueUnits, Length.Units.Meter);
                     }
             }
         }
