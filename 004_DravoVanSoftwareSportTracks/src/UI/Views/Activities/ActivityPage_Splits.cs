@@ -1620,8 +1620,8 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
                                         if (existingLap.TotalDistanceMeters > 0 && oldNextTotalTime.TotalSeconds > 0)
                                         {
                                             float sd = detail.StartDistanceMeters;
-                                            double seconds = (timenotpaused.TotalSeconds / oldNextTotalTime.TotalSeconds);
-                                            double ed = (sd + (existingLap.TotalDistanceMeters * seconds));
+                                            double ratio = (timenotpaused.TotalSeconds / oldNextTotalTime.TotalSeconds);
+                                            double ed = (sd + (existingLap.TotalDistanceMeters * ratio));
                                             if (ed > sd)
                                             {
                                                 cd = (float)(ed - sd);
@@ -1653,8 +1653,8 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
                                                     previousEnd = info.RecordedLapDetailInfo[i - 1].StartDistanceMeters;
                                                 }
 
-                                                double seconds = time.TotalSeconds / total.TotalSeconds;
-                                                double ded = activity.TotalDistanceMetersEntered * seconds;
+                                                double ratio = time.TotalSeconds / total.TotalSeconds;
+                                                double ded = activity.TotalDistanceMetersEntered * ratio;
                                                 if (ded > previousEnd)
                                                 {
                                                     cd = (float)(ded - previousEnd);
