@@ -269,9 +269,9 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Categories.Page
 						// Empty or blank speed text counts as zero.
 						if (text.Trim().Length > 0) val = float.Parse(text);
 
-						double valInMph = val/60/60;
+						double valPerSecond = val/60/60;
 
-						return (float)Length.Convert(valInMph, page.SpeedLength.ValueUnits, Length.Units.Meter);
+						return (float)Length.Convert(valPerSecond, page.SpeedLength.ValueUnits, Length.Units.Meter);
 					}
 					default:
 					{
