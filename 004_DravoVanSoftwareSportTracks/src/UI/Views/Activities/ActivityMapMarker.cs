@@ -193,8 +193,8 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Activities
 
         private string TotalTimeString(IMapDrawContext drawContext, bool bSelected)
         {
-            TimeSpan totalSeconds = ActivityInfoCache.Instance.GetInfo(this.Activity).Time;
-            return Time.ToString(totalSeconds);
+            TimeSpan totalTime = ActivityInfoCache.Instance.GetInfo(this.Activity).Time;
+            return Time.ToString(totalTime);
         }
 
         private System.Drawing.Brush BrushText(IMapDrawContext drawContext, bool bSelected)
