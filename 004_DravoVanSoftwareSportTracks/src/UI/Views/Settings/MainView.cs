@@ -24,8 +24,7 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Settings
         {
             get
             {
-                string title = Properties.Resources.UI_Views_Settings_MainView_Title;
-                return title;
+                return Properties.Resources.UI_Views_Settings_MainView_Title;
             }
         }
 
