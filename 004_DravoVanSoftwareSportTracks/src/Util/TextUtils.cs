@@ -127,29 +127,29 @@ namespace DravoVanSoftware.SportTracks.Util
             int decimals = (numSecondsDigits > 0 ? 2 : 1);
             // Units per hour. In km, going from 4 to 5 m/s gives 0.001 * 3600 = 3.6. Rounding and
             // the sign are settled before dividing by speedDistanceValue.
-            double metersPerHourChange = Math.Round(60 * 60 * (metersPerSecondTo - metersPerSecondFrom), decimals);
+            double unitsPerHourChange = Math.Round(60 * 60 * (metersPerSecondTo - metersPerSecondFrom), decimals);
             string prefix = "";
-            if (metersPerHourChange < 0)
+            if (unitsPerHourChange < 0)
             {
-                metersPerHourChange = -metersPerHourChange;
+                unitsPerHourChange = -unitsPerHourChange;
                 prefix = "-";
             }
-            else if (metersPerHourChange > 0)
+            else if (unitsPerHourChange > 0)
             {
                 prefix = "+";
             }
             if (speedDistanceValue != 1)
-                metersPerHourChange = metersPerHourChange / speedDistanceValue;
+                unitsPerHourChange = unitsPerHourChange / speedDistanceValue;
 
             // Zero is returned unsigned as "0.0" or "0.00".
-            if (metersPerHourChange == 0)
+            if (unitsPerHourChange == 0)
                 return "0." + new String('0', decimals);
             else
             {
-                string secondsFormatString = "N" + decimals;
+                string numberFormat = "N" + decimals;
                 // "N" uses the current culture and adds group separators, so 1234.5 becomes
                 // "1,234.5" under en-US.
-                return prefix + metersPerHourChange.ToString(secondsFormatString);
+                return prefix + unitsPerHourChange.ToString(numberFormat);
             }
         }
 
