@@ -300,12 +300,12 @@ namespace DravoVanSoftware.SportTracks.Util
     {
       // Null when the XML gave an unusable StartEndIcon. A new instance is returned so the stored
       // template URL keeps its {0} placeholder.
-      IconInfo o = kmlConvertStartEndIcon;
-      if (o != null)
+      IconInfo icon = kmlConvertStartEndIcon;
+      if (icon != null)
       {
-        o = new IconInfo(string.Format(o.Url, Thread.CurrentThread.CurrentCulture.ToString()), o.Location, o.Size);
+        icon = new IconInfo(string.Format(icon.Url, Thread.CurrentThread.CurrentCulture.ToString()), icon.Location, icon.Size);
       }
-      return o;
+      return icon;
     }
 
     public string KmlConvertDescriptionFooterHtml()
