@@ -339,15 +339,15 @@ namespace DravoVanSoftware.Common.Visuals.GPS.MapControlLayer
     {
       if (GPSLocationUnits == GPSLocation.Units.DDMMSS || GPSLocationUnits == GPSLocation.Units.DDMMSSsss)
       {
-        string method1 = "";
+        string posText = "";
 
         // For the minute and second units the sign is prefixed here, and the precision passed on
         // is lowered by 2.
-        if (pos < 0) method1 = "-";
+        if (pos < 0) posText = "-";
 
-        method1 += DravoVanSoftware.Common.Data.GPS.GPSLocation.AbsoluteDegreeToString((float) pos, true, precision - 2);
+        posText += DravoVanSoftware.Common.Data.GPS.GPSLocation.AbsoluteDegreeToString((float) pos, true, precision - 2);
 
-        return method1;
+        return posText;
       }
 
       return DravoVanSoftware.Common.Data.GPS.GPSLocation.AbsoluteDegreeToString((float) pos, false, precision);
