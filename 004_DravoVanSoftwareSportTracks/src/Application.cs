@@ -787,7 +787,7 @@ namespace DravoVanSoftware.SportTracks
                     break;
                 // Each sharing connector is enabled or disabled according to the flag stored in
                 // the new logbook.
-                connector.SetEnabled(logbook, ((DravoVanSoftware.SportTracks.Data.Logbook)logbook).GetSharingEnabled(connector.Id));
+                connector.SetEnabled(logbook, logbook.GetSharingEnabled(connector.Id));
             }
             OnPropertyChanged("Logbook");
             // The cache is filled on a pool thread so the UI is not blocked after a logbook is
