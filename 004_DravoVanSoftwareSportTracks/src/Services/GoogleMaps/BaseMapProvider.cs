@@ -324,7 +324,7 @@ namespace DravoVanSoftware.SportTracks.Services.GoogleMaps
 		/// </summary>
 		private int TileSize(double zoom, int zoomFactor)
 		{
-			int orgSize = 256;
+			int orgSize = GoogleMapsPlugin.TileSize;
 
 			double fractionalZoomFactor = Math.Ceiling(zoom) - zoom;
 			double tmpFactor = zoomFactor + fractionalZoomFactor;
