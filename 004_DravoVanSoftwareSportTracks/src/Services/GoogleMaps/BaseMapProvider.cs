@@ -146,8 +146,8 @@ namespace DravoVanSoftware.SportTracks.Services.GoogleMaps
 
 					// Corner of the center tile on screen, shifted by this tile's distance from it
 					// in whole tiles.
-					pixelOffset_x = (int)(centerX - pixelOffset_x + (tile.X - iPoint_x) * tileSize);
-					pixelOffset_y = (int)(centerY - pixelOffset_y - (iPoint_y - tile.Y) * tileSize);
+					pixelOffset_x = centerX - pixelOffset_x + (tile.X - iPoint_x) * tileSize;
+					pixelOffset_y = centerY - pixelOffset_y - (iPoint_y - tile.Y) * tileSize;
 
 					return new Rectangle(pixelOffset_x, pixelOffset_y, tileSize, tileSize);
 				}

@@ -21,7 +21,7 @@ namespace DravoVanSoftware.Common.Visuals.GPS
             IGPSPoint atCenter = new GPSPoint(atLocation.LatitudeDegrees, atLocation.LongitudeDegrees, 0F);
             // A point 0.1 degree east gives a known ground distance to compare with its pixel
             // offset.
-            IGPSPoint atEast = new GPSPoint(atLocation.LatitudeDegrees, (float)atLocation.LongitudeDegrees + 0.1F, 0F);
+            IGPSPoint atEast = new GPSPoint(atLocation.LatitudeDegrees, atLocation.LongitudeDegrees + 0.1F, 0F);
 
             double horizontalResolution = Double.PositiveInfinity;
 

@@ -306,7 +306,7 @@ namespace DravoVanSoftware.Common.Visuals.GPS.MapControlLayer
 
       foreach (float tick in arrTicks)
       {
-        float tickSpanDegrees = (float) tick;
+        float tickSpanDegrees = tick;
         float tickSpanPixels = tickSpanDegrees / lonTickSpan;
 
         if (tickSpanPixels > 70)

@@ -221,7 +221,7 @@ namespace DravoVanSoftware.Common.Visuals.GPS.PointerMode
             this.endPoint = pt;
             // The projection measures pixels from the centre of the view, so the client point is
             // moved by half the view size. For an 800x600 view the point (400,300) becomes (0,0).
-            pt.Offset(-(int)(drawRectangle.Width / 2), -(int)(drawRectangle.Height / 2));
+            pt.Offset(-(drawRectangle.Width / 2), -(drawRectangle.Height / 2));
             this.Start = projection.PixelToGPS(center, zoomLevel, pt);
             this.TopLeft = this.Start;
             this.BottomRight = this.Start;
@@ -243,7 +243,7 @@ namespace DravoVanSoftware.Common.Visuals.GPS.PointerMode
             if (projection == null) return;
 
             this.endPoint = pt;
-            pt.Offset(-(int)(drawRectangle.Width / 2), -(int)(drawRectangle.Height / 2));
+            pt.Offset(-(drawRectangle.Width / 2), -(drawRectangle.Height / 2));
             IGPSLocation endPoint = projection.PixelToGPS(center, zoomLevel, pt);
 
             //Check for nice simple orders first:
@@ -276,7 +276,7 @@ namespace DravoVanSoftware.Common.Visuals.GPS.PointerMode
             Point topLeft = projection.GPSToPixel(center, zoomLevel, TopLeft);
             Point bottomRight = projection.GPSToPixel(center, zoomLevel, BottomRight);
             // Adds back the half-view offset taken off when the corners were converted to GPS.
-            Point offsetPt = new Point((int)(drawRectangle.Width / 2), (int)(drawRectangle.Height / 2));
+            Point offsetPt = new Point(drawRectangle.Width / 2, drawRectangle.Height / 2);
             topLeft.Offset(offsetPt);
             bottomRight.Offset(offsetPt);
 
