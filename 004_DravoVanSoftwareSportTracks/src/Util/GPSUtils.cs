@@ -38,19 +38,19 @@ namespace DravoVanSoftware.SportTracks.Util
       /// </summary>
       /// <param name="from">Segment start.</param>
       /// <param name="to">Segment end.</param>
-      /// <param name="distance">Fraction of the distance between start and end.</param>
+      /// <param name="fraction">Fraction of the distance between start and end.</param>
       /// <returns>Location based on given fraction of distance.</returns>
-      public static IGPSPoint GetPointOnSegment(IGPSPoint from, IGPSPoint to, double distance)
+      public static IGPSPoint GetPointOnSegment(IGPSPoint from, IGPSPoint to, double fraction)
       {
-         double lat = from.LatitudeDegrees + (to.LatitudeDegrees - from.LatitudeDegrees) * distance;
-         double lon = from.LongitudeDegrees + (to.LongitudeDegrees - from.LongitudeDegrees) * distance;
+         double lat = from.LatitudeDegrees + (to.LatitudeDegrees - from.LatitudeDegrees) * fraction;
+         double lon = from.LongitudeDegrees + (to.LongitudeDegrees - from.LongitudeDegrees) * fraction;
          // NaN marks an unknown elevation. If both ends are unknown, the result stays NaN.
          float elv = float.NaN;
          if (!float.IsNaN(from.ElevationMeters))
          {
             if (!float.IsNaN(to.ElevationMeters))
             {
-               elv = from.ElevationMeters + (float)((to.ElevationMeters - from.ElevationMeters) * distance);
+               elv = from.ElevationMeters + (float)((to.ElevationMeters - from.ElevationMeters) * fraction);
             }
             else
             {
@@ -122,15 +122,15 @@ namespace DravoVanSoftware.SportTracks.Util
             {
                // the end of the past sample is after the specified distance,
                // so find the point inbetween based on a simple avg. velocity.
-               double distance = 0;
+               double fraction = 0;
                if (segmentDist > 0)
                {
                   // The fraction of this segment still to cover, e.g. 30 m left on a 120 m segment
                   // gives 0.25. A zero-length segment keeps 0 so there is no division by zero.
-                  distance = (actualDistanceMeters - distanceMeters) / segmentDist;
+                  fraction = (actualDistanceMeters - distanceMeters) / segmentDist;
                }
 
-               IGPSPoint p = GetPointOnSegment(route[index - 1].Value, route[index].Value, distance);
+               IGPSPoint p = GetPointOnSegment(route[index - 1].Value, route[index].Value, fraction);
                if (p == null)
                   break;
                location = p;
@@ -140,7 +140,7 @@ namespace DravoVanSoftware.SportTracks.Util
                time = route.StartTime;
                // Time is assumed to run in step with distance within the segment. With samples at
                // 10 s and 30 s and fraction 0.25, the result is 15 s after the start.
-               time = time.AddSeconds(route[index - 1].ElapsedSeconds + TimeSpan.FromSeconds(sampleSpan.TotalSeconds * distance).TotalSeconds);
+               time = time.AddSeconds(route[index - 1].ElapsedSeconds + TimeSpan.FromSeconds(sampleSpan.TotalSeconds * fraction).TotalSeconds);
                break;
             }
          }
