@@ -41,6 +41,7 @@ namespace DravoVanSoftware.Tests.Views.Activities
 
         public ActivitiesViewTests()
         {
+            ApplicationConfiguration.LoadConfiguration();
             logbook = new Logbook();
             application = TestApplication.Create(logbook);
             application.SetField("displayOptions", new DravoVanSoftware.SportTracks.Data.Options.DisplayOptions());

@@ -47,6 +47,7 @@ namespace DravoVanSoftware.Tests.Views.Other
 
         public OtherViewsTests()
         {
+            ApplicationConfiguration.LoadConfiguration();
             logbook = new Logbook();
             application = TestApplication.Create(logbook);
             SetInstance(application);
