@@ -136,16 +136,15 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
                     // The selection and data are rebuilt only when the underlying category
                     // differs. Swapping in another info object for the same category keeps the
                     // selection.
-                    if (CategoriesChanged(zoneCategory, value))
-                    {
-                        zoneCategory = value;
-                        selection.Clear();                            
-                        RefreshData(true);
-                    }
-                    
+                    bool categoryChanged = CategoriesChanged(zoneCategory, value);
                     // This is assigned before RefreshData, so the refresh triggered by a category
                     // change runs with the new zoneCategory.
                     zoneCategory = value;
+                    if (categoryChanged)
+                    {
+                        selection.Clear();                            
+                        RefreshData(true);
+                    }
                 }
             }
         }
