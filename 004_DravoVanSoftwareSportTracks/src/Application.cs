@@ -781,13 +781,14 @@ namespace DravoVanSoftware.SportTracks
             this.logbook = logbook;
             logbookEvents.SetLogbookEvents(this.logbook != null ? this.logbook.Events : null);
 
-            foreach (ISharingServiceConnector connector in SharingServiceConnectorManager.Instance.AllSharingServiceConnectors)
+            if (logbook != null)
             {
-                if (logbook == null)
-                    break;
-                // Each sharing connector is enabled or disabled according to the flag stored in
-                // the new logbook.
-                connector.SetEnabled(logbook, logbook.GetSharingEnabled(connector.Id));
+                foreach (ISharingServiceConnector connector in SharingServiceConnectorManager.Instance.AllSharingServiceConnectors)
+                {
+                    // Each sharing connector is enabled or disabled according to the flag stored in
+                    // the new logbook.
+                    connector.SetEnabled(logbook, logbook.GetSharingEnabled(connector.Id));
+                }
             }
             OnPropertyChanged("Logbook");
             // The cache is filled on a pool thread so the UI is not blocked after a logbook is
