@@ -104,22 +104,7 @@ namespace DravoVanSoftware.Tests.ImportExport
                     SetStatic(typeof(TrimData), "upperValue", 165f);
                     SetStatic(typeof(TrimData), "trimLower", true);
                     SetStatic(typeof(TrimData), "lowerValue", 115f);
-                    bool answered = false;
-                    EventHandler answer = delegate
-                    {
-                        foreach (Form open in System.Windows.Forms.Application.OpenForms)
-                        {
-                            TrimData trim = open as TrimData;
-                            if (trim == null || answered)
-                                continue;
-                            answered = true;
-                            Invoke(trim, "btnOk_Click");
-                            break;
-                        }
-                    };
-                    System.Windows.Forms.Application.Idle += answer;
-                    Invoke(form, "btnTrim_Click");
-                    System.Windows.Forms.Application.Idle -= answer;
+                    TrimWithOk(form);
                     Invoke(form, "btnOk_Click");
                     form.Dispose();
                 }
@@ -173,22 +158,7 @@ namespace DravoVanSoftware.Tests.ImportExport
                     SetStatic(typeof(TrimData), "trimUpper", true);
                     SetStatic(typeof(TrimData), "upperValue", 165f);
                     SetStatic(typeof(TrimData), "trimLower", false);
-                    bool answered = false;
-                    EventHandler answer = delegate
-                    {
-                        foreach (Form open in System.Windows.Forms.Application.OpenForms)
-                        {
-                            TrimData trim = open as TrimData;
-                            if (trim == null || answered)
-                                continue;
-                            answered = true;
-                            Invoke(trim, "btnOk_Click");
-                            break;
-                        }
-                    };
-                    System.Windows.Forms.Application.Idle += answer;
-                    Invoke(form, "btnTrim_Click");
-                    System.Windows.Forms.Application.Idle -= answer;
+                    TrimWithOk(form);
                     Invoke(form, "btnOk_Click");
                     form.Dispose();
                 }
@@ -206,6 +176,27 @@ namespace DravoVanSoftware.Tests.ImportExport
             Assert.Equal(11, reset.HeartRatePerMinuteTrack.Count);
             Assert.Equal(T0.AddHours(1).AddSeconds(5), trimmed.HeartRatePerMinuteTrack.StartTime);
             Assert.Equal(7, trimmed.HeartRatePerMinuteTrack.Count);
+        }
+
+        /// <summary>Runs the form's Trim command while an idle handler presses OK in its dialog.</summary>
+        private static void TrimWithOk(EditDataTracksForm form)
+        {
+            bool answered = false;
+            EventHandler answer = delegate
+            {
+                foreach (Form open in System.Windows.Forms.Application.OpenForms)
+                {
+                    TrimData trim = open as TrimData;
+                    if (trim == null || answered)
+                        continue;
+                    answered = true;
+                    Invoke(trim, "btnOk_Click");
+                    break;
+                }
+            };
+            System.Windows.Forms.Application.Idle += answer;
+            Invoke(form, "btnTrim_Click");
+            System.Windows.Forms.Application.Idle -= answer;
         }
 
         private static void SetStatic(Type type, string field, object value)
