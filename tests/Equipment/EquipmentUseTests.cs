@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using DravoVanSoftware.Common.Data.Fitness;
 using DravoVanSoftware.Common.Data.GPS;
 using DravoVanSoftware.SportTracks;
+using DravoVanSoftware.SportTracks.Controller;
 using DravoVanSoftware.SportTracks.Data;
 using DravoVanSoftware.SportTracks.Plugin.Equipment.Preferences;
 using DravoVanSoftware.SportTracks.Plugin.Equipment.Views.EquipmentView.Pages;
@@ -82,6 +83,30 @@ namespace DravoVanSoftware.Tests.Equipment
                 SplitContainer split = (SplitContainer)typeof(EquipmentItemHistoryPage)
                     .GetField("mainSplitContainer", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(page);
                 Assert.Equal(EquipmentPreferences.Instance.EquipmentView.HistoryPage.List.Height, split.SplitterDistance);
+            }
+        }
+
+        [Fact]
+        public void SavedListHeightIsRestoredIntoASplitterNotYetLaidOut()
+        {
+            HistoryPagePreferences preferences = new HistoryPagePreferences();
+            preferences.List.Height = 600;
+            using (Panel panel = new Panel())
+            {
+                // As in designer code, the splitter is docked and the panel sized while layout is
+                // suspended, and layout resumes without running: the splitter keeps its small size.
+                SplitContainer split = new SplitContainer();
+                panel.SuspendLayout();
+                split.Dock = DockStyle.Fill;
+                split.FixedPanel = FixedPanel.Panel1;
+                split.Orientation = Orientation.Horizontal;
+                panel.Controls.Add(split);
+                panel.Size = new System.Drawing.Size(2000, 1600);
+                panel.ResumeLayout(false);
+
+                new SplitContainerController(split, preferences.List, "Height");
+
+                Assert.Equal(600, split.SplitterDistance);
             }
         }
     }

@@ -47,10 +47,10 @@ namespace DravoVanSoftware.SportTracks.Controller
          // when their docking is complete. If we just set the saved value, it will get clipped to it's initial size.
          container.Parent.Size = new System.Drawing.Size(2000, 1600);
 
-         // The value is set while the parent is oversized, and layout runs afterwards. The
-         // distance is therefore not clipped against the small initial size.
-         UpdateControl();
+         // Layout docks the container to the oversized parent before the value is set, so the
+         // distance is not clipped against the small initial size.
          container.Parent.PerformLayout();
+         UpdateControl();
       }
 
       /// <summary>
