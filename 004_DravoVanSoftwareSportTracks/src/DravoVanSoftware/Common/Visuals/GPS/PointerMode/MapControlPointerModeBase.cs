@@ -69,9 +69,8 @@ namespace DravoVanSoftware.Common.Visuals.GPS.PointerMode
 
     protected void InvalidatePixelRect(Point pt1, Point pt2)
     {
-      // Identical points change nothing on screen, so no repaint is requested.
-      if (pt1.X != pt2.X || pt1.Y != pt2.Y)
-        InvalidatePixelRect(pt1, new Rectangle(pt2, Size.Empty));
+      // Identical points still repaint the border around them, where the point is drawn.
+      InvalidatePixelRect(pt1, new Rectangle(pt2, Size.Empty));
     }
 
     protected void InvalidatePixelRect(Point pt1, Rectangle rect2)
