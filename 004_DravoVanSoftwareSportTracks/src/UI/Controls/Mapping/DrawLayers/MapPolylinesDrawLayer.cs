@@ -208,9 +208,9 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Mapping.DrawLayers
 
          IList<MapPolyline> invalidateOverlays = new List<MapPolyline>(polylines.Values);
 
-         polylines.Clear();
-
          InvalidateOverlays(invalidateOverlays);
+
+         polylines.Clear();
 
          markersDrawInfo.Clear();
 
