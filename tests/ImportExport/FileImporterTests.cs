@@ -114,6 +114,17 @@ namespace DravoVanSoftware.Tests.ImportExport
             Assert.Equal(304.8, activity.ElevationMetersTrack[0].Value, 1);
         }
 
+        [Fact]
+        public void SmlPoolSwimMarksTheSwumLapActiveAndTheIdleLapRest()
+        {
+            ImportFixture import = new ImportFixture();
+            IActivity activity = Assert.Single(import.Import(Importer("sml"), ImportFixture.Sample("pool.sml")));
+            Assert.Equal(2, activity.Laps.Count);
+            Assert.False(activity.Laps[0].Rest);
+            Assert.Equal(50, activity.Laps[0].TotalDistanceMeters, 1);
+            Assert.True(activity.Laps[1].Rest);
+        }
+
         /// <summary>The importer the host offers to the wizard for the extension.</summary>
         internal static IFileImporter Importer(string extension)
         {

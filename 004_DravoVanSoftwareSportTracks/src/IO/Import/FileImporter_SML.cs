@@ -701,8 +701,8 @@ namespace DravoVanSoftware.SportTracks.IO.Import
             {
                 IList<SuuntoPoolStroke> newStrokes = strokes;
                 // A repeated length number means the watch did not count a new length, so the
-                // entry is added with no strokes. processPoolLengths then marks its lap as not
-                // rest.
+                // entry is added with no strokes. processPoolLengths then gives it no distance
+                // and it does not mark its lap as not rest.
                 if (length != null && lengthNumber == length.lengthNumber)
                 {
                     newStrokes = new List<SuuntoPoolStroke>();
@@ -731,7 +731,7 @@ namespace DravoVanSoftware.SportTracks.IO.Import
             }
 
             // Lap distances are rebuilt from pool lengths, and laps start as rest. Any lap getting
-            // a length with no strokes is switched to non-rest.
+            // a length with strokes is switched to non-rest.
             foreach (ILapInfo lap in activity.Laps)
             {
                 lap.TotalDistanceMeters = 0;
@@ -777,9 +777,6 @@ namespace DravoVanSoftware.SportTracks.IO.Import
 
                             lengthInfo.TotalDistanceMeters = poolLength;
                             activity.Laps[lapIndex].TotalDistanceMeters += poolLength;
-                        }
-                        else
-                        {
                             activity.Laps[lapIndex].Rest = false;
                         }
 
