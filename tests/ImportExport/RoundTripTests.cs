@@ -122,6 +122,35 @@ namespace DravoVanSoftware.Tests.ImportExport
         }
 
         [Fact]
+        public void FitlogExportReadsBackTheHemoglobinTracksWithoutEmptyPoints()
+        {
+            ImportFixture fixture = new ImportFixture();
+            IActivity run = Run(fixture);
+            run.TotalHemoglobinConcentrationTrack = new NumericTimeDataSeries2();
+            run.SaturatedHemoglobinPercentTrack = new NumericTimeDataSeries2();
+            for (int s = 15; s < 300; s += 30)
+            {
+                run.TotalHemoglobinConcentrationTrack.Add(T0.AddSeconds(s), 12 + s / 100f);
+                run.SaturatedHemoglobinPercentTrack.Add(T0.AddSeconds(s), 60 + s / 10f);
+            }
+            string file = Export(new ExportToFitlog(new Selection(run)), "run.fitlog");
+
+            XmlDocument doc = new XmlDocument();
+            doc.Load(file);
+            foreach (XmlNode pt in doc.SelectNodes("//*[local-name()='pt']"))
+                Assert.True(pt.Attributes.Count > 1, pt.OuterXml);
+            IActivity back = Assert.Single(fixture.Import(FileImporterTests.Importer("fitlog"), file));
+            Assert.Equal(10, back.TotalHemoglobinConcentrationTrack.Count);
+            Assert.Equal(10, back.SaturatedHemoglobinPercentTrack.Count);
+            for (int i = 0; i < 10; i++)
+            {
+                Assert.Equal(run.TotalHemoglobinConcentrationTrack[i].Value, back.TotalHemoglobinConcentrationTrack[i].Value, 2);
+                Assert.Equal(run.SaturatedHemoglobinPercentTrack[i].Value, back.SaturatedHemoglobinPercentTrack[i].Value, 2);
+            }
+            Assert.Equal(T0.AddSeconds(15), back.SaturatedHemoglobinPercentTrack.StartTime.ToUniversalTime());
+        }
+
+        [Fact]
         public void KmlForTheGlobeViewerDrawsTheRouteLine()
         {
             ImportFixture fixture = new ImportFixture();

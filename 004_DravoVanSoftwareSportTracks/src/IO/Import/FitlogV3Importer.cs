@@ -312,6 +312,16 @@ namespace DravoVanSoftware.SportTracks.IO.Import
                {
                   activity.LeftPowerPercentTrack.Add(curUtcTime, (float)pt.lp);
                }
+               // Add total hemoglobin concentration track
+               if (pt.thbSpecified)
+               {
+                  activity.TotalHemoglobinConcentrationTrack.Add(curUtcTime, (float)pt.thb);
+               }
+               // Add saturated hemoglobin percent track
+               if (pt.smo2Specified)
+               {
+                  activity.SaturatedHemoglobinPercentTrack.Add(curUtcTime, (float)pt.smo2);
+               }
             }
 
             // Remove empty tracks

@@ -580,6 +580,14 @@ namespace DravoVanSoftware.SportTracks.Xml.DravoVanSoftware
                     trackPoint.lp = (decimal)value;
                     trackPoint.lpSpecified = true;
                     break;
+                case TrackDataValue.TotalHemoglobinConcentration:
+                    trackPoint.thb = (decimal)value;
+                    trackPoint.thbSpecified = true;
+                    break;
+                case TrackDataValue.SaturatedHemoglobinPercent:
+                    trackPoint.smo2 = (decimal)value;
+                    trackPoint.smo2Specified = true;
+                    break;
             }
         }
     }

@@ -393,6 +393,16 @@ namespace DravoVanSoftware.SportTracks.Xml.DravoVanSoftware.FitnessLogbook.v3
         public decimal lp;
         [XmlIgnore]
         public bool lpSpecified;
+
+        [XmlAttribute]
+        public decimal thb;
+        [XmlIgnore]
+        public bool thbSpecified;
+
+        [XmlAttribute]
+        public decimal smo2;
+        [XmlIgnore]
+        public bool smo2Specified;
     }
 
     /// <summary>A timer pause.</summary>
