@@ -60,6 +60,17 @@ namespace DravoVanSoftware.Tests.Charts
         }
 
         [Fact]
+        public void ReportSpeedAxisWithoutCategoryFilterTakesThePreferredDistanceUnits()
+        {
+            new ImportFixture();
+            ((DravoVanSoftware.SportTracks.Data.Settings.SystemPreferences)DravoVanSoftware.SportTracks.Application.Instance.SystemPreferences).DistanceUnits = Length.Units.Kilometer;
+            YAxis axis = new YAxis();
+
+            new ActivityReportChartDataProviders.AvgSpeed(ChartDataSeriesType.Line).ConfigureValueAxis(axis);
+            Assert.EndsWith("(km/h)", axis.Title.Text);
+        }
+
+        [Fact]
         public void StackedBarChartStacksARunByHeartRateZones()
         {
             ImportFixture import = new ImportFixture();

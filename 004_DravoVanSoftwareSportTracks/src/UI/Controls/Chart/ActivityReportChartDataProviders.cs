@@ -402,7 +402,8 @@ namespace DravoVanSoftware.SportTracks.UI.Controls.Chart
          {
             IActivityCategory category = CategoryFilter;
             // Minutes are labelled against the category's pace distance, and every other unit
-            // against its speed distance.
+            // against its speed distance. Without a category both are one of DistanceUnits.
+            if (category == null) { return Speed.Label(speedUnits, new Length(1, DistanceUnits)); }
             return Speed.Label(speedUnits, speedUnits == Speed.Units.Minutes ? category.PaceDistance : category.SpeedDistance);
          }
 
