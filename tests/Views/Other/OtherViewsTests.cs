@@ -9,6 +9,7 @@ using System.Windows.Forms;
 using System.Xml;
 
 using DravoVanSoftware.Common.Data.Fitness;
+using DravoVanSoftware.Common.Data.Fitness.CustomData;
 using DravoVanSoftware.Common.Visuals;
 using DravoVanSoftware.Common.Visuals.Fitness;
 using DravoVanSoftware.SportTracks;
@@ -171,6 +172,20 @@ namespace DravoVanSoftware.Tests.Views.Other
 
             chart.SetSelectedDates(DateTime.Today.AddDays(-4), DateTime.Today.AddDays(1));
             Assert.Equal("-1.0", DravoVanSoftware.SportTracks.UI.Controls.Chart.CurveItemSelectionExtensions.CalculateSpanLabel(curve, chart.GraphPane));
+        }
+
+        [Fact]
+        public void AthleteEntriesSortByTheirCustomFieldColumn()
+        {
+            ICustomDataFieldDefinition resting = logbook.CustomDataFieldDefinitions.Add(CustomDataFieldDefinitions.StandardObjectType(typeof(IAthleteInfoEntry)),
+                CustomDataFieldDefinitions.StandardDataType(CustomDataFieldDefinitions.StandardDataTypes.NumberDataTypeId), "Resting heart rate");
+            IAthleteInfoEntry earlier = logbook.Athlete.InfoEntries.EntryForDate(DateTime.Today.AddDays(-1));
+            IAthleteInfoEntry later = logbook.Athlete.InfoEntries.EntryForDate(DateTime.Today);
+            earlier.SetCustomDataValue(resting, 60.0);
+            later.SetCustomDataValue(resting, 50.0);
+
+            IComparer<IAthleteInfoEntry> comparer = DravoVanSoftware.SportTracks.UI.Comparer.AthleteInfoEntryComparer.Create(logbook, "Custom." + resting.Id, true);
+            Assert.True(comparer.Compare(later, earlier) < 0);
         }
 
         [Fact]

@@ -83,8 +83,8 @@ namespace DravoVanSoftware.SportTracks.UI.Comparer
             int comparison;
             
             comparison = first.Date.CompareTo(second.Date);
-            if (comparison == 0)
-                comparison = first.Date.CompareTo(second.Date);
+            if (customField != null)
+                return CustomFieldComparerUtils.CompareCustomValues(customField, first, second, comparison);
             if (comparison == 0)
                 comparison = x.GetHashCode().CompareTo(y.GetHashCode());
 
