@@ -1,7 +1,10 @@
+using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using DravoVanSoftware.Common.Visuals;
+using DravoVanSoftware.SportTracks.UI;
+using DravoVanSoftware.SportTracks.UI.Controls;
 using Xunit;
 
 namespace DravoVanSoftware.Tests.TreeList
@@ -340,6 +343,17 @@ namespace DravoVanSoftware.Tests.TreeList
 
             Assert.Equal("b", picked);
             Assert.True(popup.IsDisposed);
+        }
+
+        [Fact]
+        public void ColumnArrangerOffersTheFirstOfTwoItemsWithTheSameId()
+        {
+            ItemListArranger arranger = new ItemListArranger();
+            ListItemInfo first = new ListItemInfo("Distance", "Distance", null, 100, StringAlignment.Near);
+            arranger.ItemsAvailable = new List<IListColumnDefinition> { first, new ListItemInfo("Distance", "Plug-in distance", null, 100, StringAlignment.Near) };
+
+            TreeList available = DravoVanSoftware.Tests.Views.Settings.PrivateMembers.Field<TreeList>(arranger, "treeAvailable");
+            Assert.Same(first, Assert.Single((IList)available.RowData));
         }
 
         private static void SendEnter(TreeList tree)

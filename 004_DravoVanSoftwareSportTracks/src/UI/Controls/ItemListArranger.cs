@@ -43,8 +43,12 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
 
          public void AddItem(IListColumnDefinition item)
          {
-            // Items are keyed and ordered by Id; a second item with the same Id throws.
-            items.Add(item.Id, item);
+            // Items are keyed and ordered by Id; a second item with the same Id is left out, so
+            // the first one stays, as in itemsById.
+            if (!items.ContainsKey(item.Id))
+            {
+               items.Add(item.Id, item);
+            }
          }
       }
 
@@ -310,7 +314,7 @@ namespace DravoVanSoftware.SportTracks.UI.Controls
             foreach (IListColumnDefinition item in allItems)
             {
                // The first item wins for each Id. Duplicates stay in allItems, and
-               // ItemGroup.AddItem throws on a repeated Id.
+               // ItemGroup.AddItem leaves out a repeated Id.
                if (!itemsById.ContainsKey(item.Id))
                {
                   itemsById.Add(item.Id, item);
