@@ -67,10 +67,10 @@ namespace DravoVanSoftware.Tests.Views.Settings
         }
 
         /// <summary>
-        /// Runs the action while a timer closes each message dialog it opens; returns how many
-        /// were closed.
+        /// Runs the action while a timer closes each message dialog it opens with the answer;
+        /// returns how many were closed.
         /// </summary>
-        private static int AnsweringDialogs(Action action)
+        private static int AnsweringDialogs(Action action, DialogResult answer = DialogResult.OK)
         {
             int answered = 0;
             System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
@@ -82,7 +82,7 @@ namespace DravoVanSoftware.Tests.Views.Settings
                     if (form.Modal && form.Visible)
                     {
                         answered++;
-                        form.DialogResult = DialogResult.OK;
+                        form.DialogResult = answer;
                     }
                 }
             };
@@ -206,6 +206,40 @@ namespace DravoVanSoftware.Tests.Views.Settings
                     server.Kill();
                 }
             }
+        }
+
+        [Fact]
+        public void PluginsPageLeavesThePluginInstalledWhenItsUpdatePackageFailsToInstall()
+        {
+            Guid id = new Guid("5d2c7a8e-4b1f-4c3a-9e6d-0f1a2b3c4d5e");
+            Directory.CreateDirectory(PluginInstallPackage.InstalledPluginFolder(id));
+            string package = Path.Combine(folder, "sample-notes.st3plugin");
+            using (Ionic.Zip.ZipFile zip = new Ionic.Zip.ZipFile())
+            {
+                // The manifest has no plug-in id, so the installer fails on it.
+                zip.AddEntry("plugin.xml", "<plugin name=\"Sample notes\" version=\"1.1.0.0\" />");
+                zip.Save(package);
+            }
+
+            PluginsPage page = new PluginsPage();
+            IntPtr handle = page.Handle;
+            Type infoType = typeof(PluginsPage).GetNestedType("PluginsPage_PluginInfo", BindingFlags.NonPublic);
+            SystemPreferences.PluginOptionsInfo options = new SystemPreferences.PluginOptionsInfo();
+            options.Id = id;
+            options.Name = "Sample notes";
+            options.Version = "1.0.0.0";
+            object info = Activator.CreateInstance(infoType, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { options }, null);
+            PluginsPage_PluginCatalogDetails details = new PluginsPage_PluginCatalogDetails();
+            details.HasUpdate = true;
+            details.UpdateUrl = package;
+            IDictionary catalog = Field<IDictionary>(page, "pluginCatalogDetails");
+            catalog.Clear();
+            catalog.Add(info, details);
+            Field<TreeList>(page, "pluginsList").Selected = new object[] { info };
+
+            // The update is confirmed, then its install error is closed.
+            Assert.Equal(2, AnsweringDialogs(delegate { Invoke(page, "OnUpdateButtonClicked", page, EventArgs.Empty); }, DialogResult.Yes));
+            Assert.Empty(((SystemPreferences)application.SystemPreferences).PluginOptions);
         }
 
         [Fact]

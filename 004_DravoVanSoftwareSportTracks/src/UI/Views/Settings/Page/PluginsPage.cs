@@ -616,10 +616,18 @@ namespace DravoVanSoftware.SportTracks.UI.Views.Settings.Page
                         using (Ionic.Utils.Zip.ZipFile zipFile = installer.DownloadInstallPackage())
                         {
                             XmlDocument pluginXml = PluginInstallPackage.UnpackPluginXml(zipFile);
+                            SystemPreferences.PluginOptionsInfo options = OptionsForPlugin(Selected.Id);
+                            SystemPreferences.PluginOptionsInfo.PluginLoadState loadState = (options != null) ? options.LoadState : SystemPreferences.PluginOptionsInfo.PluginLoadState.Installed;
+                            bool restart = needRestart;
                             // Attempt to uninstall first
                             if (Uninstall(Selected))
                             {
-                                Install(zipFile, pluginXml, installer);
+                                if (!Install(zipFile, pluginXml, installer))
+                                {   // Nothing replaces the plugin, so its options entry and the restart flag are put back
+                                    if (options != null) options.LoadState = loadState;
+                                    else preferences.PluginOptions.Remove(OptionsForPlugin(Selected.Id));
+                                    needRestart = restart;
+                                }
                             }
                         }
                     }
