@@ -99,6 +99,26 @@ namespace DravoVanSoftware.Tests.Views.Settings
             return answered;
         }
 
+        /// <summary>
+        /// A plug-ins page whose catalog holds one plug-in, Sample notes 1.0.0.0 with this id,
+        /// and its details; info is that plug-in's row.
+        /// </summary>
+        private static PluginsPage PageListingSampleNotes(Guid id, PluginsPage_PluginCatalogDetails details, out object info)
+        {
+            PluginsPage page = new PluginsPage();
+            IntPtr handle = page.Handle;
+            Type infoType = typeof(PluginsPage).GetNestedType("PluginsPage_PluginInfo", BindingFlags.NonPublic);
+            SystemPreferences.PluginOptionsInfo options = new SystemPreferences.PluginOptionsInfo();
+            options.Id = id;
+            options.Name = "Sample notes";
+            options.Version = "1.0.0.0";
+            info = Activator.CreateInstance(infoType, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { options }, null);
+            IDictionary catalog = Field<IDictionary>(page, "pluginCatalogDetails");
+            catalog.Clear();
+            catalog.Add(info, details);
+            return page;
+        }
+
         private static void Validate(Control control)
         {
             typeof(Control).GetMethod("OnValidated", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { EventArgs.Empty });
@@ -174,18 +194,8 @@ namespace DravoVanSoftware.Tests.Views.Settings
                     SetField(ApplicationConfiguration.Instance, "pluginCatalogDetailQueryUrl", "http://127.0.0.1:" + port + "/plugin_info.php?locale={0}&guid={1}");
                     Guid id = new Guid("5d2c7a8e-4b1f-4c3a-9e6d-0f1a2b3c4d5e");
 
-                    PluginsPage page = new PluginsPage();
-                    IntPtr handle = page.Handle;
-                    Type infoType = typeof(PluginsPage).GetNestedType("PluginsPage_PluginInfo", BindingFlags.NonPublic);
-                    SystemPreferences.PluginOptionsInfo options = new SystemPreferences.PluginOptionsInfo();
-                    options.Id = id;
-                    options.Name = "Sample notes";
-                    options.Version = "1.0.0.0";
-                    object info = Activator.CreateInstance(infoType, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { options }, null);
                     PluginsPage_PluginCatalogDetails details = new PluginsPage_PluginCatalogDetails();
-                    IDictionary catalog = Field<IDictionary>(page, "pluginCatalogDetails");
-                    catalog.Clear();
-                    catalog.Add(info, details);
+                    PluginsPage page = PageListingSampleNotes(id, details, out object info);
 
                     Invoke(page, "DoPluginCatalogQuery", Thread.CurrentThread);
                     Assert.Equal(PluginsPage_PluginCatalogDetails.QueryStatusType.Succeeded, details.QueryStatus);
@@ -221,20 +231,10 @@ namespace DravoVanSoftware.Tests.Views.Settings
                 zip.Save(package);
             }
 
-            PluginsPage page = new PluginsPage();
-            IntPtr handle = page.Handle;
-            Type infoType = typeof(PluginsPage).GetNestedType("PluginsPage_PluginInfo", BindingFlags.NonPublic);
-            SystemPreferences.PluginOptionsInfo options = new SystemPreferences.PluginOptionsInfo();
-            options.Id = id;
-            options.Name = "Sample notes";
-            options.Version = "1.0.0.0";
-            object info = Activator.CreateInstance(infoType, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { options }, null);
             PluginsPage_PluginCatalogDetails details = new PluginsPage_PluginCatalogDetails();
             details.HasUpdate = true;
             details.UpdateUrl = package;
-            IDictionary catalog = Field<IDictionary>(page, "pluginCatalogDetails");
-            catalog.Clear();
-            catalog.Add(info, details);
+            PluginsPage page = PageListingSampleNotes(id, details, out object info);
             Field<TreeList>(page, "pluginsList").Selected = new object[] { info };
 
             // The update is confirmed, then its install error is closed.
